@@ -1,0 +1,11 @@
+namespace Farmland.Data
+{
+    public class ItemRuntimeData
+    {
+        public int m_cnt;
+
+        public ItemRuntimeData()
+        {
+        }
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class ExploreWorldInfo : MonoBehaviour
+{
+    public bool m_isUnlocked;
+    public int m_id;
+}

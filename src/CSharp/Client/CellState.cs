@@ -1,0 +1,9 @@
+namespace Farmland
+{
+    public enum CellType
+    {
+        free,
+        unavailable,
+        occupied
+    }
+}

@@ -1,0 +1,23 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Farmland.Data;
+
+
+public class DinoItemEleme : DinoItemBase
+{
+    protected override void SetItemActiveValue()
+    {
+        //判断大小，下班的时候不能上班，刚从上班出来的小恐龙不能上班
+        BuildingData building = BuildingDataMgr.Instance.GetBuildingData(m_dinoData.m_rtData.m_curHouse);
+
+        m_active = m_dinoData.m_growthStage == GrowthStage.Adult &&
+             m_dinoData.IsFree &&
+             m_dinoData.IsActive &&
+            !m_dinoData.IsFreeRoaming &&
+            (m_dinoData.GetIslandId() != 2) &&
+             building != null &&
+             building.m_cfgData.function == (int)BuildingFunctionType.Dinosaur &&
+            !(m_dinoData.m_rtData.m_stamina < Singleton<ConfigDataMgr>.Instance.convoyStaminaCost);
+    }
+}

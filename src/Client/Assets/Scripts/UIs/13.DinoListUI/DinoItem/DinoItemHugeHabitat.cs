@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Farmland.Data;
+
+
+public class DinoItemHugeHabitat : DinoItemBase
+{
+}

@@ -1,0 +1,13 @@
+using Farmland;
+using Farmland.Data;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class DinoInfoUIHugeHabitat : DinoInfoUIBase
+{
+    protected override void _Init()
+    {
+        base._Init();
+        m_txtBtnContent.text = Singleton<LocalizationMgr>.Instance.GetString("UI_Text_0044");
+    }
+}

@@ -1,0 +1,6 @@
+namespace PreBattle
+{
+    public class BattleXX<T, V>
+    {
+    }
+}

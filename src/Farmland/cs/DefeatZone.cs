@@ -1,0 +1,7 @@
+using UnityEngine;
+using Farmland;
+using Farmland.Data;
+
+public class DefeatZone : MonoBehaviour 
+{
+}

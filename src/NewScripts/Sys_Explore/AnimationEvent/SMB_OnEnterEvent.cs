@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class SMB_OnEnterEvent : StateMachineBehaviour {
+
+	public MsgType msg;
+
+	override public void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+	{
+		if(msg != MsgType.NULL)
+		{
+			MsgMgr.Instance.BroadCast(msg);
+		}
+	}
+}

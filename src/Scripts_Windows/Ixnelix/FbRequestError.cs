@@ -1,0 +1,5 @@
+using System;
+
+namespace Ixnelix {
+    public delegate void FbRequestError (String error);
+}

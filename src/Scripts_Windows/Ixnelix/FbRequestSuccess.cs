@@ -1,0 +1,6 @@
+using System;
+using System.Collections.Generic;
+
+namespace Ixnelix {
+    public delegate void FbRequestSuccess (Dictionary<string, Object> data);
+}

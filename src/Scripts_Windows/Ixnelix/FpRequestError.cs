@@ -1,0 +1,3 @@
+namespace Ixnelix {
+    public delegate void FpRequestError (IxnelixError error);
+}

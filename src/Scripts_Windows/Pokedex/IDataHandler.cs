@@ -1,0 +1,7 @@
+using System.Collections.Generic;
+
+namespace Farmland.Pokedex {
+    public interface IDataHandler<T> {
+        List<T> FetchData ();
+    }
+}

@@ -1,0 +1,2 @@
+public class HugeHabitatBuilding : Farmland.Build {
+}
