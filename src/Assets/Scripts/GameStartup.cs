@@ -1,11 +1,6 @@
 using UnityEngine;
 using Farmland.Data;
 using Newtonsoft.Json;
-using Bifrost;
-using Platform;
-using static HotUpdateConfigData;
-using TelvaVio.Data;
-using TelvaVio;
 
 //This file is just used for test purpose.
 public class SimpleLevelLoader : MonoBehaviour

@@ -2,8 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Rendering;
 using System.Text;
-using Assets.Scripts;
-using Farmland.Logic;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -9,14 +9,14 @@ namespace DBExtension
         public string Table { get; set; }
     }
 
-    [AttributeUsage(AttributeTargets.Property)]
+    [AttributeUsage(AttributeTargets.Field)]
     public class KeyAttribute : System.Attribute
     {
         public KeyAttribute() { }
         public bool IsKey { get; set; }
     }
 
-    [AttributeUsage(AttributeTargets.Property)]
+    [AttributeUsage(AttributeTargets.Field)]
     public class SplitAttribute : System.Attribute
     {
         public SplitAttribute() {}

@@ -1,7 +1,5 @@
 using DinosaurControl;
-using Farmland.Model;
 using UnityEngine;
-using Spine;
 
 
 public class PreHoldEffectMgr : MonoBehaviour

@@ -1,4 +1,3 @@
-using Common.Utils;
 using Farmland;
 using System.Collections.Generic;
 using UnityEngine;
@@ -25,14 +24,14 @@ public class BuildingUtility
 		return root;
 	}
 
-	public static Build CreateBuild(Data.BuildingData bldData)
+	public static Build CreateBuild(Farmland.Data.BuildingData bldData)
 	{
 		GameObject buildObj = CreateBuildGameobject(bldData.m_rtData.m_posX,bldData.m_rtData.m_posZ);
 		if(bldData.m_cfgData == null)
 		{
 			return null;
 		}
-		Build build = AddBuildComponent(buildObj,(Data.BuildingFunction)bldData.m_cfgData.function);
+		Build build = AddBuildComponent(buildObj,(Farmland.Data.BuildingFunction)bldData.m_cfgData.function);
 		build.buildData = bldData;
 		build.modelRoot.localEulerAngles = Vector3.up * bldData.m_rtData.m_rotate;
 		Vector3 pos = Vector3.up * build.GetHeight();
@@ -49,40 +48,40 @@ public class BuildingUtility
 	public static Build AddBuildComponent(GameObject buildObj,Farmland.Data.BuildingFunction bldFunction)
 	{
 		Build build = null;		
-		if(bldFunction == Data.BuildingFunction.FIELD){
+		if(bldFunction == Farmland.Data.BuildingFunction.FIELD){
 			build = buildObj.AddComponent<Field>();
 		}
-		else if(bldFunction == Data.BuildingFunction.FEED_MILL){
+		else if(bldFunction == Farmland.Data.BuildingFunction.FEED_MILL){
 			build = buildObj.AddComponent<ProduceBuilding>();
 		}
-		else if(bldFunction == Data.BuildingFunction.FARM_CENTER){
+		else if(bldFunction == Farmland.Data.BuildingFunction.FARM_CENTER){
 			build = buildObj.AddComponent<FarmCenter>();
 		}
-		else if(bldFunction == Data.BuildingFunction.STABLE){
+		else if(bldFunction == Farmland.Data.BuildingFunction.STABLE){
 			build = buildObj.AddComponent<Stable>();
 		}
-		else if(bldFunction == Data.BuildingFunction.BREED_HOUSE){
+		else if(bldFunction == Farmland.Data.BuildingFunction.BREED_HOUSE){
 			build = buildObj.AddComponent<BreedHouse>();
 		}
-		else if(bldFunction == Data.BuildingFunction.ORDER){
+		else if(bldFunction == Farmland.Data.BuildingFunction.ORDER){
 			build = buildObj.AddComponent<OrderBoard>();
 		}
-		else if(bldFunction == Data.BuildingFunction.EXPLORE){
+		else if(bldFunction == Farmland.Data.BuildingFunction.EXPLORE){
 			build = buildObj.AddComponent<Dock>();
 		}
-		else if(bldFunction == Data.BuildingFunction.Market){
+		else if(bldFunction == Farmland.Data.BuildingFunction.Market){
 			build = buildObj.AddComponent<Market>();
 		}
-		else if(bldFunction == Data.BuildingFunction.DESTROYABLE_DECORATION){
+		else if(bldFunction == Farmland.Data.BuildingFunction.DESTROYABLE_DECORATION){
 			build = buildObj.AddComponent<DestroyAbleDecoration>();
 		}
-		else if(bldFunction == Data.BuildingFunction.HugeHabitatBuilding){
+		else if(bldFunction == Farmland.Data.BuildingFunction.HugeHabitatBuilding){
 			build = buildObj.AddComponent<HugeHabitatBuilding>();
 		}
-		else if(bldFunction == Data.BuildingFunction.HatchCave){
+		else if(bldFunction == Farmland.Data.BuildingFunction.HatchCave){
 			build = buildObj.AddComponent<HatchCave>();
 		}
-		else if(bldFunction == Data.BuildingFunction.Clan){
+		else if(bldFunction == Farmland.Data.BuildingFunction.Clan){
 			build = buildObj.AddComponent<Tribe>();
 		}
 		else{
@@ -97,7 +96,7 @@ public class BuildingUtility
 		return build;
 	}
 
-	public static void MoveCameraToBuilding(Data.BuildingFunction fun)
+	public static void MoveCameraToBuilding(Farmland.Data.BuildingFunction fun)
 	{
 		List<Farmland.Build> builds = BuildingMgr.Instance.GetBuildingsByFunction(fun);
 		if(builds != null && builds.Count >0){

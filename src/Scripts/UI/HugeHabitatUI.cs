@@ -4,7 +4,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using CoreSDK;
 
 public class HugeHabitatUI : BaseUI
 {

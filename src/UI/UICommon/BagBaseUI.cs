@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using Farmland;
 using Farmland.Data;
 
 public class BagBaseUI : BaseUI

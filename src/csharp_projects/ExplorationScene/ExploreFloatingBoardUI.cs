@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using I2.Loc;
 using Farmland.Data;
 
 public class ExploreFloatingBoardUI : MonoBehaviour

@@ -1,5 +1,4 @@
 using Farmland;
-using I2.Loc;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using HedgehogTeam.EasyTouch;
-using QFramework;
 using UnityEngine.UI;
 
 public class CameraCtrl : MonoBehaviour 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using GameCore;
 using PathFinding;
 
 public class HugeHabitatTopographicInfo : Singleton<HugeHabitatTopographicInfo>

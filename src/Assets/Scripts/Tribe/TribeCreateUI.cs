@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Text.RegularExpressions;
 using Farmland.Data;
-using Configs;
 
 /// <summary>
 /// 部落创建界面

@@ -5,11 +5,6 @@ using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
 
-public enum RequestType
-{
-    Resource = 1,       // 资源
-    WallPaper = 2       // 纸片
-}
 public class TribeRequestUI : CallbackUI
 {
     public GameObject m_iconItemPre;

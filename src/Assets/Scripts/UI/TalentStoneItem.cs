@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
-using Prime31;
 using Farmland.Data;
 using Farmland;
 using DG.DemiLib;

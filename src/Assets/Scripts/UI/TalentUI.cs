@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
-using Prime31;
 using DG.DemiLib;
 using Farmland;
 using Farmland.Data;

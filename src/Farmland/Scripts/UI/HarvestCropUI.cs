@@ -78,10 +78,10 @@ public class HarvestCropUI : BaseUI
     }
 
     private Vector2 m_prePos;
-    private Farmland.Field m_field;
+    private Field m_field;
     private void InitUI(Farmland.Build bld)
     {
-        m_field = bld as Farmland.Field;
+        m_field = bld as Field;
         ResetPos();
 
         m_dragSpade.InitUI(OnBeginDragSpade, OnDragSpade, OnEndDragSpade);
@@ -316,10 +316,10 @@ public class HarvestCropUI : BaseUI
         RaycastHit hit;
         if(Physics.Raycast(ray, out hit))
         {
-            Farmland.Field field = null;
+            Field field = null;
             if (hit.collider.gameObject.layer == LayerMask.NameToLayer("Build"))
             {
-                field = hit.collider.gameObject.GetComponent<Farmland.Field>();
+                field = hit.collider.gameObject.GetComponent<Field>();
             }
             else if (hit.collider.gameObject.GetComponent<Crop>() != null)
             {

@@ -1,5 +1,4 @@
 using Farmland.Data;
-using Farmland.Protocol;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using Farmland.Dino.Motion;
 using Farmland.Data;
 
 public class DinoListUI : CallbackUI

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Farmland.Data;
-using Farmland.Dino;
 using Farmland;
 
 public class EmptySlotTipUI : MonoBehaviour

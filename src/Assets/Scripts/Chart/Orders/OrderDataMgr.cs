@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using Ixtarex.InfinityLib.TWhiteDwarf;
 using Farmland.Data;
-using Farmland.Manager;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 

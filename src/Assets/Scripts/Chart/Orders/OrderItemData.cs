@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Farmland.Data;
-using Farmland.Manager;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 

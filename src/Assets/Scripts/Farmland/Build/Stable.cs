@@ -1,7 +1,4 @@
-using Game.Guide;
-using live2d;
 using Newtonsoft.Json.Linq;
-using SimpleJson;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using JALLEREN.MapGenerator;
 
 /// <summary>
 /// 主场景初始化.

@@ -1,6 +1,5 @@
 using ch.sycoforge.Decal;
 using Farmland.Data;
-using MiniJSON;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Farmland.Core;
 
 namespace Farmland.Data
 {

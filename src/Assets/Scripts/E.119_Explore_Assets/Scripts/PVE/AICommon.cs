@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System;
 using UnityEngine;
-using NorreNia;
 using Farmland;
 using Farmland.Data;
 

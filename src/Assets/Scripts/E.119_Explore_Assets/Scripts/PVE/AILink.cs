@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using NorreNia;
 
 // 带有流光效果连线
 public class AILink : MonoBehaviour

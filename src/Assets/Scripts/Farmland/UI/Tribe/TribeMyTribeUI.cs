@@ -1,6 +1,4 @@
 using Farmland.Data;
-using FarmLand.UI;
-using LuaInterface;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -7,7 +7,6 @@ using UnityEngine ;
 using UnityEngine . UI ;
 using DinosaurControl ;
 using UnityEngine . SceneManagement ;
-using UtilCollect ;
 
 public class ExploreMainUI : BaseUI
 {

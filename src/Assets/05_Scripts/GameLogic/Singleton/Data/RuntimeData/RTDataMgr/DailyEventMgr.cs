@@ -1,4 +1,3 @@
-using AssemblyCSharp;
 using Farmland.Data;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -1,0 +1,171 @@
+// Stand-in for UnityEngine.Animator, AnimatorStateInfo, AnimatorClipInfo, AnimatorControllerParameter, AnimatorUpdateMode,
+// RuntimeAnimatorController, AnimationClip, StateMachineBehaviour, Animation and AnimationState (Unity engine API):
+// written from the game's calls. The repository has no controllers or clips: an Animator keeps its parameters and
+// the state last asked for by Play/CrossFade (an empty state, 1 second long, as Unity times a state without motion);
+// no state machine runs, so no StateMachineBehaviour is called and no animation event fires.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum AnimatorUpdateMode { Normal = 0, UnscaledTime = 2 }
+
+    public class AnimationClip : Object
+    {
+        /// <summary>Seconds; a blank clip has none.</summary>
+        public float length { get; internal set; }
+    }
+
+    public class RuntimeAnimatorController : Object
+    {
+        public AnimationClip[] animationClips { get; internal set; } = new AnimationClip[0];
+    }
+
+    public class AnimatorControllerParameter
+    {
+        public int nameHash { get; internal set; }
+    }
+
+    public struct AnimatorClipInfo
+    {
+        public AnimationClip clip { get; internal set; }
+    }
+
+    public struct AnimatorStateInfo
+    {
+        internal string m_Name;
+        internal float m_NormalizedTime;
+
+        public bool IsName(string name) { return m_Name != null && m_Name == name; }
+        /// <summary>Whole loops done plus the fraction of the current one.</summary>
+        public float normalizedTime { get { return m_NormalizedTime; } }
+    }
+
+    public abstract class StateMachineBehaviour : ScriptableObject
+    {
+        public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+        public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+        public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+    }
+
+    public class Animator : Behaviour
+    {
+        readonly Dictionary<int, object> m_values = new Dictionary<int, object>();
+        readonly Dictionary<int, AnimatorControllerParameter> m_byIndex = new Dictionary<int, AnimatorControllerParameter>();
+        readonly HashSet<int> m_triggers = new HashSet<int>();
+        RuntimeAnimatorController m_controller;
+        string m_state;
+        float m_stateStart;
+
+        public float speed { get; set; } = 1f;
+        public AnimatorUpdateMode updateMode { get; set; }
+
+        /// <summary>None, except on placeholder content (which would have been authored with one): a blank controller without clips.</summary>
+        public RuntimeAnimatorController runtimeAnimatorController
+        {
+            get
+            {
+                if (m_controller == null && gameObject != null && gameObject.m_placeholder)
+                    m_controller = new RuntimeAnimatorController { name = name };
+                return m_controller;
+            }
+        }
+
+        float Now { get { return updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledTime : Time.time; } }
+
+        // ---- parameters ----
+        /// <summary>A stable hash of a name (parameters are kept by it).</summary>
+        static int StringToHash(string name)
+        {
+            unchecked
+            {
+                int h = (int)2166136261;
+                foreach (char ch in name ?? "") h = (h ^ ch) * 16777619;
+                return h;
+            }
+        }
+
+        static int Param(string name) { return StringToHash(name); }
+        T Get<T>(int id) { return m_values.TryGetValue(id, out object v) && v is T t ? t : default(T); }
+
+        public void SetBool(string name, bool value) { m_values[Param(name)] = value; }
+        public bool GetBool(string name) { return Get<bool>(Param(name)); }
+        public void SetFloat(string name, float value) { m_values[Param(name)] = value; }
+        public void SetInteger(string name, int value) { m_values[Param(name)] = value; }
+        public void SetInteger(int id, int value) { m_values[id] = value; }
+        public int GetInteger(string name) { return Get<int>(Param(name)); }
+        public int GetInteger(int id) { return Get<int>(id); }
+        /// <summary>A trigger stays set until reset (no state machine consumes it).</summary>
+        public void SetTrigger(string name) { m_triggers.Add(Param(name)); }
+        public void ResetTrigger(string name) { m_triggers.Remove(Param(name)); }
+
+        /// <summary>Without a controller's list, the index-th parameter is made on first ask (named "Parameter index").</summary>
+        public AnimatorControllerParameter GetParameter(int index)
+        {
+            if (!m_byIndex.TryGetValue(index, out AnimatorControllerParameter p))
+                m_byIndex[index] = p = new AnimatorControllerParameter { nameHash = StringToHash("Parameter " + index) };
+            return p;
+        }
+
+        // ---- states ----
+        public void Play(string stateName) { m_state = stateName; m_stateStart = Now; }
+        public void CrossFade(string stateName, float normalizedTransitionDuration) { Play(stateName); }
+        public bool IsInTransition(int layerIndex) { return false; }
+
+        /// <summary>The state last played (on layer 0); other layers have none.</summary>
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+        {
+            if (layerIndex != 0 || m_state == null) return default(AnimatorStateInfo);
+            return new AnimatorStateInfo { m_Name = m_state, m_NormalizedTime = (Now - m_stateStart) * speed / 1f };
+        }
+
+        /// <summary>No clips play: empty.</summary>
+        public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) { return new AnimatorClipInfo[0]; }
+    }
+
+    // ---- legacy Animation ----
+    public class AnimationState
+    {
+        internal float m_start;
+        internal float m_length;
+        internal bool m_playing;
+
+        public float speed { get; set; } = 1f;
+        /// <summary>Playing: until the clip's length has run (a blank clip ends at once).</summary>
+        public bool enabled { get { return m_playing && normalizedTime < 1f; } }
+        public float normalizedTime { get { return m_length <= 0f ? 1f : (Time.time - m_start) * speed / m_length; } }
+    }
+
+    public class Animation : Behaviour
+    {
+        AnimationClip m_clip;
+        readonly Dictionary<string, AnimationState> m_states = new Dictionary<string, AnimationState>();
+
+        /// <summary>The default clip; on placeholder content (which would have been authored with one) a blank clip.</summary>
+        public AnimationClip clip
+        {
+            get
+            {
+                if (m_clip == null && gameObject != null && gameObject.m_placeholder) m_clip = new AnimationClip { name = name };
+                return m_clip;
+            }
+        }
+
+        public AnimationState this[string name]
+        {
+            get
+            {
+                if (!m_states.TryGetValue(name, out AnimationState s))
+                    m_states[name] = s = new AnimationState { m_length = clip != null && clip.name == name ? clip.length : 0f };
+                return s;
+            }
+        }
+
+        public bool Play(string animation)
+        {
+            AnimationState s = this[animation];
+            s.m_start = Time.time; s.m_playing = true;
+            return true;
+        }
+    }
+}
