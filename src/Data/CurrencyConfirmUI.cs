@@ -87,7 +87,7 @@ public class CurrencyConfirmUI : CallbackUI
         v.x = -300;
         rt.anchoredPosition = v;
 
-        var itemData = StorageMgr.Instance.GetItemCfgDataByTypeIdAndItemId(Farmland.Data.ItemType.Currency, (int)Farmland.Data.ItemId.Gems);
+        var itemData = StorageMgr.Instance.GetItemCfgDataByTypeIdAndItemId(Farmland.Data.ItemType.Currency, (int)Farmland.Data.Currency.Diamond);
         m_imgCurrency.sprite = ResourceCacheMgr.Instance.LoadSprite(itemData.icon);
 
         m_txtTime.transform.parent.gameObject.SetActive(true);

@@ -19,7 +19,8 @@ namespace GameServer
         /// <summary>State of answers that are not part of the login data.</summary>
         public JObject Order, Market;
         public long OrderCooldownEnd;
-        public JArray Goods, Convoys;
+        public JArray Goods;
+        public Dictionary<int, long> ConvoyEnds = new Dictionary<int, long>();
         public int NextEgg = 1, NextStone = 1;
 
         public JArray Dinos { get { return Arr(Obj(Data, "dinosaursInfo"), "dinosaurs"); } }
@@ -80,6 +81,7 @@ namespace GameServer
         /// <summary>The /player/login data: the record with the run-time fields filled in.</summary>
         public JObject LoginData(string notifyUrl)
         {
+            Server.RefreshConvoys(this);
             var d = (JObject)Data.DeepClone();
             d["islandInfo"] = Islands[IslandTid].DeepClone();
             d["uid"] = Uid;

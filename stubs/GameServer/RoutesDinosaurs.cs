@@ -125,7 +125,7 @@ namespace GameServer
             {
                 var p = r.P;
                 var egg = p.Egg(r.S("eggID"));
-                foreach (var b in p.Buildings.Where(b => (string)b["hatchInfo"]?["eggID"] == (string)egg["id"]).ToList()) b.Remove("hatchInfo");
+                foreach (var b in p.Buildings.Where(b => (string)(b["hatchInfo"] as JObject)?["eggID"] == (string)egg["id"]).ToList()) b.Remove("hatchInfo");
                 egg.Remove();
                 return null;
             });

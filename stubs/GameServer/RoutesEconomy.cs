@@ -1,6 +1,7 @@
 // Stand-in for the game server's economy routes: orders, items, market, store, convoys, quests, daily rewards,
 // achievements, dock energy. Written from OrderDataMgr/OrderUI, StorageUI, MarketMgr/MarketData, StoreMgr,
 // DailyRewardMgr, QuestMgr, AchievementItem and NetworkingInterface.
+using System;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 
@@ -70,7 +71,7 @@ namespace GameServer
             });
 
             // Market (MarketData's RootObject): {config{marketItemGroups[{marketItems[...]}],startTime,endTime}, info[{id,buyTimes}]}
-            // seeded from Seeds.market.
+            // seeded from Seeds.market; an item may carry "tid", the dinosaur or egg type it gives.
             On("/market/query", r => r.P.Market == null ? null : (JObject)r.P.Market.DeepClone());
             On("/market/buy", r =>
             {
@@ -78,11 +79,24 @@ namespace GameServer
                 var item = p.Market?.SelectTokens("config.marketItemGroups[*].marketItems[*]").FirstOrDefault(t => (int?)t["id"] == r.I("marketItemID"));
                 if (item == null) throw new GameError(Refused, "no market item " + r.S("marketItemID"));
                 foreach (var kv in (item["realPrice"] as JObject ?? new JObject()).Properties()) p.AddItem(CurrencyItems, int.Parse(kv.Name), -(int)kv.Value);
-                p.AddItem(CurrencyItems, (int)item["itemID"], 1);
                 var info = Arr(p.Market, "info");
                 var rec = info.OfType<JObject>().FirstOrDefault(x => (int?)x["id"] == (int)item["id"]);
                 if (rec == null) info.Add(rec = new JObject { { "id", item["id"] }, { "buyTimes", 0 } });
                 rec["buyTimes"] = (int)rec["buyTimes"] + 1;
+                // A dinosaur (itemType 5) or an egg (3) waits at the market building; its type is the item's "tid".
+                int tid = (int?)item["tid"] ?? (int)item["itemID"];
+                switch ((int?)item["itemType"] ?? 0)
+                {
+                    case 5:
+                        var d = p.NewDino(tid, SeedInt("newDinoStamina", 100));
+                        d["bid"] = r.I("buildingID");
+                        return new JObject { { "newDinosaur", d.DeepClone() } };
+                    case 3:
+                        var egg = new JObject { { "id", "egg" + p.Uid + "_" + p.NextEgg++ }, { "tid", tid }, { "bid", r.I("buildingID") } };
+                        p.Eggs.Add(egg);
+                        return new JObject { { "newEgg", egg.DeepClone() } };
+                }
+                p.AddItem(CurrencyItems, (int)item["itemID"], 1);
                 return null;
             });
 
@@ -103,46 +117,56 @@ namespace GameServer
                 return null;
             });
 
-            // Convoys (the Eleme delivery; ElemeMgr is not in the repository): {convoys[{index, remainTime, totalTime,
-            // dinosaurs[], crops{}, isSending}]} seeded from Seeds.convoys.
-            On("/convoy/query", r => new JObject { { "convoys", r.P.Convoys.DeepClone() } });
+            // Convoys (ElemeMgr): convoyInfo[{index, status (0 idle, 1 sending, 2 reward, 3 cooling), leftTime,
+            // totalTime, maxDinos, dinos[], crops{}}] in the login data; the rewards of a delivery are the convoy's
+            // "rewards" {common{}, extra{}, trigger{dino:{}}}, else Seeds.convoyRewards.
+            On("/convoy/query", r => new JObject { { "convoyInfo", RefreshConvoys(r.P).DeepClone() } });
             On("/convoy/convoy", r =>
             {
                 var p = r.P;
                 var c = Convoy(p, r.I("index"));
-                if (c == null) throw new GameError(Refused, "no convoy " + r.S("index"));
+                if ((int?)c["status"] != 0) throw new GameError(Refused, "convoy " + r.S("index") + " is busy");
+                foreach (var kv in (c["crops"] as JObject ?? new JObject()).Properties()) p.AddItem(CurrencyItems, int.Parse(kv.Name), -(int)kv.Value);
                 var ids = ParseIds(r.S("dinoIds"));
                 int time = (int?)c["totalTime"] ?? 0;
-                foreach (int id in ids) p.Dino(id)["convoyRemainTime"] = time;
-                c["dinosaurs"] = new JArray(ids);
-                c["isSending"] = true;
-                c["remainTime"] = time;
-                return new JObject { { "convoy", c.DeepClone() } };
+                int staminaCost = (int?)p.Data["config"]?["convoyStaminaCost"] ?? 0;
+                foreach (int id in ids)
+                {
+                    var d = p.Dino(id);
+                    d["stamina"] = ((int?)d["stamina"] ?? 0) - staminaCost;
+                }
+                c["dinos"] = new JArray(ids);
+                SetConvoy(p, c, 1, time);
+                return new JObject { { "convoy", RefreshConvoys(p).First(x => x == c).DeepClone() } };
             });
             On("/convoy/skip", r =>
             {
                 var c = Convoy(r.P, r.I("index"));
-                if (c == null) throw new GameError(Refused, "no convoy " + r.S("index"));
-                c["remainTime"] = 0;
+                if ((int?)c["status"] == 3) SetConvoy(r.P, c, 0, 0);
                 return new JObject { { "convoy", c.DeepClone() } };
             });
             On("/convoy/gain", r =>
             {
                 var p = r.P;
                 var c = Convoy(p, r.I("index"));
-                if (c == null) throw new GameError(Refused, "no convoy " + r.S("index"));
-                var gains = c["crops"] as JObject ?? new JObject();
-                foreach (var kv in gains.Properties()) p.AddItem(CurrencyItems, int.Parse(kv.Name), (int)kv.Value);
-                foreach (var id in (c["dinosaurs"] as JArray ?? new JArray()))
+                if ((int?)c["status"] != 2) throw new GameError(Refused, "convoy " + r.S("index") + " has no reward");
+                var rewards = c["rewards"] as JObject ?? Seeds["convoyRewards"] as JObject ?? new JObject();
+                var lists = new[] { rewards["common"], rewards["extra"] }.Concat((rewards["trigger"] as JObject ?? new JObject()).Properties().Select(x => x.Value));
+                foreach (var list in lists.OfType<JObject>())
+                    foreach (var kv in list.Properties()) p.AddItem(CurrencyItems, int.Parse(kv.Name), (int)kv.Value);
+                foreach (var id in (c["dinos"] as JArray ?? new JArray()))
                 {
                     var d = p.Dinos.OfType<JObject>().FirstOrDefault(x => (int?)x["id"] == (int)id);
                     if (d != null) d["convoyRemainTime"] = 0;
                 }
-                c["dinosaurs"] = new JArray();
-                c["isSending"] = false;
-                c["remainTime"] = 0;
+                c["dinos"] = new JArray();
+                SetConvoy(p, c, 3, SeedInt("convoyCooldown", 60));
                 p.AddStat("convoyCount", 1);
-                return new JObject { { "gains", gains.DeepClone() } };
+                return new JObject
+                {
+                    { "rewards", new JObject { { "common", rewards["common"] ?? new JObject() }, { "extra", rewards["extra"] ?? new JObject() }, { "trigger", rewards["trigger"] ?? new JObject() } } },
+                    { "convoy", c.DeepClone() },
+                };
             });
 
             On("/quest/complete", r =>
@@ -188,7 +212,44 @@ namespace GameServer
 
         static JObject Convoy(Player p, int index)
         {
-            return p.Convoys.OfType<JObject>().FirstOrDefault(c => (int?)c["index"] == index);
+            var c = RefreshConvoys(p).OfType<JObject>().FirstOrDefault(x => (int?)x["index"] == index);
+            if (c == null) throw new GameError(Refused, "no convoy " + index);
+            return c;
+        }
+
+        static void SetConvoy(Player p, JObject c, int status, int leftTime)
+        {
+            c["status"] = status;
+            c["leftTime"] = leftTime;
+            p.ConvoyEnds[(int)c["index"]] = Now + leftTime;
+        }
+
+        /// <summary>Counts the sending and cooling timers down (sending ends in reward, cooling in idle).</summary>
+        internal static JArray RefreshConvoys(Player p)
+        {
+            var list = p.Data["convoyInfo"] as JArray;
+            if (list == null)
+            {
+                if (p.Data["convoyInfo"] != null) return new JArray(); // not the list ElemeMgr reads: no convoys
+                p.Data["convoyInfo"] = list = new JArray();
+            }
+            foreach (var c in list.OfType<JObject>())
+            {
+                int status = (int?)c["status"] ?? 0, index = (int?)c["index"] ?? 0;
+                if (status != 1 && status != 3) continue;
+                long end;
+                if (!p.ConvoyEnds.TryGetValue(index, out end)) p.ConvoyEnds[index] = end = Now + ((int?)c["leftTime"] ?? 0);
+                long left = Math.Max(0, end - Now);
+                c["leftTime"] = left;
+                if (left == 0) c["status"] = status == 1 ? 2 : 0;
+                if (status == 1)
+                    foreach (var id in (c["dinos"] as JArray ?? new JArray()))
+                    {
+                        var d = p.Dinos.OfType<JObject>().FirstOrDefault(x => (int?)x["id"] == (int)id);
+                        if (d != null) d["convoyRemainTime"] = left;
+                    }
+            }
+            return list;
         }
 
         void RestartOrder(Player p)

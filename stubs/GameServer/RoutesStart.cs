@@ -73,8 +73,8 @@ namespace GameServer
                     case 2: p.Building(target)["upgradeInfo"] = new JObject { { "remainTime", 0 } }; break;
                     case 3: RestartOrder(p); break;
                     case 4: { var bi = p.Building(target)["breedInfo"] as JObject; if (bi != null) bi["breedRemainTime"] = 0; break; }
-                    case 5:
-                    case 10: { var c = Convoy(p, target); if (c != null) c["remainTime"] = 0; break; }
+                    case 5: { var c = Convoy(p, target); if ((int?)c["status"] == 3) SetConvoy(p, c, 0, 0); break; }
+                    case 10: { var c = Convoy(p, target); if ((int?)c["status"] == 1) SetConvoy(p, c, 1, 0); break; }
                     case 6: { var a = p.Dino(target)["activity"] as JObject; if (a != null) a["remainTime"] = 0; break; }
                     case 8: { var h = p.Building(target)["hatchInfo"] as JObject; if (h != null) h["remainTime"] = 0; break; }
                     case 9:
@@ -104,7 +104,6 @@ namespace GameServer
             p.Order = Seeds["order"]?.DeepClone() as JObject;
             p.Market = Seeds["market"]?.DeepClone() as JObject;
             p.Goods = Seeds["goods"]?.DeepClone() as JArray ?? new JArray();
-            p.Convoys = Seeds["convoys"]?.DeepClone() as JArray ?? new JArray();
             return p;
         }
     }

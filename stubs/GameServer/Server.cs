@@ -15,7 +15,8 @@ using Newtonsoft.Json.Linq;
 
 namespace GameServer
 {
-    /// <summary>One request as the server received it: route path and form fields.</summary>
+    /// <summary>One request as the server received it: route path and form fields (query string included).
+    /// Messages the client sends on the notify socket are recorded with Path "/notify" and their JSON fields.</summary>
     public class ReceivedRequest
     {
         public string Path;
@@ -168,11 +169,12 @@ namespace GameServer
                     lock (m_gate) data = route(new Req(this, path, form));
                     body = new JObject { { "errcode", 0 }, { "data", data ?? new JObject() } }.ToString(Formatting.None);
                 }
-                catch (GameError e)
+                catch (Exception e)
                 {
                     // The client recovers the code from the exception text with Substring(1, len - 3) of the piece
                     // after "errcode": exactly two characters must follow the digits (",\n").
-                    body = "{\"errcode\":" + e.Code + ",\n\"msg\":" + JsonConvert.ToString(e.Message) + "}";
+                    int code = e is GameError ? ((GameError)e).Code : Refused;
+                    body = "{\"errcode\":" + code + ",\n\"msg\":" + JsonConvert.ToString(e.Message) + "}";
                 }
             }
             if (Log != null) lock (Log) Log.WriteLine("{0} {1} {2} -> {3}", DateTime.Now.ToString("HH:mm:ss"), path,

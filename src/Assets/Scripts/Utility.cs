@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using DG.Tweening;
 using UnityEngine.SceneManagement;
 using UnityEngine.Networking;
 using System.Linq;
@@ -558,7 +557,7 @@ public class NetworkingService : MonoBehaviour {
 
     void SendConnectRequest_CallBack(string strResp)
     {
-        var jsonResp = JsonConvert.DeserializeAnonymousType(strResp, new { uid = string.Empty, errcode = 0, isNew = false, token = string.Empty });
+        var jsonResp = JsonConvert.DeserializeAnonymousType(strResp, new { uid = 0, errcode = 0, isNew = false, token = string.Empty });
         if (jsonResp != null) {
             if (jsonResp.isNew) {
                 Utility.Log("new player enter");

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using ExtensionMethods;
 using Farmland;
 using Farmland.Data;
 using Newtonsoft.Json;
@@ -296,7 +297,7 @@ public class Core : SingletonMonoBehaviour<Core>
         if (jt != null)
         {
             JArray memberListJarr = jt["members"] as JArray;
-            Singleton<TribeMgr>.Instance.MyTribe = Singleton<TribeMgr>.Instance.GetTribe(str);
+            Singleton<TribeMgr>.Instance.MyTribe = Singleton<TribeMgr>.Instance.GetTribe(str, true);
 
             //player in my tribe
             Singleton<UIMgr>.Instance.Exit(UIResource.MainUI);
@@ -328,7 +329,7 @@ public class Core : SingletonMonoBehaviour<Core>
 
                 var dockBuild = BuildingMgr.Instance.GetBuildingByID(dock.m_rtData.m_id);
                 Core.Instance.CurrentIsland.m_playModeCamera.FocusMove(dockBuild.gameObject);
-                BornNewAnimalUI.Open(dino);
+                BornNewAnimalUI.Open(dino, null);
             }
             else if (egg != null && egg.m_cfgData.unlockStory != null && egg.m_cfgData.unlockStory.Count > 0)
             {

@@ -90,7 +90,7 @@ public class BagBaseUI : BaseUI
         {
             if (item.itemData.m_cfgData.typeId == ((int)ItemType.Hubikat))
             {
-                var hqBuildData = Singleton<BuildingDataMgr>.Instance.GetBuildingDataByTypeAndIndex(Building.Type.H_Q, 1);
+                var hqBuildData = Singleton<BuildingDataMgr>.Instance.GetBuildingDataByTypeAndIndex((int)BuildingType.FarmCenter, 1);
                 if (hqBuildData == null)
                 {
                     UIMgr.Instance.OpenUI(UIResource.SimpleTipUI, LocalizationMgr.Instance.GetString("UI_Text_0164"));

@@ -3,17 +3,17 @@
 // "Data Source=<path>" form are both accepted.
 using System;
 using System.Data.Common;
-using MS = Microsoft.Data.Sqlite;
+using MDS = Microsoft.Data.Sqlite;
 
 namespace Mono.Data.Sqlite
 {
     public class SqliteConnection
     {
-        readonly MS.SqliteConnection connection;
+        readonly MDS.SqliteConnection connection;
 
         public SqliteConnection(string connectionString)
         {
-            connection = new MS.SqliteConnection(Translate(connectionString));
+            connection = new MDS.SqliteConnection(Translate(connectionString));
         }
 
         static string Translate(string connectionString)
@@ -21,7 +21,7 @@ namespace Mono.Data.Sqlite
             var given = new DbConnectionStringBuilder { ConnectionString = connectionString };
             var path = (string)(given.TryGetValue("URI", out var uri) ? uri : given["Data Source"]);
             if (path.StartsWith("file:", StringComparison.OrdinalIgnoreCase)) path = path.Substring("file:".Length);
-            return new MS.SqliteConnectionStringBuilder { DataSource = path }.ToString();
+            return new MDS.SqliteConnectionStringBuilder { DataSource = path }.ToString();
         }
 
         public void Open() => connection.Open();
@@ -33,22 +33,24 @@ namespace Mono.Data.Sqlite
 
     public class SqliteCommand
     {
-        readonly MS.SqliteCommand command;
+        readonly MDS.SqliteCommand command;
 
-        internal SqliteCommand(MS.SqliteCommand command) { this.command = command; }
+        internal SqliteCommand(MDS.SqliteCommand command) { this.command = command; }
 
         public string CommandText { get => command.CommandText; set => command.CommandText = value; }
 
         public SqliteDataReader ExecuteReader() => new SqliteDataReader(command.ExecuteReader());
+
+        public int ExecuteNonQuery() => command.ExecuteNonQuery();
 
         public void Cancel() => command.Cancel();
     }
 
     public class SqliteDataReader
     {
-        readonly MS.SqliteDataReader reader;
+        readonly MDS.SqliteDataReader reader;
 
-        internal SqliteDataReader(MS.SqliteDataReader reader) { this.reader = reader; }
+        internal SqliteDataReader(MDS.SqliteDataReader reader) { this.reader = reader; }
 
         public bool Read() => reader.Read();
 

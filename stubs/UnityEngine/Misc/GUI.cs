@@ -61,5 +61,37 @@ namespace UnityEngine
     public class GUIText : Behaviour
     {
         public string text { get; set; } = "";
+        public Material material { get; set; } = new Material();
+    }
+
+    public enum EventType { MouseDown = 0, MouseUp = 1, MouseDrag = 3, Repaint = 7, Layout = 8 }
+
+    /// <summary>The GUI event being processed: with no pointer on the GUI, a layout event at the pointer.</summary>
+    public class Event
+    {
+        public static Event current { get; } = new Event();
+        public EventType type { get; set; } = EventType.Layout;
+        public Vector2 mousePosition { get { return new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y); } }
+        public void Use() { }
+    }
+
+    /// <summary>JSON of an object's public and serialized fields.</summary>
+    public static class JsonUtility
+    {
+        public static string ToJson(object obj)
+        {
+            if (obj == null) return "";
+            var fields = obj.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+            var parts = new List<string>();
+            foreach (var f in fields)
+                if (f.IsPublic || f.IsDefined(typeof(SerializeField), true))
+                    parts.Add(System.Text.Json.JsonSerializer.Serialize(f.Name) + ":" + Value(f.GetValue(obj)));
+            return "{" + string.Join(",", parts) + "}";
+        }
+        static string Value(object v)
+        {
+            if (v is System.Enum) v = System.Convert.ToInt32(v);
+            return v == null || v.GetType().IsPrimitive || v is string ? System.Text.Json.JsonSerializer.Serialize(v ?? "") : ToJson(v);
+        }
     }
 }

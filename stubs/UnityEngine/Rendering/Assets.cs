@@ -38,7 +38,7 @@ namespace UnityEngine
         public static bool LoadImage(Texture2D tex, byte[] data) { return data != null && data.Length > 0; }
     }
 
-    public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, Default = 7 }
+    public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, RGB565 = 4, Default = 7 }
     public class RenderTexture : Texture
     {
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
@@ -50,7 +50,14 @@ namespace UnityEngine
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format) { return new RenderTexture(width, height, depthBuffer); }
         public static void ReleaseTemporary(RenderTexture temp) { }
         public bool Create() { return true; }
+        public void DiscardContents() { }
         public void Release() { }
+    }
+
+    /// <summary>Low-level graphics: nothing is drawn.</summary>
+    public static class GL
+    {
+        public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor) { }
     }
 
     public static class Graphics
@@ -96,6 +103,7 @@ namespace UnityEngine
         public void SetTexture(int id, Texture v) { m_props[Key(id)] = v; }
         public Texture GetTexture(string n) { return m_props.TryGetValue(n, out var v) ? (Texture)v : null; }
         public void SetVector(string n, Vector4 v) { m_props[n] = v; }
+        public void SetTextureOffset(string n, Vector2 offset) { m_props[n + "_ST.offset"] = offset; }
         public bool HasProperty(string n) { return true; }
         public void EnableKeyword(string k) { m_props["kw:" + k] = true; }
         public void DisableKeyword(string k) { m_props.Remove("kw:" + k); }
@@ -129,6 +137,7 @@ namespace UnityEngine
         public void SetVertices(List<Vector3> inVertices) { vertices = inVertices.ToArray(); }
         public void SetTriangles(List<int> inTriangles, int submesh) { triangles = inTriangles.ToArray(); }
         public void SetTriangles(int[] inTriangles, int submesh) { triangles = (int[])inTriangles.Clone(); }
+        public void SetNormals(List<Vector3> inNormals) { normals = inNormals.ToArray(); }
         public void SetUVs(int channel, List<Vector2> uvs) { uv = uvs.ToArray(); }
         public void SetColors(List<Color> inColors) { colors = inColors.ToArray(); }
         public void RecalculateNormals() { normals = new Vector3[vertices.Length]; for (int i = 0; i < normals.Length; i++) normals[i] = Vector3.up; }
@@ -156,7 +165,10 @@ namespace UnityEngine
         public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
         public bool receiveShadows { get; set; }
     }
-    public class MeshRenderer : Renderer { }
+    public class MeshRenderer : Renderer
+    {
+        public Rendering.ShadowCastingMode shadowCastingMode { get; set; } = Rendering.ShadowCastingMode.On;
+    }
     public class SkinnedMeshRenderer : Renderer
     {
         public Mesh sharedMesh { get; set; }
@@ -201,10 +213,20 @@ namespace UnityEngine
 
 namespace UnityEngine.Rendering
 {
-    /// <summary>A command buffer: nothing is drawn, so it only keeps its name.</summary>
+    public enum ShadowCastingMode { Off = 0, On = 1, TwoSided = 2, ShadowsOnly = 3 }
+
+    public struct RenderTargetIdentifier
+    {
+        readonly Texture m_texture;
+        public RenderTargetIdentifier(Texture tex) { m_texture = tex; }
+    }
+
+    /// <summary>A command buffer: nothing is drawn, so commands are accepted and dropped.</summary>
     public class CommandBuffer
     {
         public string name { get; set; }
         public void Clear() { }
+        public void SetRenderTarget(RenderTargetIdentifier rt) { }
+        public void DrawRenderer(Renderer renderer, Material material, int submeshIndex, int shaderPass) { }
     }
 }

@@ -4,6 +4,7 @@
 // a direct onClick.Invoke() does not (as in Unity).
 using System;
 using UnityEngine.Events;
+#pragma warning disable CS0649 // serialized fields that scene manifests and Instantiate set by reflection
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI

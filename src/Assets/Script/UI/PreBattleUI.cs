@@ -190,7 +190,7 @@ namespace PreBattle
                 }
                 else
                 {
-                    Utility.SetGray(imgBtnGo);
+                    Utility.SetGray(imgBtnGo, true);
                 }
 
             }

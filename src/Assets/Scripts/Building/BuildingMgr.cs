@@ -6,7 +6,6 @@ using System;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using System.Collections;
-using DigitalRubyShared;
 
 namespace Farmland
 {

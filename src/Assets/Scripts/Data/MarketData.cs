@@ -218,7 +218,7 @@ namespace Farmland
 
         public Build GetCurrentMarket()
         {
-            List<Build> list = BuildingMgr.Instance.GetBuildingsByFunction(BuildingFunction.Market);
+            List<Build> list = BuildingMgr.Instance.GetBuildingsByFunction(Data.BuildingFunction.Market);
 
             if (list == null)
             {
@@ -244,7 +244,7 @@ namespace Farmland
                 return;
             }
 
-            BuildingData breedBuilding = Farmland.Data.BuildingDataMgr.Instance.GetFreeBreedHouse();
+            Data.BuildingData breedBuilding = Farmland.Data.BuildingDataMgr.Instance.GetFreeBreedHouse();
 
             if (breedBuilding == null)
             {

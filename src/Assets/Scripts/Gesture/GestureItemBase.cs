@@ -1,5 +1,4 @@
 using UnityEngine;
-using DigitalRubyShared;
 
 public class GestureItemBase : MonoBehaviour {
 

@@ -93,7 +93,7 @@ public class HabitatSwitchMgr : SingletonMonoBehaviour<HabitatSwitchMgr> {
         if(m_backToInternal)
         {
             //回到內部
-            Core.Instance.UnloadScene("StableChange");
+            Core.Instance.UnloadScene("StableChange", null, null);
             Farmland.Build bld = Farmland.BuildingMgr.Instance.GetBuildingByID(m_buildData.m_rtData.m_id);
             Stable stable = bld as Stable;
             stable.OpenStableUI();

@@ -462,7 +462,7 @@ namespace Farmland.Data
 
         public void AddResources(int rscType, int cnt)
         {
-            ItemConfigData itemConfig = StorageMgr.Instance.GetItemCfgDataByTypeIdAndItemId(Farmland.Manager.ItemType.Resource, rscType);
+            ItemConfigData itemConfig = StorageMgr.Instance.GetItemCfgDataByTypeIdAndItemId(ItemType.Resource, rscType);
             if (itemConfig != null)
             {
                 StorageMgr.Instance.AddItem(itemConfig.id, cnt);

@@ -585,7 +585,7 @@ public class ProduceUI : BaseUI {
     }
 
     void CompleteProduceCallback(string strResp) {
-        AnalyticsMgr.OnEvent(AnalyticsMgr.AnalyticsEvent.diamond_buytime, Farmland.AnalyticsMgr.GetParam("feedmill", m_task.m_rscData.id, "diamond", m_totalGems));
+        AnalyticsMgr.OnEvent(AnalyticsMgr.AnalyticsEvent.diamond_buytime, AnalyticsMgr.GetParam("feedmill", m_task.m_rscData.id, "diamond", m_totalGems));
         PlayerMgr.Instance.ConsumeCurrency(Currency.Diamond, m_totalGems);
         m_building.FinishProduceTask(m_task);
         this.InitProduceSlot();
@@ -643,6 +643,6 @@ public class ProduceUI : BaseUI {
             itemstr += m_buyItems[i].m_cfgData.id.ToString() + "_";
         }
         this.InitMaterials();
-        AnalyticsMgr.OnEvent(AnalyticsMgr.AnalyticsEvent.diamond_buyitem_mill, Farmland.AnalyticsMgr.GetParam("id", itemstr, "diamond", m_totalGems));
+        AnalyticsMgr.OnEvent(AnalyticsMgr.AnalyticsEvent.diamond_buyitem_mill, AnalyticsMgr.GetParam("id", itemstr, "diamond", m_totalGems));
     }
 }

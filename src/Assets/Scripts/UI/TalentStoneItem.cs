@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using Farmland.Data;
 using Farmland;
-using DG.DemiLib;
 using UnityEngine.EventSystems;
 
 // 仓库中一个天赋石的物体

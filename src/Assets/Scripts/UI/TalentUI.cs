@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
-using DG.DemiLib;
 using Farmland;
 using Farmland.Data;
 using Newtonsoft.Json;
@@ -271,7 +270,7 @@ public class TalentUI : BaseUI
         UnidentifiedStoneData itemCfgData = TalentDataMgr.Instance.CurrentUnidentifyStone;
         ItemConfigData itemCostData = StorageMgr.Instance.GetItemConfigData(itemCfgData.m_cfgData.authenticateCost.Key);
         PlayerMgr.Instance.ConsumeCurrency((Currency)itemCostData.itemID, itemCfgData.m_cfgData.authenticateCost.Value);
-        TalentDataMgr.Instance.ConsumeUnidentifiedStone(itemCfgData.m_id);
+        TalentDataMgr.Instance.ConsumeUnidentifiedStone(itemCfgData.m_id, 1);
 
         //解析鉴定出来的天赋石
         var respObj = JsonConvert.DeserializeObject(strResp) as Newtonsoft.Json.Linq.JObject;

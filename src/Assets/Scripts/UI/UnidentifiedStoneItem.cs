@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using Farmland.Data;
 using Farmland;
-using DG.DemiLib;
 using UnityEngine.EventSystems;
 public class UnidentifiedStoneItem : MonoBehaviour, IPointerClickHandler
 {

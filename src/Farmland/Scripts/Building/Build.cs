@@ -1016,7 +1016,7 @@ namespace Farmland
 
             if (buildData.DinoData != null)
             {
-                BornNewAnimalUI.Open(buildData.DinoData);
+                BornNewAnimalUI.Open(buildData.DinoData, null);
             }
             else if (eggData != null)
             {

@@ -1,3 +1,4 @@
+using Farmland;
 using Farmland.Data;
 using UnityEngine;
 using UnityEngine.Events;

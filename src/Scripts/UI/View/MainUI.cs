@@ -1,4 +1,3 @@
-using DG.Tweening;
 using Farmland;
 using Farmland.Data;
 using System.Collections;
@@ -367,7 +366,7 @@ public class MainUI : BaseUI
 		{
 			return;
 		}
-		Farmland.Build build = BuildingMgr.Instance.GetBuilding(BuildingType.Eleme);
+		Farmland.Build build = BuildingMgr.Instance.GetBuilding((int)BuildingType.Eleme, 1);
 
 		if (buildingData.m_rtData.m_level > 0 && buildingData.m_rtData.m_upgradeStage == EBuildingUpgradeStage.Active)
 		{
@@ -398,7 +397,7 @@ public class MainUI : BaseUI
 		{
 			return;
 		}
-		Farmland.Build build = BuildingMgr.Instance.GetBuilding(BuildingType.Tribe);
+		Farmland.Build build = BuildingMgr.Instance.GetBuilding((int)BuildingType.Tribe, 1);
 
 		if (buildingData.m_rtData.m_level > 0 && buildingData.m_rtData.m_upgradeStage == EBuildingUpgradeStage.Active)
 		{

@@ -157,7 +157,7 @@ public class LevelUpProgressUI : MonoBehaviour
 	{
 		if (m_building.buildData.m_rtData.m_upgradeStage == BuildingUpgradeStage.Upgrading)
 		{
-			m_txtTime.text = Utility.GetTimeBySeconds((float)m_building.buildData.m_rtData.m_leftTime, true);
+			m_txtTime.text = Utility.GetTimeBySeconds(m_building.buildData.m_rtData.m_leftTime, true);
 
 			float t = (float)m_building.buildData.m_rtData.m_leftTime/m_building.buildData.m_upgradeData.upgradeDuration;
 			m_progress.value = 1 - t;

@@ -1,4 +1,3 @@
-using DG.Tweening;
 using Farmland.Data;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
-using DG.Tweening;
 using System;
 using System.Collections.Generic;
 using Farmland.Data;

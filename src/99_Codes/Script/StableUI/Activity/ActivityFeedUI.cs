@@ -100,7 +100,7 @@ public class ActivityFeedUI : ActivityBaseUI
                 {
                     ItemConfigData itemData = StorageMgr.Instance.GetItemConfigData(m_stable.activityData.realItemId);
                     ResourceConfigData resourceData = ResourceMgr.Instance.GetResourceConfigData(itemData.itemID);
-                    m_dragFood3D = Utility.CreateGameObject(resourceData.prefab);
+                    m_dragFood3D = Utility.CreateGameObject(resourceData.prefab, null);
                     m_dragFood3D.transform.localScale = Vector3.one;
                 }
                 else
@@ -193,7 +193,7 @@ public class ActivityFeedUI : ActivityBaseUI
     {
         ItemConfigData itemData = StorageMgr.Instance.GetItemConfigData(m_stable.activityData.realItemId);
         ResourceConfigData resourceData = ResourceMgr.Instance.GetResourceConfigData(itemData.itemID);
-        GameObject go = Utility.CreateGameObject(resourceData.prefab);
+        GameObject go = Utility.CreateGameObject(resourceData.prefab, null);
         go.transform.localScale = Vector3.one;
         go.transform.position = pos;
         Transform head = Utility.FindChildByName(m_stable.dinoAnimCtrl.transform, "Object_head");

@@ -27,7 +27,7 @@ public class StarViewItem
         }
     }
 
-    public void SetData(int type, int num, bool active, bool hasGot)
+    public void SetData(int type, int num, bool active = false, bool hasGot = false)
     {
         this.type = type;
         this.num = num;

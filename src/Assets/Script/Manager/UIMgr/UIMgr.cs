@@ -25,7 +25,7 @@ public class UIMgr : Singleton<UIMgr>
         m_dicUIInMemory = new Dictionary<string, BaseUI>();
     }
 
-    public void OpenUIAsync(UIResource uiRsc, Action<BaseUI> callback, params object[] param)
+    public void OpenUIAsync(UIResource uiRsc, Action<BaseUI> callback = null, params object[] param)
     {
         if (Core.Instance.m_editorMode == true && uiRsc == UIResource.MainUI)
         {

@@ -103,7 +103,7 @@ public class BornNewAnimalUI : CallbackUI
         if (listCanUnlockStables != null && listCanUnlockStables.Count > 0)
         {
             Singleton<UIMgr>.Instance.Exit();
-            Farmland.Data.IslandData currIsland = Core.Instance.CurrentIsland;
+            Farmland.Island currIsland = Core.Instance.CurrentIsland;
             currIsland.m_playModeCamera.FocusMove(listCanUnlockStables[0].gameObject);
             Singleton<UIMgr>.Instance.OpenUI(UIResource.SimpleTipUI, Singleton<LocalizationMgr>.Instance.GetString("UI_Text_0123"));
             return;
@@ -144,7 +144,7 @@ public class BornNewAnimalUI : CallbackUI
         if (Farmland.BuildingMgr.Instance.CheckFullStable())
         {
             Singleton<UIMgr>.Instance.Exit();
-            Farmland.Data.IslandData currIsland = Core.Instance.CurrentIsland;
+            Farmland.Island currIsland = Core.Instance.CurrentIsland;
             currIsland.m_playModeCamera.FocusMove(lowLevelBuild.gameObject);
             Singleton<UIMgr>.Instance.OpenUI(UIResource.SimpleTipUI, Singleton<LocalizationMgr>.Instance.GetString("UI_Text_0125"));
             return;
@@ -155,7 +155,7 @@ public class BornNewAnimalUI : CallbackUI
             return;
         }
         Singleton<UIMgr>.Instance.Exit();
-        Farmland.Data.IslandData island = Core.Instance.CurrentIsland;
+        Farmland.Island island = Core.Instance.CurrentIsland;
         island.m_playModeCamera.FocusMove(lowLevelBuild.gameObject);
         Singleton<UIMgr>.Instance.OpenUI(UIResource.SimpleTipUI, Singleton<LocalizationMgr>.Instance.GetString("UI_Text_0124"));
     }

@@ -52,7 +52,7 @@ namespace Farmland.Data
                 return;
             }
             
-            switch ((Farmland.Manager.OrderConfigType)m_rtData.m_gotoType)
+            switch ((OrderConfigType)m_rtData.m_gotoType)
             {
                 case OrderConfigType.FromExplore:
                 case OrderConfigType.FromFarm:

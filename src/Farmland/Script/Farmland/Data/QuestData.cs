@@ -166,8 +166,8 @@ public class QuestData
             m_rtData.m_bFinished = openAreaList!=null && !(openAreaList.Count < m_cfgData.num);
             break;
         case QuestCatigory.Own_Item:
-                int item = Singleton<StorageMgr>.Instance.GetItemCount(m_cfgData.targetType);
-                m_rtData.m_bFinished = item >= m_cfgData.num;
+                int itemCount = Singleton<StorageMgr>.Instance.GetItemCount(m_cfgData.targetType);
+                m_rtData.m_bFinished = itemCount >= m_cfgData.num;
             break;
         default:
             break;

@@ -90,7 +90,7 @@ namespace Farmland
                 }
                 else
                 {
-                    Singleton<Farmland.UIMgr>.Instance.OpenUI(UIResource.SimpleTipUI, Singleton<Farmland.LocalizationMgr>.Instance.GetString("UI_Text_0158"));
+                    Singleton<UIMgr>.Instance.OpenUI(UIResource.SimpleTipUI, Singleton<LocalizationMgr>.Instance.GetString("UI_Text_0158"));
                 }
             }
             else
@@ -108,7 +108,7 @@ namespace Farmland
                 return false;
             }
 
-            Data.DinoEggData eggData = DinoEggMgr.Instance.GetBuilidngEggData(m_buildData.m_rtData.m_id);
+            DinoEggData eggData = DinoEggMgr.Instance.GetBuilidngEggData(m_buildData.m_rtData.m_id);
             if (buildData.DinoData != null || eggData != null)
             {
                 CollectEgg();
@@ -139,12 +139,12 @@ namespace Farmland
                     );
                     ExploreMgr.Instance.MapMode = mapmodes;
                 }
-                Singleton<Farmland.UIMgr>.Instance.OpenUI(Farmland.UIResource.ExploreBoatUI, this, param);
+                Singleton<UIMgr>.Instance.OpenUI(UIResource.ExploreBoatUI, this, param);
                 return true;
             }
             else
             {
-                Singleton<Farmland.UIMgr>.Instance.OpenUI(Farmland.UIResource.SimpleTipUI, Singleton<Farmland.LocalizationMgr>.Instance.GetString("UI_Text_0002"));
+                Singleton<UIMgr>.Instance.OpenUI(UIResource.SimpleTipUI, Singleton<LocalizationMgr>.Instance.GetString("UI_Text_0002"));
                 if (dockFragment != null)
                 {
                     SingletonMonoBehaviour<Core>.Instance.CurrentIsland.m_playModeCamera.FocusMove(dockFragment.gameObject);
@@ -156,7 +156,7 @@ namespace Farmland
         protected override void UpdateProduceUI()
         {
             base.UpdateProduceUI();
-            Data.DinoEggData eggData = DinoEggMgr.Instance.GetBuilidngEggData(m_buildData.m_rtData.m_id);
+            DinoEggData eggData = DinoEggMgr.Instance.GetBuilidngEggData(m_buildData.m_rtData.m_id);
             if (buildData.DinoData != null || eggData != null)
             {
                 if (this.m_eggUI == null)
@@ -184,7 +184,7 @@ namespace Farmland
 
             if(buildData.m_rtData.m_level >= 1 && buildData.m_rtData.m_upgradeStage == Data.BuildingUpgradeStage.Start && m_showDockFullUI)
             {
-                Farmland.Data.DockEnergyData energyData = DockEnergyMgr.Instance.dockEnergyData;
+                DockEnergyData energyData = DockEnergyMgr.Instance.dockEnergyData;
                 if (energyData != null)
                 {
                     if (m_dockFullUI == null)

@@ -58,7 +58,7 @@ public class FarmCenter : Build
                 return false;
 
             int currentCoin = CurrentCoin;
-            return currentCoin >= capacity * Singleton<Data.UtilityDataMgr>.Instance.ConfigData.HarvestMinProp;
+            return currentCoin >= capacity * Singleton<UtilityDataMgr>.Instance.ConfigData.HarvestMinProp;
         }
     }
     public override void On_SimpleTap()
@@ -118,7 +118,7 @@ public class FarmCenter : Build
             }
             else
             {
-                Singleton<Farmland.UIMgr>.Instance.OpenUI(UIResource.SimpleTipUI, Singleton<Farmland.LocalizationMgr>.Instance.GetString("UI_Text_0158"));
+                Singleton<UIMgr>.Instance.OpenUI(UIResource.SimpleTipUI, Singleton<LocalizationMgr>.Instance.GetString("UI_Text_0158"));
             }
         }
         else if(CanCollect && m_farmCenterUI != null)
@@ -134,9 +134,9 @@ public class FarmCenter : Build
     public override void CollectProduction(ProduceTaskData produce)
     {
         AnalyticsMgr.OnEvent(AnalyticsMgr.AnalyticsEvent.resource_farmcenter, AnalyticsMgr.GetParam("coin", CurrentCoin));
-        Singleton<Data.NetworkingInterface>.Instance.SendBuildingGainIncome(buildData.m_rtData.m_id, CurrentCoin);
+        Singleton<NetworkingInterface>.Instance.SendBuildingGainIncome(buildData.m_rtData.m_id, CurrentCoin);
         Data.PlayerMgr.Instance.GainItemReward(produceItemID, CurrentCoin, 0);
-        Singleton<Farmland.UIMgr>.Instance.OpenUI(Farmland.UIResource.HarvestEffectUI, new object[] { this.gameObject, produceItemID, CurrentCoin });
+        Singleton<UIMgr>.Instance.OpenUI(UIResource.HarvestEffectUI, new object[] { this.gameObject, produceItemID, CurrentCoin });
 
         produce.m_startTime = DateTime.Now;
         SoundMgr.instace.PlaySound(SoundType.FarmCenterCollectCoin);

@@ -51,7 +51,7 @@ public class Field : GuardBuilding
         {
             if(m_rscCfg == null)
             {
-                var cfgs = Singleton<Farmland.Data.ResourceMgr>.Instance.GetBuildingResourceCfgData(m_buildData.m_cfgData.id);
+                var cfgs = Singleton<ResourceMgr>.Instance.GetBuildingResourceCfgData(m_buildData.m_cfgData.id);
                 if(cfgs != null && cfgs.Count > 0)
                 {
                     m_rscCfg = cfgs[0];
@@ -129,7 +129,7 @@ public class Field : GuardBuilding
         if(buildData.GuardingDinoData != null)
         {
             var data = buildData.GuardingDinoData;
-            Singleton<Farmland.Data.DinosaurDataMgr>.Instance.ResetTalentStoneTime(data);
+            Singleton<DinosaurDataMgr>.Instance.ResetTalentStoneTime(data);
         }
         base.EndLevelUpTime();
 
@@ -202,7 +202,7 @@ public class Field : GuardBuilding
         {
             AnalyticsMgr.OnEvent(AnalyticsMgr.AnalyticsEvent.planting_harvest, AnalyticsMgr.GetParam("id", m_listTasks[0].m_resourceId));
             CollectProduction(m_listTasks[0]);
-            Singleton<Farmland.MsgMgr>.Instance.BroadCast(MsgType.HideHarvestCropUI);
+            Singleton<MsgMgr>.Instance.BroadCast(MsgType.HideHarvestCropUI);
 
             m_crop.HarvestCrop();
             GameObject.Destroy(m_crop.gameObject);
@@ -215,24 +215,24 @@ public class Field : GuardBuilding
 
     public override void CollectProduction(ProduceTaskData produce)
     {
-        if (Singleton<Data.StorageMgr>.Instance.IsFull)
+        if (Singleton<StorageMgr>.Instance.IsFull)
         {
             UIMgr.Instance.OpenUI(UIResource.MessageBoxUI, (Action)MoveCameraToStorage, (Action)MoveCameraToStorage, LocalizationMgr.Instance.GetString("UI_Text_0024"), LocalizationMgr.Instance.GetString("UI_Text_0025"), false);
         }
         else
         {
-            Singleton<Data.NetworkingInterface>.Instance.SendHarvestAutoGrowResource(buildData.m_rtData.m_id, produce.m_rscData.id, (int)m_buildData.harvestTotalCnt, HarestCallback);
+            Singleton<NetworkingInterface>.Instance.SendHarvestAutoGrowResource(buildData.m_rtData.m_id, produce.m_rscData.id, (int)m_buildData.harvestTotalCnt, HarestCallback);
             //本地数据修改
-            Singleton<Data.PlayerMgr>.Instance.AddResources(produce.m_rscData.id, (int)m_buildData.harvestTotalCnt);
+            Data.PlayerMgr.Instance.AddResources(produce.m_rscData.id, (int)m_buildData.harvestTotalCnt);
 
             if (produce.m_rscData.harvestExp > 0)
             {
-                Singleton<Data.PlayerMgr>.Instance.AddExp(produce.m_rscData.harvestExp);
-                var itemData = Singleton<Data.StorageMgr>.Instance.GetItemCfgDataByTypeIdAndItemId(ItemType.Exp);
+                Data.PlayerMgr.Instance.AddExp(produce.m_rscData.harvestExp);
+                var itemData = Singleton<StorageMgr>.Instance.GetItemCfgDataByTypeIdAndItemId(ItemType.Exp, 0);
                 UIMgr.Instance.OpenUI(UIResource.HarvestEffectUI, new object[] { this.gameObject, itemData.id, produce.m_rscData.harvestExp });
             }
 
-            var itemRscData = Singleton<Data.StorageMgr>.Instance.GetItemCfgDataByTypeIdAndItemId(ItemType.Resource, produce.m_resourceId);
+            var itemRscData = Singleton<StorageMgr>.Instance.GetItemCfgDataByTypeIdAndItemId(ItemType.Resource, produce.m_resourceId);
             UIMgr.Instance.OpenUI(UIResource.HarvestEffectUI, new object[] { this.gameObject, itemRscData.id, (int)m_buildData.harvestBaseCount });
             if (m_buildData.harvestTalentCount > 0 && m_buildData.m_rtData.guardingDinoData != null)
             {
@@ -249,7 +249,7 @@ public class Field : GuardBuilding
             if (buildData.GuardingDinoData != null)
             {
                 var data = buildData.GuardingDinoData;
-                Singleton<Farmland.Data.DinosaurDataMgr>.Instance.ResetTalentStoneTime(data);
+                Singleton<DinosaurDataMgr>.Instance.ResetTalentStoneTime(data);
             }
 
             Invoke("PlantCrop", 0.8f);
@@ -261,7 +261,7 @@ public class Field : GuardBuilding
         yield return new WaitForSeconds(0.5f);
         ProduceTaskData produce = m_listTasks[0];
 
-        var itemCfg = Singleton<Data.StorageMgr>.Instance.GetItemCfgDataByTypeIdAndItemId(ItemType.Resource, produce.m_resourceId);
+        var itemCfg = Singleton<StorageMgr>.Instance.GetItemCfgDataByTypeIdAndItemId(ItemType.Resource, produce.m_resourceId);
 
         UIMgr.Instance.OpenUI(UIResource.HarvestEffectUI, new object[] { this.gameObject, itemCfg.id, count, m_buildData.GuardingDinoData});
     }
@@ -282,6 +282,6 @@ public class Field : GuardBuilding
                 }
             }
         }
-        Singleton<Farmland.MsgMgr>.Instance.BroadCast(MsgType.AnalysisQuest, new object[] { QuestCatigory.Harvest_Field, m_buildData.m_cfgData.id + "_" + m_buildData.harvestTotalCnt });
+        Singleton<MsgMgr>.Instance.BroadCast(MsgType.AnalysisQuest, new object[] { QuestCatigory.Harvest_Field, m_buildData.m_cfgData.id + "_" + m_buildData.harvestTotalCnt });
     }
 }

@@ -204,7 +204,7 @@ public class SpawnableAnimal : Spawnable
         o.time = 0.5f;
         o.dir = -m_ai.FromTarget.normalized;
 
-        ExploreMgr.Instance.DinoCtrller.RequestStateChange(DinosaurControl.DinosaurCtrl.State.animating, flush: true
+        ExploreMgr.Instance.DinoCtrller.RequestStateChange(DinosaurControl.DinosaurCtrl.State.animating, force: true
                 , param: new object[] { "QTE_hurt", "QTE_hurt", false, false });
     }
 

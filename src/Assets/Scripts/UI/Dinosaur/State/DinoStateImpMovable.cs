@@ -1,4 +1,5 @@
 using UnityEngine;
+using ExtensionMethods;
 
 namespace DinosaurControl
 {
@@ -98,7 +99,7 @@ namespace DinosaurControl
         {
             if (!string.IsNullOrEmpty(m_footPrintLeftPath))
             {
-                var go = Utility.CreateGameObject(m_footPrintLeftPath);
+                var go = Utility.CreateGameObject(m_footPrintLeftPath, null);
                 Vector3 pos = m_leftFootBone.position;
                 go.transform.position = pos;
                 go.transform.eulerAngles = m_ctrl.Trans.eulerAngles;
@@ -110,7 +111,7 @@ namespace DinosaurControl
         {
             if (!string.IsNullOrEmpty(m_footPrintRightPath))
             {
-                var go = Utility.CreateGameObject(m_footPrintRightPath);
+                var go = Utility.CreateGameObject(m_footPrintRightPath, null);
                 Vector3 pos = m_rightFootBone.position;
                 go.transform.position = pos;
                 go.transform.eulerAngles = m_ctrl.Trans.eulerAngles;

@@ -234,7 +234,7 @@ public class TribeUI : BaseUI
 
         if (!m_hasShowMyRequestHistory)
         {
-            TribeRequestMgr.Instance.SendQueryMyRequest(RequestType.All);
+            TribeRequestMgr.Instance.SendQueryMyRequest(RequestType.All, null);
 
             if (ConfigDataMgr.Instance.CheckTeamExploreStart())
             {
@@ -363,7 +363,7 @@ public class TribeUI : BaseUI
 
         if (!m_hasShowMyRequestHistory)
         {
-            TribeRequestMgr.Instance.SendQueryMyRequest(RequestType.All);
+            TribeRequestMgr.Instance.SendQueryMyRequest(RequestType.All, null);
 
             if (ConfigDataMgr.Instance.CheckTeamExploreStart())
             {
