@@ -138,8 +138,8 @@ public class BuildingListUI : MonoBehaviour
         for (int i = 0; i < datas.Count; i++)
         {
             var cfg = datas[i];
-            if (cfg.function == (int)BuildingFunctionType.Null 
-                || cfg.function == (int)BuildingFunctionType.Decoration)
+            if (cfg.function == (int)Farmland.Data.BuildingFunction.DESTROYABLE_DECORATION 
+                || cfg.function == (int)Farmland.Data.BuildingFunction.DECORATION)
             {
                 continue;
             }
@@ -190,15 +190,15 @@ public class BuildingListUI : MonoBehaviour
             var cfg =datas[i];
             if (SingletonMonoBehaviour<Core>.Instance.m_editorMode)
             {
-                if (cfg.function != (int)BuildingFunctionType.Null 
-                    && cfg.function != (int)BuildingFunctionType.Decoration)
+                if (cfg.function != (int)Farmland.Data.BuildingFunction.DESTROYABLE_DECORATION 
+                    && cfg.function != (int)Farmland.Data.BuildingFunction.DECORATION)
                 {
                     continue;
                 }
             }
             else
             {
-                if (cfg.function != (int)BuildingFunctionType.Decoration)
+                if (cfg.function != (int)Farmland.Data.BuildingFunction.DECORATION)
                 {
                     continue;
                 }
@@ -310,8 +310,8 @@ public class BuildingListUI : MonoBehaviour
                 continue;
             }
 
-            if (item.function == (int)BuildingFunctionType.Null
-                || item.function == (int)BuildingFunctionType.Decoration)
+            if (item.function == (int)Farmland.Data.BuildingFunction.DESTROYABLE_DECORATION
+                || item.function == (int)Farmland.Data.BuildingFunction.DECORATION)
             {
                 continue;
             }

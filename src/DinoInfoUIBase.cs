@@ -197,7 +197,7 @@ public class DinoInfoUIBase : MonoBehaviour
                         imgActivity.sprite = activitySprite;
                     }
 
-                    if (activityData.m_actTimeType == ActivityTimeType.ActEver)
+                    if (activityData.m_actTimeType == ActivityTimeType.Once)
                     {
                         activitRoot.gameObject.SetActive(true);
                     }

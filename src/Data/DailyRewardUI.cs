@@ -109,7 +109,7 @@ public class DailyRewardAllUI : BaseUI, UnityEngine.EventSystems.IDragHandler
         {
             int itemid = int.Parse(dataList.Last().itemDict.First().Key);
             ItemConfigData icd =  StorageMgr.Instance.GetItemConfigData(itemid);
-            if(icd.typeId == (int)Farmland.Data.ItemType.Dinosaur)
+            if(icd.typeId == (int)Farmland.Data.ItemType.Dino)
             {
                 var openedotherdata = Singleton<DinosaurDataMgr>.Instance.GetDinoUpgradeData(icd.itemID, 10);
                 var otherDino = DinoUtility.CreateDinosaur_Home(Singleton<DinosaurDataMgr>.Instance.GetDinoAvatar(openedotherdata.avatar));

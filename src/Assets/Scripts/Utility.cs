@@ -541,10 +541,10 @@ public class NetworkingService : MonoBehaviour {
     public void SendConnectRequest(string plat_id, string token, PlatformType plat_type, int sandbox) {
         var param = new Dictionary<string, string>();
         param.Add("mid", string.Empty);
-        param.Add("pid", plat_type == PlatformType.GUEST ? SingletonMonoBehaviour<Core>.Instance.DeviceID : plat_id);
+        param.Add("pid", plat_type == PlatformType.Local ? SingletonMonoBehaviour<Core>.Instance.DeviceID : plat_id);
         param.Add("platformType", ((int)plat_type).ToString());
         param.Add("token", token);
-        if (plat_type != PlatformType.GUEST) {
+        if (plat_type != PlatformType.Local) {
             param.Add("sandbox", sandbox.ToString());
         }
         param.Add("mobile", SystemInfo.deviceModel);

@@ -42,6 +42,7 @@ namespace Farmland.Data
         Feed = 1,
         Dreaming,
         Bath,
+        Athletics,
         TalkingDino = 5,
         FreeRoaming,
         Sleep,

@@ -7,7 +7,7 @@ public class SMB_OnExit : StateMachineBehaviour{
 	override public void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
 	{
 
-			if(m_msgType != MsgType.NULL)
+			if(m_msgType != MsgType.None)
 		{
 			MsgMgr.Instance.BroadCast(m_msgType);
 		}

@@ -314,7 +314,7 @@ public class Core : SingletonMonoBehaviour<Core>
 
     IEnumerator _ExploreToHomeland() {
         OnEnterIsland();
-        var dock = BuildingDataMgr.Instance.GetBuildingDataByType((int)BuildingType.Dock);
+        var dock = BuildingDataMgr.Instance.GetBuildingDataByType((int)BuildingType.DOCK);
         if (dock != null && dock.m_rtData.m_level > 0)
         {
             var egg = DinoEggMgr.Instance.GetBuilidngEggData(dock.m_rtData.m_id);
@@ -421,7 +421,7 @@ public class Core : SingletonMonoBehaviour<Core>
             Singleton<UIMgr>.Instance.OpenUI(UIResource.EditMainUI);
 
         }
-        else if (IslandDataMgr.Instance.CurrentIsland.islandType == (int)IslandType.HugeHabitat)
+        else if (IslandDataMgr.Instance.CurrentIsland.islandType == (int)IslandType.HugeStable)
         {
             int width, height;
             UnityEngine.Vector3 cellSize, offset;

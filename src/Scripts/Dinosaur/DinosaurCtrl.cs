@@ -526,7 +526,7 @@ namespace DinosaurControl
             {
                 m_buffList.Add(newBuff);
             }
-            else if (calc == BuffCalcType.onetime)
+            else if (calc == BuffCalcType.once)
             {
                 m_property.TakeEffect(buff);
             }

@@ -815,7 +815,7 @@ public class SelectWorldPanel : MonoBehaviour, IDragHandler, IBeginDragHandler, 
         var daMapInfo = DinosaurDataMgr.Instance.GetAllDinos();
         foreach (var item in daMapInfo.Values)
         {
-            if (item.m_rtData.m_animalStatus == DinosaurStatus.DinoState_Normal && item.m_growthStage == GrowthStage.Adult)
+            if (item.m_rtData.m_animalStatus == AnimalStatus.Free && item.m_growthStage == GrowthStage.Adult)
             {
                 for (int j = 0; j < tags.Count; j++)
                 {
@@ -864,7 +864,7 @@ public class SelectWorldPanel : MonoBehaviour, IDragHandler, IBeginDragHandler, 
         var daMapInfo = DinosaurDataMgr.Instance.GetAllDinos();
         foreach (var item in daMapInfo.Values)
         {
-            if (item.m_rtData.m_animalStatus == DinosaurStatus.DinoState_Normal && item.m_growthStage == GrowthStage.Adult)
+            if (item.m_rtData.m_animalStatus == AnimalStatus.Free && item.m_growthStage == GrowthStage.Adult)
             {
                 for (int j = 0; j < tags.Count; j++)
                 {
@@ -924,7 +924,7 @@ public class SelectWorldPanel : MonoBehaviour, IDragHandler, IBeginDragHandler, 
                 _haveAdultAnimals = true;
             }
 
-            if (item.m_rtData.m_animalStatus == DinosaurStatus.DinoState_Normal && item.m_growthStage == GrowthStage.Adult)
+            if (item.m_rtData.m_animalStatus == AnimalStatus.Free && item.m_growthStage == GrowthStage.Adult)
             {               
                 _haveAnimals = true;
                 break;

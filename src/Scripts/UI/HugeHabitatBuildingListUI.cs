@@ -65,8 +65,8 @@ public class HugeHabitatBuildingListUI : MonoBehaviour
         for (int i = 0; i < cfgDatas.Count; i++)
         {
             BuildingBaseConfigData buildingBaseData = cfgDatas[i];
-            if (buildingBaseData.function == (int)BuildingFunction.InternalDeco ||
-              buildingBaseData.function == (int)BuildingFunction.Hut)
+            if (buildingBaseData.function == (int)BuildingFunction.DECORATION ||
+              buildingBaseData.function == (int)BuildingFunction.STABLE)
             {
                 continue;
             }
@@ -131,11 +131,11 @@ public class HugeHabitatBuildingListUI : MonoBehaviour
             {
                 continue;
             }
-            if (cfgData.function == (int)BuildingFunction.InternalDeco)
+            if (cfgData.function == (int)BuildingFunction.DECORATION)
             {
                 continue;
             }
-            if (cfgData.function == (int)BuildingFunction.Hut)
+            if (cfgData.function == (int)BuildingFunction.STABLE)
             {
                 continue;
             }

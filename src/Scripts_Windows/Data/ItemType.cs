@@ -14,6 +14,7 @@ namespace Farmland.Data
                 TalentStoneUnidentified = 9,
                 collection =  10, //收藏品
                 bluePrintPiece = 11,
-                HatchEggResource = 12
+                HatchEggResource = 12,
+                Hubikat = 13
         }
 }

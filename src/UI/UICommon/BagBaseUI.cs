@@ -96,7 +96,7 @@ public class BagBaseUI : BaseUI
                     UIMgr.Instance.OpenUI(UIResource.SimpleTipUI, LocalizationMgr.Instance.GetString("UI_Text_0164"));
                 }
             }
-            else if (item.itemData.m_cfgData.typeId == ((int)ItemType.Animal) || item.itemData.m_cfgData.typeId == ((int)ItemType.Egg))
+            else if (item.itemData.m_cfgData.typeId == ((int)ItemType.Dino) || item.itemData.m_cfgData.typeId == ((int)ItemType.Egg))
             {
                 UIMgr.Instance.OpenUI(UIResource.SimpleTipUI, "Use Blueprints to customize your hubitats!");
             }

@@ -460,7 +460,7 @@ public class DinoAssembly : MonoBehaviour {
         m_dinoInfo.eff_tiling = DinoUtility.StrToVector2(data.eff_tiling, '|');
         m_dinoInfo.eff_flow = DinoUtility.StrToVector2(data.eff_flow, '|');
         
-		for(int i=0; i<(int)DinoAccessoryPart.NONE; ++i) {
+		for(int i=0; i<(int)DinoAccessoryPart.max; ++i) {
 			List<string> accList = GetAccessoryListByType((DinoAccessoryPart)i);
 			string match = data.dino_accessory[i];
             int accIndex = -1;
@@ -546,7 +546,7 @@ public class DinoAssembly : MonoBehaviour {
 	void InitAccessoryLinkTransDict() {
 		m_linkTransDict.Clear();
 		
-		for(int i=0; i<(int)DinoAccessoryPart.NONE; ++i) {
+		for(int i=0; i<(int)DinoAccessoryPart.max; ++i) {
 			string link = GetAccessoryLinkByType((DinoAccessoryPart)i);
 			if(string.IsNullOrEmpty(link)) {
 				continue;
@@ -610,7 +610,7 @@ public class DinoAssembly : MonoBehaviour {
 	void InitAccessoriesPathList() {
 		m_accCollectionDict.Clear();
 		
-		for(int i=0; i<(int)DinoAccessoryPart.NONE; ++i) {
+		for(int i=0; i<(int)DinoAccessoryPart.max; ++i) {
 			string folder = GetAccessoryFolderhByType((DinoAccessoryPart)i);
 			if(string.IsNullOrEmpty(folder )) {
 				continue;

@@ -26,7 +26,7 @@ namespace PreBattle
 
         private void Init()
         {
-            if (chart == Chart.Exploration)
+            if (chart == Chart.Common)
             {
                 transform.Find("DinoSelect/need/select").gameObject.SetActive(true);
                 transform.Find("DinoSelect/need/require").gameObject.SetActive(false);
@@ -130,7 +130,7 @@ namespace PreBattle
             RedDotMgr.Instance.Undot_Island(world, island);
 
             MapGroup mapGroup = null;
-            if (chart == Chart.Exploration)
+            if (chart == Chart.Common)
             {
                 mapGroup = ChapterMgr.Instance.GetLevelGroup(world, island);
             }
@@ -148,7 +148,7 @@ namespace PreBattle
             energyConsumeLevel.text = string.Format("{0}/{1}", mapGroup.energy, dockEnergyData.CurrentEnergy);
 
 
-            PlayerInfo playerInfo = Farmland.Data.PlayerMgr.Instance.playerInfo;
+            PlayerData playerInfo = Farmland.Data.PlayerMgr.Instance.playerInfo;
             ExploreRecord exploreRecord = playerInfo.m_exploreRecord;
 
             ScoreRecord scoreRecord = exploreRecord.FindScoreRecord(world, island);
@@ -206,7 +206,7 @@ namespace PreBattle
                 }
             }
 
-            if (chart == Chart.Exploration)
+            if (chart == Chart.Common)
             {
                 Button selectButton = transform.Find("DinoSelect/need/select/select").GetComponent<Button>();
                 selectButton.onClick.RemoveAllListeners();
@@ -279,7 +279,7 @@ namespace PreBattle
         {
 
             MapGroup lg = null;
-            if (chart == Chart.Exploration)
+            if (chart == Chart.Common)
             {
                 lg = ChapterMgr.Instance.GetLevelGroup(ExploreMgr.Instance.CurrentWorld, ExploreMgr.Instance.CurrentIsland);
             }
@@ -336,7 +336,7 @@ namespace PreBattle
 
         private void _checkFirstTimeExplore(ref MapGroup lg)
         {
-            PlayerInfo playerInfo = Farmland.Data.PlayerMgr.Instance.playerInfo;
+            PlayerData playerInfo = Farmland.Data.PlayerMgr.Instance.playerInfo;
             ExploreRecord exploreRecord = playerInfo.m_exploreRecord;
 
             ScoreRecord scoreRecord = exploreRecord.FindScoreRecord(ExploreMgr.Instance.CurrentWorld, ExploreMgr.Instance.CurrentIsland);

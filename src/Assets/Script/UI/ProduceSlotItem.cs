@@ -55,7 +55,7 @@ public class ProduceSlotItem : MonoBehaviour {
 
     public void OnClick()
     {
-        if (m_produceData.m_produceStatus == ProduceStatus.Normal)
+        if (m_produceData.m_produceStatus == ProduceStatus.Free)
         {
             return;
         }

@@ -242,7 +242,7 @@ namespace Farmland
             {
                 Singleton<UIMgr>.Instance.OpenUI(UIResource.FieldLevelUpUI, callback, null, building);
             }
-            else if (building.buildData.m_cfgData.function == (int)BuildingFunction.HATCH_CAVE)
+            else if (building.buildData.m_cfgData.function == (int)BuildingFunction.HatchCave)
             {
                 Singleton<UIMgr>.Instance.OpenUI(UIResource.HatchCaveLevelUpUI, callback, null, building);
             }
@@ -452,11 +452,11 @@ namespace Farmland
                 if (BuildingGuideMgr.Instance.guideBuildData.buildingID == m_curSelBuiling.buildData.m_cfgData.id &&
                     BuildingGuideMgr.Instance.guideBuildData.buildingIndex == m_curSelBuiling.buildData.m_rtData.m_index)
                 {
-                    if (BuildingGuideMgr.Instance.guideBuildData.unlockStoryBeforeTriggerType == (int)GuideUnlockStoryBeforeTriggerType.PlayerLevelUp)
+                    if (BuildingGuideMgr.Instance.guideBuildData.unlockStoryBeforeTriggerType == (int)BuildingGuideType.PlayerLevelUp)
                     {
                         BuildingGuideMgr.Instance.CheckBuildingGuideOnPlayerLevelUp();
                     }
-                    else if(BuildingGuideMgr.Instance.guideBuildData.unlockStoryBeforeTriggerType == (int)GuideUnlockStoryBeforeTriggerType.CompleteQuest)
+                    else if(BuildingGuideMgr.Instance.guideBuildData.unlockStoryBeforeTriggerType == (int)BuildingGuideType.Quest)
                     {
                         BuildingGuideMgr.Instance.CheckBuildingGuildeOnQuest();
                     }

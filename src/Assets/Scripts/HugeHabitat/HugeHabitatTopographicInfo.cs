@@ -60,7 +60,7 @@ public class HugeHabitatTopographicInfo : Singleton<HugeHabitatTopographicInfo>
         string[] strs = name.Split('_');
         int x = int.Parse(strs[1]) * 100 - (int)LUPoint.x / 2 + cell_X;
         int y = int.Parse(strs[2]) * 100 - (int)LUPoint.y / 2 + cell_Z;
-        if (ct == Farmland.CellType.Grass)
+        if (ct == Farmland.CellType.free)
         {
             cellData[x, y] = 0;
             if (pathFinder != null)

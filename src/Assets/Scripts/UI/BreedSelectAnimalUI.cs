@@ -74,14 +74,14 @@ public class BreedSelectAnimalUI : BaseUI
         List<DinosaurData> data = new List<DinosaurData>();
         for (int i = 0; i < dinos.Count; i++)
         {
-            if(dinos[i].m_cfgData.gender == (int)gender && dinos[i].m_rtData.m_animalStatus == AnimalStatus.Normal)
+            if(dinos[i].m_cfgData.gender == (int)gender && dinos[i].m_rtData.m_animalStatus == AnimalStatus.Free)
             {
                 data.Add(dinos[i]);
             }
         }
         for (int i = 0; i < dinos.Count; i++)
         {
-            if (dinos[i].m_cfgData.gender != (int)gender && dinos[i].m_rtData.m_animalStatus == AnimalStatus.Normal)
+            if (dinos[i].m_cfgData.gender != (int)gender && dinos[i].m_rtData.m_animalStatus == AnimalStatus.Free)
             {
                 data.Add(dinos[i]);
             }

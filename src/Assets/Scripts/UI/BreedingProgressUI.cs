@@ -159,7 +159,7 @@ public class BreedingProgressUI : MonoBehaviour
                 return;
             }
 
-            if(incubates[0].buildData.m_rtData.m_upgradeStage != UpgradeStage.Normal)
+            if(incubates[0].buildData.m_rtData.m_upgradeStage != BuildingUpgradeStage.Free)
             {
                 Singleton<UIMgr>.Instance.OpenUI(UIResource.SimpleTipUI, Singleton<LocalizationMgr>.Instance.GetString("UI_Text_0160"));
                 SingletonMonoBehaviour<Core>.Instance.CurrentIsland.m_playModeCamera.FocusMove(incubates[0].gameObject);

@@ -83,7 +83,7 @@ public class ProduceUI : BaseUI {
         this.InitUI(building);
 
         //显示建筑生产信息界面后，进入calmera
-        CameraCore le_camera = SingletonMonoBehaviour<Core>.Instance.CurrentIsland.m_playModeCamera;
+        CameraCtrl le_camera = SingletonMonoBehaviour<Core>.Instance.CurrentIsland.m_playModeCamera;
         le_camera.FocusOn(building.gameObject, building.m_maxPinch, building.m_offset);
     }
 
@@ -98,7 +98,7 @@ public class ProduceUI : BaseUI {
     public override void OnExit() { 
         base.OnExit();
 
-        CameraCore le_camera = SingletonMonoBehaviour<Core>.Instance.CurrentIsland.m_playModeCamera;
+        CameraCtrl le_camera = SingletonMonoBehaviour<Core>.Instance.CurrentIsland.m_playModeCamera;
         le_camera.OutFocus(true);
 
         EasyTouch.instance.enable = true;

@@ -30,7 +30,7 @@ public class QuestUI : BaseUI {
         int finishedCnt = Farmland.Data.QuestMgr.Instance.GetFinishedQuestCount();
         if (finishedCnt > 0)
         {
-            for (int i = (int)QuestType.Clearance; i <= (int)QuestType.Time_place_building; ++i)
+            for (int i = (int)QuestType.MainQuest; i <= (int)QuestType.Currency; ++i)
             {
                 QuestType qType = (QuestType)i;
                 QuestData qData = Farmland.Data.QuestMgr.Instance.GetQuestByType(qType);
@@ -51,7 +51,7 @@ public class QuestUI : BaseUI {
         }
         else
         {
-            for (int i = (int)QuestType.Clearance; i <= (int)QuestType.Time_place_building; ++i)
+            for (int i = (int)QuestType.MainQuest; i <= (int)QuestType.Currency; ++i)
             {
                 QuestType qType = (QuestType)i;
                 QuestData qData = Farmland.Data.QuestMgr.Instance.GetQuestByType(qType);

@@ -298,7 +298,7 @@ public class ExploreMgr : MonoBehaviour {
 
     public bool CheckModUnlock(Chart chart)
     {
-        BuildingData dock = Singleton<BuildingDataMgr>.Instance.GetBuildingDataByType((int)BuildingType.SpaceDock);
+        BuildingData dock = Singleton<BuildingDataMgr>.Instance.GetBuildingDataByType((int)BuildingType.DOCK);
         for (int i = 0; i < MapMode.Count; i++)
         {
             if(MapMode[i].chart == chart)
@@ -362,7 +362,7 @@ public class ExploreMgr : MonoBehaviour {
 
         if (!Instance.CurrentDinosaurData.m_isDreaming && !isTeam)
         {
-            BuildingData dock = BuildingDataMgr.Instance.GetBuildingDataByType((int) BuildingType.SpaceDock);
+            BuildingData dock = BuildingDataMgr.Instance.GetBuildingDataByType((int) BuildingType.DOCK);
             Singleton<NetworkingInterface>.Instance.SendExploreStart(
                 CurLevelGroup.tid, CurrentDinosaurData.m_rtData.m_id, StartExploreCallBack);
 
@@ -683,7 +683,7 @@ public class ExploreMgr : MonoBehaviour {
     private void SendSurvivalDie()
     {
         Dictionary<int, int> rewardDict = GetRewards();
-        BuildingData dock = Singleton<BuildingDataMgr>.Instance.GetBuildingDataByType((int)BuildingType.SpaceDock);
+        BuildingData dock = Singleton<BuildingDataMgr>.Instance.GetBuildingDataByType((int)BuildingType.DOCK);
         Singleton<NetworkingInterface>.Instance.SendExploreComplete(dock.m_rtData.m_id, m_score, m_hurtedCnt, DinoCtrller.CurStamina, Utility.ConvertItemDicToNetItems(rewardDict), 1, SendExploreFinishCallback);
     }
 
@@ -691,7 +691,7 @@ public class ExploreMgr : MonoBehaviour {
     {
         Dictionary<int, int> rewardDict = GetRewards();
         CurrentDinosaurData.SetStamina(DinoCtrller.CurStamina);
-        BuildingData dock = Singleton<BuildingDataMgr>.Instance.GetBuildingDataByType((int)BuildingType.SpaceDock);
+        BuildingData dock = Singleton<BuildingDataMgr>.Instance.GetBuildingDataByType((int)BuildingType.DOCK);
         Singleton<NetworkingInterface>.Instance.SendExploreComplete(dock.m_rtData.m_id, m_score, m_hurtedCnt, CurrentDinosaurData.m_rtData.m_stamina, Utility.ConvertItemDicToNetItems(rewardDict), 1, SendExploreFinishCallback);
         
     }
@@ -699,7 +699,7 @@ public class ExploreMgr : MonoBehaviour {
     private void SendMapComplete()
     {
         Dictionary<int, int> rewardDict = GetRewards();
-        BuildingData dock = Singleton<BuildingDataMgr>.Instance.GetBuildingDataByType((int)BuildingType.SpaceDock);
+        BuildingData dock = Singleton<BuildingDataMgr>.Instance.GetBuildingDataByType((int)BuildingType.DOCK);
         Singleton<NetworkingInterface>.Instance.SendExploreComplete(dock.m_rtData.m_id, m_score, m_hurtedCnt, CurrentDinosaurData.m_rtData.m_stamina, Utility.ConvertItemDicToNetItems(rewardDict), 0, null);
     }
 

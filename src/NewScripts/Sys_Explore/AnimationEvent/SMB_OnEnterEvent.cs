@@ -6,7 +6,7 @@ public class SMB_OnEnterEvent : StateMachineBehaviour {
 
 	override public void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
 	{
-		if(msg != MsgType.NULL)
+		if(msg != MsgType.None)
 		{
 			MsgMgr.Instance.BroadCast(msg);
 		}

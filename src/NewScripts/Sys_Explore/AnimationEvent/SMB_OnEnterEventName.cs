@@ -7,12 +7,12 @@ public class SMB_OnEnterEventName : StateMachineBehaviour
 
 	override public void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
 	{
-		if(msg == MsgType.NULL)
+		if(msg == MsgType.None)
 		{
 			msg = (MsgType)System.Enum.Parse(typeof(MsgType), msg_name, true);
 		}
 
-		if (msg != MsgType.NULL)
+		if (msg != MsgType.None)
 		{
 			MsgMgr.Instance.BroadCast(msg);
 		}

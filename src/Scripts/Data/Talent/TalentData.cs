@@ -31,7 +31,7 @@ public class TalentDataMgr : Singleton<TalentDataMgr>
     /// <summary>
     /// 当前天赋界面显示类型
     /// </summary>
-    ShowTalentType m_showType = ShowTalentType.Init;
+    ShowTalentType m_showType = ShowTalentType.None;
     public ShowTalentType ShowType
     {
         get { return m_showType; }

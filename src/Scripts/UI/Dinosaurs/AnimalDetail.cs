@@ -292,7 +292,7 @@ public class AnimalDetail : CallbackUI
                 else
                 {
                     Farmland.Data.BuildingData data = buildings[0].buildData;
-                    if (data.m_rtData.m_upgradeStage != BuildingUpgradeStage.Still)
+                    if (data.m_rtData.m_upgradeStage != BuildingUpgradeStage.Free)
                     {
                         {
                             UIMgr.Instance.OpenUI(UIResource.MessageBoxUI, null, null, LocalizationMgr.Instance.GetString("UI_Text_0027"), LocalizationMgr.Instance.GetString("UI_Text_0095"), false);

@@ -134,7 +134,7 @@ public class MainUI : BaseUI
 	public void OpenExplore(params object[] objs)
 	{
 
-		Dock dock1 = BuildingMgr.Instance.GetBuilding(BuildingType.Dock1, 1) as Dock;
+		Dock dock1 = BuildingMgr.Instance.GetBuilding((int)BuildingType.DOCK, 1) as Dock;
 		DinoEggData be1 = dock1 != null ? DinoEggMgr.Instance.GetBuilidngEggData(dock1.buildData.m_rtData.m_id) : null;
 		if (dock1 != null && dock1.buildData.DinoData != null || be1 != null)
 		{
@@ -150,7 +150,7 @@ public class MainUI : BaseUI
 			param.m_island = (int)objs [1];
 		}
 
-		BuildingData bd = BuildingDataMgr.Instance.GetBuildingDataByType(BuildingType.Dock1);
+		BuildingData bd = BuildingDataMgr.Instance.GetBuildingDataByType(BuildingType.DOCK);
 
 		if(bd != null && bd.m_rtData.m_level > 0)
 		{
@@ -229,13 +229,13 @@ public class MainUI : BaseUI
 
 	public void OpenOrderBoard(params object[] param)
 	{
-		BuildingData buildingData = BuildingDataMgr.Instance.GetBuildingDataByType(BuildingType.Dock);
+		BuildingData buildingData = BuildingDataMgr.Instance.GetBuildingDataByType(BuildingType.ORDER_BOARD);
 		if (buildingData == null)
 		{
 			return;
 		}
-		Farmland.Build build = BuildingMgr.Instance.GetBuilding(BuildingType.Dock);
-		if (buildingData.m_rtData.m_level > 0 && buildingData.m_rtData.m_upgradeStage == EBuildingUpgradeStage.Active)
+		Farmland.Build build = BuildingMgr.Instance.GetBuilding((int)BuildingType.ORDER_BOARD, 1);
+		if (buildingData.m_rtData.m_level > 0 && buildingData.m_rtData.m_upgradeStage == BuildingUpgradeStage.Free)
 		{
 			if (buildingData.DinoData != null)
 			{
@@ -368,7 +368,7 @@ public class MainUI : BaseUI
 		}
 		Farmland.Build build = BuildingMgr.Instance.GetBuilding((int)BuildingType.Eleme, 1);
 
-		if (buildingData.m_rtData.m_level > 0 && buildingData.m_rtData.m_upgradeStage == EBuildingUpgradeStage.Active)
+		if (buildingData.m_rtData.m_level > 0 && buildingData.m_rtData.m_upgradeStage == BuildingUpgradeStage.Free)
 		{
 			Core.Instance.CurrentIsland.m_playModeCamera.FocusMove(build.gameObject);
 			Singleton<UIMgr>.Instance.OpenUI(UIResource.ElemeUI);
@@ -399,7 +399,7 @@ public class MainUI : BaseUI
 		}
 		Farmland.Build build = BuildingMgr.Instance.GetBuilding((int)BuildingType.Tribe, 1);
 
-		if (buildingData.m_rtData.m_level > 0 && buildingData.m_rtData.m_upgradeStage == EBuildingUpgradeStage.Active)
+		if (buildingData.m_rtData.m_level > 0 && buildingData.m_rtData.m_upgradeStage == BuildingUpgradeStage.Free)
 		{
 			Core.Instance.CurrentIsland.m_playModeCamera.FocusMove(build.gameObject);
 
@@ -505,7 +505,7 @@ public class MainUI : BaseUI
 
 	private void UpdateOrderRedDot()
 	{
-		BuildingData bd = Singleton<BuildingDataMgr>.Instance.GetBuildingDataByType(BuildingType.Dock);
+		BuildingData bd = Singleton<BuildingDataMgr>.Instance.GetBuildingDataByType(BuildingType.ORDER_BOARD);
 		if (bd == null)
 		{
 			return;
@@ -554,11 +554,11 @@ public class MainUI : BaseUI
 		UpdateBuildRedDot();
 		UpdateBuildingListGuide();
 
-		BuildingUpgradeData explordData = BuildingDataMgr.Instance.GetBuildingUpgradeData (BuildingType.Dock1, 1, 1);
+		BuildingUpgradeData explordData = BuildingDataMgr.Instance.GetBuildingUpgradeData (BuildingType.DOCK, 1, 1);
 		m_btnExplore.SetActive (PlayerMgr.Instance.playerInfo.m_level >= explordData.unlockLevel);
 		UpdateExploreRedDot ();
 
-		BuildingUpgradeData bud = Singleton<BuildingDataMgr>.Instance.GetBuildingUpgradeData(BuildingType.Dock, 1, 1);
+		BuildingUpgradeData bud = Singleton<BuildingDataMgr>.Instance.GetBuildingUpgradeData(BuildingType.ORDER_BOARD, 1, 1);
 		m_btnOrder.gameObject.SetActive(PlayerMgr.Instance.playerInfo.m_level >= bud.unlockLevel);
 		m_btnOrder.InitUI();
 		UpdateOrderRedDot();

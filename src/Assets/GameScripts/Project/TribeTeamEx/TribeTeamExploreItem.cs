@@ -212,7 +212,7 @@ public class TribeTeamExploreItem : MonoBehaviour
 
     private void ChangeTeamStatus(MapGroup maps)
     {
-        if (m_team.status == TeamStatus.Wait)
+        if (m_team.status == TeamStatus.Prepare)
         {
             if (m_team.leader == PlayerMgr.Instance.playerInfo.m_id)
             {

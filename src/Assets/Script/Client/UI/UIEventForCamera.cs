@@ -21,7 +21,7 @@ public class UIEventForCamera : MonoBehaviour , IDragHandler ,IBeginDragHandler 
         if (SingletonMonoBehaviour<Core>.Instance.m_editorMode)
             return;
 
-        if (Singleton<IslandDataMgr>.Instance.CurrentIsland.islandType !=IslandData.IslandType.Carousel_HygieneIslandType)
+        if (Singleton<IslandDataMgr>.Instance.CurrentIsland.islandType !=(int)Farmland.Data.IslandType.HugeStable)
             return;
 
         GameObject dragRoot = GameObject.Find("dragRoot");

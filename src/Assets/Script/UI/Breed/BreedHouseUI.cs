@@ -153,7 +153,7 @@ public class BreedHouseUI : BaseUI
     public void OnClickMale()
     {
         List<DinosaurData> findMales = new List<DinosaurData>();
-        Singleton<DinosaurDataMgr>.Instance.GetDinosByFilter(findMales, new AnimalFilterData(AnimalFilterOption.CanBreed, (int)AnimalFilterBreedable.Dis), new AnimalFilterData(AnimalFilterOption.Gender, (int)Gender.Male), new AnimalFilterData(AnimalFilterOption.AnimalStatus, (int)AnimalStatus.Nether));
+        Singleton<DinosaurDataMgr>.Instance.GetDinosByFilter(findMales, new AnimalFilterData(AnimalFilterOption.CanBreed, 1), new AnimalFilterData(AnimalFilterOption.Gender, (int)Gender.Male), new AnimalFilterData(AnimalFilterOption.AnimalStatus, (int)AnimalStatus.Free));
         if(findMales.Count==0)
         {
             if(PlayerMgr.Instance.playerInfo.m_breedCnt == 0)
@@ -214,7 +214,7 @@ public class BreedHouseUI : BaseUI
     public void OnClickFemale()
     {
         List<DinosaurData> findFemales = new List<DinosaurData>();
-        Singleton<DinosaurDataMgr>.Instance.GetDinosByFilter(findFemales, new AnimalFilterData(AnimalFilterOption.CanBreed, (int)AnimalFilterBreedable.Dis), new AnimalFilterData(AnimalFilterOption.Gender, (int)Gender.Female), new AnimalFilterData(AnimalFilterOption.AnimalStatus, (int)AnimalStatus.Nether));
+        Singleton<DinosaurDataMgr>.Instance.GetDinosByFilter(findFemales, new AnimalFilterData(AnimalFilterOption.CanBreed, 1), new AnimalFilterData(AnimalFilterOption.Gender, (int)Gender.Female), new AnimalFilterData(AnimalFilterOption.AnimalStatus, (int)AnimalStatus.Free));
         if (findFemales.Count == 0)
         {
             if (PlayerMgr.Instance.playerInfo.m_breedCnt == 0)

@@ -47,7 +47,7 @@ public class Stable : Build
                 return 0;
             }
 
-            if (curAnimalData.m_rtData.m_animalStatus != AnimalStatus.InStable)
+            if (curAnimalData.m_rtData.m_animalStatus != AnimalStatus.Free)
             {
                 return 0;
             }
@@ -264,7 +264,7 @@ public class Stable : Build
             isAlarm = true;
         }
 
-        if (curAnimalData.m_rtData.m_animalStatus != AnimalStatus.InStable || isAlarm)
+        if (curAnimalData.m_rtData.m_animalStatus != AnimalStatus.Free || isAlarm)
         {
             if (dinoAnimCtrl != null)
             {
@@ -860,7 +860,7 @@ public class Stable : Build
             m_board.transform.localPosition = Vector3.zero;
             m_board.transform.localEulerAngles = Vector3.zero;
             TextMesh text = m_board.GetComponentInChildren<TextMesh>();
-            if (curAnimalData.m_rtData.m_animalStatus == AnimalStatus.InStable)
+            if (curAnimalData.m_rtData.m_animalStatus == AnimalStatus.Free)
             {
                 if (curAnimalData.IsFreeRoaming)
                 {

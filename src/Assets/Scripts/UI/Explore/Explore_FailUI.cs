@@ -58,7 +58,7 @@ public class ExploreFailUI : BaseUI
     void _ShowExit()
     {
         m_isDie = false;
-        if (ExploreMgr.Instance.CurChart == Chart.CommonChart)
+        if (ExploreMgr.Instance.CurChart == Chart.Common)
         {
             m_ExitTip.text = Singleton<LocalizationMgr>.Instance.GetString("UI_Text_0219");
         }

@@ -104,7 +104,7 @@ public class OrderListUI : MonoBehaviour
             }
 
             // Show the go btn
-            if (m_curSelectItem.itemData.m_rtData.m_gotoType != (int)OrderGotoType.FillDino && !m_curSelectItem.itemData.m_rtData.m_finished
+            if (m_curSelectItem.itemData.m_rtData.m_gotoType != (int)OrderConfigType.Animal && !m_curSelectItem.itemData.m_rtData.m_finished
                 && StorageMgr.Instance.GetItemCount(m_curSelectItem.itemData.m_cfgData.id) < m_curSelectItem.itemData.m_rtData.m_count)
             {
                 m_btnGo.gameObject.SetActive(true);
@@ -201,7 +201,7 @@ public class OrderListUI : MonoBehaviour
     public void OnBtnGo()
     {
         OrderItemData itemData = m_curSelectItem.itemData;
-        if ((int)OrderGotoType.Expedition == itemData.m_rtData.m_gotoType)
+        if ((int)OrderConfigType.FromExplore == itemData.m_rtData.m_gotoType)
         {
             var buildingChinaGate = BuildingMgr.Instance.GetBuilding(1015, 1);
             if (buildingChinaGate == null || buildingChinaGate.buildData.m_rtData.m_level == 0)
@@ -248,7 +248,7 @@ public class OrderListUI : MonoBehaviour
             ExploreMgr.Instance.CurrentWorld = 0;
             Singleton<MsgMgr>.Instance.BroadCast(MsgType.OpenExplore, itemData.m_rtData.m_worldID, itemData.m_rtData.m_islandID);
         }
-        else if ((int)OrderGotoType.HuntingTour == itemData.m_rtData.m_gotoType)
+        else if ((int)OrderConfigType.FromFarm == itemData.m_rtData.m_gotoType)
         {
             ItemConfigData itemConfigData = StorageMgr.Instance.GetItemConfigData(itemData.m_cfgData.id);
             ResourceConfigData resCfgData = ResourceMgr.Instance.GetResourceConfigData(itemConfigData.itemID);

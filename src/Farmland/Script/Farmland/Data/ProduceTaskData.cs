@@ -17,7 +17,7 @@ public class ProduceTaskData
         {
             DateTime currentTime = m_finalTime;
             BuildingData buildingData = BuildingDataMgr.Instance.GetBuildingData(m_buildingID);
-            if (buildingData.m_cfgData.function == (int)EBuildingFunction.Breeder)
+            if (buildingData.m_cfgData.function == (int)BuildingFunction.FEED_MILL)
             {
                 ResourceConfigData rscCfgData = ResourceMgr.Instance.GetResourceConfigData(m_resourceId);
                 int produceTime = rscCfgData.harvestDuration;

@@ -81,7 +81,7 @@ namespace Script.Farmland.Data
             foreach (var item in listDinos)
             {
                 BuildingData buildingData = Singleton<BuildingDataMgr>.Instance.GetBuildingData(item.m_rtData.m_curHouse);
-                if (buildingData != null && buildingData.m_cfgData.function == (int)EBuildingFunction.Stable)
+                if (buildingData != null && buildingData.m_cfgData.function == (int)BuildingFunction.STABLE)
                 {
                     return buildingData;
                 }

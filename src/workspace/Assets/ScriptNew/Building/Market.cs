@@ -22,7 +22,7 @@ namespace Farmland
         public override void On_SimpleTap()
         {
             base.On_SimpleTap();
-            if (buildData.m_rtData.m_upgradeStage != Farmland.Data.BuildingUpgradeStage.None)
+            if (buildData.m_rtData.m_upgradeStage != Farmland.Data.BuildingUpgradeStage.Free)
                 return;
             DinosaurData dinoByBuildingId = Singleton<DinosaurDataMgr>.Instance.GetDinoByBuildingID(buildData.m_rtData.m_id);
             if (dinoByBuildingId != null)
@@ -42,7 +42,7 @@ namespace Farmland
         public override void CreateModel()
         {
             base.CreateModel();
-            if (buildData.m_rtData.m_level < 1 || buildData.m_rtData.m_upgradeStage != Farmland.Data.BuildingUpgradeStage.None)
+            if (buildData.m_rtData.m_level < 1 || buildData.m_rtData.m_upgradeStage != Farmland.Data.BuildingUpgradeStage.Free)
                 return;
             CreateAnimalModel();
         }

@@ -175,7 +175,7 @@ public class ExploreBagUI : BaseUI, IDragHandler , IBeginDragHandler , IEndDragH
     private void OnExitClick()
     {
         m_canDrag = false;
-        if (ExploreMgr.Instance.CurChart == Chart.Explore)
+        if (ExploreMgr.Instance.CurChart == Chart.Common)
         {
             Singleton<UIMgr>.Instance.OpenUI(UIResource.MessageBoxUI, new System.Action(_exitExplore), new System.Action(_cancleExit), Singleton<LocalizationMgr>.Instance.GetString("UI_Text_0027"), Singleton<LocalizationMgr>.Instance.GetString("UI_Text_0131"), false);
         }

@@ -15,7 +15,7 @@ public class TribeTabItemMyRequest : TribeTabItem
 		base.InitUI();
 		Singleton<MsgMgr>.Instance.BroadCast(MsgType.ChangeTab, new object[]
 		{
-			(int)UIWnd_Tribe.Tab.Request
+			(int)TribeTab.MyRequest
 		});
 		this.m_tip = "Claim your helps here";
 		this.m_requestUI.SetActive(true);

@@ -14,7 +14,7 @@ public class TribeTabItemMyTribe : TribeTabItem
 		base.InitUI();
 		Singleton<MsgMgr>.Instance.BroadCast(MsgType.ChangeTab, new object[]
 		{
-			(int)UIWnd_Tribe.Tab.MyTribe
+			(int)TribeTab.MyTribe
 		});
 		this.m_tip = "Member : " + Singleton<TribeMgr>.Instance.MyTribe.tribe.memberCount + "/" + Singleton<ConfigDataMgr>.Instance.tribeMaxMembersSize;
 		Singleton<TribeMgr>.Instance.SendTribeQuery(Farmland.Data.PlayerMgr.Instance.playerInfo.m_tribeId);
@@ -42,7 +42,7 @@ public class TribeTabItemMyTribe : TribeTabItem
 		this.m_needStarNum = star;
 		Singleton<MsgMgr>.Instance.BroadCast(MsgType.ChangeTab, new object[]
 		{
-			(int)UIWnd_Tribe.Tab.MyTribe
+			(int)TribeTab.MyTribe
 		});
 		this.m_tip = "Member : " + Singleton<TribeMgr>.Instance.MyTribe.tribe.memberCount + "/" + Singleton<ConfigDataMgr>.Instance.tribeMaxMembersSize;
 		Singleton<TribeMgr>.Instance.SendTribeQuery(Farmland.Data.PlayerMgr.Instance.playerInfo.m_tribeId);

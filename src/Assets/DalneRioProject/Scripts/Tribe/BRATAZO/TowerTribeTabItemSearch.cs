@@ -11,7 +11,7 @@ public class TribeTabItemSearch : TribeTabItem
 		base.InitUI();
 		Singleton<MsgMgr>.Instance.BroadCast(MsgType.ChangeTab, new object[]
 		{
-			(int)UIWnd_Tribe.Tab.Search
+			(int)TribeTab.Search
 		});
 		this.m_tip = Singleton<LocalizationMgr>.Instance.GetString("UI_Text_0222");
 		this.m_searchUI.SetActive(true);

@@ -11,7 +11,7 @@ public class TribeTabItemTribes : TribeTabItem
 		base.InitUI();
 		Singleton<MsgMgr>.Instance.BroadCast(MsgType.ChangeTab, new object[]
 		{
-			(int)UIWnd_Tribe.Tab.Tribes
+			(int)TribeTab.Tribe
 		});
 		this.m_tip = Singleton<LocalizationMgr>.Instance.GetString("UI_Text_0221");
 		Singleton<TribeMgr>.Instance.SendQueryRecommendList();

@@ -5,8 +5,8 @@ namespace Farmland
 {
     public class TagViewItem : BaseViewItem
     {
-        public DinoTag tag = DinoTag.Invalid;
-        public AnimalRarity rarity = AnimalRarity.Invalid;
+        public DinoTag tag = DinoTag.None;
+        public AnimalRarity rarity = AnimalRarity.None;
         public string icon = string.Empty;
         private bool hasAdd = false;
 
@@ -41,11 +41,11 @@ namespace Farmland
                 }
             }
 
-            if (tag != DinoTag.Invalid)
+            if (tag != DinoTag.None)
             {
                 icon.sprite = ResourceCacheMgr.Instance.LoadSprite("Icons/AnimalTag/" + tag.ToString());
             }
-            else if (rarity != AnimalRarity.Invalid)
+            else if (rarity != AnimalRarity.None)
             {
                 icon.sprite = ResourceCacheMgr.Instance.LoadSprite("UI/Texture/" + rarity.ToString());
             }

@@ -178,7 +178,7 @@ public class ExploreMainUI : BaseUI
 		m_scoreText = transform . Find ( "top/score/text" ) . GetComponent < Text > () ;
 		m_staminaText = transform . Find ( "top/stamina/text" ) . GetComponent < Text > () ;
 
-		if ( ExploreMgr . Instance . CurChart != eAdventureChart . Main )
+		if ( ExploreMgr . Instance . CurChart != Chart . Common )
 		{
 			m_scoreText = transform . Find ( "top/SurvivalScore/text" ) . GetComponent < Text > () ;
 			transform . Find ( "top/score" ) . gameObject . SetActive ( false ) ;

@@ -45,7 +45,7 @@ public class RewardUI : BaseUI
 
     void ShowData()
     {       
-        if (ExploreMgr.Instance.CurChart == Chart.CommonChart)
+        if (ExploreMgr.Instance.CurChart == Chart.Common)
         {
             finish.SetActive(false);
             complete.SetActive(false);
@@ -81,7 +81,7 @@ public class RewardUI : BaseUI
         coinNum.text = ExploreMgr.Instance.TotalCoin.ToString();
 
         List<Farmland.BaseViewItem> baseList = new List<Farmland.BaseViewItem>();
-        BuildingData build = BuildingDataMgr.Instance.GetBuildingDataByType(EBuildingType.Scout);
+        BuildingData build = BuildingDataMgr.Instance.GetBuildingDataByType(BuildingType.DOCK);
         DinosaurData dinosaur = Singleton<DinosaurDataMgr>.Instance.GetDinoByBuildingID(build.m_rtData.m_id);
         if (dinosaur != null)
         {

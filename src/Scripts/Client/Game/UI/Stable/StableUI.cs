@@ -246,7 +246,7 @@ public class StableUI : BaseUI
         
         ActivityItemData actData = m_stable.activityData;
         if(actData == null)return;
-        if(actData.m_actTimeType == ActivityItemData.ActivityTimeType.None)
+        if(actData.m_actTimeType == ActivityTimeType.Once)
         {
             return;
         }

@@ -65,7 +65,7 @@ public class AnimalLevelupCardUI : MonoBehaviour
             {
                 m_txtTitle.text = "Adult";
             }
-            else if (cardData.m_cardType == AnimalLevelUpCardType.NewCage)
+            else if (cardData.m_cardType == AnimalLevelUpCardType.Explore)
             {
                 m_txtTitle.text = "NEW!";
             }

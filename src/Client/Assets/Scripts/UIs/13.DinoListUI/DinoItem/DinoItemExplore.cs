@@ -14,7 +14,7 @@ public class DinoItemExplore : DinoItemBase
             !m_dinoData.IsFreeRoaming &&
             (m_dinoData.GetIslandId() != 2) &&
              building != null &&
-             building.m_cfgData.function == (int)BuildingFunctionType.Dinosaur &&
+             building.m_cfgData.function == (int)BuildingFunction.STABLE &&
             !(m_dinoData.m_rtData.m_stamina < Singleton<ConfigDataMgr>.Instance.exploreMinStamina);
     }
 

@@ -20,7 +20,7 @@ public class DinoItemGuard : DinoItemBase
             m_dinoData.IsActive &&
             (m_dinoData.GetIslandId() != 2) &&
              dinoHouse != null &&
-             dinoHouse.m_cfgData.function == (int)BuildingFunctionType.Dinosaur)
+             dinoHouse.m_cfgData.function == (int)BuildingFunction.STABLE)
         {
             for (int i = 0; i < m_dinoData.m_rtData.m_talentSlot.Count; i++)
             {

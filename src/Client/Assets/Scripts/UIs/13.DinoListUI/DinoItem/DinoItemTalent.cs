@@ -15,6 +15,6 @@ public class DinoItemTalent : DinoItemBase
             m_dinoData.IsFree &&
             !m_dinoData.IsFreeRoaming &&
             building != null &&
-            building.m_cfgData.function == (int)BuildingFunctionType.Dinosaur;
+            building.m_cfgData.function == (int)BuildingFunction.STABLE;
     }
 }

@@ -10,7 +10,7 @@ public class DinoItemTeamExplore : DinoItemBase
     protected override void SetItemActiveValue()
     {
         m_active = m_dinoData.m_growthStage == GrowthStage.Adult &&
-            m_dinoData.m_rtData.m_animalStatus == AnimalStatus.Idle &&
+            m_dinoData.m_rtData.m_animalStatus == AnimalStatus.Free &&
             m_dinoData.IsActive &&
             m_dinoData.m_rtData.m_islandId != Singleton<IslandDataMgr>.Instance.GetHugeHabitIsland().id &&
             m_dinoData.m_rtData.m_stamina > Singleton<ConfigDataMgr>.Instance.exploreMinStamina &&

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-public class ElemeOrderReward : BaseUI
+public class ElemeRewardUI : BaseUI
 {
     public ElemeRewardCard m_card;
     private ElemeSendingRewardData m_reward;
