@@ -166,7 +166,22 @@ namespace UnityEngine
         public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
-            return GetComponentsInChildren(type, includeInactive).FirstOrDefault();
+            Component c = GetComponentsInChildren(type, includeInactive).FirstOrDefault();
+            if (c != null || !Placeholders.CanMake(type)) return c;
+            GameObject authored = FirstPlaceholder(includeInactive);
+            return authored != null ? authored.AddComponent(type) : null;
+        }
+        /// <summary>The first placeholder (authored content) in this subtree, this object first.</summary>
+        GameObject FirstPlaceholder(bool includeInactive)
+        {
+            if (!includeInactive && !activeInHierarchy) return null;
+            if (m_placeholder) return this;
+            foreach (Transform child in m_transform.m_children)
+            {
+                GameObject p = child.gameObject.FirstPlaceholder(includeInactive);
+                if (p != null) return p;
+            }
+            return null;
         }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray(); }

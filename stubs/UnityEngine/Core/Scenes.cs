@@ -1,6 +1,8 @@
 // Stand-in for UnityEngine.SceneManagement (Unity engine API): written from the game's calls.
 // A scene is loaded from its manifest, <Application.dataPath>/Scenes/<name>.json (plain JSON: root objects with
-// name, tag, layer, active, components with the inspector values the code reads, children). A scene without a
+// name, tag, layer, active, position/rotation/scale, components with the inspector values the code reads ("@path"
+// names a scene object, "@path:Type" its component, other strings name assets), children, and "placeholder": false
+// for a container whose children the code makes itself). A scene without a
 // manifest loads empty. Single loads destroy what is not DontDestroyOnLoad; loads finish at the next frame.
 using System;
 using System.Collections.Generic;
