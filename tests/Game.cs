@@ -74,8 +74,10 @@ public sealed class Game : IDisposable
 
     static string FindSrc()
     {
-        for (string dir = AppContext.BaseDirectory; dir != null; dir = Path.GetDirectoryName(dir))
-            if (File.Exists(Path.Combine(dir, "Assembly-CSharp.csproj"))) return Path.Combine(dir, "src");
-        throw new DirectoryNotFoundException("repository root");
+        if (Environment.GetEnvironmentVariable("DINO_SRC") is string env && env.Length > 0) return env;
+        foreach (string start in new[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory() })
+            for (string dir = start; dir != null; dir = Path.GetDirectoryName(dir))
+                if (File.Exists(Path.Combine(dir, "Assembly-CSharp.csproj"))) return Path.Combine(dir, "src");
+        throw new DirectoryNotFoundException("repository root (or set DINO_SRC)");
     }
 }

@@ -104,6 +104,7 @@ namespace GameServer
             Port = m_askedPort != 0 ? m_askedPort : FreePort();
             m_listener = new HttpListener();
             m_listener.Prefixes.Add(BaseUrl + "/");
+            m_listener.Prefixes.Add("http://localhost:" + Port + "/"); // the Boot manifest's entry names localhost
             m_listener.Start();
             Task.Run(AcceptLoop);
         }
