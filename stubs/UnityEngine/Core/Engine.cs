@@ -240,16 +240,6 @@ namespace UnityEngine
             return m;
         }
 
-        /// <summary>Calls a message on a non-component object (ScriptableObject), if it has it.</summary>
-        public static void CallPlain(object target, string name)
-        {
-            for (Type t = target.GetType(); t != null && t != typeof(Object); t = t.BaseType)
-            {
-                MethodInfo m = t.GetMethod(name, Flags, null, Type.EmptyTypes, null);
-                if (m != null) { m.Invoke(target, null); return; }
-            }
-        }
-
         /// <summary>Calls the method if the component has it; exceptions are logged as Unity logs them.</summary>
         public static bool Call(MonoBehaviour target, string name, object arg, bool passArg)
         {

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Resources and ScriptableObject (Unity engine API): written from the game's calls.
+// Stand-in for UnityEngine.Resources (Unity engine API): written from the game's calls.
 // The repository holds no art or prefabs: every path yields a blank placeholder (DESIGN.md), never null.
 using System;
 using System.Collections.Generic;
@@ -30,7 +30,6 @@ namespace UnityEngine
         public static Object[] LoadAll(string path) { return new Object[0]; }
         public static T[] LoadAll<T>(string path) where T : Object { return new T[0]; }
         public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
-        public static void UnloadAsset(Object assetToUnload) { }
 
         /// <summary>The placeholder for a path: a prefab (GameObject) or a blank asset of the asked type.</summary>
         internal static Object LoadAny(string path, Type type)
@@ -59,16 +58,6 @@ namespace UnityEngine
         }
     }
 
-    public class ScriptableObject : Object
-    {
-        public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
-        public static ScriptableObject CreateInstance(Type type)
-        {
-            var o = (ScriptableObject)Activator.CreateInstance(type, true);
-            Serialization.ApplyDefaults(o);
-            Messages.CallPlain(o, "Awake");
-            Messages.CallPlain(o, "OnEnable");
-            return o;
-        }
-    }
+    /// <summary>Base of StateMachineBehaviour.</summary>
+    public class ScriptableObject : Object { }
 }

@@ -21,8 +21,6 @@ namespace UnityEngine
         public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static int frameCount { get; private set; }
-        public static float timeSinceLevelLoad { get { return time; } }
-        public static float smoothDeltaTime { get { return deltaTime; } }
         internal static bool inFixedTimeStep;
         /// <summary>Real time in the player; in tests it follows the stepped frames, so timers never wait on the clock.</summary>
         public static float realtimeSinceStartup { get { return SteppedClock ? unscaledTime : (float)(s_clock.Elapsed.TotalSeconds - s_realOffset); } }
@@ -56,11 +54,8 @@ namespace UnityEngine
         public static string streamingAssetsPath { get { return s_streaming ?? Path.Combine(s_dataPath, "StreamingAssets"); } set { s_streaming = value; } }
         /// <summary>Setting: where PlayerPrefs and the game's saved files live.</summary>
         public static string persistentDataPath { get { Directory.CreateDirectory(s_persistent); return s_persistent; } set { s_persistent = value; } }
-        public static string temporaryCachePath { get { return Path.Combine(persistentDataPath, "cache"); } }
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
         public static bool isPlaying { get { return true; } }
-        public static bool isEditor { get { return false; } }
-        public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
         public static string identifier { get; set; } = "com.dino.island";
         public static string version { get; set; } = "0.61";
         public static int targetFrameRate { get; set; } = -1;
@@ -68,8 +63,6 @@ namespace UnityEngine
         public static readonly List<string> OpenedUrls = new List<string>();
         public static void OpenURL(string url) { OpenedUrls.Add(url); Debug.Log("Application.OpenURL: " + url); }
         public static void Quit() { Debug.Log("Application.Quit"); Engine.RequestQuit(); }
-        public static event Action<string, string, LogType> logMessageReceived;
-        internal static void RaiseLog(string msg, string stack, LogType type) { logMessageReceived?.Invoke(msg, stack, type); }
     }
 
     public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
@@ -81,7 +74,6 @@ namespace UnityEngine
         /// <summary>Stand-in-only: every line logged (tests read them); the console gets them too when Echo is on.</summary>
         public static readonly List<string> Lines = new List<string>();
         public static bool Echo { get; set; } = true;
-        public static bool isDebugBuild { get { return true; } }
 
         static void Write(LogType type, object message)
         {
@@ -92,7 +84,6 @@ namespace UnityEngine
                 if (type == LogType.Error || type == LogType.Exception || type == LogType.Assert) Errors.Add(text);
             }
             if (Echo) Console.WriteLine((type == LogType.Log ? "" : "[" + type + "] ") + text);
-            Application.RaiseLog(text, "", type);
         }
         public static void Log(object message) { Write(LogType.Log, message); }
         public static void Log(object message, Object context) { Write(LogType.Log, message); }
@@ -105,15 +96,6 @@ namespace UnityEngine
         public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args)); }
         public static void LogException(Exception exception) { Write(LogType.Exception, exception); }
         public static void LogException(Exception exception, Object context) { Write(LogType.Exception, exception); }
-        public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
-        public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message); }
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
-        public static void Break() { }
     }
 
     public static class SystemInfo
@@ -121,10 +103,7 @@ namespace UnityEngine
         /// <summary>Setting: the device id the player host or a test gives.</summary>
         public static string deviceUniqueIdentifier { get; set; } = "dino-device-0001";
         public static string deviceModel { get { return "Stand-in device"; } }
-        public static string deviceName { get { return Environment.MachineName; } }
         public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
-        public static int systemMemorySize { get { return 4096; } }
-        public static int processorCount { get { return Environment.ProcessorCount; } }
     }
 
 
@@ -134,8 +113,6 @@ namespace UnityEngine
         public static int width { get; set; } = 1280;
         public static int height { get; set; } = 720;
         public static float dpi { get; set; } = 160f;
-        public static bool fullScreen { get; set; }
-        public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
     }
 
 
@@ -159,17 +136,12 @@ namespace UnityEngine
         public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue) { return Values.TryGetValue(key, out var v) ? v : defaultValue; }
         public static void SetInt(string key, int value) { Values[key] = value.ToString(); }
-        public static int GetInt(string key) { return GetInt(key, 0); }
-        public static int GetInt(string key, int defaultValue) { return Values.TryGetValue(key, out var v) && int.TryParse(v, out int i) ? i : defaultValue; }
         public static void SetFloat(string key, float value) { Values[key] = value.ToString(System.Globalization.CultureInfo.InvariantCulture); }
         public static float GetFloat(string key) { return GetFloat(key, 0f); }
         public static float GetFloat(string key, float defaultValue)
         {
             return Values.TryGetValue(key, out var v) && float.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float f) ? f : defaultValue;
         }
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { Values.Remove(key); }
-        public static void DeleteAll() { Values.Clear(); }
         public static void Save() { File.WriteAllText(FilePath, JsonSerializer.Serialize(Values)); }
     }
 

@@ -63,10 +63,7 @@ namespace UnityEngine.SceneManagement
         public string name { get { return m_data?.name; } }
         public int handle { get { return m_data?.handle ?? 0; } }
         public bool isLoaded { get { return m_data != null && m_data.isLoaded; } }
-        public int buildIndex { get { return m_data != null ? SceneManager.BuildIndexOf(m_data.name) : -1; } }
-        public int rootCount { get { return m_data?.roots.Count ?? 0; } }
         public bool IsValid() { return m_data != null; }
-        public GameObject[] GetRootGameObjects() { return m_data?.roots.Where(g => !g.m_destroyed).ToArray() ?? new GameObject[0]; }
         public static bool operator ==(Scene a, Scene b) { return a.m_data == b.m_data; }
         public static bool operator !=(Scene a, Scene b) { return a.m_data != b.m_data; }
         public override bool Equals(object o) { return o is Scene s && s.m_data == m_data; }
@@ -80,8 +77,6 @@ namespace UnityEngine.SceneManagement
         static readonly List<KeyValuePair<SceneData, AsyncOperation>> s_unloads = new List<KeyValuePair<SceneData, AsyncOperation>>();
 
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
-        public static event Action<Scene> sceneUnloaded;
-        public static event Action<Scene, Scene> activeSceneChanged;
 
         /// <summary>Stand-in-only setting: the folder of the scene manifests (default: Application.dataPath/Scenes).</summary>
         public static string ManifestFolder { get; set; }
@@ -94,18 +89,14 @@ namespace UnityEngine.SceneManagement
             return names.IndexOf(name);
         }
 
-        public static int sceneCount { get { return SceneData.Loaded.Count; } }
         public static Scene GetActiveScene() { return new Scene(SceneData.Active); }
         public static bool SetActiveScene(Scene scene)
         {
             if (scene.m_data == null || !scene.m_data.isLoaded) return false;
-            Scene old = GetActiveScene();
             SceneData.Active = scene.m_data;
-            activeSceneChanged?.Invoke(old, scene);
             return true;
         }
         public static Scene GetSceneByName(string name) { return new Scene(SceneData.Loaded.FirstOrDefault(s => s.name == name)); }
-        public static Scene GetSceneAt(int index) { return new Scene(SceneData.Loaded[index]); }
 
         public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
         public static void LoadScene(string sceneName, LoadSceneMode mode) { Queue(sceneName, mode); }
@@ -161,7 +152,6 @@ namespace UnityEngine.SceneManagement
             s.isLoaded = false;
             SceneData.Loaded.Remove(s);
             if (SceneData.Active == s) SceneData.Active = SceneData.Loaded.FirstOrDefault();
-            sceneUnloaded?.Invoke(new Scene(s));
         }
 
         static void Load(string name, LoadSceneMode mode)

@@ -18,21 +18,12 @@ namespace UnityEngine
 
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
-        public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
-        public bool playOnAwake { get; set; } = true;
         public bool isPlaying { get { return m_playing && clip != null; } }
         public void Play() { m_playing = true; if (clip != null) Played.Add(clip.name); }
         public void Stop() { m_playing = false; }
         public void Pause() { m_playing = false; }
         public void PlayOneShot(AudioClip c) { if (c != null) Played.Add(c.name); }
         public void PlayOneShot(AudioClip c, float volumeScale) { PlayOneShot(c); }
-    }
-
-    public class AudioListener : Behaviour
-    {
-        public static float volume { get; set; } = 1f;
-        public static bool pause { get; set; }
     }
 }

@@ -31,7 +31,6 @@ namespace UnityEngine.Networking
         public long responseCode { get; private set; }
         public string error { get; private set; }
         public DownloadHandler downloadHandler { get; set; } = new DownloadHandler();
-        public float downloadProgress { get { return m_done ? 1f : 0f; } }
 
         UnityWebRequest(string url, HttpMethod method, HttpContent content) { this.url = url; m_method = method; m_content = content; }
 
@@ -97,7 +96,6 @@ namespace UnityEngine
         internal readonly Dictionary<string, string> m_fields = new Dictionary<string, string>();
         public void AddField(string fieldName, string value) { m_fields[fieldName] = value; }
         public void AddField(string fieldName, int i) { m_fields[fieldName] = i.ToString(); }
-        public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType) { m_fields[fieldName] = Convert.ToBase64String(contents); }
     }
 
     public class WWW : CustomYieldInstruction, IDisposable

@@ -9,11 +9,7 @@ namespace UnityEngine
     {
         public virtual int width { get; set; } = 4;
         public virtual int height { get; set; } = 4;
-        public FilterMode filterMode { get; set; }
-        public TextureWrapMode wrapMode { get; set; }
     }
-    public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
-    public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
     public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
     public class Texture2D : Texture
@@ -23,13 +19,8 @@ namespace UnityEngine
         public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
         internal Texture2D() : this(4, 4) { }
         public Color GetPixel(int x, int y) { return m_pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
-        public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) m_pixels[y * width + x] = c; }
-        public Color[] GetPixels() { return (Color[])m_pixels.Clone(); }
-        public void SetPixels(Color[] colors) { m_pixels = (Color[])colors.Clone(); }
         public void Apply() { }
         public void ReadPixels(Rect source, int destX, int destY) { }
-        public byte[] EncodeToPNG() { return new byte[0]; }
-        public bool Resize(int w, int h) { width = w; height = h; m_pixels = new Color[w * h]; return true; }
     }
 
     public static class ImageConversion
@@ -76,7 +67,6 @@ namespace UnityEngine
         {
             lock (s_ids) { if (!s_ids.TryGetValue(name, out int id)) s_ids[name] = id = s_ids.Count + 1; return id; }
         }
-        public bool isSupported { get { return true; } }
     }
 
     public class Material : Object
@@ -104,9 +94,6 @@ namespace UnityEngine
         public Texture GetTexture(string n) { return m_props.TryGetValue(n, out var v) ? (Texture)v : null; }
         public void SetVector(string n, Vector4 v) { m_props[n] = v; }
         public void SetTextureOffset(string n, Vector2 offset) { m_props[n + "_ST.offset"] = offset; }
-        public bool HasProperty(string n) { return true; }
-        public void EnableKeyword(string k) { m_props["kw:" + k] = true; }
-        public void DisableKeyword(string k) { m_props.Remove("kw:" + k); }
     }
 
     public class Sprite : Object
@@ -131,7 +118,6 @@ namespace UnityEngine
         public Vector2[] uv { get; set; } = new Vector2[0];
         public Vector3[] normals { get; set; } = new Vector3[0];
         public Color[] colors { get; set; } = new Color[0];
-        public int vertexCount { get { return vertices.Length; } }
         public Bounds bounds { get; set; }
         public void Clear() { vertices = new Vector3[0]; triangles = new int[0]; uv = new Vector2[0]; normals = new Vector3[0]; colors = new Color[0]; }
         public void SetVertices(List<Vector3> inVertices) { vertices = inVertices.ToArray(); }
@@ -141,7 +127,6 @@ namespace UnityEngine
         public void SetUVs(int channel, List<Vector2> uvs) { uv = uvs.ToArray(); }
         public void SetColors(List<Color> inColors) { colors = inColors.ToArray(); }
         public void RecalculateNormals() { normals = new Vector3[vertices.Length]; for (int i = 0; i < normals.Length; i++) normals[i] = Vector3.up; }
-        public void MarkDynamic() { }
     }
 
     public class MeshFilter : Component
@@ -155,13 +140,10 @@ namespace UnityEngine
     {
         Material[] m_materials;
         public bool enabled { get; set; } = true;
-        public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
         public Material[] sharedMaterials { get { return m_materials ?? (m_materials = new[] { new Material { name = name } }); } set { m_materials = value; } }
         public Material[] materials { get { return sharedMaterials; } set { m_materials = value; } }
         public Material sharedMaterial { get { return sharedMaterials.Length > 0 ? sharedMaterials[0] : null; } set { sharedMaterials = new[] { value }; } }
         public Material material { get { return sharedMaterial; } set { sharedMaterial = value; } }
-        public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
         public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
         public bool receiveShadows { get; set; }
     }
@@ -172,11 +154,6 @@ namespace UnityEngine
     public class SkinnedMeshRenderer : Renderer
     {
         public Mesh sharedMesh { get; set; }
-    }
-    public class SpriteRenderer : Renderer
-    {
-        public Sprite sprite { get; set; }
-        public Color color { get; set; } = Color.white;
     }
     public class TextMesh : Component
     {
@@ -200,14 +177,12 @@ namespace UnityEngine
     {
         bool m_playing;
         public bool isPlaying { get { return m_playing; } }
-        public bool isStopped { get { return !m_playing; } }
         public void Play() { m_playing = true; }
         public void Play(bool withChildren) { m_playing = true; }
         public void Stop() { m_playing = false; }
         public void Stop(bool withChildren) { m_playing = false; }
         public void Pause() { m_playing = false; }
         public void Clear() { }
-        public void Simulate(float t) { }
     }
 }
 

@@ -59,7 +59,8 @@ namespace UnityEngine.UI
         public static float GetPreferredHeight(RectTransform rect)
         {
             if (rect == null) return 0f;
-            return rect.TryGetComponent(out Text t) ? t.preferredHeight : rect.rect.height;
+            Text t = rect.gameObject.GetComponentRaw(typeof(Text)) as Text;
+            return t != null ? t.preferredHeight : rect.rect.height;
         }
     }
 }
