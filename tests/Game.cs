@@ -3,6 +3,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -18,6 +19,7 @@ public sealed class Game : IDisposable
 
     public Game(Action<GameServer.Server> configure = null, bool start = true)
     {
+        FreshProcess();
         Engine.Reset();
         Debug.Echo = false;
         lock (Debug.Lines) { Debug.Lines.Clear(); Debug.Errors.Clear(); }
@@ -70,6 +72,24 @@ public sealed class Game : IDisposable
         Server.Stop();
         Engine.Reset();
         try { Directory.Delete(Persistent, true); } catch (IOException) { }
+    }
+
+    /// <summary>Each test is a new start of the program: the game's and plugins' singletons and static event
+    /// subscribers of the previous test's game are dropped, as a new process would not have them.</summary>
+    static void FreshProcess()
+    {
+        const BindingFlags flags = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+        foreach (Assembly asm in new[] { typeof(Core).Assembly, typeof(iTween).Assembly })
+            foreach (Type t in asm.GetTypes())
+            {
+                if (t.ContainsGenericParameters) continue;
+                foreach (FieldInfo f in t.GetFields(flags))
+                    if (!f.IsInitOnly && !f.IsLiteral && (typeof(Delegate).IsAssignableFrom(f.FieldType) || f.Name.ToLowerInvariant().Contains("instance")))
+                        f.SetValue(null, null);
+                for (Type b = t.BaseType; b != null; b = b.BaseType)
+                    if (b.IsGenericType && b.GetGenericTypeDefinition() == typeof(Singleton<>))
+                        b.GetField("_instance", flags).SetValue(null, null);
+            }
     }
 
     static string FindSrc()

@@ -26,4 +26,101 @@ public class StartTests
             Assert.True(Game.IsOpen<StoryUI>(), "a new player sees the first story");
         }
     }
+
+    /// <summary>Game singletons outlive a test's game (one process): listeners of the previous games' destroyed
+    /// objects are dropped so that only this game's objects answer its messages.</summary>
+    static void ForgetDestroyedListeners()
+    {
+        var f = typeof(MsgMgr).GetField("m_eventListeners", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+        var all = (System.Collections.Generic.Dictionary<MsgType, MsgMgr.OnEvent>)f.GetValue(Singleton<MsgMgr>.Instance);
+        foreach (var k in all.Keys.ToList())
+            foreach (MsgMgr.OnEvent h in all[k]?.GetInvocationList() ?? new System.Delegate[0])
+                if (h.Target is Object o && o == null) all[k] -= h;
+    }
+
+    static Game Start(System.Action<GameServer.Server> configure = null)
+    {
+        var game = new Game(configure);
+        ForgetDestroyedListeners();
+        return game;
+    }
+
+    static Transform Panel(string name) { return Game.Find<PreGameUI>().transform.Find(name); }
+    static bool Showing(string panel) { return Game.Find<PreGameUI>() != null && Panel(panel).gameObject.activeSelf; }
+    static void Press(string path) { Panel(path).GetComponent<Button>().onClick.Invoke(); }
+
+    [Fact]
+    public void UnreachableServerShowsTheRetryPanelAndRetryRelaunches()
+    {
+        using (var game = new Game(start: false))
+        {
+            string entry = null;
+            void Unreachable(UnityEngine.SceneManagement.Scene s, UnityEngine.SceneManagement.LoadSceneMode m)
+            {
+                if (s.name != "Boot") return;
+                var local = Game.Find<Core>().ServerAddresses.First(a => a.Use);
+                entry = local.Address;
+                local.Address = "http://127.0.0.1:1/status/server/query";
+            }
+            ForgetDestroyedListeners();
+            UnityEngine.SceneManagement.SceneManager.sceneLoaded += Unreachable;
+            UnityEngine.SceneManagement.SceneManager.LoadScene("Boot");
+            game.Until(() => Showing("retry"), what: "retry panel");
+            UnityEngine.SceneManagement.SceneManager.sceneLoaded -= Unreachable;
+            Assert.Empty(game.Server.Received);
+
+            Game.Find<Core>().ServerAddresses.First(a => a.Use).Address = entry; // the network is back
+            Press("retry/confirm");
+            Assert.False(Panel("retry").gameObject.activeSelf);
+            game.Until(() => Game.IsOpen<MainUI>(), what: "MainUI after retry");
+            Assert.Equal(1, game.Requests("/status/server/query"));
+            Assert.Equal(1, game.Requests("/player/login"));
+        }
+    }
+
+    [Fact]
+    public void NewerServerVersionShowsTheUpdatePanelThatOpensTheStore()
+    {
+        using (var game = Start(s => { s.Ver = "0.62"; s.StoreUrl = "http://127.0.0.1/store/dino"; }))
+        {
+            game.Until(() => Showing("update"), what: "update panel");
+            Press("update/confirm");
+            Assert.Equal("http://127.0.0.1/store/dino", Application.OpenedUrls.Last());
+            game.Frames(30);
+            Assert.Equal(0, game.Requests("/account/entry"));
+            Assert.False(Panel("maintain").gameObject.activeSelf);
+        }
+    }
+
+    [Fact]
+    public void ServerStatusZeroShowsTheMaintenancePanelWithTheNotice()
+    {
+        using (var game = Start(s => { s.Status = 0; s.MaintNotice = "Back at 10:00"; }))
+        {
+            game.Until(() => Showing("maintain"), what: "maintenance panel");
+            Assert.Equal("Back at 10:00", Panel("maintain/content").GetComponent<Text>().text);
+            Press("maintain/confirm");
+            Assert.False(Panel("maintain").gameObject.activeSelf);
+            game.Frames(30);
+            Assert.Equal(0, game.Requests("/account/entry"));
+        }
+    }
+
+    [Fact]
+    public void ARefusedRequestReturnsToTitleAndLogsInAgain()
+    {
+        using (var game = Start())
+        {
+            game.Until(() => Game.IsOpen<MainUI>(), what: "MainUI");
+            string uid = Farmland.Data.PlayerMgr.Instance.Uid;
+            var island = Core.Instance.CurrentIsland;
+            NetworkingInterface.Instance.SendGainLoginReward(null);
+            NetworkingInterface.Instance.SendGainLoginReward(null); // already drawn today: refused with a code the client does not handle
+            game.Until(() => Core.Instance.CurrentIsland != island && Core.Instance.CurrentIsland != null && Game.IsOpen<MainUI>(), what: "logged in again");
+            Assert.Equal(2, game.Requests("/player/draw"));
+            Assert.Equal(2, game.Requests("/account/entry"));
+            Assert.Equal(uid, Farmland.Data.PlayerMgr.Instance.Uid);
+            Assert.True(Core.Instance.CurrentIsland != null);
+        }
+    }
 }

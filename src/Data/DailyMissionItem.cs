@@ -33,7 +33,7 @@ public class DailyMissionItem : MonoBehaviour {
         m_btnGo.SetActive(!m_questData.m_rtData.m_bFinished);
         m_complete.SetActive(m_questData.m_rtData.m_claimed);
 
-        Text text = m_btnGo.GetComponentInChildren<Text>();
+        Text text = m_btnGo.GetComponentInChildren<Text>(true);
         if (m_questData.m_cfgData.num == 0)
         {
             text.text = LocalizationMgr.Instance.GetString("UI_Text_0254");

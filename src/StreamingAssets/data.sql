@@ -538,7 +538,7 @@ CREATE TABLE `blueprint` (
   `pieceID` INTEGER NOT NULL,
   `pieceNeeded` INTEGER NOT NULL
 );
-INSERT INTO `blueprint` VALUES (401, 1, 1, 'Stable', 1, 'Blueprint/bp_cosy_stable', '', 1, '1#50', 'Earned from the clan.', 1, 'Stable', 401, 3);
+INSERT INTO `blueprint` VALUES (401, 1, 1, 'Stable', 1, 'Blueprint/bp_cosy_stable', '', 1, '1#50', 'Earned from the clan.', 1, 'Stable', 11401, 3);
 
 -- blueprintPiece: BluePrintPieceData (Assets/GameScripts/Data/DataMgr.cs)
 DROP TABLE IF EXISTS `blueprintPiece`;
@@ -632,7 +632,7 @@ CREATE TABLE `dinosaurLevel` (
 );
 INSERT INTO `dinosaurLevel` VALUES (1001, 1, 10010, 20, '1#50', 2.0, 5.5, 10, 13.0, 10, 6, 100, 10, 5, 110, 2, 1.0, 1.0, 1.0, 50, 1, 1, 12, '1', 2.0, 30, 12, 10.0);
 INSERT INTO `dinosaurLevel` VALUES (1001, 2, 10011, 40, '1#100', 3.0, 6.0, 10, 14.0, 20, 6, 100, 10, 5, 120, 2, 1.0, 1.0, 1.0, 50, 1, 1, 14, '1', 2.0, 30, 14, 10.0);
-INSERT INTO `dinosaurLevel` VALUES (1001, 3, 10011, 60, '1#150', 4.0, 6.5, 10, 15.0, 30, 6, 100, 10, 5, 130, 2, 1.0, 1.0, 1.0, 50, 1, 1, 16, '1', 2.0, 30, 16, 10.0);
+INSERT INTO `dinosaurLevel` VALUES (1001, 3, 10011, 60, '1#150', 4.0, 6.5, 10, 15.0, 30, 6, 100, 10, 5, 130, 2, 1.0, 1.0, 1.0, 50, 1, 1, 16, '1_1_1', 2.0, 30, 16, 10.0);
 INSERT INTO `dinosaurLevel` VALUES (1001, 4, 10011, 80, '1#200', 5.0, 7.0, 10, 16.0, 40, 6, 100, 10, 5, 140, 2, 1.0, 1.0, 1.0, 50, 1, 1, 18, '1', 2.0, 30, 18, 10.0);
 INSERT INTO `dinosaurLevel` VALUES (1001, 5, 10011, 100, '1#250', 6.0, 7.5, 10, 17.0, 50, 6, 100, 10, 5, 150, 2, 1.0, 1.0, 1.0, 50, 1, 1, 20, '1', 2.0, 30, 20, 10.0);
 INSERT INTO `dinosaurLevel` VALUES (1002, 1, 10020, 20, '1#50', 2.0, 5.5, 10, 13.0, 10, 6, 100, 10, 5, 110, 2, 1.0, 1.0, 1.0, 50, 1, 1, 12, '1', 2.0, 30, 12, 10.0);
@@ -889,6 +889,7 @@ CREATE TABLE `talentStone` (
 INSERT INTO `talentStone` VALUES (501, 1, 1, 1, 10, 0, 'Stone/stone_swift', 'Icon/Stone/swift', 'Swift Stone', '1', 'Your dinosaur runs faster.', '0', 1, 502, 4);
 INSERT INTO `talentStone` VALUES (502, 1, 2, 1, 20, 0, 'Stone/stone_swift', 'Icon/Stone/swift', 'Swift Stone II', '1_2', 'Your dinosaur runs faster and longer.', '0_1', 1, 0, 4);
 INSERT INTO `talentStone` VALUES (511, 2, 1, 1, 10, 0, 'Stone/stone_farmer', 'Icon/Stone/farmer', 'Farmer Stone', '3', 'Fields the dinosaur guards hold more.', '0', 0, 0, 5);
+INSERT INTO `talentStone` VALUES (512, 2, 1, 1, 10, 0, 'Stone/stone_miller', 'Icon/Stone/miller', 'Miller Stone', '6', 'Feed mills the dinosaur guards hold more.', '0', 0, 0, 5);
 
 -- talentStoneEffect: TalentEffectConfigData (Assets/UXF/Scripts/Configs/TalentEffectConfigData.cs)
 DROP TABLE IF EXISTS `talentStoneEffect`;
@@ -901,6 +902,7 @@ CREATE TABLE `talentStoneEffect` (
 INSERT INTO `talentStoneEffect` VALUES (1, 'Speed Up', 8, '5');
 INSERT INTO `talentStoneEffect` VALUES (2, 'Stamina Up', 11, '10');
 INSERT INTO `talentStoneEffect` VALUES (3, 'Field Capacity Up', 2, '1004_20');
+INSERT INTO `talentStoneEffect` VALUES (6, 'Feed Mill Capacity Up', 2, '1005_20');
 INSERT INTO `talentStoneEffect` VALUES (4, 'Breeding Time Down', 29, '-0.1');
 INSERT INTO `talentStoneEffect` VALUES (5, 'Map Bubble Up', 22, '0.1');
 
@@ -1334,7 +1336,7 @@ CREATE TABLE `mapEnemy` (
   `rangedAttackPeak` REAL NOT NULL,
   `disturbMinDistance` REAL NOT NULL
 );
-INSERT INTO `mapEnemy` VALUES (1, 1, 5, 1, 1, 4.0, 10, 1.2, 1.0, 3.0, 5.0, 6.0, 10.0, 8.0, 90.0, 1.0, 12.0, 1.0, 45.0, 1.0, 1.0, 1.0, 1, 2.0, 5.0, 1, 1, 100, 15.0, 1.0, 0, 0.5, 0, 0, 1.0, 902, 1, 2, 3, 2, 5, 10.0, 0.1, 3.0, 6.0, 0.5, 0.5, 1.0, 2.0, 50, 1, 30.0, '1', 30, 0.0, 1.0, 901, 10.0, 0.5, 0.05, 0.01, '0.3_0.7', 10.0, 2.0, 3.0);
+INSERT INTO `mapEnemy` VALUES (1, 1, 5, 1, 1, 4.0, 10, 1.2, 1.0, 3.0, 5.0, 6.0, 10.0, 8.0, 90.0, 1.0, 12.0, 1.0, 45.0, 1.0, 1.0, 1.0, 1, 2.0, 5.0, 1, 1, 100, 15.0, 1.0, 0, 0.5, 0, 0, 1.0, 902, 1, 2, 3, 2, 5, 10.0, 0.1, 3.0, 6.0, 0.5, 0.5, 1.0, 2.0, 50, 1, 30.0, '1_1_1', 30, 0.0, 1.0, 901, 10.0, 0.5, 0.05, 0.01, '0.3_0.7', 10.0, 2.0, 3.0);
 
 -- mapEnemyGroup: MapEnemyGroupData (Assets/UXF/Scripts/Configs/MapEnemyGroup.cs)
 DROP TABLE IF EXISTS `mapEnemyGroup`;

@@ -71,9 +71,27 @@ namespace GameServer
                 Currency[cur] = ((int?)Currency[cur] ?? 0) + n;
                 return;
             }
+            if (id == 5) { AddExp(currencyItems, n); return; } // experience (ItemType.Exp), as PlayerMgr.AddExp counts it
             int v = ((int?)Items[id.ToString()] ?? 0) + n;
             if (v > 0) Items[id.ToString()] = v;
             else Items.Remove(id.ToString());
+        }
+
+        /// <summary>Experience into levelInfo; each threshold of levelConfig passed grants that level's rewards and energy.</summary>
+        void AddExp(JObject currencyItems, int n)
+        {
+            var lv = Obj(Data, "levelInfo");
+            int exp = ((int?)lv["exp"] ?? 0) + n;
+            JToken cfg;
+            while ((cfg = Data["levelConfig"]?[Level.ToString()]) != null && Data["levelConfig"]?[(Level + 1).ToString()] != null && exp >= (int)cfg["xpToUpgrade"])
+            {
+                exp -= (int)cfg["xpToUpgrade"];
+                lv["level"] = Level + 1;
+                foreach (var kv in (cfg["rewards"] as JObject ?? new JObject()).Properties()) AddItem(currencyItems, int.Parse(kv.Name), (int)kv.Value);
+                var dock = Obj(Data, "dockEnergyInfo");
+                dock["curEnergy"] = ((int?)dock["curEnergy"] ?? 0) + ((int?)cfg["energy"] ?? 0);
+            }
+            lv["exp"] = exp;
         }
 
         public void AddCurrency(string key, int n) { Currency[key] = ((int?)Currency[key] ?? 0) + n; }

@@ -86,14 +86,15 @@ namespace GameServer
                 return null;
             });
 
-            // Crops: the loot is the field's resource; Seeds.resourceItems maps a resource id to its item id where they differ.
+            // Crops: the harvest is the field's resource (Seeds.resourceItems maps a resource id to its item id where
+            // they differ); Field adds it itself, so "loots" holds only extra drops (none here).
             On("/building/harvestAutoGrowResource", r =>
             {
                 r.P.Building(r.I("buildingID"))["incomeAt"] = Now;
                 string item = (string)Seeds["resourceItems"]?[r.S("resourceID")] ?? r.S("resourceID");
                 int n = r.I("resourceNum");
                 if (n > 0) r.P.AddItem(CurrencyItems, int.Parse(item), n);
-                return new JObject { { "loots", n > 0 ? new JObject { { item, n } } : new JObject() } };
+                return new JObject { { "loots", new JObject() } };
             });
 
             On("/building/installFurniture", r =>

@@ -32,7 +32,8 @@ namespace GameServer
             {
                 var d = r.P.Dino(r.I("dinosaurID"));
                 d["hasRetired"] = true;
-                d["bid"] = 0;
+                d["bid"] = r.I("buildingID"); // the huge habitat's gate (AnimalDetail.RetireAnimal); login reads island 101
+                d["island"] = 101;
                 d["guardBId"] = 0;
                 r.P.AddStat("habitatCount", 1);
                 return null;

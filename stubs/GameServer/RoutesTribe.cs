@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
+using Rtm.Rpc;
 
 namespace GameServer
 {
@@ -20,7 +21,9 @@ namespace GameServer
         readonly List<JObject> m_askFors = new List<JObject>();
         readonly List<JObject> m_teams = new List<JObject>();
         readonly List<JObject> m_invites = new List<JObject>();
-        int m_nextTribe = 1, m_nextAskFor = 1, m_nextTeam = 1, m_nextInvite = 1;
+        // Tribe ids are the RTM group ids; the RTM hub is one per process, so ids stay unique across servers.
+        static int s_nextTribe = 1;
+        int m_nextAskFor = 1, m_nextTeam = 1, m_nextInvite = 1;
 
         void TribeRoutes()
         {
@@ -32,12 +35,13 @@ namespace GameServer
                 PayConfigCost(p, "tribeCreateCosts");
                 var t = new JObject
                 {
-                    { "id", m_nextTribe++ }, { "name", r.S("name") }, { "desc", r.S("desc") }, { "badge", r.I("badge") },
+                    { "id", s_nextTribe++ }, { "name", r.S("name") }, { "desc", r.S("desc") }, { "badge", r.I("badge") },
                     { "accessType", r.I("accessType") }, { "requireLevel", r.I("requireLevel") }, { "captainUID", p.Uid },
                     { "memberUIDs", new JArray(p.Uid) }, { "updateAt", Now }, { "requests", new JArray() },
                 };
                 m_tribes.Add(t);
                 p.Tribe = (int)t["id"];
+                RtmHub.AddGroupMembers(p.Tribe, new long[] { p.Uid });
                 return new JObject { { "tribe", TribeFull(t) } };
             });
 
@@ -337,6 +341,8 @@ namespace GameServer
             ((JArray)t["memberUIDs"]).Add(p.Uid);
             t["updateAt"] = Now;
             p.Tribe = (int)t["id"];
+            RtmHub.AddGroupMembers(p.Tribe, new long[] { p.Uid });
+            RtmHub.PushGroupMessage(p.Tribe, p.Uid, 52, new JObject { { "name", p.Name }, { "type", 1 }, { "uid", p.Uid } }.ToString(Newtonsoft.Json.Formatting.None));
         }
 
         void RemoveMember(JObject t, int uid)
@@ -346,6 +352,8 @@ namespace GameServer
             if (m != null) m.Remove();
             var who = FindPlayer(uid);
             if (who != null) who.Tribe = 0;
+            RtmHub.PushGroupMessage((int)t["id"], uid, 52, new JObject { { "name", who?.Name }, { "type", 2 }, { "uid", uid } }.ToString(Newtonsoft.Json.Formatting.None));
+            RtmHub.RemoveGroupMembers((int)t["id"], new long[] { uid });
             if (members.Count == 0) m_tribes.Remove(t);
         }
 

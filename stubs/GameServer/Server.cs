@@ -65,6 +65,9 @@ namespace GameServer
         /// the "server" object of profile.json, left out of the login answer. Missing keys get plain defaults.</summary>
         public JObject Seeds;
 
+        /// <summary>Changes the starting profile of new players once it is read (a test's own starting state).</summary>
+        public Action<JObject> EditProfile;
+
         public int Port { get; private set; }
         public string BaseUrl { get { return "http://127.0.0.1:" + Port; } }
 
@@ -99,6 +102,7 @@ namespace GameServer
         public void Start()
         {
             m_profile = JObject.Parse(File.ReadAllText(m_profilePath));
+            EditProfile?.Invoke(m_profile);
             if (Seeds == null) Seeds = m_profile["server"] as JObject ?? new JObject();
             m_profile.Remove("server");
             Port = m_askedPort != 0 ? m_askedPort : FreePort();
@@ -113,12 +117,19 @@ namespace GameServer
         {
             var l = m_listener;
             m_listener = null;
-            if (l != null) l.Close();
+            // Notify sockets first, with a close frame: HttpListener.Close would otherwise write the upgrade
+            // response headers again onto each open socket ("HTTP/1.1 101..."), which the client reads as a
+            // frame (0x48: RSV1 set on a close opcode: "A non data frame is compressed").
             lock (m_sockets)
             {
-                foreach (var n in m_sockets.Values) n.Socket.Abort();
+                foreach (var n in m_sockets.Values)
+                {
+                    try { n.Socket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None).Wait(1000); } catch (Exception) { }
+                    n.Socket.Abort();
+                }
                 m_sockets.Clear();
             }
+            if (l != null) l.Close();
         }
 
         static int FreePort()

@@ -16,6 +16,17 @@ namespace Rtm.Rpc
         static readonly Dictionary<long, List<GroupMsg>> history = new Dictionary<long, List<GroupMsg>>();
         static long lastMid;
 
+        static RtmHub()
+        {
+            UnityEngine.Engine.ResetHooks += () => { lock (gate) { online.Clear(); members.Clear(); history.Clear(); } };
+        }
+
+        /// <summary>Stand-in-only: whether the user's client has signed in (tests wait for it).</summary>
+        public static bool IsOnline(long uid)
+        {
+            lock (gate) return online.ContainsKey(uid);
+        }
+
         /// <summary>Puts users into a group (the group id is the tribe id).</summary>
         public static void AddGroupMembers(long gid, IEnumerable<long> uids)
         {

@@ -313,6 +313,7 @@ namespace Farmland
             data.m_rtData.m_posX = posX;
             data.m_rtData.m_posZ = posZ;
             data.m_rtData.m_islandID = IslandDataMgr.Instance.CurrentIsland.id;
+            data.m_rtData.m_dragFromShop = true;
             build.buildData = data;
 
             data.m_upgradeData = Singleton<BuildingDataMgr>.Instance.GetBuildingUpgradeData(type, data.m_rtData.m_index, 1);
@@ -362,7 +363,7 @@ namespace Farmland
                 m_curSelBuiling.buildState = Build.BuildState.Show;
                 m_buildCell.ClearMesh();
             }
-            else if (m_curSelBuiling.buildData.m_rtData.m_level == 0)
+            else if (m_curSelBuiling.buildData.m_rtData.m_level == 0 && !m_curSelBuiling.buildData.m_rtData.m_dragFromBag)
             {
                 //new build
                 ItemData itemData = new ItemData(m_curSelBuiling.buildData.m_upgradeData.upgradeCost.Key,m_curSelBuiling.buildData.m_upgradeData.upgradeCost.Value);

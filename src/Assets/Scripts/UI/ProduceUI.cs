@@ -223,7 +223,7 @@ public class ProduceUI : BaseUI {
             }
         }
         this.InitMaterials();
-		this.m_txtCurrentCnt.text = "X" + StorageMgr.Instance.GetItemCount(this.selectProduction.resourceData.id);
+		this.m_txtCurrentCnt.text = "X" + StorageMgr.Instance.GetItemCountByTypeAndItemId(ItemType.Resource, this.selectProduction.resourceData.id);
         this.m_txtResourceName.text = selectProduction.resourceData.name;
         if (m_building.buildData.m_rtData.m_level < selectProduction.resourceData.buildingLevel) {
             m_txtTime.text = "N/A";

@@ -253,6 +253,7 @@ public class GameLoader : SingletonMonoBehaviour<GameLoader>
 
         if (op_server_info.IsError())
         {
+            IsLaunching = false;
             ShowError();
             yield break;
         }

@@ -152,7 +152,7 @@ public class FarmCenter : Build
         }
         if (CanCollect)
         {
-            if (buildData.m_rtData.m_upgradeStage == Data.BuildingUpgradeStage.Start)
+            if (buildData.m_rtData.m_upgradeStage == Data.BuildingUpgradeStage.Free)
             {
                 if (this.m_farmCenterUI == null)
                 {

@@ -1,0 +1,410 @@
+// Building area jobs 9-17 of issue 6: upgrade rewards, locked areas, crops, feed mill, farm center, storage,
+// stable interiors, taps on buildings, the map editor. Each test starts as the player does and taps the building
+// through its gesture handler (GestureMgr calls On_SimpleTap on the picked building).
+using System.IO;
+using System.Linq;
+using Farmland;
+using Farmland.Data;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.EventSystems;
+using Xunit;
+
+public class BuildingAreaTests
+{
+    static Game OnIsland()
+    {
+        var game = new Game();
+        game.Until(() => Game.IsOpen<MainUI>() && BuildingMgr.Instance.isLoaded, what: "the island's MainUI and buildings");
+        game.Frames(5);
+        return game;
+    }
+
+    static Build Building(int id) { return Object.FindObjectsOfType<Build>().First(b => b.buildData.m_rtData.m_id == id); }
+
+    static T Opened<T>(Game game, string what) where T : MonoBehaviour
+    {
+        game.Until(() => Game.IsOpen<T>(), 100, what);
+        return Game.Find<T>();
+    }
+
+    /// <summary>The item-price CurrencyConfirmUI, taken from UIMgr: its InitItem hides m_txtTime's parent, which in the
+    /// placeholder layout is the screen itself (the authored prefab nests the time in its own group).</summary>
+    static CurrencyConfirmUI PriceConfirm(Game game, string what)
+    {
+        game.Until(() => Singleton<UIMgr>.Instance.GetUI(UIResource.CurrencyConfirmUI) != null, 100, what);
+        return (CurrencyConfirmUI)Singleton<UIMgr>.Instance.GetUI(UIResource.CurrencyConfirmUI);
+    }
+
+    /// <summary>What each screen's close button calls.</summary>
+    static void Close(Game game)
+    {
+        Singleton<UIMgr>.Instance.Exit();
+        game.Until(() => Game.IsOpen<MainUI>() && Object.FindObjectsOfType<Build>().Length == 19, 300, "back on the island");
+    }
+
+    [Fact]
+    public void TappingEachBuildingOpensItsFunction()
+    {
+        using (var game = OnIsland())
+        {
+            Building(2).On_SimpleTap();
+            Opened<StorageUI>(game, "StorageUI from the storage");
+            Close(game);
+            Building(13).On_SimpleTap();
+            Opened<MarketUI>(game, "MarketUI from the market");
+            Close(game);
+            game.Until(() => game.Requests("/market/query") == 1, 100, "market query");
+            Building(10).On_SimpleTap();
+            Opened<EmptyHatchCaveUI>(game, "EmptyHatchCaveUI from the empty hatch cave");
+            Close(game);
+            Building(14).On_SimpleTap();
+            Opened<TalentUI>(game, "TalentUI from the talent temple");
+            Close(game);
+            Building(15).On_SimpleTap();
+            Opened<ElemeUI>(game, "ElemeUI from the eleme station");
+            Close(game);
+            game.Until(() => game.Requests("/convoy/query") == 1, 100, "convoy query");
+            Building(9).On_SimpleTap();
+            Opened<BreedHouseUI>(game, "BreedHouseUI from the breed house");
+            Close(game);
+            Building(17).On_SimpleTap();
+            game.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "HugeHabitat", 300, "the huge habitat scene");
+            Assert.Equal(1, game.Requests("/island/entry"));
+        }
+    }
+
+    [Fact]
+    public void StorageListsTheItemsAndSellsTheSelectedOneForCoins()
+    {
+        using (var game = OnIsland())
+        {
+            Building(2).On_SimpleTap();
+            var ui = Opened<StorageUI>(game, "StorageUI from the storage");
+            Assert.Equal(StorageMgr.Instance.GetAllItemDatas().Count, ui.m_grid.childCount);
+            Assert.Equal("Wheat", ui.m_txtCurSelect.text);
+            Assert.Equal("2", ui.m_txtPrice.text);
+            Assert.Equal("23/50", ui.m_txtCapacity.text);
+            int coins = PlayerMgr.Instance.GetCurrencyValue(Currency.Coin);
+
+            ui.OnBtnSell();
+            game.Until(() => game.Requests("/item/sell") == 1, 100, "item_sell");
+            Assert.Equal("2101:1", game.Server.Received.Last(r => r.Path == "/item/sell").Form["items"]);
+            Assert.Equal(5, StorageMgr.Instance.GetItemCount(2101));
+            Assert.Equal(coins + 2, PlayerMgr.Instance.GetCurrencyValue(Currency.Coin));
+            Assert.Equal("22/50", ui.m_txtCapacity.text);
+        }
+    }
+
+    [Fact]
+    public void FarmCenterCoinBubbleCollectsTheIncomeThenATapOpensFarmCenterUI()
+    {
+        using (var game = OnIsland())
+        {
+            var center = (FarmCenter)Building(1);
+            game.Until(() => Game.IsOpen<FarmCenterCoinUI>(), 100, "the full farm center's coin bubble");
+            Assert.Equal(20, center.CurrentCoin);
+            int coins = PlayerMgr.Instance.GetCurrencyValue(Currency.Coin);
+
+            center.On_SimpleTap();
+            game.Until(() => game.Requests("/building/gainBuildingIncome") == 1, 100, "building_gain_incoming");
+            var sent = game.Server.Received.Last(r => r.Path == "/building/gainBuildingIncome").Form;
+            Assert.Equal("1", sent["buildingID"]);
+            Assert.Equal("20", sent["income"]);
+            Assert.Equal(coins + 20, PlayerMgr.Instance.GetCurrencyValue(Currency.Coin));
+            Assert.Equal(0, center.CurrentCoin);
+            game.Frames(2);
+            Assert.False(Game.IsOpen<FarmCenterCoinUI>(), "the bubble hides once collected");
+
+            center.On_SimpleTap();
+            Opened<FarmCenterUI>(game, "FarmCenterUI from the collected farm center");
+        }
+    }
+
+    [Fact]
+    public void RipeFieldIsHarvestedWithTheSpadeReplantedAndSpedUpWithDiamonds()
+    {
+        using (var game = OnIsland())
+        {
+            var field = (Field)Building(11);
+            Assert.Equal(Crop.CropGrowStage.Ripen, field.m_crop.growStage);
+            int wheat = StorageMgr.Instance.GetItemCount(2101);
+
+            field.On_SimpleTap();
+            var ui = Opened<HarvestCropUI>(game, "HarvestCropUI from the ripe field");
+            game.Frames(20);
+            Assert.Equal("Field", ui.m_txtName.text);
+            Assert.Equal("Lv1", ui.m_txtLv.text);
+            Assert.Equal("10/10", ui.m_txtCount.text);
+            Assert.True(ui.m_spadeRoot.gameObject.activeSelf, "the spade shows over a ripe field");
+
+            // The spade dragged over the field: HarvestCropUI's raycast hands the picked field to HarvestCrop.
+            field.HarvestCrop();
+            game.Until(() => game.Requests("/building/harvestAutoGrowResource") == 1, 100, "harvest_Auto_Grow_Resource");
+            var sent = game.Server.Received.Last(r => r.Path == "/building/harvestAutoGrowResource").Form;
+            Assert.Equal("101", sent["resourceID"]);
+            Assert.Equal("10", sent["resourceNum"]);
+            game.Until(() => field.m_crop != null, 100, "the field replanted");
+            game.Frames(2);
+            Assert.Equal(Crop.CropGrowStage.Seed, field.m_crop.growStage);
+            Assert.Equal(wheat + 10, StorageMgr.Instance.GetItemCount(2101));
+
+            field.On_SimpleTap();
+            ui = Opened<HarvestCropUI>(game, "HarvestCropUI from the growing field");
+            int diamonds = PlayerMgr.Instance.GetCurrencyValue(Currency.Diamond);
+            ui.OnBtnSpeedUp();
+            Opened<CurrencyConfirmUI>(game, "the speed-up's CurrencyConfirmUI").OnBtnOK();
+            game.Until(() => game.Requests("/player/completeNow") == 1, 100, "complete_now");
+            Assert.Equal("7", game.Server.Received.Last(r => r.Path == "/player/completeNow").Form["completeType"]);
+            game.Until(() => PlayerMgr.Instance.GetCurrencyValue(Currency.Diamond) < diamonds, 100, "the speed-up's answer: diamonds paid");
+            game.Until(() => field.m_crop.growStage == Crop.CropGrowStage.Ripen, 30, "the sped-up crop ripe");
+        }
+    }
+
+    static PointerEventData Pointer(float x, float y, float dy)
+    {
+        return new PointerEventData(EventSystem.current) { position = new Vector2(x, y), delta = new Vector2(0, dy) };
+    }
+
+    [Fact]
+    public void FeedMillProducesFromAnUpwardDragThenTheSpedUpProductIsCollected()
+    {
+        using (var game = OnIsland())
+        {
+            var mill = (ProduceBuilding)Building(12);
+            mill.On_SimpleTap();
+            var ui = Opened<ProduceUI>(game, "ProduceUI from the feed mill");
+            game.Frames(2);
+            Assert.Equal("Dino Feed", ui.m_txtResourceName.text);
+            Assert.Equal("X3", ui.m_txtCurrentCnt.text);
+
+            // The selected product dragged up out of the wheel (its UGUI drag handlers).
+            var product = ui.selectProduction;
+            product.OnBeginDrag(Pointer(540, 300, 0));
+            product.OnDrag(Pointer(540, 1400, 60));
+            product.OnEndDrag(Pointer(540, 1500, 60));
+            game.Until(() => game.Requests("/building/growResource") == 1, 200, "building_grow_resource");
+            Assert.Equal("201", game.Server.Received.Last(r => r.Path == "/building/growResource").Form["resourceID"]);
+            Assert.Equal(4, StorageMgr.Instance.GetItemCount(2101));
+            Assert.Equal(ProduceStatus.Producing, mill.listTasks[0].m_produceStatus);
+
+            int diamonds = PlayerMgr.Instance.GetCurrencyValue(Currency.Diamond);
+            ui.m_slotRoot.GetChild(0).GetComponent<ProduceSlotItem>().OnClick();
+            game.Until(() => game.Requests("/player/completeNow") == 1, 100, "complete_now");
+            Assert.Equal("1", game.Server.Received.Last(r => r.Path == "/player/completeNow").Form["completeType"]);
+            game.Until(() => Game.IsOpen<HarvestProductionUI>(), 100, "the product's icon over the feed mill");
+            Assert.True(PlayerMgr.Instance.GetCurrencyValue(Currency.Diamond) < diamonds, "diamonds paid");
+            Close(game);
+
+            mill.On_SimpleTap();
+            game.Until(() => game.Requests("/building/harvestResource") == 1, 100, "building_harvest_resource");
+            Assert.Equal(4, StorageMgr.Instance.GetItemCount(2201));
+            Assert.True(mill.listTasks == null || mill.listTasks.Count == 0, "the slot is free again");
+        }
+    }
+
+    /// <summary>A press and release of the pointer over a world point (LockArea raycasts its own taps).</summary>
+    static void TapAt(Game game, Vector3 world)
+    {
+        Vector3 p = Camera.main.WorldToScreenPoint(world);
+        Input.PointerDown(new Vector2(p.x, p.y));
+        game.Frames(2);
+        Input.PointerUp(new Vector2(p.x, p.y));
+        game.Frames(2);
+    }
+
+    static bool CellLocked(int x, int z) { return ChunkMgr.Instance.GetChunk(x / 16, z / 16).IsCellLock(x % 16, z % 16); }
+
+    [Fact]
+    public void LockedAreaIsBoughtWithCoinsAndItsCellsOpen()
+    {
+        using (var game = OnIsland())
+        {
+            Assert.True(CellLocked(8, 56), "area 2 starts locked");
+            int coins = PlayerMgr.Instance.GetCurrencyValue(Currency.Coin);
+
+            Object.FindObjectsOfType<LockArea>().First(a => a.m_index == 2).On_SimpleTap(); // what its own tap raycast calls
+            PriceConfirm(game, "the area's CurrencyConfirmUI").OnBtnOK();
+            game.Until(() => game.Requests("/island/unlockZone") == 1, 100, "island_unlockzone");
+            var sent = game.Server.Received.Last(r => r.Path == "/island/unlockZone").Form;
+            Assert.Equal("102", sent["zoneID"]);
+            Assert.Equal("False", sent["costDiamond"]);
+            Assert.Equal(coins - 100, PlayerMgr.Instance.GetCurrencyValue(Currency.Coin));
+            game.Until(() => !CellLocked(8, 56), 200, "area 2's cells open");
+            Assert.True(CellLocked(56, 8), "area 3 stays locked");
+            Assert.True(Singleton<AreaMgr>.Instance.IsAreaOpen(102));
+        }
+    }
+
+    [Fact]
+    public void AreaAboveThePlayersLevelOpensAreaDescUIAndUnlocksEarlyWithDiamonds()
+    {
+        using (var game = OnIsland())
+        {
+            int diamonds = PlayerMgr.Instance.GetCurrencyValue(Currency.Diamond);
+            TapAt(game, new Vector3(56, 1, 8));
+            var ui = Opened<AreaDescUI>(game, "AreaDescUI for the level-5 area");
+            Assert.Equal("Unlock at level 5", ui.m_txtUnlock.text);
+            Assert.Equal("30", ui.m_txtPrice.text);
+
+            ui.OnBtnUnlock();
+            game.Until(() => game.Requests("/island/unlockZone") == 1, 100, "island_unlockzone");
+            var sent = game.Server.Received.Last(r => r.Path == "/island/unlockZone").Form;
+            Assert.Equal("103", sent["zoneID"]);
+            Assert.Equal("True", sent["costDiamond"]);
+            Assert.Equal(diamonds - 30, PlayerMgr.Instance.GetCurrencyValue(Currency.Diamond));
+            game.Until(() => !CellLocked(56, 8), 200, "area 3's cells open");
+        }
+    }
+
+    [Fact]
+    public void UpgradeRewardIsCollectedWhenTheTimerEndsAndTheLevelGoesUp()
+    {
+        using (var game = OnIsland())
+        {
+            var field = (Field)Building(11);
+            field.On_SimpleTap();
+            Opened<HarvestCropUI>(game, "HarvestCropUI").OnBtnUpgrade();
+            Opened<FieldLevelUpUI>(game, "FieldLevelUpUI").OnBtnUpgrade();
+            game.Until(() => game.Requests("/building/upgrade") == 1, 100, "building_upgrade");
+            Assert.Equal(BuildingUpgradeStage.Upgrading, field.buildData.m_rtData.m_upgradeStage);
+
+            // The level-2 field upgrade lasts 2 s of wall-clock time (BuildingRuntimeData.m_leftTime).
+            game.Until(() => field.buildData.m_rtData.m_upgradeStage == BuildingUpgradeStage.Finish, 40000, "the upgrade timer's end");
+            Assert.True(field.m_levelUpProgressUI.m_btnFinish.gameObject.activeSelf, "the collect button shows over the field");
+            int exp = PlayerMgr.Instance.playerInfo.m_exp;
+
+            field.On_SimpleTap();
+            game.Until(() => game.Requests("/building/gainUpgradeRewards") == 1, 100, "building_gain_upgrade_reward");
+            Assert.Equal("11", game.Server.Received.Last(r => r.Path == "/building/gainUpgradeRewards").Form["buildingID"]);
+            game.Until(() => field.buildData.m_rtData.m_level == 2, 100, "the reward's answer: level 2");
+            Assert.Equal(BuildingUpgradeStage.Free, field.buildData.m_rtData.m_upgradeStage);
+            Assert.Equal(exp + 5, PlayerMgr.Instance.playerInfo.m_exp);
+            Assert.False(field.m_levelUpProgressUI.gameObject.activeSelf, "the progress bubble closes");
+        }
+    }
+
+    [Fact]
+    public void StableInteriorBlueprintIsBoughtInstalledAndUninstalled()
+    {
+        using (var game = OnIsland())
+        {
+            var stable = (Stable)Building(5);
+            for (int i = 0; i < 3 && !Game.IsOpen<StableUI>(); i++)
+            {
+                stable.On_SimpleTap(); // a waiting bubble is collected first; then the tap opens the stable
+                game.Frames(30);
+            }
+            Opened<StableUI>(game, "StableUI").OnBtnDecoration();
+            var ui = Opened<InternalDecorationUI>(game, "InternalDecorationUI");
+            Assert.Equal("Stable", ui.m_txtName.text);
+            Assert.Equal("x0", ui.m_txtCnt.text);
+            Assert.True(ui.m_btnBuy.gameObject.activeSelf, "a missing blueprint can be bought");
+            int diamonds = PlayerMgr.Instance.GetCurrencyValue(Currency.Diamond);
+            int coins = PlayerMgr.Instance.GetCurrencyValue(Currency.Coin);
+
+            ui.OnBtnBuy();
+            PriceConfirm(game, "the blueprint's price").OnBtnOK();
+            game.Until(() => ui.m_txtCnt.text == "x1", 100, "the bought blueprint");
+            Assert.Equal("6401:1", game.Server.Received.Last(r => r.Path == "/item/buy").Form["items"]);
+            Assert.Equal(diamonds - 10, PlayerMgr.Instance.GetCurrencyValue(Currency.Diamond));
+            Assert.True(ui.m_btnApply.gameObject.activeSelf, "an owned blueprint can be installed");
+
+            ui.OnBtnApply();
+            PriceConfirm(game, "the install cost").OnBtnOK();
+            game.Until(() => game.Requests("/building/installFurniture") == 1, 100, "install_internal_deco");
+            var sent = game.Server.Received.Last(r => r.Path == "/building/installFurniture").Form;
+            Assert.Equal("5", sent["buildingID"]);
+            Assert.Equal("6401", sent["itemID"]);
+            game.Until(() => stable.buildData.m_rtData.m_bluePrintId == 6401, 100, "the installed blueprint");
+            Assert.Equal(coins - 50, PlayerMgr.Instance.GetCurrencyValue(Currency.Coin));
+            Assert.Equal("x0", ui.m_txtCnt.text);
+            Assert.True(ui.m_btnUnload.gameObject.activeSelf, "an installed blueprint can be taken out");
+
+            ui.OnBtnUnload();
+            Opened<MessageBoxUI>(game, "the uninstall question").OnBtnOK();
+            game.Until(() => stable.buildData.m_rtData.m_bluePrintId == 0, 100, "unInstall_internal_deco");
+            Assert.Equal("6401", game.Server.Received.Last(r => r.Path == "/building/uninstallFurniture").Form["itemID"]);
+            Assert.Equal("x1", ui.m_txtCnt.text);
+        }
+    }
+
+    /// <summary>The Boot variant of the map editor: Core.m_editorMode set as Boot loads, over a copy of the
+    /// streaming assets (the editor saves the world and builds files there) whose builds file holds the storage.</summary>
+    static Game InEditor(string assets)
+    {
+        var game = new Game(start: false);
+        if (!Directory.Exists(assets))
+        {
+            CopyDir(UnityEngine.Application.streamingAssetsPath, assets);
+            File.WriteAllText(Path.Combine(assets, "World", "builds"),
+                "[{\"id\":1,\"tid\":1002,\"index\":1,\"level\":1,\"gridX\":26,\"gridZ\":32,\"angle\":0,\"island\":1}]");
+        }
+        UnityEngine.Application.streamingAssetsPath = assets;
+        System.Action<UnityEngine.SceneManagement.Scene, UnityEngine.SceneManagement.LoadSceneMode> editorMode = null;
+        editorMode = (scene, mode) =>
+        {
+            if (scene.name != "Boot") return;
+            Object.FindObjectOfType<Core>().m_editorMode = true;
+            UnityEngine.SceneManagement.SceneManager.sceneLoaded -= editorMode;
+        };
+        UnityEngine.SceneManagement.SceneManager.sceneLoaded += editorMode;
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Boot");
+        game.Until(() => Game.IsOpen<EditMainUI>() && BuildingMgr.Instance.isLoaded, what: "the editor's EditMainUI");
+        return game;
+    }
+
+    static void CopyDir(string from, string to)
+    {
+        Directory.CreateDirectory(to);
+        foreach (string f in Directory.GetFiles(from)) File.Copy(f, Path.Combine(to, Path.GetFileName(f)));
+        foreach (string d in Directory.GetDirectories(from)) CopyDir(d, Path.Combine(to, Path.GetFileName(d)));
+    }
+
+    static int CellTypeAt(int x, int z) { return ChunkMgr.Instance.GetChunk(x / 16, z / 16).GetCellTypeSimple(x % 16, z % 16); }
+
+    static void DragOver(Game game, Vector3 from, Vector3 to)
+    {
+        Vector3 a = Camera.main.WorldToScreenPoint(from), b = Camera.main.WorldToScreenPoint(to);
+        Input.PointerDown(new Vector2(a.x, a.y));
+        game.Frames(2);
+        Input.MovePointer(new Vector2(b.x, b.y));
+        game.Frames(2);
+        Input.PointerUp(new Vector2(b.x, b.y));
+        game.Frames(2);
+    }
+
+    [Fact]
+    public void MapEditorEditsCellsAndSavesTheWorldAndBuildsThatTheNextEditorLoads()
+    {
+        string assets = Path.Combine(Path.GetTempPath(), "dino-tests", "editor-" + System.Guid.NewGuid().ToString("N"));
+        try
+        {
+            using (var game = InEditor(assets))
+            {
+                Assert.Equal(0, game.Requests("/player/login"));
+                Assert.Single(Object.FindObjectsOfType<Build>());
+                Assert.Equal((int)Farmland.CellType.free, CellTypeAt(30, 44));
+
+                var ui = Game.Find<EditMainUI>();
+                ui.OnBtnEdit();
+                Assert.True(ui.m_eidtRoot.activeSelf, "the edit buttons show");
+                DragOver(game, new Vector3(30, 0, 44), new Vector3(31, 0, 45));
+                WorldEditor.Instance.OnButton_SetBlock();
+                WorldEditor.Instance.OnButton_Apply();
+                Assert.Equal((int)Farmland.CellType.unavailable, CellTypeAt(30, 44));
+                Assert.Equal((int)Farmland.CellType.unavailable, CellTypeAt(31, 45));
+                Assert.Equal((int)Farmland.CellType.free, CellTypeAt(32, 46));
+                ui.OnBtnSave();
+            }
+            using (var game = InEditor(assets))
+            {
+                Assert.Equal((int)Farmland.CellType.unavailable, CellTypeAt(31, 45));
+                var storage = Object.FindObjectsOfType<Build>().Single();
+                Assert.Equal(1002, storage.buildData.m_rtData.m_type);
+                Assert.Equal(26, storage.buildData.m_rtData.m_posX);
+            }
+        }
+        finally { Directory.Delete(assets, true); }
+    }
+}

@@ -1,0 +1,475 @@
+// Dinosaur jobs: list and details, sell, place, retire, huge habitat, stable activities, income, dreams,
+// level-up, breeding, eggs and hatching, guards, talent stones, pokedex - each from the start as the player reaches it.
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Farmland.Data;
+using Xunit;
+
+public class DinosaurTests
+{
+    /// <summary>The game's plain singletons (Singleton&lt;T&gt;) live in statics: a new game in the same test process
+    /// starts them afresh, as a new app process would.</summary>
+    static void ForgetSingletons()
+    {
+        foreach (Type t in typeof(MainUI).Assembly.GetTypes())
+            for (Type b = t.BaseType; b != null; b = b.BaseType)
+                if (b.IsGenericType && b.GetGenericTypeDefinition() == typeof(Singleton<>) && !b.ContainsGenericParameters)
+                    b.GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+    }
+
+    static Game Start()
+    {
+        ForgetSingletons();
+        var game = new Game();
+        game.Until(() => Game.IsOpen<MainUI>() && Game.IsOpen<PlayerInfoTopUI>() && Farmland.BuildingMgr.Instance.isLoaded, what: "MainUI and the island's buildings");
+        return game;
+    }
+
+    /// <summary>Authored prefab content the code counts (rows of a list the prefab holds): made as blank children
+    /// of the prefab's placeholder, which every instance copies.</summary>
+    static void Author(string prefab, params string[] paths)
+    {
+        var root = Resources.Load<GameObject>(prefab).transform;
+        foreach (string p in paths) root.Find(p);
+    }
+
+    /// <summary>CurrencyConfirmUI hides its time row (m_txtTime's parent) for an item price: the row is a child of
+    /// the window in the prefab, not the window itself.</summary>
+    static void AuthorCurrencyConfirm()
+    {
+        var prefab = Resources.Load<GameObject>("UI/CurrencyConfirmUI");
+        prefab.GetComponent<CurrencyConfirmUI>().m_txtTime.transform.SetParent(prefab.transform.Find("time"), false);
+    }
+
+    static PlayerData Player { get { return PlayerMgr.Instance.playerInfo; } }
+
+    /// <summary>The dino list's info panel: four property rows (stamina, boost, speed, strength) in the prefab.</summary>
+    static void AuthorDinoList()
+    {
+        Author("UI/DinoListUI", Enumerable.Range(0, 4).Select(i => "DinoInfoUI/dinoInfoRoot/details/property/" + i + "/bg/fill").ToArray());
+    }
+
+    /// <summary>MainUI's animal-list handler (its button shows from player level 3; the new player is level 1).</summary>
+    static DinoListUI OpenDinoList(Game game)
+    {
+        AuthorDinoList();
+        Game.Find<MainUI>().OnBtnAnimalList();
+        game.Until(() => Game.IsOpen<DinoListUI>(), what: "DinoListUI");
+        return Game.Find<DinoListUI>();
+    }
+
+    static Button Btn(Component ui, string path) { return ui.transform.Find(path).GetComponent<Button>(); }
+
+    [Fact]
+    public void DinoListSortsTheStableDinosAndTheDetailRenamesOne()
+    {
+        using (var game = Start())
+        {
+            var list = OpenDinoList(game);
+            var items = list.m_dinoItemListUI.m_grid.GetComponentsInChildren<DinoItemNormal>();
+            // Normal list: dinos in stables, by level, then rarity; the first is selected and shown.
+            Assert.Equal(new[] { 1003, 1001, 1002, 1004 }, items.Select(i => i.DinoData.m_cfgData.id));
+            Assert.Equal("Velociraptor", list.transform.Find("imgTitle/txtName").GetComponent<Text>().text);
+
+            list.OnBtnDetail();
+            var detail = Game.Find<AnimalDetail>();
+            Assert.True(Game.IsOpen<AnimalDetail>());
+            Assert.Equal("Velociraptor", detail.m_input.text);
+            Assert.Equal("3", detail.transform.Find("Group/common/level/text").GetComponent<Text>().text);
+
+            Btn(detail, "Group/name/edit").onClick.Invoke();
+            detail.m_input.text = "Rex";
+            detail.m_input.onEndEdit.Invoke("Rex");
+            Assert.Equal("Rex", DinosaurDataMgr.Instance.GetDinoByID(3).m_rtData.m_strNickName);
+            Assert.Equal("Raptors", detail.transform.Find("Group/name/species").GetComponent<Text>().text);
+        }
+    }
+
+    [Fact]
+    public void SellFromTheDetailConfirmsSendsDinoSellAndGrantsTheLevelPrice()
+    {
+        using (var game = Start())
+        {
+            AuthorCurrencyConfirm();
+            OpenDinoList(game).OnBtnDetail();
+            var detail = Game.Find<AnimalDetail>();
+            int coin = Player.m_coin;
+            Btn(detail, "Group/btnSell").onClick.Invoke();
+            var confirm = Game.Find<CurrencyConfirmUI>();
+            Assert.True(Game.IsOpen<CurrencyConfirmUI>());
+            Assert.Equal("150", confirm.m_txtPrice.text);
+            confirm.OnBtnOK();
+            game.Until(() => game.Requests("/dinosaur/sell") == 1, what: "dino_sell");
+            Assert.Equal("3", game.Server.Received.Last(r => r.Path == "/dinosaur/sell").Form["dinosaurID"]);
+            Assert.Null(DinosaurDataMgr.Instance.GetDinoByID(3));
+            Assert.Equal(coin + 150, Player.m_coin);
+            Assert.Equal(3, DinosaurDataMgr.Instance.GetAllDinos().Count);
+        }
+    }
+
+    static Stable StableOf(Game game, int buildingId)
+    {
+        game.Until(() => Farmland.BuildingMgr.Instance.GetBuildingByID(buildingId) != null, what: "building " + buildingId);
+        return (Stable)Farmland.BuildingMgr.Instance.GetBuildingByID(buildingId);
+    }
+
+    [Fact]
+    public void TappingAFullStableCollectsItsIncome()
+    {
+        using (var game = Start())
+        {
+            var stable = StableOf(game, 5);
+            game.Until(() => stable.listTasks != null, what: "the stable's income task");
+            int bubble = stable.CurrentBubble, had = Player.m_bubble;
+            Assert.Equal(stable.BubbleCapacity, bubble);
+            stable.On_SimpleTap();
+            game.Until(() => game.Requests("/dinosaur/gainIncome") == 1, what: "dino_gain_income");
+            var sent = game.Server.Received.Last(r => r.Path == "/dinosaur/gainIncome").Form;
+            Assert.Equal("1", sent["dinosaurID"]);
+            Assert.Equal(bubble.ToString(), sent["income"]);
+            Assert.Equal(had + bubble, Player.m_bubble);
+            Assert.Equal(0, stable.CurrentBubble);
+        }
+    }
+
+    [Fact]
+    public void PokedexListsTheSpeciesAndCollectsANewOnesReward()
+    {
+        using (var game = Start())
+        {
+            Game.Find<MainUI>().OnBtnDinoMemo();
+            var pokedex = Game.Find<PokedexUI>();
+            Assert.True(Game.IsOpen<PokedexUI>());
+            var content = pokedex.transform.Find("ScrollView/Viewport/Content");
+            var rows = Enumerable.Range(0, content.childCount).Select(i => content.GetChild(i)).Where(t => t.gameObject.activeSelf).ToList();
+            // Every species the player has met; the new one (1004, reward not taken) first with its reward badge.
+            Assert.Equal("4/4", pokedex.transform.Find("Count").GetComponent<Text>().text);
+            Assert.Equal(new[] { true, false, false, false }, rows.Select(r => r.Find("root/reward").gameObject.activeSelf));
+            int diamond = Player.m_diamond;
+            rows.First(r => r.Find("root/reward").gameObject.activeSelf).GetComponent<Button>().onClick.Invoke();
+            game.Until(() => game.Requests("/dinosaur/gainSinglePediaReward") == 1, what: "gain_single_pedia_reward");
+            Assert.Equal("1004", game.Server.Received.Last(r => r.Path == "/dinosaur/gainSinglePediaReward").Form["dinosaurTID"]);
+            Assert.Equal(diamond + 5, Player.m_diamond);
+            Assert.False(Script.Farmland.Data.PokedexMgr.Instance.IsNewDino(1004));
+        }
+    }
+
+    [Fact]
+    public void AStoneBearingDinoGuardsTheFeedMillAndTheGuardIsCancelled()
+    {
+        using (var game = Start())
+        {
+            AuthorDinoList();
+            // The guard panel's stone row holds three stone icons in the prefab.
+            var stones = Resources.Load<GameObject>("UI/ProduceUI").GetComponent<ProduceUI>().m_guardDino.m_stoneRoot.transform;
+            for (int i = 0; i < 3; i++) stones.Find(i + "/icon");
+            game.Until(() => Farmland.BuildingMgr.Instance.GetBuildingByID(12) != null, what: "feed mill");
+            var mill = Farmland.BuildingMgr.Instance.GetBuildingByID(12);
+            mill.On_SimpleTap();
+            Assert.True(Game.IsOpen<ProduceUI>());
+            Game.Find<ProduceUI>().m_guardDino.OnBtnDino();
+            var list = Game.Find<DinoListUI>();
+            Assert.True(Game.IsOpen<DinoListUI>());
+            // The dino whose Miller Stone works on feed mills comes first and is the only one that can be picked.
+            var items = list.m_dinoItemListUI.m_grid.GetComponentsInChildren<DinoItemGuard>();
+            Assert.Equal(3, items[0].DinoData.m_rtData.m_id);
+            Assert.Equal(new[] { true, false, false, false }, items.Select(i => i.active));
+            list.OnBtnOK();
+            game.Until(() => game.Requests("/dinosaur/guard") == 1, what: "dino_guard");
+            var sent = game.Server.Received.Last(r => r.Path == "/dinosaur/guard").Form;
+            Assert.Equal("3", sent["dinosaurID"]);
+            Assert.Equal("12", sent["buildingID"]);
+            Assert.Equal(AnimalStatus.Guarding, DinosaurDataMgr.Instance.GetDinoByID(3).m_rtData.m_animalStatus);
+            Assert.Equal(3, mill.buildData.m_rtData.guardingDinoData.m_rtData.m_id);
+
+            // ProduceUI reopens; the guard button now cancels.
+            game.Frames(1);
+            var produce = Game.Find<ProduceUI>();
+            Assert.True(Game.IsOpen<ProduceUI>());
+            Assert.False(produce.m_guardDino.m_addDino.activeSelf);
+            produce.m_guardDino.OnBtnDino();
+            game.Until(() => game.Requests("/dinosaur/cancelGuard") == 1, what: "cancel_guard");
+            Assert.Equal("3", game.Server.Received.Last(r => r.Path == "/dinosaur/cancelGuard").Form["dinosaurID"]);
+            Assert.Null(mill.buildData.m_rtData.guardingDinoData);
+            Assert.True(produce.m_guardDino.m_addDino.activeSelf);
+        }
+    }
+
+    [Fact]
+    public void RetireFromTheDetailSendsTheDinoToTheHugeHabitat()
+    {
+        using (var game = Start())
+        {
+            OpenDinoList(game).OnBtnDetail();
+            var dino = DinosaurDataMgr.Instance.GetDinoByID(3);
+            Btn(Game.Find<AnimalDetail>(), "Group/button/Retire").onClick.Invoke();
+            var box = Game.Find<MessageBoxUI>();
+            Assert.True(Game.IsOpen<MessageBoxUI>());
+            box.OnBtnOK();
+            game.Until(() => game.Requests("/dinosaur/retire") == 1, what: "dino_place_hugehabitat");
+            var sent = game.Server.Received.Last(r => r.Path == "/dinosaur/retire").Form;
+            Assert.Equal("3", sent["dinosaurID"]);
+            Assert.Equal("17", sent["buildingID"]);
+            Assert.Equal(101, dino.m_rtData.m_islandId);
+            Assert.Equal(17, dino.m_rtData.m_curHouse);
+            Assert.Null(StableOf(game, 7).curAnimalData);
+        }
+    }
+
+    [Fact]
+    public void BreedHousePairsAMaleAndAFemaleAndPaysForDinoBreed()
+    {
+        using (var game = Start())
+        {
+            AuthorDinoList();
+            AuthorCurrencyConfirm();
+            // The breed house's tag icons: three per parent in the prefab.
+            var prefab = Resources.Load<GameObject>("UI/BreedHouseUI").GetComponent<BreedHouseUI>();
+            for (int i = 0; i < 3; i++)
+            {
+                prefab.m_maleTags.Add(prefab.transform.Find("maleTags/" + i).gameObject.AddComponent<Image>());
+                prefab.m_femaleTags.Add(prefab.transform.Find("femaleTags/" + i).gameObject.AddComponent<Image>());
+            }
+            Farmland.BuildingMgr.Instance.GetBuildingByID(9).On_SimpleTap();
+            game.Until(() => Game.IsOpen<BreedHouseUI>(), what: "BreedHouseUI");
+            var house = Game.Find<BreedHouseUI>();
+
+            house.OnClickMale();
+            var list = Game.Find<DinoListUI>();
+            Assert.Equal(1003, DinoListDataMgr.Instance.CurrentDinoData.m_cfgData.id);
+            list.OnBtnOK();
+            house.OnClickFemale();
+            game.Frames(1);
+            Assert.Equal(1002, DinoListDataMgr.Instance.CurrentDinoData.m_cfgData.id);
+            Game.Find<DinoListUI>().OnBtnOK();
+            Assert.Equal(3, house.Male.m_rtData.m_id);
+            Assert.Equal(2, house.Female.m_rtData.m_id);
+
+            int coin = Player.m_coin;
+            house.OnBtnOK();
+            var confirm = Game.Find<CurrencyConfirmUI>();
+            Assert.Equal("60", confirm.m_txtPrice.text);
+            confirm.OnBtnOK();
+            game.Until(() => game.Requests("/dinosaur/breed") == 1, what: "dino_breed");
+            var sent = game.Server.Received.Last(r => r.Path == "/dinosaur/breed").Form;
+            Assert.Equal(new[] { "9", "3", "2" }, new[] { sent["buildingID"], sent["maleID"], sent["femaleID"] });
+            game.Until(() => BreedingMgr.Instance.GetBreedingData(9) != null, what: "the breeding record");
+            Assert.Equal(coin - 60, Player.m_coin);
+            Assert.Equal(AnimalStatus.Breeding, DinosaurDataMgr.Instance.GetDinoByID(3).m_rtData.m_animalStatus);
+            var record = BreedingMgr.Instance.GetBreedingData(9);
+            Assert.Equal(3, record.m_maleID);
+            Assert.Equal(2, record.m_femaleID);
+            game.Until(() => Game.IsOpen<MainUI>(), what: "back on the island");
+        }
+    }
+
+    [Fact]
+    public void TheLastTwoDinosCannotBeSold()
+    {
+        using (var game = Start())
+        {
+            AuthorCurrencyConfirm();
+            var list = OpenDinoList(game);
+            for (int sold = 0; sold < 2; sold++)
+            {
+                list.OnBtnDetail();
+                Btn(Game.Find<AnimalDetail>(), "Group/btnSell").onClick.Invoke();
+                Game.Find<CurrencyConfirmUI>().OnBtnOK();
+                game.Frames(1);
+            }
+            game.Until(() => game.Requests("/dinosaur/sell") == 2, what: "two sales");
+            Assert.Equal(2, DinosaurDataMgr.Instance.GetAllDinos().Count);
+
+            list.OnBtnDetail();
+            Btn(Game.Find<AnimalDetail>(), "Group/btnSell").onClick.Invoke();
+            Assert.False(Game.IsOpen<CurrencyConfirmUI>());
+            Assert.Equal(LocalizationMgr.Instance.GetString("UI_Text_0026"), Game.Find<MessageBoxUI>().m_txtContent.text);
+            game.Frames(5);
+            Assert.Equal(2, game.Requests("/dinosaur/sell"));
+            Assert.Equal(2, DinosaurDataMgr.Instance.GetAllDinos().Count);
+        }
+    }
+
+    [Fact]
+    public void StableUIRefillsATiredDinosStaminaForDiamonds()
+    {
+        using (var game = Start())
+        {
+            AuthorCurrencyConfirm();
+            // The first tap on a full stable collects its income; the next opens the stable.
+            var stable = StableOf(game, 8);
+            game.Until(() => stable.listTasks != null, what: "the stable's income task");
+            stable.On_SimpleTap();
+            game.Frames(2);
+            stable.On_SimpleTap();
+            game.Until(() => Game.IsOpen<StableUI>(), what: "StableUI");
+            var dino = DinosaurDataMgr.Instance.GetDinoByID(4);
+            Assert.Equal(100, dino.m_rtData.m_stamina);
+
+            int diamond = Player.m_diamond;
+            Game.Find<StableUI>().m_mainUI.OnBtnStamina();
+            Game.Find<CurrencyConfirmUI>().OnBtnOK();
+            game.Until(() => dino.m_rtData.m_stamina == dino.maxStamina, what: "the stamina refill");
+            var sent = game.Server.Received.Last(r => r.Path == "/player/completeNow").Form;
+            Assert.Equal("9", sent["completeType"]); // CompleteNowType.CompleteDinosaurFullStamina
+            Assert.Equal("4", sent["targetID"]);
+            Assert.Equal(diamond - int.Parse(sent["diamond"]), Player.m_diamond);
+            Assert.True(int.Parse(sent["diamond"]) > 0);
+        }
+    }
+
+    [Fact]
+    public void TalentTempleEquipsAStoneInADinosSlot()
+    {
+        using (var game = Start())
+        {
+            AuthorDinoList();
+            // TalentUI's prefab: two slot buttons in a row, and each stone grid inside its own scroll view.
+            var prefab = Resources.Load<GameObject>("UI/TalentUI").GetComponent<TalentUI>();
+            var main = prefab.m_talentMainUI;
+            if (main.m_slotItems == null) main.m_slotItems = new System.Collections.Generic.List<TalentSlotItem>();
+            for (int i = 0; i < 2; i++) main.m_slotItems.Add(main.transform.Find("slots/" + i).gameObject.AddComponent<TalentSlotItem>());
+            var lists = prefab.m_talentListUI;
+            lists.m_gridStone.SetParent(lists.transform.Find("stoneScroll/viewport"), false);
+            lists.m_gridUnidentify.SetParent(lists.transform.Find("unidentifyScroll/viewport"), false);
+            Resources.Load<GameObject>("Stone/stone_swift").transform.Find("stone"); // the stone model under its root
+
+            Farmland.BuildingMgr.Instance.GetBuildingByID(14).On_SimpleTap();
+            game.Until(() => Game.IsOpen<TalentUI>(), what: "TalentUI");
+            var ui = Game.Find<TalentUI>();
+            ui.OnBtnDino();
+            var list = Game.Find<DinoListUI>();
+            list.m_dinoItemListUI.m_grid.GetComponentsInChildren<DinoItemTalent>().First(i => i.DinoData.m_rtData.m_id == 1).OnPointerClick(null);
+            list.OnBtnOK();
+            game.Frames(1);
+
+            // Slot 0 of the Triceratops takes tag-4 stones: the list offers the Swift Stone.
+            ui.m_talentMainUI.m_slotItems[0].OnBtnClick();
+            var grid = ui.m_talentListUI.m_gridStone;
+            Assert.Equal(new[] { "stone-1" }, Enumerable.Range(0, grid.childCount).Select(i => grid.GetChild(i).name));
+            grid.GetChild(0).GetComponent<TalentStoneItem>().OnPointerClick(null);
+            Assert.Equal("Swift Stone", ui.m_talentStoneDetailUI.m_txtName.text);
+            ui.m_talentStoneDetailUI.OnBtnEquip();
+            game.Until(() => game.Requests("/talent/equipStone") == 1, what: "equip_stone");
+            var sent = game.Server.Received.Last(r => r.Path == "/talent/equipStone").Form;
+            Assert.Equal(new[] { "1", "stone-1", "0" }, new[] { sent["dinosaurID"], sent["stoneID"], sent["slot"] });
+            Assert.Equal("stone-1", DinosaurDataMgr.Instance.GetDinoByID(1).m_rtData.m_talentSlot[0].m_stoneId);
+            Assert.Equal(1, TalentDataMgr.Instance.GetTalentStoneData("stone-1").m_rtData.m_dinoId);
+            game.Frames(90); // the equip effect's timed steps run out
+        }
+    }
+
+    [Fact]
+    public void HugeHabitatGateVisitsTheHabitatListsItsDinosAndGoesBack()
+    {
+        using (var game = Start())
+        {
+            // A dino retired there first (as in the retire job).
+            OpenDinoList(game).OnBtnDetail();
+            Btn(Game.Find<AnimalDetail>(), "Group/button/Retire").onClick.Invoke();
+            Game.Find<MessageBoxUI>().OnBtnOK();
+            game.Until(() => game.Requests("/dinosaur/retire") == 1, what: "dino_place_hugehabitat");
+            Farmland.BuildingMgr.Instance.GetBuildingByID(17).On_SimpleTap();
+            game.Until(() => Game.IsOpen<HugeHabitatUI>(), what: "HugeHabitatUI");
+            Assert.Equal("101", game.Server.Received.Last(r => r.Path == "/island/entry").Form["islandTID"]);
+            Assert.Equal(101, Farmland.IslandDataMgr.Instance.CurrentIsland.id);
+
+            var ui = Game.Find<HugeHabitatUI>();
+            ui.OnBtnAnimalList();
+            var list = Game.Find<DinoListUI>();
+            Assert.Equal(new[] { 3 }, list.m_dinoItemListUI.m_grid.GetComponentsInChildren<DinoItemHugeHabitat>().Select(i => i.DinoData.m_rtData.m_id));
+            list.OnBtnExit();
+            ui.OnBtnGoBack();
+            game.Until(() => Game.IsOpen<MainUI>() && Farmland.IslandDataMgr.Instance.CurrentIsland.id == 1, what: "back in the village");
+            Assert.Equal("1", game.Server.Received.Last(r => r.Path == "/island/entry").Form["islandTID"]);
+        }
+    }
+
+    [Fact]
+    public void AHabitatDinoGoesBackToTheVillageAndIsDraggedIntoTheFreeStable()
+    {
+        using (var game = Start())
+        {
+            OpenDinoList(game).OnBtnDetail();
+            Btn(Game.Find<AnimalDetail>(), "Group/button/Retire").onClick.Invoke();
+            Game.Find<MessageBoxUI>().OnBtnOK();
+            Farmland.BuildingMgr.Instance.GetBuildingByID(17).On_SimpleTap();
+            game.Until(() => Game.IsOpen<HugeHabitatUI>(), what: "HugeHabitatUI");
+
+            // The habitat list's detail offers "Village" in place of "Retire".
+            Game.Find<HugeHabitatUI>().OnBtnAnimalList();
+            Game.Find<DinoListUI>().OnBtnDetail();
+            var back = Btn(Game.Find<AnimalDetail>(), "Group/button/Retire");
+            Assert.Equal("Village", back.GetComponentInChildren<Text>().text);
+            back.onClick.Invoke();
+            game.Until(() => Game.IsOpen<PlaceNewAnimalUI>(), what: "PlaceNewAnimalUI in the village");
+            Assert.Equal(1, Farmland.IslandDataMgr.Instance.CurrentIsland.id);
+
+            // Dragging the dino's icon drops it into the stable the window shows: the one it left.
+            var place = Game.Find<PlaceNewAnimalUI>();
+            var drag = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { position = new Vector2(100, 100) };
+            place.OnBeginDragSpade(drag);
+            place.OnDragSpade(drag);
+            game.Until(() => game.Requests("/dinosaur/place") == 1, what: "dino_place");
+            var sent = game.Server.Received.Last(r => r.Path == "/dinosaur/place").Form;
+            Assert.Equal(new[] { "3", "7" }, new[] { sent["dinosaurID"], sent["buildingID"] });
+            var dino = DinosaurDataMgr.Instance.GetDinoByID(3);
+            Assert.Equal(1, dino.m_rtData.m_islandId);
+            Assert.Equal(7, dino.m_rtData.m_curHouse);
+        }
+    }
+
+    [Fact]
+    public void TheDocksEggGoesIntoTheHatchCave()
+    {
+        using (var game = Start())
+        {
+            var eggUI = UnityEngine.Object.FindObjectsOfType<EggUI>().Single();
+            Assert.NotNull(DinoEggMgr.Instance.GetBuilidngEggData(4));
+            eggUI.OnBtnEgg();
+            game.Until(() => HatchEggMgr.Instance.GetHatchEggData(10) != null, what: "the egg in the hatch cave");
+            var sent = game.Server.Received.Last(r => r.Path == "/dinosaur/placeEgg").Form;
+            Assert.Equal(new[] { "10", "egg-1" }, new[] { sent["buildingID"], sent["eggID"] });
+            Assert.Null(DinoEggMgr.Instance.GetBuilidngEggData(4));
+            Assert.Equal("egg-1", HatchEggMgr.Instance.GetHatchEggData(10).m_eggID);
+        }
+    }
+
+    [Fact]
+    public void TheWarmingEggIsSoldFromTheHatchCave()
+    {
+        using (var game = Start())
+        {
+            AuthorCurrencyConfirm();
+            // HatchCaveUI's warm-up panel: the egg's and the target's three hatch parameters.
+            var warm = Resources.Load<GameObject>("UI/HatchCaveUI").GetComponent<HatchCaveUI>().m_eggWarmUpUI;
+            for (int i = 0; i < 3; i++)
+            {
+                warm.m_eggParam.Add(warm.transform.Find("egg/param" + i).gameObject.AddComponent<Text>());
+                warm.m_dinoParam.Add(warm.transform.Find("dino/param" + i).gameObject.AddComponent<Text>());
+            }
+            // The top bar stays registered while a building scene hides it (HarvestEffectUI flies coins to it there):
+            // the prefab keeps it in memory.
+            Game.Find<PlayerInfoTopUI>().m_inMemory = true;
+            UnityEngine.Object.FindObjectsOfType<EggUI>().Single().OnBtnEgg();
+            game.Until(() => HatchEggMgr.Instance.GetHatchEggData(10) != null, what: "the egg in the hatch cave");
+
+            Farmland.BuildingMgr.Instance.GetBuildingByID(10).On_SimpleTap();
+            game.Until(() => Game.IsOpen<HatchCaveUI>(), what: "HatchCaveUI");
+            var ui = Game.Find<HatchCaveUI>();
+            Assert.True(ui.m_eggWarmUpUI.isActiveAndEnabled);
+            int coin = Player.m_coin;
+            ui.m_eggWarmUpUI.OnBtnSell();
+            var confirm = Game.Find<CurrencyConfirmUI>();
+            Assert.Equal("50", confirm.m_txtPrice.text);
+            confirm.OnBtnOK();
+            game.Until(() => game.Requests("/dinosaur/sellEgg") == 1, what: "egg_sell");
+            Assert.Equal("egg-1", game.Server.Received.Last(r => r.Path == "/dinosaur/sellEgg").Form["eggID"]);
+            Assert.Equal(coin + 50, Player.m_coin);
+            Assert.Null(HatchEggMgr.Instance.GetHatchEggData(10));
+            Assert.Null(DinoEggMgr.Instance.GetDinoEggData("egg-1"));
+        }
+    }
+}

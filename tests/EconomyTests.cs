@@ -1,0 +1,526 @@
+// Economy jobs: orders, convoys, market, store, quests, daily missions and sign-in, achievements, level-up,
+// blueprint fragments, dock energy - each from the start as the player reaches it.
+using System.Linq;
+using ExtensionMethods;
+using Farmland.Data;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class EconomyTests : System.IDisposable
+{
+    /// <summary>After each test (its game disposed): leaves the game's singletons as a fresh process would for the next.</summary>
+    public void Dispose()
+    {
+        ForgetDestroyedListeners();
+        BuildingDataMgr.Instance.CanClick = true;
+        ElemeMgr.Instance.CanClick = true;
+    }
+
+    static Game Start(System.Action<JObject> seeds = null)
+    {
+        var before = OrderDataMgr.Instance.orderData; // the game's singletons outlive a test's game
+        // A HarvestEffectUI the last game destroyed mid-flight never gave the clicks back (HarvestEffectUI.cs:77-78).
+        BuildingDataMgr.Instance.CanClick = true;
+        ElemeMgr.Instance.CanClick = true;
+        var game = new Game();
+        ForgetDestroyedListeners();
+        seeds?.Invoke(game.Server.Seeds);
+        game.Until(() => Game.IsOpen<MainUI>() && OrderDataMgr.Instance.orderData != before && Game.Find<Farmland.BuildingMgr>()?.isLoaded == true, what: "MainUI, the order and the buildings");
+        return game;
+    }
+
+    /// <summary>The last game's objects stay listed in MsgMgr (Engine.Reset destroys them without OnDisable/OnDestroy,
+    /// which detach them in the game); their handlers are dropped as those methods would.</summary>
+    static void ForgetDestroyedListeners()
+    {
+        var listeners = (System.Collections.Generic.Dictionary<MsgType, MsgMgr.OnEvent>)typeof(MsgMgr)
+            .GetField("m_eventListeners", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(MsgMgr.Instance);
+        foreach (var type in listeners.Keys.ToList())
+        {
+            MsgMgr.OnEvent kept = null;
+            foreach (MsgMgr.OnEvent h in listeners[type]?.GetInvocationList() ?? new System.Delegate[0])
+                if (!(h.Target is Object o) || o != null) kept += h;
+            listeners[type] = kept;
+        }
+    }
+
+    /// <summary>The prefab of a UI path with blank children under a root (as the authored prefab has its slots).</summary>
+    static T Prefab<T>(string path) where T : Component { return ((GameObject)ResourceCacheMgr.Instance.Load(path)).GetComponent<T>(); }
+    static void Slots(Transform root, int n) { for (int i = root.childCount; i < n; i++) root.Find("slot" + i); }
+
+    /// <summary>Moves a widget of a prefab under a container of its own (the code hides the widget's parent).</summary>
+    static void Nest(Component widget, string container) { widget.transform.SetParent(widget.transform.parent.Find(container)); }
+
+    static OrderUI OpenOrderBoard(Game game)
+    {
+        var prefab = Prefab<OrderUI>("UI/OrderUI");
+        Slots(prefab.m_orderListUI.m_imgRewardRoot, 3);
+        Slots(prefab.m_orderListUI.m_txtRewardCntRoot, 3);
+        Slots(prefab.m_orderListUI.m_tagRoot, 3);
+        Game.Find<MainUI>().OnBtnOrder();
+        game.Frames(2);
+        return Game.Find<OrderUI>();
+    }
+
+    static int Coins { get { return PlayerMgr.Instance.playerInfo.m_coin; } }
+    static int Diamonds { get { return PlayerMgr.Instance.playerInfo.m_diamond; } }
+
+    [Fact]
+    public void OrderBoardShowsTheOrderFromTheServer()
+    {
+        using (var game = Start())
+        {
+            var ui = OpenOrderBoard(game);
+            Assert.True(ui.m_orderListUI.isActiveAndEnabled);
+            Assert.False(ui.m_unActiveUI.gameObject.activeSelf);
+            Assert.Equal(1, game.Requests("/order/query"));
+            var items = ui.m_orderListUI.m_grid.GetComponentsInChildren<OrderItem>();
+            Assert.Equal(new[] { "6/3", "3/1", "4/2" }, items.Select(i => i.m_txtCnt.text));
+            Assert.Equal("Lv1", ui.m_orderListUI.m_txtDinoLv.text);
+        }
+    }
+
+    [Fact]
+    public void FillingAnOrderSlotTakesTheItemsAndGrantsTheSlotReward()
+    {
+        using (var game = Start())
+        {
+            var ui = OpenOrderBoard(game);
+            int coins = Coins;
+            ui.m_orderListUI.OnBtnFinish();
+            game.Until(() => game.Requests("/order/exchange") == 1);
+            Assert.Equal("0", game.Server.Received.Last(r => r.Path == "/order/exchange").Form["index"]);
+            Assert.Equal(3, StorageMgr.Instance.GetItemCount(2101));
+            Assert.Equal(coins + 30, Coins);
+            Assert.True(OrderDataMgr.Instance.orderData.m_listOrders[0].m_rtData.m_finished);
+        }
+    }
+
+    [Fact]
+    public void FillingAnOrderSlotWithoutTheItemsBuysThemWithDiamonds()
+    {
+        using (var game = Start(s => s["order"]["units"][0]["needItemNum"] = 10))
+        {
+            var ui = OpenOrderBoard(game);
+            int diamonds = Diamonds;
+            ui.m_orderListUI.OnBtnFinish();
+            game.Frames(2);
+            var convert = Game.Find<GemConvertUI>();
+            Assert.True(convert != null && convert.isActiveAndEnabled, "GemConvertUI opens");
+            convert.OKCallback();
+            game.Until(() => game.Requests("/order/exchange") == 1);
+            Assert.Equal("2101:4", game.Server.Received.Last(r => r.Path == "/item/buy").Form["items"]);
+            Assert.Equal(0, StorageMgr.Instance.GetItemCount(2101));
+            Assert.True(Diamonds < diamonds);
+            Assert.True(OrderDataMgr.Instance.orderData.m_listOrders[0].m_rtData.m_finished);
+        }
+    }
+
+    [Fact]
+    public void WithoutEnoughDiamondsTheOrderSlotSendsThePlayerToTheStore()
+    {
+        using (var game = Start(s => s["order"]["units"][0]["needItemNum"] = 1000))
+        {
+            var ui = OpenOrderBoard(game);
+            int diamonds = Diamonds;
+            ui.m_orderListUI.OnBtnFinish();
+            game.Frames(2);
+            Game.Find<GemConvertUI>().OKCallback();
+            game.Until(() => Game.IsOpen<StoreUI>(), what: "StoreUI");
+            game.Frames(5);
+            Assert.Equal(0, game.Requests("/item/buy"));
+            Assert.Equal(0, game.Requests("/order/exchange"));
+            Assert.Equal(diamonds, Diamonds);
+            Assert.False(OrderDataMgr.Instance.orderData.m_listOrders[0].m_rtData.m_finished);
+        }
+    }
+
+    [Fact]
+    public void AssigningADinosaurToTheOrderSendsIt()
+    {
+        using (var game = Start())
+        {
+            var ui = OpenOrderBoard(game);
+            Slots(Prefab<DinoListUI>("UI/DinoListUI").transform.Find("DinoInfoUI/dinoInfoRoot/details/property"), 4);
+            ui.m_orderListUI.OnBtnSelectDino();
+            game.Frames(2);
+            var list = Game.Find<DinoListUI>();
+            var dino = DinoListDataMgr.Instance.CurrentDinoData;
+            Assert.NotNull(dino);
+            list.OnBtnOK();
+            game.Until(() => game.Requests("/order/selectDinosaur") == 1);
+            Assert.Equal(dino.m_rtData.m_id.ToString(), game.Server.Received.Last(r => r.Path == "/order/selectDinosaur").Form["dinosaurID"]);
+            Assert.Equal(dino.m_rtData.m_id, OrderDataMgr.Instance.orderData.m_selectDinoID);
+            Assert.Equal(AnimalStatus.InOrder, dino.m_rtData.m_animalStatus);
+        }
+    }
+
+    /// <summary>Fills every slot of the order and collects its extra reward.</summary>
+    static OrderUI DeliverTheOrder(Game game)
+    {
+        var ui = OpenOrderBoard(game);
+        foreach (var item in ui.m_orderListUI.m_grid.GetComponentsInChildren<OrderItem>()) { item.OnClickItem(); ui.m_orderListUI.OnBtnFinish(); }
+        game.Until(() => game.Requests("/order/exchange") == 3);
+        ui.OnBtnFillOrder();
+        game.Until(() => !OrderDataMgr.Instance.orderData.m_bActive, what: "the order goes inactive");
+        return ui;
+    }
+
+    [Fact]
+    public void CollectingTheExtraRewardEndsTheOrderAndDiamondsSkipTheCooldown()
+    {
+        using (var game = Start())
+        {
+            int coins = Coins + 130; // the three slots' rewards
+            var ui = DeliverTheOrder(game);
+            Assert.Equal(1, game.Requests("/order/gainExtraReward"));
+            Assert.Equal(coins + 200 + 100, Coins); // the extra reward's experience also reaches level 2 (100 coins)
+
+            // Cooling down: the board shows the waiting page; diamonds skip the cooldown.
+            OrderDataMgr.Instance.SendQueryOrderList();
+            game.Until(() => game.Requests("/order/query") == 2 && Game.IsOpen<OrderUnActiveUI>(), what: "OrderUnActiveUI");
+            int diamonds = Diamonds;
+            Nest(Prefab<CurrencyConfirmUI>("UI/CurrencyConfirmUI").m_txtTime, "time");
+            ui.OnBtnSpeedUp();
+            game.Frames(2);
+            var confirm = Game.Find<CurrencyConfirmUI>();
+            Assert.True(confirm != null && confirm.isActiveAndEnabled, "CurrencyConfirmUI opens");
+            int price = int.Parse(confirm.m_txtPrice.text);
+            confirm.OKCallback();
+            game.Until(() => game.Requests("/order/query") == 3 && OrderDataMgr.Instance.orderData.m_bActive, what: "the order again");
+            Assert.Equal("3", game.Server.Received.Last(r => r.Path == "/player/completeNow").Form["completeType"]);
+            Assert.Equal(diamonds - price, Diamonds);
+        }
+    }
+
+    static void Click(Transform t, string path) { t.Find(path).GetComponent<Button>().onClick.Invoke(); }
+
+    [Fact]
+    public void ConvoyDeliversWithPickedDinosaursAndDiamondsSkipTheWaits()
+    {
+        using (var game = Start())
+        {
+            Slots(Prefab<DinoListUI>("UI/DinoListUI").transform.Find("DinoInfoUI/dinoInfoRoot/details/property"), 4);
+            var sending = Prefab<ElemeUI>("UI/ElemeUI").m_mapListUI.transform.Find("Content/Item/Sending").GetComponent<ElemeOrderSending>();
+            sending.m_dinos = Enumerable.Range(0, 2).Select(i => sending.transform.Find("Dino" + i).gameObject).ToList();
+            sending.m_boxs = Enumerable.Range(0, 4).Select(i => sending.transform.Find("Box" + i).gameObject).ToList();
+            Game.Find<MainUI>().OnBtnEleme();
+            game.Until(() => Game.IsOpen<ElemeOrderItem>(), what: "the convoy list");
+            var item = Game.Find<ElemeUI>().GetItemDataByIndex(0);
+            Assert.Equal("6/2", item.transform.Find("Idle/Crops/Crop0/Count").GetComponent<Text>().text);
+
+            Click(item.transform, "Idle/Dinos/Slot0");
+            game.Frames(2);
+            int dino = DinoListDataMgr.Instance.CurrentDinoData.m_rtData.m_id;
+            Game.Find<DinoListUI>().OnBtnOK();
+            game.Frames(2);
+            Assert.Equal(new[] { dino }, item.GetPreSendingDinos());
+            Click(item.transform, "Idle/btnStart");
+            game.Until(() => game.Requests("/convoy/convoy") == 1);
+            Assert.Equal(dino.ToString(), game.Server.Received.Last(r => r.Path == "/convoy/convoy").Form["dinoIds"]);
+            Assert.Equal(ElemeData.ElemeState.Sending, item.Data.m_state);
+            Assert.Equal(4, StorageMgr.Instance.GetItemCount(2101));
+
+            // Finish the delivery now with diamonds, then collect the reward.
+            int diamonds = Diamonds;
+            Click(item.transform, "Sending/Group/__select__");
+            game.Frames(2);
+            var tip = item.GetComponentInChildren<ElemeTipUI>();
+            tip.m_btnBuy.onClick.Invoke();
+            game.Until(() => item.Data.m_state == ElemeData.ElemeState.Reward && game.Requests("/player/completeNow") == 1, what: "the reward");
+            Assert.Equal("10", game.Server.Received.Last(r => r.Path == "/player/completeNow").Form["completeType"]);
+            Assert.True(Diamonds < diamonds);
+            int coins = Coins;
+            Click(item.transform, "Reward/btnGain");
+            game.Until(() => Game.IsOpen<ElemeRewardUI>(), what: "ElemeRewardUI");
+            Game.Find<ElemeRewardUI>().OnBtnClose();
+            game.Until(() => game.Requests("/convoy/query") == 2, what: "the list refreshed");
+            Assert.Equal(coins + 80, Coins);
+            Assert.Equal(1, game.Requests("/convoy/gain"));
+
+            // Cooling down: diamonds skip it.
+            game.Until(() => item.Data.m_state == ElemeData.ElemeState.Cooling);
+            Click(item.transform, "Cooling/btnSkip");
+            Game.Find<ElemeUI>().m_mapListUI.m_skipTipUI.m_btnBuy.onClick.Invoke();
+            game.Until(() => game.Requests("/convoy/skip") == 1);
+            game.Until(() => item.Data.m_state == ElemeData.ElemeState.Idle, what: "the convoy free again");
+        }
+    }
+
+    [Fact]
+    public void MarketSellsADinosaurThatWaitsInTheNestUntilCollected()
+    {
+        using (var game = Start())
+        {
+            var market = Game.Find<Farmland.Market>();
+            market.On_SimpleTap();
+            game.Until(() => Game.IsOpen<Farmland.MarketUI>() && Game.Find<Farmland.MarketUI>().transform.Find("Attr").gameObject.activeSelf, what: "MarketUI's goods");
+            Assert.Equal(1, game.Requests("/market/query"));
+            var ui = Game.Find<Farmland.MarketUI>().transform;
+            Assert.Equal("Lv.0", ui.Find("LeftTop/Level").GetComponent<Text>().text); // the buy tab opens first: the egg
+
+            ui.FindInChilds("BtnSummon*Normal").GetComponent<Button>().onClick.Invoke();
+            Assert.Equal("A quick Velociraptor.", ui.Find("Attr/Desc").GetComponent<Text>().text);
+            Assert.Equal("-20%", ui.Find("Attr/Sale").GetComponent<Text>().text);
+            int diamonds = Diamonds;
+            ui.Find("Attr/BtnBuy").GetComponent<Button>().onClick.Invoke();
+            game.Until(() => game.Requests("/market/buy") == 1 && Game.IsOpen<MarketNestUI>(), what: "the nest");
+            Assert.Equal("1", game.Server.Received.Last(r => r.Path == "/market/buy").Form["marketItemID"]);
+            Assert.Equal(diamonds - 48, Diamonds);
+            var dino = DinosaurDataMgr.Instance.GetDinoByBuildingID(market.buildData.m_rtData.m_id);
+            Assert.Equal(1003, dino.m_cfgData.id);
+            Assert.False(ui.Find("Attr/BtnBuy").GetComponent<Button>().interactable, "a dinosaur sells once");
+
+            Game.Find<MarketNestUI>().OnBtnNest();
+            game.Frames(2);
+            Assert.True(Game.IsOpen<BornNewAnimalUI>());
+        }
+    }
+
+    static Transform Row(Component ui, string name) { return ui.GetComponentsInChildren<Text>().First(t => t.name == "Name" && t.text == name).transform.parent; }
+
+    [Fact]
+    public void StoreSellsForGameCurrencyAndRealMoneyOnlyWhenPaid()
+    {
+        using (var game = Start())
+        {
+            Game.Find<PlayerInfoTopUI>().OnBtnDiamond();
+            game.Until(() => Game.IsOpen<StoreUI>() && Game.Find<StoreUI>().GetComponentsInChildren<Text>().Any(t => t.text == "Bag of Coins"), what: "the store's products");
+            var store = Game.Find<StoreUI>();
+            Assert.Equal("$0.99", Row(store, "Pile of Diamonds").Find("Price").GetComponent<Text>().text);
+
+            int coins = Coins, diamonds = Diamonds;
+            Row(store, "Bag of Coins").Find("BtnBuy").GetComponent<Button>().onClick.Invoke();
+            game.Until(() => Coins == coins + 1000, what: "the coins");
+            Assert.Equal(diamonds - 10, Diamonds);
+            Assert.Equal("2", game.Server.Received.Last(r => r.Path == "/store/buy").Form["goodId"]);
+
+            // Real money: the payment stand-in answers unpaid, nothing is granted.
+            diamonds = Diamonds;
+            Row(store, "Pile of Diamonds").Find("BtnBuy").GetComponent<Button>().onClick.Invoke();
+            game.Until(() => game.Requests("/store/buy") == 2);
+            game.Frames(5);
+            Assert.Equal(diamonds, Diamonds);
+
+            // Paid (test switch). The SDK's sign-in registers the game's payment delegate; Boot runs without the SDK.
+            Ixnelix.IxnelixPayment.Instance.SetDelegate(Game.Find<IxnelixSDKEntry>());
+            Ixnelix.IxnelixPayment.StandInPaid = true;
+            Row(store, "Pile of Diamonds").Find("BtnBuy").GetComponent<Button>().onClick.Invoke();
+            game.Until(() => Diamonds == diamonds + 200, what: "the paid diamonds with the first-purchase bonus");
+        }
+    }
+
+    [Fact]
+    public void QuestClaimGrantsTheRewardAndShowsTheNextQuest()
+    {
+        using (var game = Start())
+        {
+            var detail = Prefab<QuestUI>("UI/QuestUI").m_detailUI;
+            detail.m_imgRewards = Enumerable.Range(0, 2).Select(i => detail.transform.Find("reward" + i).GetComponent<Image>()).ToList();
+            detail.m_txtRewards = Enumerable.Range(0, 2).Select(i => detail.transform.Find("reward" + i + "/txt").GetComponent<Text>()).ToList();
+            Game.Find<MainUI>().OnBtnQuest();
+            game.Frames(2);
+            var ui = Game.Find<QuestUI>();
+            Assert.Equal("Fresh harvest", ui.m_detailUI.m_txtTitle.text);
+            Assert.Equal("6/5", ui.m_detailUI.m_txtCnt.text);
+
+            int coins = Coins;
+            ui.OnBtnClaim();
+            game.Until(() => game.Requests("/quest/complete") == 1);
+            Assert.Equal("1", game.Server.Received.Last(r => r.Path == "/quest/complete").Form["questID"]);
+            Assert.Equal(coins + 100, Coins);
+            Assert.Equal("A new home", QuestMgr.Instance.GetQuestByType((QuestType)1001).m_cfgData.title);
+            game.Frames(40);
+            Assert.Equal("Dino friends", ui.m_detailUI.m_txtTitle.text); // the page turns to a quest ready to claim first
+        }
+    }
+
+    [Fact]
+    public void DailyMissionAndItsMilestoneChestAreClaimedOnce()
+    {
+        using (var game = Start())
+        {
+            Game.Find<MainUI>().OnBtnDailyMission();
+            game.Frames(2);
+            var ui = Game.Find<DailyMissionUI>();
+            var mission = ui.m_listUI.m_grid.GetComponentsInChildren<DailyMissionItem>().First();
+            // DailyMissionDataMgr.InitData analyses each mission once at login, which counts one event for the counters.
+            Assert.Equal("Harvest a field once.", mission.m_txtDesp.text);
+            Assert.True(mission.m_btnClaim.activeSelf);
+
+            int coins = Coins;
+            mission.OnBtnClaim();
+            Assert.Equal(coins + 50, Coins);
+            Assert.True(mission.m_complete.activeSelf);
+            mission.OnBtnClaim();
+            Assert.Equal(coins + 50, Coins);
+
+            var chest = ui.m_rewardUI.m_grid.GetComponentsInChildren<DailyMissionRewardItem>().First(c => c.rewardData.m_cfgData.num == 1);
+            Assert.True(chest.GetComponent<Button>().interactable);
+            chest.OnClickReward();
+            Assert.Equal(coins + 50 + 100, Coins);
+            Assert.False(chest.GetComponent<Button>().interactable);
+            chest.OnClickReward();
+            Assert.Equal(coins + 50 + 100, Coins);
+        }
+    }
+
+    [Fact]
+    public void DailySignInClaimsTodayThenTheAccumulatedDay()
+    {
+        using (var game = Start())
+        {
+            Assert.True(Game.IsOpen<DailyRewardCurrentUI>(), "the sign-in opens after login");
+            var today = Game.Find<DailyRewardCurrentUI>().transform;
+            Assert.Equal("Day 1", today.Find("title/day").GetComponent<Text>().text);
+            int coins = Coins, diamonds = Diamonds;
+            Click(today, "tap");
+            game.Until(() => game.Requests("/player/draw") == 1 && Coins == coins + 100, what: "today's gains");
+            Assert.Equal(diamonds + 2, Diamonds);
+            Assert.Equal("x100", today.Find("item/icon/image/num").GetComponent<Text>().text);
+            Assert.False(today.Find("tap").GetComponent<Button>().interactable);
+
+            Click(today, "item/close");
+            game.Frames(2);
+            var all = Game.Find<DailyRewardAllUI>().transform;
+            Assert.Equal("1", all.Find("panel/wall/total/num/text").GetComponent<Text>().text);
+            Assert.True(all.Find("panel/wall/all/2/unavailable").gameObject.activeSelf);
+            Click(all, "panel/wall/all/1/detail/icon");
+            game.Until(() => game.Requests("/player/gainLoginDaysRewards") == 1 && Coins == coins + 200, what: "day 1's reward");
+            Assert.Equal("1", game.Server.Received.Last(r => r.Path == "/player/gainLoginDaysRewards").Form["days"]);
+            Assert.True(all.Find("panel/wall/all/1/claimed").gameObject.activeSelf);
+            Assert.False(all.Find("panel/wall/all/1/detail/icon").GetComponent<Button>().interactable);
+        }
+    }
+
+    [Fact]
+    public void AchievementRewardIsClaimedForEachStarReached()
+    {
+        using (var game = Start())
+        {
+            // Nothing in the game's code opens AchievementUI (its entry is a prefab button): opened as that button would.
+            UIMgr.Instance.OpenUI(UIResource.AchievementUI);
+            game.Frames(2);
+            var items = Game.Find<AchievementUI>().m_grid.GetComponentsInChildren<AchievementItem>();
+            var item = items.First(i => i.name == "1");
+            Assert.Equal("2/1", item.m_txtCnt.text); // two common dinosaurs in the pokedex: two of the three stars
+            int diamonds = Diamonds;
+            item.OnBtnReward(); // the reward button's handler
+            Assert.Equal("2/2", item.m_txtCnt.text);
+            item.OnBtnReward();
+            Assert.Equal(diamonds + 5 + 10, Diamonds);
+            Assert.Equal("2/3", item.m_txtCnt.text);
+            Assert.False(item.m_rewardRoot.interactable, "the third star is not reached");
+            game.Until(() => game.Requests("/achievement/gain") == 2);
+            Assert.All(game.Server.Received.Where(r => r.Path == "/achievement/gain"), r => Assert.Equal("1", r.Form["aid"]));
+        }
+    }
+
+    [Fact]
+    public void LevelUpGrantsTheLevelRewardsAndPagesItsCards()
+    {
+        using (var game = Start())
+        {
+            var prefab = Prefab<PlayerLevelUpUI>("UI/PlayerLevelUpUI");
+            prefab.m_imgRewards = Enumerable.Range(0, 2).Select(i => prefab.transform.Find("reward" + i).GetComponent<Image>()).ToList();
+            prefab.m_txtRewards = Enumerable.Range(0, 2).Select(i => prefab.transform.Find("reward" + i + "/txt").GetComponent<Text>()).ToList();
+            prefab.m_Cards = Enumerable.Range(0, 2).Select(i => prefab.transform.Find("card" + i).GetComponent<PlayerLevelupCardUI>()).ToArray();
+            int energy = DockEnergyMgr.Instance.dockEnergyData.CurrentEnergy;
+
+            DeliverTheOrder(game); // 18 + 20 experience: past level 1's 20
+            Assert.Equal(2, PlayerMgr.Instance.playerInfo.m_level);
+            Assert.Equal(18, PlayerMgr.Instance.playerInfo.m_exp);
+            Assert.Equal(energy + 5, DockEnergyMgr.Instance.dockEnergyData.CurrentEnergy);
+            game.Until(() => Game.IsOpen<PlayerLevelUpUI>(), what: "PlayerLevelUpUI after the harvest effects");
+            var ui = Game.Find<PlayerLevelUpUI>();
+            Assert.Equal("2", ui.m_txtLevel.text);
+            Assert.Equal(new[] { "+100", "+2" }, ui.m_txtRewards.Select(t => t.text));
+
+            Assert.True(ui.m_btnNext.activeSelf);
+            Assert.False(ui.m_btnOK.activeSelf);
+            ui.OnBtnNext(); // level 1's one card
+            Assert.Equal("New building", ui.m_Cards[0].m_txtTitle.text);
+            Assert.False(ui.m_btnNext.activeSelf);
+            Assert.True(ui.m_btnOK.activeSelf);
+            ui.OnBtnOK();
+            game.Frames(2);
+            Assert.False(Game.IsOpen<PlayerLevelUpUI>());
+        }
+    }
+
+    [Fact]
+    public void BlueprintPiecesFromTheMarketCombineIntoABlueprint()
+    {
+        using (var game = Start())
+        {
+            // Two more pieces from the market's exchange tab (one is in storage).
+            Game.Find<Farmland.Market>().On_SimpleTap();
+            game.Until(() => Game.IsOpen<Farmland.MarketUI>() && Game.Find<Farmland.MarketUI>().transform.Find("Attr").gameObject.activeSelf, what: "MarketUI's goods");
+            var market = Game.Find<Farmland.MarketUI>().transform;
+            market.FindInChilds("BtnExchange*Normal").GetComponent<Button>().onClick.Invoke();
+            Assert.Equal("A piece of a blueprint.", market.Find("Attr/Desc").GetComponent<Text>().text);
+            for (int i = 1; i <= 2; i++)
+            {
+                market.Find("Attr/BtnBuy").GetComponent<Button>().onClick.Invoke();
+                game.Until(() => StorageMgr.Instance.GetItemCount(11401) == 1 + i, what: "the bought piece");
+            }
+            Assert.Equal(2, game.Requests("/market/buy"));
+            Click(market, "btnClose");
+
+            // The decoration page of a stable (StableUI.OnBtnDecoration opens it so; StableUI lives in the stable's
+            // interior scene) → the fragment page.
+            UIMgr.Instance.OpenUI(UIResource.InternalDecorationUI, Object.FindObjectsOfType<Stable>().First(b => b.buildData.m_rtData.m_level > 0));
+            game.Frames(2);
+            Game.Find<InternalDecorationUI>().OnBtnFragment();
+            game.Frames(2);
+            var ui = Game.Find<CombineBluePrintFragmentUI>();
+            var piece = ui.m_grid.GetComponentInChildren<BluePrintFragmentItem>();
+            Assert.Equal("3/3", piece.m_txtCnt.text);
+            Assert.True(ui.m_btnCombine.interactable);
+            ui.OnBtnCombine();
+            game.Until(() => game.Requests("/item/exchangeBlueprint") == 1);
+            Assert.Equal("6401:1", game.Server.Received.Last(r => r.Path == "/item/exchangeBlueprint").Form["items"]);
+            Assert.Equal(0, StorageMgr.Instance.GetItemCount(11401));
+            Assert.Equal(1, StorageMgr.Instance.GetItemCount(6401));
+            Assert.Equal("0/3", piece.m_txtCnt.text);
+        }
+    }
+
+    [Fact]
+    public void DockEnergyIsBoughtWithDiamondsUpToTheDailyLimit()
+    {
+        using (var game = Start())
+        {
+            var dock = Object.FindObjectsOfType<Farmland.Dock>().First(d => d.buildData.m_rtData.m_type == 1015);
+            dock.On_SimpleTap(); // the first tap collects the egg waiting at the dock
+            game.Until(() => DinoEggMgr.Instance.GetBuilidngEggData(dock.buildData.m_rtData.m_id) == null, what: "the dock's egg collected");
+            game.Frames(5);
+            dock.On_SimpleTap();
+            game.Until(() => Game.IsOpen<ExploreBoatUI>(), what: "ExploreBoatUI");
+            var boat = Game.Find<ExploreBoatUI>().transform;
+            int energy = DockEnergyMgr.Instance.dockEnergyData.CurrentEnergy, diamonds = Diamonds;
+            foreach (int price in new[] { 5, 10, 20 })
+            {
+                Click(boat, "energy/EnergyAdd");
+                game.Frames(1);
+                var buy = Game.Find<EnergyBuyUI>().transform;
+                Assert.Equal(price.ToString(), buy.Find("bg/btnOK/Text").GetComponent<Text>().text);
+                Click(buy, "bg/btnOK");
+                game.Frames(1);
+                diamonds -= price;
+                Assert.Equal(diamonds, Diamonds);
+            }
+            game.Until(() => game.Requests("/item/buyEnergy") == 3);
+            Assert.True(DockEnergyMgr.Instance.dockEnergyData.CurrentEnergy > energy);
+
+            // The day's three purchases are made: the fourth is refused with a message.
+            Click(boat, "energy/EnergyAdd");
+            game.Frames(1);
+            Assert.False(Game.IsOpen<EnergyBuyUI>());
+            Assert.True(Game.IsOpen<MessageBoxUI>());
+            Assert.Equal(diamonds, Diamonds);
+        }
+    }
+}

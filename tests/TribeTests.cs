@@ -1,0 +1,418 @@
+// Tribe jobs: the tribe window, recommended tribes, search, join, create, my tribe, edit, kick/hand over, leave,
+// join requests, chat over RTM, asking for items, helping, claiming help. The other member is a second player
+// driven by plain HTTP requests to the server stand-in (as that player's client would send them) and RTM hub calls.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using Farmland.Data;
+using Newtonsoft.Json.Linq;
+using Rtm.Rpc;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class TribeTests
+{
+    static readonly HttpClient s_http = new HttpClient();
+
+    /// <summary>A player who has built the Clan Hall (building 16, type 1012), on the island with the HUD open.</summary>
+    static Game Start()
+    {
+        // The managers are plain singletons that outlive a test; the engine's reset runs no OnDestroy, so the last
+        // test's window is unloaded here as its OnDestroy would (else its stale handlers stay on TribeMgr's actions).
+        if (TribeUI.Instance != null) typeof(TribeUI).GetMethod("Unload", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(TribeUI.Instance, null);
+        var game = new Game(s => s.EditProfile = pr =>
+        {
+            foreach (var b in pr["islandInfo"]["buildings"]) if ((int)b["tid"] == (int)BuildingType.Tribe) b["level"] = 1;
+        });
+        game.Until(() => Game.IsOpen<MainUI>() && Core.Instance.CurrentIsland != null && Core.Instance.CurrentIsland.m_playModeCamera != null
+            && Farmland.BuildingMgr.Instance.GetBuilding((int)BuildingType.Tribe, 1) != null && RtmOnline(), what: "island and RTM sign-in");
+        AuthorTribePrefab();
+        return game;
+    }
+
+    static bool RtmOnline() { return PlayerMgr.Instance.Uid != null && Rtm.Rpc.RtmHub.IsOnline(long.Parse(PlayerMgr.Instance.Uid)); }
+
+    /// <summary>The TribeUI prefab's inspector lists, as authored: the tab items under their tab roots.</summary>
+    static void AuthorTribePrefab()
+    {
+        var ui = Resources.Load<GameObject>("UI/TribeUI").GetComponent<TribeUI>();
+        Transform alone = ui.transform.Find("aloneTabRoot"), member = ui.transform.Find("memberTabRoot");
+        ui.m_aloneTribeItems = new List<TribeTabItem> { Tab<TribeTabItemTribes>(alone, "tribes"), Tab<TribeTabItemCreate>(alone, "create"), Tab<TribeTabItemSearch>(alone, "search") };
+        ui.m_memberTribeItems = new List<TribeTabItem>
+        {
+            Tab<TribeTabItemChat>(member, "chat"), Tab<TribeTabItemMyTribe>(member, "myTribe"), Tab<TribeTabItemMyRequest>(member, "myRequest"), Tab<TribeTabItemSearch>(member, "search"),
+        };
+    }
+
+    static T Tab<T>(Transform root, string name) where T : Component
+    {
+        var tab = root.Find(name).gameObject.AddComponent<T>();
+        if (tab is TribeTabItemSearch search) search.m_searchUI = SearchUI(tab.transform);
+        if (tab is TribeTabItemMyTribe my) my.m_members = MembersUI(tab.transform);
+        if (tab is TribeTabItemChat chat) chat.m_chatUI = ChatUI(tab.transform);
+        if (tab is TribeTabItemMyRequest mine) mine.m_requestUI = ChatUI(tab.transform);
+        return tab;
+    }
+
+    // The lists' item templates sit, inactive, in a scroll content that keeps its length.
+    static Transform Content(Transform owner)
+    {
+        var c = owner.Find("content");
+        c.gameObject.AddComponent<ContentDynamicRegulationLength>();
+        return c;
+    }
+
+    static GameObject Template<T>(Transform content, string name) where T : Component
+    {
+        var t = content.Find(name).gameObject;
+        t.AddComponent<T>();
+        t.SetActive(false);
+        return t;
+    }
+
+    static GameObject SearchUI(Transform tab)
+    {
+        var ui = tab.Find("searchUI").gameObject.AddComponent<TribeSearchUI>();
+        var content = Content(ui.transform);
+        ui.m_teamItemPre = Template<TribeItem>(content, "teamItemPre");
+        ui.m_teamItemNotFound = Template<RectTransform>(content, "notFound");
+        return ui.gameObject;
+    }
+
+    static GameObject MembersUI(Transform tab)
+    {
+        var ui = tab.Find("members").gameObject.AddComponent<TribeMyTribeUI>();
+        ui.m_userInfo = Template<MyTribeMemberItem>(Content(ui.transform), "userInfo");
+        return ui.gameObject;
+    }
+
+    static GameObject ChatUI(Transform tab)
+    {
+        var ui = tab.Find("chatUI").gameObject.AddComponent<TribeChatUI>();
+        var content = Content(ui.transform);
+        ui.m_chatSelfItem = Template<TribeChatItem>(content, "chatSelf");
+        ui.m_chatOtherItem = Template<TribeChatItem>(content, "chatOther");
+        ui.m_askForItem = Template<TribeChatItem>(content, "askFor");
+        ui.m_myAskForItem = Template<TribeChatItem>(content, "myAskFor");
+        ui.m_askForRewardItem = Template<TribeChatItem>(content, "askForReward");
+        ui.m_teamExploreItem = Template<TribeTeamExploreItem>(content, "teamExplore");
+        ui.m_teamExploreInvite = Template<TribeTeamExploreInviteUI>(content, "teamExploreInvite");
+        ui.m_chatTime = Template<TribeChatItem>(content, "chatTime").GetComponent<TribeChatItem>();
+        return ui.gameObject;
+    }
+
+    /// <summary>Another player's client: account entry, then routes with its uid. Answers the whole reply.</summary>
+    static int OtherPlayer(Game game, string pid)
+    {
+        return (int)Post(game, "/account/entry", 0, "pid", pid)["data"]["uid"];
+    }
+
+    static JObject Post(Game game, string path, int uid, params string[] kv)
+    {
+        var form = new Dictionary<string, string> { { "uid", uid.ToString() } };
+        for (int i = 0; i + 1 < kv.Length; i += 2) form[kv[i]] = kv[i + 1];
+        var resp = s_http.PostAsync(game.Server.BaseUrl + path, new FormUrlEncodedContent(form)).Result;
+        return JObject.Parse(resp.Content.ReadAsStringAsync().Result.Replace(",\n", ","));
+    }
+
+    static int CreateTribe(Game game, int uid, string name, int access = 0, int level = 0)
+    {
+        var r = Post(game, "/tribe/create", uid, "name", name, "desc", "d", "badge", "1", "accessType", access.ToString(), "requireLevel", level.ToString());
+        return (int)r["data"]["tribe"]["id"];
+    }
+
+    static TribeUI OpenTribeWindow(Game game)
+    {
+        Game.Find<MainUI>().OnBtnTribe();
+        game.Until(() => TribeUI.Instance != null && TribeUI.Instance.isActiveAndEnabled, what: "TribeUI");
+        return TribeUI.Instance;
+    }
+
+    static string Title(TribeUI ui) { return ui.transform.Find("Title/title").GetComponent<Text>().text; }
+
+    /// <summary>The tribe cards on show: the recommended list, or the search results once the search tab is open.</summary>
+    static List<TribeItem> ShownTribes()
+    {
+        var search = UnityEngine.Object.FindObjectsOfType<TribeSearchUI>().FirstOrDefault(s => s.isActiveAndEnabled);
+        var items = search != null ? search.GetComponentsInChildren<TribeItem>() : UnityEngine.Object.FindObjectsOfType<TribeItem>();
+        return items.Where(t => t.isActiveAndEnabled && t.m_teamName.text.Length > 0).ToList();
+    }
+
+    static TribeInfoUI Detail(TribeUI ui) { return ui.transform.Find("TeamInfoDetail").GetComponent<TribeInfoUI>(); }
+
+    static string DetailText(TribeUI ui, string path) { return ui.transform.Find("TeamInfoDetail/bg/teambaseinfo/" + path).GetComponent<Text>().text; }
+
+    static int Me { get { return PlayerMgr.Instance.playerInfo.m_id; } }
+
+    [Fact]
+    public void TribeWindowWithoutTribeShowsTheTribesTabAndTheRecommendedTribes()
+    {
+        using (var game = Start())
+        {
+            int other = OtherPlayer(game, "other");
+            CreateTribe(game, other, "Raptors");
+
+            var ui = OpenTribeWindow(game);
+            Assert.Equal("Tribes", Title(ui));
+            Assert.True(ui.transform.Find("aloneTabRoot").gameObject.activeSelf);
+            Assert.False(ui.transform.Find("memberTabRoot").gameObject.activeSelf);
+            Assert.Equal(TribeTab.Tribe, ui.CurTab);
+
+            game.Until(() => ShownTribes().Count == 1, what: "recommended tribe");
+            Assert.Equal(1, game.Requests("/tribe/queryRecommendList"));
+            Assert.Equal("Raptors", ShownTribes()[0].m_teamName.text);
+            Assert.Equal("1/20", ShownTribes()[0].m_memberNum.text);
+        }
+    }
+
+    [Fact]
+    public void SearchByNameListsTribesAndByIdShowsTheTribe()
+    {
+        using (var game = Start())
+        {
+            int other = OtherPlayer(game, "other");
+            CreateTribe(game, other, "Raptors");
+            int id = CreateTribe(game, OtherPlayer(game, "third"), "Stegos");
+            var ui = OpenTribeWindow(game);
+            ui.OnBtnSearchClick();
+            var search = UnityEngine.Object.FindObjectsOfType<TribeSearchUI>().Single(s => s.isActiveAndEnabled);
+
+            search.m_searchName.text = "rap";
+            search.OnBtnSearch();
+            game.Until(() => ShownTribes().Any(t => t.m_teamName.text == "Raptors"), what: "search by name");
+            Assert.Equal("rap", game.Server.Received.Last(r => r.Path == "/tribe/search").Form["name"]);
+            Assert.DoesNotContain(ShownTribes(), t => t.m_teamName.text == "Stegos");
+
+            search.m_searchName.text = "#" + id;
+            search.OnBtnSearch();
+            game.Until(() => ShownTribes().Any(t => t.m_teamName.text == "Stegos"), what: "search by id");
+            Assert.Equal(id.ToString(), game.Server.Received.Last(r => r.Path == "/tribe/query").Form["tribeID"]);
+            Assert.DoesNotContain(ShownTribes(), t => t.m_teamName.text == "Raptors");
+        }
+    }
+
+    [Fact]
+    public void ViewAnOpenTribeAndJoinIt()
+    {
+        using (var game = Start())
+        {
+            int other = OtherPlayer(game, "other");
+            int id = CreateTribe(game, other, "Raptors");
+            var ui = OpenTribeWindow(game);
+            game.Until(() => ShownTribes().Count == 1, what: "recommended tribe");
+
+            ShownTribes()[0].OnBtnJoinClick();
+            game.Until(() => DetailText(ui, "name") == "Raptors", what: "tribe detail");
+            Assert.Equal("1/20", DetailText(ui, "membernum/textnum"));
+            Assert.Equal("Open", DetailText(ui, "numTeamType"));
+
+            Detail(ui).OnBtnJoinClick();
+            game.Until(() => PlayerMgr.Instance.playerInfo.m_tribeId == id, what: "joined");
+            Assert.Equal(id.ToString(), game.Server.Received.Last(r => r.Path == "/tribe/join").Form["tribeID"]);
+            Assert.Equal("Raptors", Title(ui));
+            Assert.True(ui.transform.Find("memberTabRoot").gameObject.activeSelf);
+            Assert.Equal(TribeTab.Chat, ui.CurTab);
+        }
+    }
+
+    [Fact]
+    public void AClosedTribeKeepsTheRequestUntilTheCaptainAcceptsIt()
+    {
+        using (var game = Start())
+        {
+            // The player asks to join a closed tribe; its captain (the other player) accepts: the push lands.
+            int other = OtherPlayer(game, "other");
+            int id = CreateTribe(game, other, "Raptors", access: 1);
+            var ui = OpenTribeWindow(game);
+            game.Until(() => ShownTribes().Count == 1, what: "recommended tribe");
+            ShownTribes()[0].OnBtnJoinClick();
+            game.Until(() => DetailText(ui, "numTeamType") == "Private", what: "tribe detail");
+            Detail(ui).OnBtnJoinClick();
+            game.Until(() => game.Requests("/tribe/join") == 1, what: "join request");
+            game.Frames(10);
+            Assert.Equal(0, PlayerMgr.Instance.playerInfo.m_tribeId);
+
+            var asked = Post(game, "/tribe/queryJoin", other, "tribeID", id.ToString());
+            Assert.Equal(Me.ToString(), (string)asked["data"]["requests"][0]["uid"]);
+            Post(game, "/tribe/operateJoin", other, "joinUID", Me.ToString(), "option", "1");
+            game.Until(() => PlayerMgr.Instance.playerInfo.m_tribeId == id, what: "Join_Tribe push");
+        }
+    }
+
+    [Fact]
+    public void TheCaptainAnswersJoinRequestsThroughTribeMgr()
+    {
+        using (var game = Start())
+        {
+            var ui = OpenTribeWindow(game);
+            ui.OnBtnCreateClick();
+            var create = UnityEngine.Object.FindObjectsOfType<TribeCreateUI>().Single(c => c.isActiveAndEnabled);
+            create.m_tribeNameEdit.text = "Raptors";
+            create.OnBtnClose();
+            create.OnBtnCreate();
+            game.Until(() => PlayerMgr.Instance.playerInfo.m_tribeId != 0, what: "created");
+            int id = PlayerMgr.Instance.playerInfo.m_tribeId;
+            int asker = OtherPlayer(game, "asker"), refused = OtherPlayer(game, "refused");
+            Post(game, "/tribe/join", asker, "tribeID", id.ToString());
+            Post(game, "/tribe/join", refused, "tribeID", id.ToString());
+
+            TribeMgr.Instance.SendTribeQueryJoin(id);
+            TribeMgr.Instance.SendTribeOperateJoin(asker, 1);
+            TribeMgr.Instance.SendTribeOperateJoin(refused, 2);
+            game.Until(() => game.Requests("/tribe/operateJoin") == 2, what: "answers");
+            game.Frames(5);
+            var members = Post(game, "/tribe/query", asker, "tribeID", id.ToString())["data"]["tribe"]["members"];
+            Assert.Equal(new[] { Me, asker }, members.Select(m => (int)m["uid"]).OrderBy(u => u).ToArray());
+            Assert.Equal(1, game.Requests("/tribe/queryJoin"));
+        }
+    }
+
+    [Fact]
+    public void CreateATribeChecksTheNameAndSendsTheChoices()
+    {
+        using (var game = Start())
+        {
+            var ui = OpenTribeWindow(game);
+            ui.OnBtnCreateClick();
+            var create = UnityEngine.Object.FindObjectsOfType<TribeCreateUI>().Single(c => c.isActiveAndEnabled);
+            Assert.Equal("500", create.m_textCost.text);
+
+            create.m_tribeNameEdit.text = "Raptors";
+            create.OnTribeNameEnd();
+            create.m_tribeDes.text = "We hunt";
+            create.OnBtnRequiredLevelUp();
+            create.OnBtnClose();
+            create.OnBtnCreate();
+            game.Until(() => PlayerMgr.Instance.playerInfo.m_tribeId != 0, what: "created");
+
+            var sent = game.Server.Received.Last(r => r.Path == "/tribe/create").Form;
+            Assert.Equal("Raptors", sent["name"]);
+            Assert.Equal("We hunt", sent["desc"]);
+            Assert.Equal("1", sent["accessType"]);
+            Assert.Equal("1", sent["requireLevel"]);
+            Assert.Equal("Raptors", game.Server.Received.Last(r => r.Path == "/tribe/isRepeatName").Form["name"]);
+            Assert.Equal("Raptors", Title(ui));
+            Assert.Equal(TribeTab.Chat, ui.CurTab);
+        }
+    }
+
+    [Fact]
+    public void ATakenTribeNameIsRefusedBeforeAnyCreateRequest()
+    {
+        using (var game = Start())
+        {
+            CreateTribe(game, OtherPlayer(game, "other"), "Raptors");
+            var ui = OpenTribeWindow(game);
+            ui.OnBtnCreateClick();
+            var create = UnityEngine.Object.FindObjectsOfType<TribeCreateUI>().Single(c => c.isActiveAndEnabled);
+            create.m_tribeNameEdit.text = "Raptors";
+            create.OnTribeNameEnd();
+            game.Until(() => create.m_tribeNameEdit.GetComponentInChildren<Text>().color == Color.red, what: "name marked taken");
+            create.OnBtnCreate();
+            game.Until(() => Game.IsOpen<MessageBoxUI>(), what: "message box");
+            Assert.Equal(1, game.Requests("/tribe/create")); // the other player's own
+            Assert.Equal(0, PlayerMgr.Instance.playerInfo.m_tribeId);
+        }
+    }
+
+    [Fact]
+    public void JoiningIsRefusedForALowLevelOrAFullTribe()
+    {
+        using (var game = Start())
+        {
+            CreateTribe(game, OtherPlayer(game, "other"), "Elders", level: 5);
+            int full = CreateTribe(game, OtherPlayer(game, "captain"), "Crowd");
+            for (int i = 1; i < 20; i++) Post(game, "/tribe/join", OtherPlayer(game, "m" + i), "tribeID", full.ToString());
+            Assert.NotEqual(0, (int)Post(game, "/tribe/join", OtherPlayer(game, "late"), "tribeID", full.ToString())["errcode"]);
+            var ui = OpenTribeWindow(game);
+            game.Until(() => ShownTribes().Count == 2, what: "recommended tribes");
+
+            foreach (var (name, shown) in new[] { ("Elders", "Your level is too low for this tribe."), ("Crowd", "This tribe is full.") })
+            {
+                ShownTribes().Single(t => t.m_teamName.text == name).OnBtnJoinClick();
+                game.Until(() => DetailText(ui, "name") == name, what: name + " detail");
+                Detail(ui).OnBtnJoinClick();
+                game.Until(() => Game.IsOpen<MessageBoxUI>() && Game.Find<MessageBoxUI>().m_txtContent.text == shown, what: shown);
+                Game.Find<MessageBoxUI>().OnBtnOK();
+                game.Frames(2);
+            }
+            Assert.Equal(20, game.Requests("/tribe/join")); // the other players' own
+            Assert.Equal(0, PlayerMgr.Instance.playerInfo.m_tribeId);
+        }
+    }
+
+    static TribeUI CreateTribeInWindow(Game game, string name)
+    {
+        var ui = OpenTribeWindow(game);
+        ui.OnBtnCreateClick();
+        var create = UnityEngine.Object.FindObjectsOfType<TribeCreateUI>().Single(c => c.isActiveAndEnabled);
+        create.m_tribeNameEdit.text = name;
+        create.OnBtnCreate();
+        game.Until(() => PlayerMgr.Instance.playerInfo.m_tribeId != 0 && ui.CurTab == TribeTab.Chat, what: "created");
+        return ui;
+    }
+
+    static List<string> ChatLines(TribeUI ui, string template)
+    {
+        var chat = ui.m_memberTribeItems[0].GetComponentInChildren<TribeChatUI>();
+        return chat.GetComponentsInChildren<TribeChatItem>().Where(c => c.name == template + "(Clone)").Select(c => c.userName.text + ": " + c.sentence.text).ToList();
+    }
+
+    static string Line(int uid, string name, string sentence)
+    {
+        return Newtonsoft.Json.JsonConvert.SerializeObject(new Dictionary<string, string> { { "uid", uid.ToString() }, { "name", name }, { "sentence", sentence } });
+    }
+
+    [Fact]
+    public void TribeChatSendsALineAndReceivesAnotherMembersLine()
+    {
+        using (var game = Start())
+        {
+            var ui = CreateTribeInWindow(game, "Raptors");
+            int gid = PlayerMgr.Instance.playerInfo.m_tribeId, other = OtherPlayer(game, "other");
+            Post(game, "/tribe/join", other, "tribeID", gid.ToString());
+
+            RtmHub.PushGroupMessage(gid, other, 99, Line(other, "Player" + other, "Hi there"));
+            game.Until(() => ChatLines(ui, "chatOther").Contains("Player" + other + ": Hi there"), what: "the other member's line");
+
+            var chat = ui.m_memberTribeItems[0].GetComponentInChildren<TribeChatUI>();
+            chat.m_input.text = "Hello all";
+            chat.OnInputEnd();
+            Assert.Contains(PlayerMgr.Instance.playerInfo.m_strName + ": Hello all", ChatLines(ui, "chatSelf"));
+            Assert.Equal("", chat.m_input.text);
+        }
+    }
+
+    [Fact]
+    public void MyTribeListsTheMembersOnlineFirstAndAMemberLeaves()
+    {
+        using (var game = Start())
+        {
+            int other = OtherPlayer(game, "other");
+            int gid = CreateTribe(game, other, "Raptors");
+            var ui = OpenTribeWindow(game);
+            game.Until(() => ShownTribes().Count == 1, what: "recommended tribe");
+            ShownTribes()[0].OnBtnJoinClick();
+            game.Until(() => DetailText(ui, "name") == "Raptors", what: "tribe detail");
+            Detail(ui).OnBtnJoinClick();
+            game.Until(() => PlayerMgr.Instance.playerInfo.m_tribeId == gid, what: "joined");
+
+            ui.OnBtnMyTribeClick();
+            game.Until(() => UnityEngine.Object.FindObjectsOfType<TribeMyTribeUI>().Any(m => m.isActiveAndEnabled && m.tribeMembers.Count == 2), what: "members");
+            var mine = UnityEngine.Object.FindObjectsOfType<TribeMyTribeUI>().First(m => m.isActiveAndEnabled && m.tribeMembers.Count == 2);
+            var members = TribeMgr.Instance.MyTribe.members;
+            Assert.Equal(new[] { Me, other }, members.Select(m => m.uid).ToArray());
+            Assert.Equal(new[] { true, false }, members.Select(m => m.isOnline).ToArray());
+
+            // Leaving: the player is not the captain, so the server lets go.
+            mine.OnBtnLeave();
+            game.Until(() => Game.IsOpen<MessageBoxUI>(), what: "leave confirmation");
+            Game.Find<MessageBoxUI>().OnBtnOK();
+            game.Until(() => PlayerMgr.Instance.playerInfo.m_tribeId == 0, what: "left");
+            Assert.Equal(1, game.Requests("/tribe/quit"));
+            Assert.Equal("Tribes", Title(ui));
+        }
+    }
+}
