@@ -17,7 +17,6 @@ public class BuildingTests
     /// <summary>Starts the game and waits for the island's buildings.</summary>
     static Game StartOnIsland()
     {
-        FreshSingletons();
         var game = new Game();
         game.Until(() => Game.IsOpen<MainUI>() && BuildingMgr.Instance != null && BuildingMgr.Instance.isLoaded, what: "the island's buildings");
         foreach (Build b in Object.FindObjectsOfType<Build>()) Collide(b);
@@ -25,19 +24,6 @@ public class BuildingTests
         var top = Game.Find<PlayerInfoTopUI>();
         top.m_txtCoin.m_speed = top.m_txtDiamond.m_speed = 10f; // the prefab's count-up speed
         return game;
-    }
-
-    /// <summary>The game's plain Singleton&lt;T&gt; managers live for the process, as in the player; each test starts
-    /// the game as a fresh process would, so they are dropped before it starts.</summary>
-    static void FreshSingletons()
-    {
-        foreach (var t in typeof(Core).Assembly.GetTypes())
-            for (var b = t.BaseType; b != null; b = b.BaseType)
-                if (b.IsGenericType && b.GetGenericTypeDefinition() == typeof(Singleton<>) && !b.ContainsGenericParameters)
-                {
-                    b.GetField("_instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
-                    break;
-                }
     }
 
     /// <summary>The building model prefab's collider (Build.AddModelCollider copies it onto the root): the footprint, 2 high.</summary>
@@ -369,7 +355,6 @@ public class BuildingTests
     [Fact]
     public void BelowItsUnlockLevelALevelZeroBuildingOpensItsDescriptionAndUnlocksForDiamonds()
     {
-        FreshSingletons();
         using (var game = new Game(start: false))
         {
             UnityEngine.SceneManagement.SceneManager.LoadScene("Boot");

@@ -13,23 +13,11 @@ using Xunit;
 
 public class CoreTests
 {
-    /// <summary>Game singletons outlive a test's game (one process): listeners of the previous games' destroyed
-    /// objects are dropped so that only this game's objects answer its messages.</summary>
-    static void ForgetDestroyedListeners()
-    {
-        var f = typeof(MsgMgr).GetField("m_eventListeners", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-        var all = (Dictionary<MsgType, MsgMgr.OnEvent>)f.GetValue(Singleton<MsgMgr>.Instance);
-        foreach (var k in all.Keys.ToList())
-            foreach (MsgMgr.OnEvent h in all[k]?.GetInvocationList() ?? new Delegate[0])
-                if (h.Target is UnityEngine.Object o && o == null) all[k] -= h;
-    }
-
     /// <summary>Starts the game and steps it to the island with its HUD; setUp runs on the Boot scene before Start,
     /// as inspector values would be set.</summary>
     static Game OnIsland(Action<Core> setUp = null)
     {
         var game = new Game(start: false);
-        ForgetDestroyedListeners();
         void SetUp(Scene s, LoadSceneMode m) { if (s.name == "Boot") setUp?.Invoke(Game.Find<Core>()); }
         SceneManager.sceneLoaded += SetUp;
         try

@@ -8,42 +8,14 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class EconomyTests : System.IDisposable
+public class EconomyTests
 {
-    /// <summary>After each test (its game disposed): leaves the game's singletons as a fresh process would for the next.</summary>
-    public void Dispose()
-    {
-        ForgetDestroyedListeners();
-        BuildingDataMgr.Instance.CanClick = true;
-        ElemeMgr.Instance.CanClick = true;
-    }
-
     static Game Start(System.Action<JObject> seeds = null)
     {
-        var before = OrderDataMgr.Instance.orderData; // the game's singletons outlive a test's game
-        // A HarvestEffectUI the last game destroyed mid-flight never gave the clicks back (HarvestEffectUI.cs:77-78).
-        BuildingDataMgr.Instance.CanClick = true;
-        ElemeMgr.Instance.CanClick = true;
         var game = new Game();
-        ForgetDestroyedListeners();
         seeds?.Invoke(game.Server.Seeds);
-        game.Until(() => Game.IsOpen<MainUI>() && OrderDataMgr.Instance.orderData != before && Game.Find<Farmland.BuildingMgr>()?.isLoaded == true, what: "MainUI, the order and the buildings");
+        game.Until(() => Game.IsOpen<MainUI>() && OrderDataMgr.Instance.orderData != null && Game.Find<Farmland.BuildingMgr>()?.isLoaded == true, what: "MainUI, the order and the buildings");
         return game;
-    }
-
-    /// <summary>The last game's objects stay listed in MsgMgr (Engine.Reset destroys them without OnDisable/OnDestroy,
-    /// which detach them in the game); their handlers are dropped as those methods would.</summary>
-    static void ForgetDestroyedListeners()
-    {
-        var listeners = (System.Collections.Generic.Dictionary<MsgType, MsgMgr.OnEvent>)typeof(MsgMgr)
-            .GetField("m_eventListeners", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(MsgMgr.Instance);
-        foreach (var type in listeners.Keys.ToList())
-        {
-            MsgMgr.OnEvent kept = null;
-            foreach (MsgMgr.OnEvent h in listeners[type]?.GetInvocationList() ?? new System.Delegate[0])
-                if (!(h.Target is Object o) || o != null) kept += h;
-            listeners[type] = kept;
-        }
     }
 
     /// <summary>The prefab of a UI path with blank children under a root (as the authored prefab has its slots).</summary>
@@ -53,13 +25,14 @@ public class EconomyTests : System.IDisposable
     /// <summary>Moves a widget of a prefab under a container of its own (the code hides the widget's parent).</summary>
     static void Nest(Component widget, string container) { widget.transform.SetParent(widget.transform.parent.Find(container)); }
 
-    static OrderUI OpenOrderBoard(Game game)
+    static OrderUI OpenOrderBoard(Game game, bool byTap = false)
     {
         var prefab = Prefab<OrderUI>("UI/OrderUI");
         Slots(prefab.m_orderListUI.m_imgRewardRoot, 3);
         Slots(prefab.m_orderListUI.m_txtRewardCntRoot, 3);
         Slots(prefab.m_orderListUI.m_tagRoot, 3);
-        Game.Find<MainUI>().OnBtnOrder();
+        if (byTap) Object.FindObjectsOfType<Farmland.Build>().First(b => b is OrderBoard).On_SimpleTap();
+        else Game.Find<MainUI>().OnBtnOrder();
         game.Frames(2);
         return Game.Find<OrderUI>();
     }
@@ -72,7 +45,7 @@ public class EconomyTests : System.IDisposable
     {
         using (var game = Start())
         {
-            var ui = OpenOrderBoard(game);
+            var ui = OpenOrderBoard(game, byTap: true);
             Assert.True(ui.m_orderListUI.isActiveAndEnabled);
             Assert.False(ui.m_unActiveUI.gameObject.activeSelf);
             Assert.Equal(1, game.Requests("/order/query"));

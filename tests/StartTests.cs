@@ -27,22 +27,9 @@ public class StartTests
         }
     }
 
-    /// <summary>Game singletons outlive a test's game (one process): listeners of the previous games' destroyed
-    /// objects are dropped so that only this game's objects answer its messages.</summary>
-    static void ForgetDestroyedListeners()
-    {
-        var f = typeof(MsgMgr).GetField("m_eventListeners", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-        var all = (System.Collections.Generic.Dictionary<MsgType, MsgMgr.OnEvent>)f.GetValue(Singleton<MsgMgr>.Instance);
-        foreach (var k in all.Keys.ToList())
-            foreach (MsgMgr.OnEvent h in all[k]?.GetInvocationList() ?? new System.Delegate[0])
-                if (h.Target is Object o && o == null) all[k] -= h;
-    }
-
     static Game Start(System.Action<GameServer.Server> configure = null)
     {
-        var game = new Game(configure);
-        ForgetDestroyedListeners();
-        return game;
+        return new Game(configure);
     }
 
     static Transform Panel(string name) { return Game.Find<PreGameUI>().transform.Find(name); }
@@ -62,7 +49,6 @@ public class StartTests
                 entry = local.Address;
                 local.Address = "http://127.0.0.1:1/status/server/query";
             }
-            ForgetDestroyedListeners();
             UnityEngine.SceneManagement.SceneManager.sceneLoaded += Unreachable;
             UnityEngine.SceneManagement.SceneManager.LoadScene("Boot");
             game.Until(() => Showing("retry"), what: "retry panel");
