@@ -265,6 +265,150 @@ public class DinosaurTests
         }
     }
 
+    /// <summary>A stable's window: its tap collects a full stable's income first, so the window opens the way the
+    /// tap opens it once nothing is left to collect (Stable.OpenStableUI).</summary>
+    static StableUI OpenStable(Game game, int buildingId)
+    {
+        var stable = StableOf(game, buildingId);
+        // The dinos' first mood check (5 s after the start) renews their activities: wait for it.
+        game.Until(() => stable.curAnimalData != null && game.Requests("/dinosaur/boring") > 0, what: "the stable's dino and its mood check");
+        game.Frames(1);
+        stable.OpenStableUI();
+        game.Until(() => Game.IsOpen<StableUI>(), what: "StableUI");
+        return Game.Find<StableUI>();
+    }
+
+    [Fact]
+    public void TalkingDinoAnswerEndsTheActivityWithCompleteActivityAndExperience()
+    {
+        using (var game = Start())
+        {
+            // The talking window's bubble text and three answer buttons in the prefab.
+            var prefab = Resources.Load<GameObject>("UI/StableUI").GetComponent<StableUI>().m_talkingDinoUI;
+            prefab.m_talkingBubble.transform.Find("txt").gameObject.AddComponent<Text>();
+            prefab.m_btnAnswers = Enumerable.Range(0, 3).Select(i => { var b = prefab.m_talkingDinoRoot.transform.Find("answers/" + i).gameObject; b.AddComponent<TalkingDinoAnswer>(); b.transform.Find("txt").gameObject.AddComponent<Text>(); return b; }).ToArray();
+            var ui = OpenStable(game, 7);
+            var dino = DinosaurDataMgr.Instance.GetDinoByID(3);
+            int exp = dino.m_rtData.m_curExp, playerExp = Player.m_exp;
+            ui.OnBtnActivity();
+            game.Until(() => ui.m_talkingDinoUI.isActiveAndEnabled, what: "ActivityTalkingDinoUI");
+            var talk = ui.m_talkingDinoUI;
+            Assert.Equal("Hello! Did you sleep well?", talk.m_talkingBubble.GetComponentInChildren<Text>().text);
+            Assert.Equal("Yes, thank you.", talk.m_btnAnswers[0].GetComponentInChildren<Text>().text);
+            talk.OnBtn1();
+            Assert.Equal("Great!", talk.m_talkingBubble.GetComponentInChildren<Text>().text);
+            game.Until(() => game.Requests("/dinosaur/completeActivity") == 1, what: "complete_Activity");
+            var sent = game.Server.Received.Last(r => r.Path == "/dinosaur/completeActivity").Form;
+            Assert.Equal("3", sent["dinosaurID"]);
+            Assert.Equal("False", sent["isFavourite"]);
+            Assert.Equal(playerExp + 2, Player.m_exp);
+            game.Until(() => DinosaurDataMgr.Instance.GetDinoByID(3) != dino, what: "the server's dino record");
+            Assert.Equal(exp + 10, DinosaurDataMgr.Instance.GetDinoByID(3).m_rtData.m_curExp);
+        }
+    }
+
+    [Fact]
+    public void FavouriteFeedShortOfFoodBuysItWithDiamondsAndFeedsTheDino()
+    {
+        using (var game = Start())
+        {
+            var ui = OpenStable(game, 8);
+            int diamond = Player.m_diamond;
+            // The favourite food is two Berry Pies; the player has one: the missing one costs 3 diamonds.
+            ui.OnBtnFavorite();
+            var convert = Game.Find<GemConvertUI>();
+            Assert.True(Game.IsOpen<GemConvertUI>());
+            Assert.Equal("x1", convert.m_txtPrice.text);
+            Assert.Equal("3", convert.m_txtGems.text);
+            convert.OnBtnOK();
+            game.Until(() => Player.m_diamond == diamond - 3, what: "item_buy");
+            Assert.Equal("2202:1", game.Server.Received.Last(r => r.Path == "/item/buy").Form["items"]);
+            Assert.Equal(2, StorageMgr.Instance.GetItemCount(2202));
+
+            game.Until(() => ui.m_feedUI.isActiveAndEnabled, what: "ActivityFeedUI");
+            var food = ui.m_feedUI.m_imgFood.GetComponent<FeedItem>();
+            var drag = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { position = new Vector2(100, 100) };
+            for (int i = 0; i < 2; i++) { game.Frames(1); food.OnBeginDrag(drag); food.OnDrag(drag); food.OnEndDrag(drag); }
+            Assert.Equal("2/2", ui.m_feedUI.m_txtFeedProgress.text);
+            Assert.Equal(0, StorageMgr.Instance.GetItemCount(2202));
+            game.Until(() => game.Requests("/dinosaur/completeActivity") == 1, what: "complete_Activity");
+            var sent = game.Server.Received.Last(r => r.Path == "/dinosaur/completeActivity").Form;
+            Assert.Equal(new[] { "4", "True" }, new[] { sent["dinosaurID"], sent["isFavourite"] });
+            game.Until(() => DinosaurDataMgr.Instance.GetDinoByID(4).m_rtData.m_curExp == 15, what: "the favourite's experience");
+        }
+    }
+
+    [Fact]
+    public void FreeRoamingBeginsRunsItsTimerIsSkippedForDiamondsAndRewards()
+    {
+        using (var game = Start())
+        {
+            AuthorCurrencyConfirm();
+            var ui = OpenStable(game, 6);
+            ui.OnBtnActivity();
+            game.Until(() => game.Requests("/dinosaur/beginActivity") == 1, what: "begin_Activity");
+            Assert.Equal("2", game.Server.Received.Last(r => r.Path == "/dinosaur/beginActivity").Form["dinosaurID"]);
+            game.Until(() => ui.m_freeRoamingUI.isActiveAndEnabled, what: "ActivityFreeRoamingUI");
+            var roam = ui.m_freeRoamingUI;
+            game.Frames(2);
+            Assert.Matches("^00:59:5[0-9]$", roam.m_txtTime.text); // an hour of roaming, counting down
+            Assert.True(roam.m_btnSkip.activeSelf);
+            Assert.False(roam.m_btnReward.activeSelf);
+
+            int diamond = Player.m_diamond;
+            roam.OnBtnSkip();
+            Game.Find<CurrencyConfirmUI>().OnBtnOK();
+            game.Until(() => roam.m_btnReward.activeSelf, what: "the skipped roaming");
+            var skip = game.Server.Received.Last(r => r.Path == "/player/completeNow").Form;
+            Assert.Equal(new[] { "6", "2" }, new[] { skip["completeType"], skip["targetID"] }); // CompleteNowType.CompleteActivityTime
+            Assert.Equal(diamond - int.Parse(skip["diamond"]), Player.m_diamond);
+            Assert.False(roam.m_btnSkip.activeSelf);
+
+            game.Until(() => StableOf(game, 6).activityData.m_finished, what: "the activity timer's finish");
+            roam.OnBtnGetReward();
+            game.Until(() => game.Requests("/dinosaur/completeActivity") == 1, what: "complete_Activity");
+            Assert.Equal("2", game.Server.Received.Last(r => r.Path == "/dinosaur/completeActivity").Form["dinosaurID"]);
+            game.Until(() => DinosaurDataMgr.Instance.GetDinoByID(2).m_rtData.m_curExp == 10, what: "the roaming's experience");
+        }
+    }
+
+    [Fact]
+    public void FeedingLevelsTheDinoUpAndAnimalLevelupUIShowsItsNewValues()
+    {
+        using (var game = Start())
+        {
+            // AnimalLevelupUI's prefab holds two cards it deals in turn.
+            var prefab = Resources.Load<GameObject>("UI/AnimalLevelupUI").GetComponent<AnimalLevelupUI>();
+            prefab.m_cards = Enumerable.Range(0, 2).Select(i => prefab.transform.Find("cards/" + i).gameObject.AddComponent<AnimalLevelupCardUI>()).ToList();
+            var ui = OpenStable(game, 5);
+            // The Triceratops is 5 experience short of level 4; its feed gives 10.
+            ui.OnBtnActivity();
+            game.Until(() => ui.m_feedUI.isActiveAndEnabled, what: "ActivityFeedUI");
+            game.Frames(1);
+            var food = ui.m_feedUI.m_imgFood.GetComponent<FeedItem>();
+            var drag = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { position = new Vector2(100, 100) };
+            food.OnBeginDrag(drag); food.OnDrag(drag); food.OnEndDrag(drag);
+            game.Until(() => Game.IsOpen<AnimalLevelupUI>(), what: "AnimalLevelupUI");
+            Assert.Equal(1, game.Requests("/dinosaur/completeActivity"));
+            var dino = DinosaurDataMgr.Instance.GetDinoByID(1);
+            Assert.Equal(4, dino.m_rtData.m_level);
+            Assert.Equal(5, dino.m_rtData.m_curExp);
+            var levelup = Game.Find<AnimalLevelupUI>();
+            // One card for each value that changed from level 3 to 4, the last one with the OK button.
+            var shown = new System.Collections.Generic.List<string>();
+            for (bool last = false; !last && shown.Count < 8; )
+            {
+                var card = levelup.m_cards.OrderBy(c => c.transform.GetSiblingIndex()).Last(); // the card dealt on top
+                shown.Add(string.Join(" ", card.m_txtName.text, card.m_txtBefore.text, card.m_txtCurrent.text, card.m_txtAdd.text));
+                last = levelup.m_btnOK.activeSelf;
+                if (!last) levelup.OnBtnNext();
+            }
+            Assert.Equal(new[] { "Load 16 18 +2", "Income 240 300 +60", "Stamina 130 140 +10", "Speed 6.5 7 +0.5", "Strength 30 40 +10" }, shown);
+            levelup.OnBtnOK();
+            game.Until(() => !Game.IsOpen<AnimalLevelupUI>() && Game.IsOpen<StableUI>(), what: "back in the stable");
+        }
+    }
+
     [Fact]
     public void TheLastTwoDinosCannotBeSold()
     {
@@ -437,29 +581,36 @@ public class DinosaurTests
         }
     }
 
+    /// <summary>The dock's egg taken into the hatch cave (as in the job above), then the cave tapped: HatchCaveUI warms it.</summary>
+    static HatchCaveUI OpenHatchCaveWithTheDocksEgg(Game game)
+    {
+        AuthorCurrencyConfirm();
+        // HatchCaveUI's warm-up panel: the egg's and the target's three hatch parameters.
+        var warm = Resources.Load<GameObject>("UI/HatchCaveUI").GetComponent<HatchCaveUI>().m_eggWarmUpUI;
+        for (int i = 0; i < 3; i++)
+        {
+            warm.m_eggParam.Add(warm.transform.Find("egg/param" + i).gameObject.AddComponent<Text>());
+            warm.m_dinoParam.Add(warm.transform.Find("dino/param" + i).gameObject.AddComponent<Text>());
+        }
+        // The top bar stays registered while a building scene hides it (HarvestEffectUI flies coins to it there):
+        // the prefab keeps it in memory.
+        Game.Find<PlayerInfoTopUI>().m_inMemory = true;
+        UnityEngine.Object.FindObjectsOfType<EggUI>().Single().OnBtnEgg();
+        game.Until(() => HatchEggMgr.Instance.GetHatchEggData(10) != null, what: "the egg in the hatch cave");
+
+        Farmland.BuildingMgr.Instance.GetBuildingByID(10).On_SimpleTap();
+        game.Until(() => Game.IsOpen<HatchCaveUI>(), what: "HatchCaveUI");
+        var ui = Game.Find<HatchCaveUI>();
+        Assert.True(ui.m_eggWarmUpUI.isActiveAndEnabled);
+        return ui;
+    }
+
     [Fact]
     public void TheWarmingEggIsSoldFromTheHatchCave()
     {
         using (var game = Start())
         {
-            AuthorCurrencyConfirm();
-            // HatchCaveUI's warm-up panel: the egg's and the target's three hatch parameters.
-            var warm = Resources.Load<GameObject>("UI/HatchCaveUI").GetComponent<HatchCaveUI>().m_eggWarmUpUI;
-            for (int i = 0; i < 3; i++)
-            {
-                warm.m_eggParam.Add(warm.transform.Find("egg/param" + i).gameObject.AddComponent<Text>());
-                warm.m_dinoParam.Add(warm.transform.Find("dino/param" + i).gameObject.AddComponent<Text>());
-            }
-            // The top bar stays registered while a building scene hides it (HarvestEffectUI flies coins to it there):
-            // the prefab keeps it in memory.
-            Game.Find<PlayerInfoTopUI>().m_inMemory = true;
-            UnityEngine.Object.FindObjectsOfType<EggUI>().Single().OnBtnEgg();
-            game.Until(() => HatchEggMgr.Instance.GetHatchEggData(10) != null, what: "the egg in the hatch cave");
-
-            Farmland.BuildingMgr.Instance.GetBuildingByID(10).On_SimpleTap();
-            game.Until(() => Game.IsOpen<HatchCaveUI>(), what: "HatchCaveUI");
-            var ui = Game.Find<HatchCaveUI>();
-            Assert.True(ui.m_eggWarmUpUI.isActiveAndEnabled);
+            var ui = OpenHatchCaveWithTheDocksEgg(game);
             int coin = Player.m_coin;
             ui.m_eggWarmUpUI.OnBtnSell();
             var confirm = Game.Find<CurrencyConfirmUI>();
@@ -470,6 +621,29 @@ public class DinosaurTests
             Assert.Equal(coin + 50, Player.m_coin);
             Assert.Null(HatchEggMgr.Instance.GetHatchEggData(10));
             Assert.Null(DinoEggMgr.Instance.GetDinoEggData("egg-1"));
+        }
+    }
+
+    [Fact]
+    public void TheWarmingEggIsSpedUpForDiamondsAndItsShellsAreQueried()
+    {
+        using (var game = Start())
+        {
+            var ui = OpenHatchCaveWithTheDocksEgg(game);
+            int diamond = Player.m_diamond;
+            ui.m_eggWarmUpUI.OnBtnFinishHatch();
+            Game.Find<CurrencyConfirmUI>().OnBtnOK();
+            game.Until(() => ui.m_hatchEggUI.isActiveAndEnabled && game.Requests("/dinosaur/queryEgg") == 1, what: "HatchEggUI and query_Egg");
+            var skip = game.Server.Received.Last(r => r.Path == "/player/completeNow").Form;
+            Assert.Equal(new[] { "8", "10" }, new[] { skip["completeType"], skip["targetID"] }); // CompleteNowType.CompleteHatchEggTime
+            Assert.True(int.Parse(skip["diamond"]) > 0);
+            Assert.Equal(diamond - int.Parse(skip["diamond"]), Player.m_diamond);
+            Assert.False(ui.m_eggWarmUpUI.gameObject.activeSelf);
+            // The egg's twelve shells, none open yet, each hiding one of the egg's children.
+            game.Frames(1);
+            Assert.Equal(12, ui.m_hatchEggUI.EggShellDatas.Count);
+            Assert.All(ui.m_hatchEggUI.EggShellDatas, e => Assert.False(e.Opend));
+            Assert.True(ui.m_hatchEggUI.m_btnHatch.activeSelf);
         }
     }
 }

@@ -58,6 +58,36 @@ public class ExploreTests
         return game;
     }
 
+    /// <summary>What the map's fights and pickups need of the prefabs: the spawnable prefabs carry their collider
+    /// (Spawner.Update reads it to place them; Collider itself is abstract, so no placeholder gives one) - a trigger
+    /// sphere on pickups and chests, a capsule on animals - and the fighting models their trigger children.</summary>
+    static void Spawnables()
+    {
+        var avatar = DinosaurDataMgr.Instance.GetDinoAvatar(DinosaurDataMgr.Instance.GetDinoByID(1).m_upgradeData.avatar);
+        LayTriggers(Prefab(avatar.prefab_out), "Player");
+        foreach (var path in new[] { "Bubble/GPO_Bubble", "Coin/GPO_Coin", "SpeedLeaf/GPO_PowerUp", "Chest/Treasure", "Berries/GPO_Stone" })
+            Prefab("Explore/Spawnable/" + path).gameObject.AddComponent<SphereCollider>().isTrigger = true;
+        var raptor = Prefab("Explore/Enemy/Raptor/SpawnableAnimal").gameObject;
+        raptor.AddComponent<CapsuleCollider>();
+        raptor.tag = "Animal";
+        raptor.layer = LayerMask.NameToLayer("Animal");
+        LayTriggers(raptor.transform, "Animal");
+    }
+
+    /// <summary>A fighting model's trigger children: the damage zone in front of it and its hittable body (tag
+    /// PhantomBody, on the model's layer), each with its trigger collider.</summary>
+    static void LayTriggers(Transform model, string layer)
+    {
+        var zone = Child(model, "DamagingZone", typeof(DamagingZone), typeof(SphereCollider)).GetComponent<SphereCollider>();
+        zone.isTrigger = true;
+        zone.radius = 1.5f;
+        zone.center = new Vector3(0, 0, 1);
+        var body = Child(model, "PhantomBody", typeof(PhantomBody), typeof(SphereCollider));
+        body.GetComponent<SphereCollider>().isTrigger = true;
+        body.tag = "PhantomBody";
+        body.layer = LayerMask.NameToLayer(layer);
+    }
+
     static Dock TheDock { get { return (Dock)BuildingMgr.Instance.GetBuilding(1015, 1); } }
 
     /// <summary>Taps the dock (the first tap gathers the egg lying on it) until its boat screen opens.</summary>
@@ -114,6 +144,18 @@ public class ExploreTests
         pad.Drag(new PointerEventData(EventSystem.current) { pointerId = 0, position = from + dir });
         game.Frames(frames);
         pad.TouchEnd(new PointerEventData(EventSystem.current) { pointerId = 0, position = from + dir });
+    }
+
+    /// <summary>Short drags on the touch pad towards the object (a drag turns by the camera's yaw) until it is gone.</summary>
+    static void WalkTo(Game game, Component target, int steps = 40)
+    {
+        for (int i = 0; i < steps && target != null; i++) Step(game, target.transform.position);
+    }
+
+    static void Step(Game game, Vector3 to)
+    {
+        Vector3 d = Quaternion.Inverse(Quaternion.Euler(0, ExploreMgr.Instance.CameraYawByTrigger + ExploreMgr.Instance.CameraFixedYaw, 0)) * (to - DinoPos);
+        Drag(game, new Vector2(d.x, d.z).normalized * 100, 2);
     }
 
     static Vector3 DinoPos { get { return ExploreMgr.Instance.CurrentDinosaurGO.transform.position; } }
@@ -281,6 +323,105 @@ public class ExploreTests
             Assert.Equal(boost - 10, dino.CurBoost, 1);
             game.Frames(10);
             Assert.True(Vector3.Distance(from, DinoPos) > 3f, "the dash carries the dinosaur forward: " + from + " -> " + DinoPos);
+        }
+    }
+
+    [Fact]
+    public void LootBesideTheDinosaurIsPickedUpIntoBubblesScoreAndAPowerUpWithItsHudTimer()
+    {
+        using (var game = Start())
+        {
+            Spawnables();
+            EnterMap(game);
+            // Loot thrown out beside the dinosaur, as a dug chest or a broken crate throws it (GOISys.DynamicAddSpawner):
+            // loot 901 is two bubbles, loot 905 a speed leaf (power-up 1: 8 s).
+            GOISys.Instance.DynamicAddSpawner(DinoPos, 901);
+            GOISys.Instance.DynamicAddSpawner(DinoPos, 905);
+            game.Frames(40);
+            foreach (var pickup in Object.FindObjectsOfType<GPO_DefaultBorn>()) WalkTo(game, pickup);
+            Assert.Empty(Object.FindObjectsOfType<GPO_DefaultBorn>());
+            var hud = Game.Find<ExploreMainUI>().transform;
+            Assert.Equal(2, ExploreMgr.Instance.CurrentIslandBubble);
+            Assert.Equal("2", hud.Find("bottom/collection/bubble/num").GetComponent<Text>().text);
+            Assert.Equal("2", hud.Find("top/score/text").GetComponent<Text>().text);
+
+            var progress = hud.Find("topRight/powerup/root/progress").GetComponent<Image>();
+            float fill = progress.fillAmount;
+            game.Frames(30);
+            Assert.True(hud.Find("topRight/powerup").gameObject.activeSelf, "the power-up shows on the HUD");
+            Assert.InRange(progress.fillAmount, fill - 0.2f, fill - 0.1f);
+            game.Frames(8 * 30);
+            Assert.False(hud.Find("topRight/powerup").gameObject.activeSelf, "the power-up ends after its time");
+        }
+    }
+
+    /// <summary>The "attack" event an attack clip fires at its hit point: the repository has no clips, so it is delivered
+    /// to the model's AnimEvent (the game's own receiver) as the clip would, nothing more.</summary>
+    static void AttackEvent(Component who) { who.GetComponentInChildren<AnimEvent>().SendMessage("RaiseEvent", "attack"); }
+
+    /// <summary>The animal's AI state (its AICommon is private to it).</summary>
+    static AIState AiState(SpawnableAnimal animal)
+    {
+        var ai = (AICommon)typeof(SpawnableAnimal).GetField("m_ai", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(animal);
+        return ai.GetCurrentState();
+    }
+
+    static SpawnableAnimal Raptor(Game game)
+    {
+        SpawnableAnimal raptor = null;
+        game.Until(() => (raptor = Object.FindObjectOfType<SpawnableAnimal>()) != null && !raptor.m_isSpawning, what: "a raptor from the map's spawner");
+        return raptor;
+    }
+
+    [Fact]
+    public void ARaptorFromTheMapsSpawnerChasesTheDinosaurAndItsBiteWhileTheQteIsReadyStartsTheQteBattle()
+    {
+        using (var game = Start())
+        {
+            Spawnables();
+            EnterMap(game);
+            var raptor = Raptor(game);
+            Assert.IsType<AnimalSpawner>(raptor.m_spawner);
+            Assert.Equal(4, raptor.m_spawnableId);
+            for (int i = 0; i < 450 && AiState(raptor) != AIState.attack; i++)
+            {
+                Vector3 front = raptor.transform.position + raptor.transform.forward * 2;   // in its sight
+                if (Vector3.Distance(front, DinoPos) > 0.7f) Step(game, front); else game.Frames(1);
+            }
+            Assert.True(AiState(raptor) == AIState.attack, "the raptor wakes, chases and attacks: " + AiState(raptor) + " " + raptor.transform.position + " " + raptor.transform.forward + " dino " + DinoPos);
+            Assert.True(ExploreMgr.Instance.DinoCtrller.IsQteBattleAvailable(), "the QTE is ready");
+            for (int i = 0; i < 30 && Time.timeScale > 0 && AiState(raptor) == AIState.attack; i++)
+            {
+                AttackEvent(raptor);
+                game.Frames(1);
+            }
+            Assert.Equal(0f, Time.timeScale);
+            Assert.Same(raptor.GetConfig(), ExploreMgr.Instance.GetQteAnimalData());
+        }
+    }
+
+    [Fact]
+    public void StandingOnABuriedChestDigsItOutAndThrowsItsLoot()
+    {
+        using (var game = Start())
+        {
+            Spawnables();
+            // The chest prefab's dig time and the loot its projector spawner throws, as the prefab has them.
+            var chestPrefab = Prefab("Explore/Spawnable/Chest/Treasure");
+            chestPrefab.GetComponent<Treasure>().m_digTime = 1;
+            chestPrefab.gameObject.AddComponent<ProjectorSpawner>().m_loot = 903;
+            EnterMap(game);
+            // A buried chest beside the dinosaur, as the map's treasure spawner (loot 906) places one.
+            GOISys.Instance.DynamicAddSpawner(DinoPos, 906);
+            Treasure chest = null;
+            game.Until(() => (chest = Object.FindObjectOfType<Treasure>()) != null, what: "the chest");
+            for (int i = 0; i < 40 && Vector3.Distance(chest.transform.position, DinoPos) > 0.5f; i++) WalkTo(game, chest, 1);
+            game.Until(() => Game.IsOpen<DigOperateUI>(), what: "the dig");
+            game.Frames(15);
+            Assert.True(chest.GetComponent<Collider>().enabled, "still digging half-way through the dig time");
+            game.Until(() => !chest.GetComponent<Collider>().enabled, what: "the chest dug out");
+            Assert.False(Game.IsOpen<DigOperateUI>(), "the dig screen goes");
+            game.Until(() => ExploreMgr.Instance.TotalCoin > 0 || Object.FindObjectsOfType<GPO_DefaultBorn>().Any(), what: "its loot");
         }
     }
 }

@@ -83,8 +83,14 @@ public class TribeTests
 
     static GameObject MembersUI(Transform tab)
     {
-        var ui = tab.Find("members").gameObject.AddComponent<TribeMyTribeUI>();
+        var ui = tab.Find("MemberItems").gameObject.AddComponent<TribeMyTribeUI>(); // the name MyTribeMemberItem finds it by
         ui.m_userInfo = Template<MyTribeMemberItem>(Content(ui.transform), "userInfo");
+        var item = ui.m_userInfo.GetComponent<MyTribeMemberItem>();
+        item.m_myTribe = ui;
+        item.m_ctrPanel = ui.transform.Find("ctr").gameObject;
+        item.m_ctrPanel.AddComponent<TribeOperateMember>();
+        foreach (var go in new[] { item.m_ctrPanel, item.gameObject, item.transform.parent.gameObject }) if (go.GetComponent<RectTransform>() == null) go.AddComponent<RectTransform>();
+        item.m_ctrPanel.SetActive(false); // the member menu shows on a member's tap
         return ui.gameObject;
     }
 
@@ -94,9 +100,9 @@ public class TribeTests
         var content = Content(ui.transform);
         ui.m_chatSelfItem = Template<TribeChatItem>(content, "chatSelf");
         ui.m_chatOtherItem = Template<TribeChatItem>(content, "chatOther");
-        ui.m_askForItem = Template<TribeChatItem>(content, "askFor");
-        ui.m_myAskForItem = Template<TribeChatItem>(content, "myAskFor");
-        ui.m_askForRewardItem = Template<TribeChatItem>(content, "askForReward");
+        ui.m_askForItem = Template<TribeRequestItem>(content, "askFor");
+        ui.m_myAskForItem = Template<TribeRequestItem>(content, "myAskFor");
+        ui.m_askForRewardItem = Template<TribeRequestItem>(content, "askForReward");
         ui.m_teamExploreItem = Template<TribeTeamExploreItem>(content, "teamExplore");
         ui.m_teamExploreInvite = Template<TribeTeamExploreInviteUI>(content, "teamExploreInvite");
         ui.m_chatTime = Template<TribeChatItem>(content, "chatTime").GetComponent<TribeChatItem>();
@@ -413,6 +419,204 @@ public class TribeTests
             game.Until(() => PlayerMgr.Instance.playerInfo.m_tribeId == 0, what: "left");
             Assert.Equal(1, game.Requests("/tribe/quit"));
             Assert.Equal("Tribes", Title(ui));
+        }
+    }
+
+    static TribeMyTribeUI OpenMyTribe(TribeUI ui, Game game, int members)
+    {
+        ui.OnBtnMyTribeClick();
+        game.Until(() => UnityEngine.Object.FindObjectsOfType<TribeMyTribeUI>().Any(m => m.isActiveAndEnabled && m.tribeMembers.Count == members), what: "members");
+        return UnityEngine.Object.FindObjectsOfType<TribeMyTribeUI>().First(m => m.isActiveAndEnabled && m.tribeMembers.Count == members);
+    }
+
+    [Fact]
+    public void TheCaptainEditsTheTribesInfoAndName()
+    {
+        using (var game = Start())
+        {
+            var ui = CreateTribeInWindow(game, "Raptors");
+            var mine = OpenMyTribe(ui, game, 1);
+            mine.OnBtnEdit();
+            game.Until(() => Game.IsOpen<TribeEditUI>(), what: "edit window");
+            var edit = Game.Find<TribeEditUI>();
+            Assert.Equal("Raptors", edit.m_tribeName.text);
+
+            edit.m_tribeDes.text = "We hunt at night";
+            edit.OnBtnClose();
+            edit.OnBtnRequiredLevelUp();
+            edit.OnBtnRequiredLevelUp();
+            Assert.Equal("2", edit.m_requiredLevel.text);
+            edit.OnBtnChangeName();
+            game.Until(() => game.Requests("/tribe/changeName") == 1, what: "change name");
+            edit.OnBtnSave();
+            game.Until(() => game.Requests("/tribe/edit") == 1, what: "edit sent");
+
+            var sent = game.Server.Received.Last(r => r.Path == "/tribe/edit").Form;
+            Assert.Equal(("We hunt at night", "1", "2"), (sent["desc"], sent["accessType"], sent["requireLevel"]));
+            Assert.Equal("Raptors", game.Server.Received.Last(r => r.Path == "/tribe/changeName").Form["name"]);
+            var shown = Post(game, "/tribe/query", Me, "tribeID", PlayerMgr.Instance.playerInfo.m_tribeId.ToString())["data"]["tribe"];
+            Assert.Equal(("We hunt at night", 1, 2), ((string)shown["desc"], (int)shown["accessType"], (int)shown["requireLevel"]));
+            Assert.False(Game.IsOpen<TribeEditUI>());
+        }
+    }
+
+    [Fact]
+    public void TheCaptainCannotLeaveWithMembersKicksOneAndHandsOverTheLead()
+    {
+        using (var game = Start())
+        {
+            var ui = CreateTribeInWindow(game, "Raptors");
+            int gid = PlayerMgr.Instance.playerInfo.m_tribeId, kicked = OtherPlayer(game, "kicked"), heir = OtherPlayer(game, "heir");
+            Post(game, "/tribe/join", kicked, "tribeID", gid.ToString());
+            Post(game, "/tribe/join", heir, "tribeID", gid.ToString());
+            var mine = OpenMyTribe(ui, game, 3);
+
+            mine.OnBtnLeave();
+            game.Until(() => Game.IsOpen<MessageBoxUI>(), what: "leave refused");
+            Assert.Equal("A leader must hand over the tribe before leaving.", Game.Find<MessageBoxUI>().m_txtContent.text);
+            Game.Find<MessageBoxUI>().OnBtnOK();
+            game.Frames(2);
+            Assert.Equal(0, game.Requests("/tribe/quit"));
+
+            mine.tribeMembers[kicked].OnMemberClick();
+            mine.OnBtnKickClick();
+            game.Until(() => Game.IsOpen<MessageBoxUI>(), what: "kick confirmation");
+            Game.Find<MessageBoxUI>().OnBtnOK();
+            game.Until(() => mine.tribeMembers.Count == 2 && !mine.tribeMembers.ContainsKey(kicked), what: "the kicked member off the list");
+            Assert.Equal(kicked.ToString(), game.Server.Received.Last(r => r.Path == "/tribe/kick").Form["memberUID"]);
+
+            mine.tribeMembers[heir].OnMemberClick();
+            mine.OnBtnLeaderClick();
+            game.Until(() => Game.IsOpen<MessageBoxUI>(), what: "hand over confirmation");
+            Game.Find<MessageBoxUI>().OnBtnOK();
+            game.Until(() => game.Requests("/tribe/demise") == 1, what: "hand over");
+            JToken tribe = null;
+            game.Until(() => (int)(tribe = Post(game, "/tribe/query", heir, "tribeID", gid.ToString())["data"]["tribe"])["captainUID"] == heir, what: "the heir leads");
+            Assert.Equal(heir.ToString(), game.Server.Received.Last(r => r.Path == "/tribe/demise").Form["memberUID"]);
+            Assert.Equal(new[] { Me, heir }, tribe["members"].Select(m => (int)m["uid"]).OrderBy(u => u).ToArray());
+        }
+    }
+
+    [Fact]
+    public void AnotherMembersOpenTeamShowsInTheChatAndThePlayerJoinsIt()
+    {
+        using (var game = Start())
+        {
+            var ui = CreateTribeInWindow(game, "Raptors");
+            int gid = PlayerMgr.Instance.playerInfo.m_tribeId, other = OtherPlayer(game, "other");
+            Post(game, "/tribe/join", other, "tribeID", gid.ToString());
+            Post(game, "/team/create", other, "accessType", "0", "dinosaurID", "1", "mapGroupID", "1000");
+            var chat = ui.m_memberTribeItems[0].GetComponentInChildren<TribeChatUI>();
+            game.Until(() => chat.GetComponentsInChildren<TribeTeamExploreItem>().Any(c => c.name == "teamExplore(Clone)"), what: "the team in the chat");
+
+            chat.GetComponentsInChildren<TribeTeamExploreItem>().First(c => c.name == "teamExplore(Clone)").OnJoinClick();
+            game.Until(() => game.Requests("/team/join") == 1, what: "join sent");
+            var team = Post(game, "/team/list", other)["data"]["teams"].Single();
+            Assert.Equal(team["id"].ToString(), game.Server.Received.Last(r => r.Path == "/team/join").Form["teamID"]);
+            game.Until(() => Post(game, "/team/getMyTeams", Me)["data"]["teams"].Count() == 1, what: "in the team on the server");
+            Assert.Equal(new[] { other, Me }, Post(game, "/team/getMyTeams", Me)["data"]["teams"][0]["members"].Select(m => (int)m["player"]["uid"]).ToArray());
+        }
+    }
+
+    /// <summary>The TribeRequestUI prefab, as authored: a row template of four item icons and the row's Select panel.</summary>
+    static void AuthorRequestPrefab()
+    {
+        var ui = Resources.Load<GameObject>("UI/TribeRequestUI").GetComponent<TribeRequestUI>();
+        var content = ui.transform.Find("BG/ViewPort/content");
+        content.gameObject.AddComponent<ContentDynamicRegulationLength>();
+        var row = content.Find("row").gameObject;
+        row.AddComponent<RectTransform>();
+        for (int i = 0; i < 4; i++)
+        {
+            var icon = row.transform.Find("icon" + i).gameObject;
+            icon.AddComponent<RectTransform>();
+            icon.AddComponent<Image>();
+            icon.AddComponent<Button>();
+            icon.AddComponent<TribeRequestIcon>();
+        }
+        row.transform.Find("Select/btnSend").gameObject.AddComponent<Button>();
+        row.SetActive(false);
+        ui.m_iconItemPre = row;
+    }
+
+    [Fact]
+    public void AskTheTribeForAResourceAndTheCooldownRefusesTheNextAsk()
+    {
+        using (var game = Start())
+        {
+            AuthorRequestPrefab();
+            var ui = CreateTribeInWindow(game, "Raptors");
+            var chat = ui.m_memberTribeItems[0].GetComponentInChildren<TribeChatUI>();
+            chat.OnBtnAskForResource();
+            game.Until(() => Game.IsOpen<TribeRequestUI>(), what: "request window");
+            var request = Game.Find<TribeRequestUI>();
+            var icon = request.GetComponentsInChildren<TribeRequestIcon>().First(i => i.isActiveAndEnabled);
+            icon.GetComponent<Button>().onClick.Invoke();
+            game.Until(() => TribeRequestUI.RequestItemId == icon.Id, what: "item chosen");
+            icon.transform.parent.Find("Select/btnSend").GetComponent<Button>().onClick.Invoke();
+            game.Until(() => TribeRequestMgr.Instance.myTribeRequests.Count == 1, what: "ask sent");
+
+            var sent = game.Server.Received.Single(r => r.Path == "/tribe/askFor").Form;
+            Assert.Equal((101, "1", "2101"), (icon.Id, sent["type"], sent["itemID"])); // resource 101 asked as its item 2101
+            Assert.False(Game.IsOpen<TribeRequestUI>());
+            game.Until(() => chat.GetComponentsInChildren<TribeChatItem>().Any(c => c.name == "myAskFor(Clone)"), what: "my ask in the chat");
+
+            chat.OnBtnAskForResource();
+            game.Until(() => Game.IsOpen<MessageBoxUI>(), what: "cooldown message");
+            Assert.Equal("You can ask again later.", Game.Find<MessageBoxUI>().m_txtContent.text);
+            Assert.False(Game.IsOpen<TribeRequestUI>());
+            Assert.Equal(1, game.Requests("/tribe/askFor"));
+        }
+    }
+
+    [Fact]
+    public void HelpingAnotherMembersAskGivesTheItemAndEarnsCoins()
+    {
+        using (var game = Start())
+        {
+            var ui = CreateTribeInWindow(game, "Raptors");
+            int gid = PlayerMgr.Instance.playerInfo.m_tribeId, other = OtherPlayer(game, "other");
+            Post(game, "/tribe/join", other, "tribeID", gid.ToString());
+            string id = (string)Post(game, "/tribe/askFor", other, "type", "1", "itemID", "2101")["data"]["askFor"]["id"];
+            var chat = ui.m_memberTribeItems[0].GetComponentInChildren<TribeChatUI>();
+            game.Until(() => chat.GetComponentsInChildren<TribeRequestItem>().Any(c => c.name == "askFor(Clone)"), what: "the other member's ask in the chat");
+            int coins = PlayerMgr.Instance.GetCurrencyValue(Currency.Coin), items = StorageMgr.Instance.GetItemCount(2101);
+
+            chat.GetComponentsInChildren<TribeRequestItem>().First(c => c.name == "askFor(Clone)").OnHelpClick();
+            game.Until(() => game.Requests("/tribe/supportAskFor") == 1, what: "support sent");
+            Assert.Equal(id, game.Server.Received.Last(r => r.Path == "/tribe/supportAskFor").Form["askForID"]);
+            Assert.Equal(items - 1, StorageMgr.Instance.GetItemCount(2101));
+            Assert.Equal(coins + 20, PlayerMgr.Instance.GetCurrencyValue(Currency.Coin)); // Wheat's clanRequestReward 1#20
+            var detail = Post(game, "/tribe/queryAskForDetail", other, "askForID", id)["data"]["askForDetail"];
+            Assert.Equal(Me, (int)detail["supporters"][0]["uid"]);
+        }
+    }
+
+    [Fact]
+    public void MyRequestsListTheHelpReceivedAndClaimingItGainsTheItem()
+    {
+        using (var game = Start())
+        {
+            var ui = CreateTribeInWindow(game, "Raptors");
+            int gid = PlayerMgr.Instance.playerInfo.m_tribeId, other = OtherPlayer(game, "other");
+            Post(game, "/tribe/join", other, "tribeID", gid.ToString());
+            string id = (string)Post(game, "/tribe/askFor", Me, "type", "1", "itemID", "2101")["data"]["askFor"]["id"];
+            Post(game, "/tribe/supportAskFor", other, "askForID", id);
+            int items = StorageMgr.Instance.GetItemCount(2101);
+
+            ui.OnBtnMyRequestClick();
+            var mine = ui.m_memberTribeItems[2].GetComponentInChildren<TribeChatUI>();
+            game.Until(() => mine.GetComponentsInChildren<TribeRequestItem>().Any(c => c.name == "askForReward(Clone)"), what: "the help received");
+            Assert.Equal(1, game.Requests("/tribe/queryMyAskFor"));
+            Assert.Equal(id, game.Server.Received.Last(r => r.Path == "/tribe/queryAskForDetail").Form["askForID"]);
+            var reward = mine.GetComponentsInChildren<TribeRequestItem>().First(c => c.name == "askForReward(Clone)");
+            Assert.Equal("Player" + other, reward.userName.text);
+
+            reward.help.onClick.Invoke();
+            game.Until(() => game.Requests("/tribe/gainAskFor") == 1, what: "claim sent");
+            Assert.Equal(other.ToString(), game.Server.Received.Last(r => r.Path == "/tribe/gainAskFor").Form["targetUID"]);
+            Assert.Equal(items + 1, StorageMgr.Instance.GetItemCount(2101));
+            game.Until(() => (bool)Post(game, "/tribe/queryAskForDetail", Me, "askForID", id)["data"]["askForDetail"]["supporters"][0]["hasGot"], what: "claimed on the server");
         }
     }
 }

@@ -131,18 +131,8 @@ namespace GameServer
             return max + 1;
         }
 
-        static JObject Obj(JObject parent, string key)
-        {
-            var o = parent[key] as JObject;
-            if (o == null) { o = new JObject(); parent[key] = o; }
-            return o;
-        }
+        static JObject Obj(JObject parent, string key) { return Server.Obj(parent, key); }
 
-        static JArray Arr(JObject parent, string key)
-        {
-            var a = parent[key] as JArray;
-            if (a == null) { a = new JArray(); parent[key] = a; }
-            return a;
-        }
+        static JArray Arr(JObject parent, string key) { return Server.Arr(parent, key); }
     }
 }

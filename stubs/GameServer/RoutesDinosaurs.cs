@@ -53,7 +53,7 @@ namespace GameServer
                 foreach (int id in ParseIds(r.S("dinosaurIDs")))
                 {
                     var d = r.P.Dinos.OfType<JObject>().FirstOrDefault(x => (int?)x["id"] == id);
-                    if (d == null) continue;
+                    if (d == null || (int?)d["moodId"] == 3004) continue; // only the dinos that turn bored now
                     d["moodId"] = 3004; // DinoMood.Boring
                     list.Add(d.DeepClone());
                 }
@@ -81,7 +81,12 @@ namespace GameServer
                 bool fav = r.B("isFavourite");
                 int resId = (int?)a[fav ? "fResID" : "resID"] ?? 0, resN = (int?)a[fav ? "fResAmount" : "resAmount"] ?? 0;
                 if (resId != 0 && resN > 0) p.AddItem(CurrencyItems, resId, -resN);
-                d["exp"] = ((int?)d["exp"] ?? 0) + ((int?)a[fav ? "fXPForDino" : "xpForDino"] ?? 0);
+                // The dino levels up past each threshold of Seeds.dinoXpToUpgrade (dinosaurLevel.xpToUpgrade), up to its last level.
+                int exp = ((int?)d["exp"] ?? 0) + ((int?)a[fav ? "fXPForDino" : "xpForDino"] ?? 0), level = (int?)d["level"] ?? 1;
+                var xpTo = Seeds["dinoXpToUpgrade"] as JObject;
+                while (xpTo?[(level + 1).ToString()] != null && exp >= (int)xpTo[level.ToString()]) { exp -= (int)xpTo[level.ToString()]; level++; }
+                d["exp"] = exp;
+                d["level"] = level;
                 var lv = Obj(p.Data, "levelInfo");
                 lv["exp"] = ((int?)lv["exp"] ?? 0) + ((int?)a[fav ? "fXPForPlayer" : "xpForPlayer"] ?? 0);
                 a["remainTime"] = ((int?)a["totalTime"] ?? 0) + 1;

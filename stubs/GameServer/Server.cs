@@ -312,14 +312,14 @@ namespace GameServer
         // ---- small JSON helpers shared by the route files
         static long Now { get { return DateTimeOffset.UtcNow.ToUnixTimeSeconds(); } }
 
-        static JObject Obj(JObject parent, string key)
+        internal static JObject Obj(JObject parent, string key)
         {
             var o = parent[key] as JObject;
             if (o == null) { o = new JObject(); parent[key] = o; }
             return o;
         }
 
-        static JArray Arr(JObject parent, string key)
+        internal static JArray Arr(JObject parent, string key)
         {
             var a = parent[key] as JArray;
             if (a == null) { a = new JArray(); parent[key] = a; }
