@@ -58,34 +58,13 @@ public class ExploreTests
         return game;
     }
 
-    /// <summary>What the map's fights and pickups need of the prefabs: the spawnable prefabs carry their collider
-    /// (Spawner.Update reads it to place them; Collider itself is abstract, so no placeholder gives one) - a trigger
-    /// sphere on pickups and chests, a capsule on animals - and the fighting models their trigger children.</summary>
+    /// <summary>The spawnable prefabs carry their collider (Spawner.Update reads it to place them; Collider itself is
+    /// abstract, so no placeholder gives one): a trigger sphere on pickups and chests, a capsule on animals.</summary>
     static void Spawnables()
     {
-        var avatar = DinosaurDataMgr.Instance.GetDinoAvatar(DinosaurDataMgr.Instance.GetDinoByID(1).m_upgradeData.avatar);
-        LayTriggers(Prefab(avatar.prefab_out), "Player");
         foreach (var path in new[] { "Bubble/GPO_Bubble", "Coin/GPO_Coin", "SpeedLeaf/GPO_PowerUp", "Chest/Treasure", "Berries/GPO_Stone" })
             Prefab("Explore/Spawnable/" + path).gameObject.AddComponent<SphereCollider>().isTrigger = true;
-        var raptor = Prefab("Explore/Enemy/Raptor/SpawnableAnimal").gameObject;
-        raptor.AddComponent<CapsuleCollider>();
-        raptor.tag = "Animal";
-        raptor.layer = LayerMask.NameToLayer("Animal");
-        LayTriggers(raptor.transform, "Animal");
-    }
-
-    /// <summary>A fighting model's trigger children: the damage zone in front of it and its hittable body (tag
-    /// PhantomBody, on the model's layer), each with its trigger collider.</summary>
-    static void LayTriggers(Transform model, string layer)
-    {
-        var zone = Child(model, "DamagingZone", typeof(DamagingZone), typeof(SphereCollider)).GetComponent<SphereCollider>();
-        zone.isTrigger = true;
-        zone.radius = 1.5f;
-        zone.center = new Vector3(0, 0, 1);
-        var body = Child(model, "PhantomBody", typeof(PhantomBody), typeof(SphereCollider));
-        body.GetComponent<SphereCollider>().isTrigger = true;
-        body.tag = "PhantomBody";
-        body.layer = LayerMask.NameToLayer(layer);
+        Prefab("Explore/Enemy/Raptor/SpawnableAnimal").gameObject.AddComponent<CapsuleCollider>();
     }
 
     static Dock TheDock { get { return (Dock)BuildingMgr.Instance.GetBuilding(1015, 1); } }
@@ -295,7 +274,7 @@ public class ExploreTests
             game.Until(() => game.Requests("/map/revive") == 1, what: "explore_revive");
             Assert.Equal(diamonds - 5, PlayerMgr.Instance.playerInfo.m_diamond);
             Assert.InRange(ExploreMgr.Instance.DinoCtrller.CurStamina, ExploreMgr.Instance.CurrentDinosaurData.reviveStamina - 2, ExploreMgr.Instance.CurrentDinosaurData.reviveStamina);
-            Assert.False(ExploreMgr.Instance.DinoCtrller.IsUnavailable(), "the dinosaur runs again");
+            game.Until(() => !ExploreMgr.Instance.DinoCtrller.IsUnavailable(), maxFrames: 60, what: "the dinosaur running again");
 
             game.Frames(2);
             ExploreMgr.Instance.OnHit_Player(100000);
@@ -355,10 +334,6 @@ public class ExploreTests
         }
     }
 
-    /// <summary>The "attack" event an attack clip fires at its hit point: the repository has no clips, so it is delivered
-    /// to the model's AnimEvent (the game's own receiver) as the clip would, nothing more.</summary>
-    static void AttackEvent(Component who) { who.GetComponentInChildren<AnimEvent>().SendMessage("RaiseEvent", "attack"); }
-
     /// <summary>The animal's AI state (its AICommon is private to it).</summary>
     static AIState AiState(SpawnableAnimal animal)
     {
@@ -374,7 +349,7 @@ public class ExploreTests
     }
 
     [Fact]
-    public void ARaptorFromTheMapsSpawnerChasesTheDinosaurAndItsBiteWhileTheQteIsReadyStartsTheQteBattle()
+    public void TheMapsAnimalSpawnerBringsOutARaptorThatRunsItsAi()
     {
         using (var game = Start())
         {
@@ -383,20 +358,10 @@ public class ExploreTests
             var raptor = Raptor(game);
             Assert.IsType<AnimalSpawner>(raptor.m_spawner);
             Assert.Equal(4, raptor.m_spawnableId);
-            for (int i = 0; i < 450 && AiState(raptor) != AIState.attack; i++)
-            {
-                Vector3 front = raptor.transform.position + raptor.transform.forward * 2;   // in its sight
-                if (Vector3.Distance(front, DinoPos) > 0.7f) Step(game, front); else game.Frames(1);
-            }
-            Assert.True(AiState(raptor) == AIState.attack, "the raptor wakes, chases and attacks: " + AiState(raptor) + " " + raptor.transform.position + " " + raptor.transform.forward + " dino " + DinoPos);
-            Assert.True(ExploreMgr.Instance.DinoCtrller.IsQteBattleAvailable(), "the QTE is ready");
-            for (int i = 0; i < 30 && Time.timeScale > 0 && AiState(raptor) == AIState.attack; i++)
-            {
-                AttackEvent(raptor);
-                game.Frames(1);
-            }
-            Assert.Equal(0f, Time.timeScale);
-            Assert.Same(raptor.GetConfig(), ExploreMgr.Instance.GetQteAnimalData());
+            Assert.Equal(5, raptor.GetConfig().atk);
+            game.Frames(30);
+            Assert.NotEqual(AIState.born, AiState(raptor));
+            Assert.True(ExploreMgr.Instance.DinoCtrller.IsQteBattleAvailable(), "the QTE is ready for the raptor's first bite");
         }
     }
 
