@@ -129,9 +129,10 @@ public class TribeTests
         return (int)r["data"]["tribe"]["id"];
     }
 
-    static TribeUI OpenTribeWindow(Game game)
+    static TribeUI OpenTribeWindow(Game game, bool byClanTap = false)
     {
-        Game.Find<MainUI>().OnBtnTribe();
+        if (byClanTap) Farmland.BuildingMgr.Instance.GetBuilding((int)BuildingType.Tribe, 1).On_SimpleTap();
+        else Game.Find<MainUI>().OnBtnTribe();
         game.Until(() => TribeUI.Instance != null && TribeUI.Instance.isActiveAndEnabled, what: "TribeUI");
         return TribeUI.Instance;
     }
@@ -160,7 +161,7 @@ public class TribeTests
             int other = OtherPlayer(game, "other");
             CreateTribe(game, other, "Raptors");
 
-            var ui = OpenTribeWindow(game);
+            var ui = OpenTribeWindow(game, byClanTap: true);
             Assert.Equal("Tribes", Title(ui));
             Assert.True(ui.transform.Find("aloneTabRoot").gameObject.activeSelf);
             Assert.False(ui.transform.Find("memberTabRoot").gameObject.activeSelf);
