@@ -464,31 +464,38 @@ public class DinosaurTests
         }
     }
 
+    /// <summary>The talent temple (building 14) → TalentUI, the Triceratops (dino 1) picked in its dino list.</summary>
+    static TalentUI OpenTalentTemple(Game game, bool pickDino = true)
+    {
+        AuthorDinoList();
+        // TalentUI's prefab: two slot buttons in a row, and each stone grid inside its own scroll view.
+        var prefab = Resources.Load<GameObject>("UI/TalentUI").GetComponent<TalentUI>();
+        var main = prefab.m_talentMainUI;
+        if (main.m_slotItems == null) main.m_slotItems = new System.Collections.Generic.List<TalentSlotItem>();
+        for (int i = 0; i < 2; i++) main.m_slotItems.Add(main.transform.Find("slots/" + i).gameObject.AddComponent<TalentSlotItem>());
+        var lists = prefab.m_talentListUI;
+        lists.m_gridStone.SetParent(lists.transform.Find("stoneScroll/viewport"), false);
+        lists.m_gridUnidentify.SetParent(lists.transform.Find("unidentifyScroll/viewport"), false);
+        Resources.Load<GameObject>("Stone/stone_swift").transform.Find("stone"); // the stone model under its root
+
+        Farmland.BuildingMgr.Instance.GetBuildingByID(14).On_SimpleTap();
+        game.Until(() => Game.IsOpen<TalentUI>(), what: "TalentUI");
+        var ui = Game.Find<TalentUI>();
+        if (!pickDino) return ui;
+        ui.OnBtnDino();
+        var list = Game.Find<DinoListUI>();
+        list.m_dinoItemListUI.m_grid.GetComponentsInChildren<DinoItemTalent>().First(i => i.DinoData.m_rtData.m_id == 1).OnPointerClick(null);
+        list.OnBtnOK();
+        game.Frames(1);
+        return ui;
+    }
+
     [Fact]
     public void TalentTempleEquipsAStoneInADinosSlot()
     {
         using (var game = Start())
         {
-            AuthorDinoList();
-            // TalentUI's prefab: two slot buttons in a row, and each stone grid inside its own scroll view.
-            var prefab = Resources.Load<GameObject>("UI/TalentUI").GetComponent<TalentUI>();
-            var main = prefab.m_talentMainUI;
-            if (main.m_slotItems == null) main.m_slotItems = new System.Collections.Generic.List<TalentSlotItem>();
-            for (int i = 0; i < 2; i++) main.m_slotItems.Add(main.transform.Find("slots/" + i).gameObject.AddComponent<TalentSlotItem>());
-            var lists = prefab.m_talentListUI;
-            lists.m_gridStone.SetParent(lists.transform.Find("stoneScroll/viewport"), false);
-            lists.m_gridUnidentify.SetParent(lists.transform.Find("unidentifyScroll/viewport"), false);
-            Resources.Load<GameObject>("Stone/stone_swift").transform.Find("stone"); // the stone model under its root
-
-            Farmland.BuildingMgr.Instance.GetBuildingByID(14).On_SimpleTap();
-            game.Until(() => Game.IsOpen<TalentUI>(), what: "TalentUI");
-            var ui = Game.Find<TalentUI>();
-            ui.OnBtnDino();
-            var list = Game.Find<DinoListUI>();
-            list.m_dinoItemListUI.m_grid.GetComponentsInChildren<DinoItemTalent>().First(i => i.DinoData.m_rtData.m_id == 1).OnPointerClick(null);
-            list.OnBtnOK();
-            game.Frames(1);
-
+            var ui = OpenTalentTemple(game);
             // Slot 0 of the Triceratops takes tag-4 stones: the list offers the Swift Stone.
             ui.m_talentMainUI.m_slotItems[0].OnBtnClick();
             var grid = ui.m_talentListUI.m_gridStone;
@@ -502,6 +509,81 @@ public class DinosaurTests
             Assert.Equal("stone-1", DinosaurDataMgr.Instance.GetDinoByID(1).m_rtData.m_talentSlot[0].m_stoneId);
             Assert.Equal(1, TalentDataMgr.Instance.GetTalentStoneData("stone-1").m_rtData.m_dinoId);
             game.Frames(90); // the equip effect's timed steps run out
+        }
+    }
+
+    [Fact]
+    public void TalentTempleIdentifiesARoughStone()
+    {
+        using (var game = Start())
+        {
+            var ui = OpenTalentTemple(game, pickDino: false);
+            Resources.Load<GameObject>("Stone/stone_rough").transform.Find("stone"); // the stone model under its root
+            ui.OnBtnUnidentifyStone();
+            var grid = ui.m_talentListUI.m_gridUnidentify;
+            Assert.Equal(1, grid.childCount); // the player's two Rough Stones (item 9601), selected
+            int coins = Player.m_coin;
+            ui.m_talentListUI.OnBtnIdentify();
+            ui.IdentifyStone(); // the third tap on the stone model
+            game.Until(() => game.Requests("/talent/identifyStone") == 1, what: "identify_stone");
+            // The reveal's four (slowed) seconds: then the new stone's detail opens.
+            game.Until(() => ui.m_talentStoneDetailUI.m_txtName.text == "Swift Stone", what: "the new stone's detail");
+            Assert.Equal("9601", game.Server.Received.Last(r => r.Path == "/talent/identifyStone").Form["itemID"]);
+            Assert.Equal(coins - 100, Player.m_coin);
+            Assert.Equal(3, TalentDataMgr.Instance.GetUnEquipedStoneDatas().Count); // stone-1, stone-2 and the new one
+        }
+    }
+
+    [Fact]
+    public void TalentFilterShowsOnlyTheTickedTagsStones()
+    {
+        using (var game = Start())
+        {
+            var ui = OpenTalentTemple(game, pickDino: false);
+            ui.OnBtnUnidentifyStone();
+            var list = ui.m_talentListUI;
+            list.OnBtnStone(); // the stone view: all the player's stones
+            Func<string[]> shown = () => Enumerable.Range(0, list.m_gridStone.childCount).Select(i => list.m_gridStone.GetChild(i).name).OrderBy(n => n).ToArray();
+            game.Frames(1);
+            Assert.Equal(new[] { "stone-1", "stone-2", "stone-3" }, shown());
+            list.OnBtnFilter();
+            var filter = ui.m_talentFilterUI;
+            Assert.True(filter.gameObject.activeSelf);
+            // One toggle per tag but None, in the tags' order: Grass (4) is the fourth.
+            Assert.Equal(7, filter.m_gridTag.childCount);
+            filter.m_gridTag.GetChild(3).GetComponent<Toggle>().isOn = true;
+            filter.OnBtnOK();
+            game.Frames(1);
+            Assert.False(filter.gameObject.activeSelf);
+            Assert.Equal(new[] { 4 }, TalentDataMgr.Instance.FilterData.m_listTags);
+            Assert.Equal(new[] { "stone-1" }, shown());
+        }
+    }
+
+    [Fact]
+    public void TalentStoneDetailUpgradesAStoneWithAnUnequippedOne()
+    {
+        using (var game = Start())
+        {
+            var ui = OpenTalentTemple(game);
+            ui.m_talentMainUI.m_slotItems[0].OnBtnClick();
+            ui.m_talentListUI.m_gridStone.GetChild(0).GetComponent<TalentStoneItem>().OnPointerClick(null);
+            ui.m_talentStoneDetailUI.OnBtnUpgrade();
+            var up = Game.Find<UpgradeStoneUI>();
+            Assert.True(Game.IsOpen<UpgradeStoneUI>());
+            // The stones on offer: the unequipped ones but the stone itself (stone-3 sits in a dino's slot).
+            var items = up.m_grid.GetComponentsInChildren<UpgradeStoneItem>();
+            Assert.Equal(new[] { "stone-2" }, items.Select(i => i.stoneData.m_rtData.m_id));
+            items[0].OnPointerClick(null);
+            Assert.True(items[0].IsSelected);
+            up.OnBtnOK();
+            game.Until(() => TalentDataMgr.Instance.GetTalentStoneData("stone-2") == null, what: "upgrade_stone's answer");
+            Assert.Equal(1, game.Requests("/talent/upgradeStone"));
+            var sent = game.Server.Received.Last(r => r.Path == "/talent/upgradeStone").Form;
+            Assert.Equal(new[] { "stone-1", "stone-2" }, new[] { sent["stoneID"], sent["costs"] });
+            Assert.Null(TalentDataMgr.Instance.GetTalentStoneData("stone-2"));
+            Assert.Equal(1, TalentDataMgr.Instance.GetTalentStoneData("stone-1").m_rtData.m_power);
+            Assert.Empty(up.m_grid.GetComponentsInChildren<UpgradeStoneItem>());
         }
     }
 

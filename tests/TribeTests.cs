@@ -519,6 +519,89 @@ public class TribeTests
         }
     }
 
+    /// <summary>The chat's team card, as authored: three member slots (head, name, tag root with three tags), two invite marks, three theme tags.</summary>
+    static void AuthorTeamCard()
+    {
+        var tab = (TribeTabItemChat)Resources.Load<GameObject>("UI/TribeUI").GetComponent<TribeUI>().m_memberTribeItems[0];
+        var card = tab.m_chatUI.GetComponent<TribeChatUI>().m_teamExploreItem.GetComponent<TribeTeamExploreItem>();
+        List<T> Slots<T>(string name, int n) where T : Component => Enumerable.Range(0, n).Select(i => card.transform.Find(name + i).gameObject.AddComponent<T>()).ToList();
+        List<GameObject> Objects(string name, int n) => Enumerable.Range(0, n).Select(i => card.transform.Find(name + i).gameObject).ToList();
+        card.m_members = Slots<Image>("slot", 3).Select(slot => slot.transform.Find("head").gameObject.AddComponent<Image>()).ToList();
+        card.m_names = Slots<Text>("name", 3);
+        card.m_tag_roots = Objects("tagRoot", 3);
+        card.m_imgInvite = Objects("invite", 2);
+        card.m_tags_player1 = Slots<Image>("tagA", 3);
+        card.m_tags_player2 = Slots<Image>("tagB", 3);
+        card.m_tags_player3 = Slots<Image>("tagC", 3);
+        card.m_imgThemeTags = Slots<Image>("theme", 3);
+    }
+
+    /// <summary>The player's tribe with another member; the other member (<paramref name="byOther"/>) or the player made an open team
+    /// on the team-explore map group 3001 while the window was closed; the window reopens and lists it: its chat card.</summary>
+    static TribeTeamExploreItem ListedTeam(Game game, bool byOther)
+    {
+        AuthorTeamCard();
+        for (int i = 0; i < 4; i++) Resources.Load<GameObject>("UI/DinoListUI").transform.Find("DinoInfoUI/dinoInfoRoot/details/property/" + i + "/bg/fill"); // the info panel's property rows
+        var ui = CreateTribeInWindow(game, "Raptors");
+        int gid = PlayerMgr.Instance.playerInfo.m_tribeId, other = OtherPlayer(game, "other");
+        Post(game, "/tribe/join", other, "tribeID", gid.ToString());
+        Post(game, "/team/create", byOther ? other : Me, "accessType", "0", "dinosaurID", "1", "mapGroupID", "3001");
+        ui.OnBtnCloseClick();
+        game.Until(() => Game.IsOpen<MainUI>() && TribeUI.Instance == null, what: "window closed");
+        ui = OpenTribeWindow(game);
+        game.Until(() => game.Requests("/team/list") == 1, what: "team list asked");
+        var chat = ui.m_memberTribeItems[0].GetComponentInChildren<TribeChatUI>();
+        game.Until(() => chat.GetComponentsInChildren<TribeTeamExploreItem>().Any(c => c.name == "teamExplore(Clone)"), what: "the listed team in the chat");
+        return chat.GetComponentsInChildren<TribeTeamExploreItem>().Single(c => c.name == "teamExplore(Clone)");
+    }
+
+    [Fact]
+    public void TheTeamListShowsAnOpenTeamThePlayerJoinsChoosesADinosaurAndLeaves()
+    {
+        using (var game = Start())
+        {
+            var card = ListedTeam(game, byOther: true);
+            string id = TribeTeamExploreMgr.Instance.m_exploreTeam.Keys.Single();
+            card.OnJoinClick();
+            game.Until(() => TribeTeamExploreMgr.Instance.m_exploreTeam[id].membersName.ContainsKey(PlayerMgr.Instance.playerInfo.m_id), what: "joined");
+            game.Until(() => Game.IsOpen<DinoListUI>(), what: "dinosaur choice");
+            var item = Game.Find<DinoListUI>().m_dinoItemListUI.m_grid.GetComponentsInChildren<DinoItemTeamExplore>().First(d => d.active);
+            item.OnPointerClick(null); // the player taps the first dinosaur that can go
+            var dino = item.DinoData;
+            Game.Find<DinoListUI>().OnBtnOK();
+            game.Until(() => game.Requests("/team/selectDinosaur") == 1, what: "dinosaur chosen");
+            Assert.Equal((id, dino.m_rtData.m_id.ToString()), (game.Server.Received.Last(r => r.Path == "/team/selectDinosaur").Form["teamID"], game.Server.Received.Last(r => r.Path == "/team/selectDinosaur").Form["dinosaurID"]));
+            Assert.Equal(AnimalStatus.Explore, dino.m_rtData.m_animalStatus);
+            var mine = Post(game, "/team/getMyTeams", Me)["data"]["teams"].Single()["members"].Single(m => (int)m["player"]["uid"] == Me);
+            Assert.Equal(dino.m_cfgData.id, (int)mine["dinosaurTID"]);
+
+            card.OnLeaveClick();
+            game.Until(() => Game.IsOpen<MessageBoxUI>(), what: "leave confirmation");
+            Game.Find<MessageBoxUI>().OnBtnOK();
+            game.Until(() => game.Requests("/team/quit") == 1, what: "quit sent");
+            Assert.Equal(id, game.Server.Received.Last(r => r.Path == "/team/quit").Form["teamID"]);
+            Assert.Equal(AnimalStatus.Free, dino.m_rtData.m_animalStatus);
+            Assert.False(TribeTeamExploreMgr.Instance.m_exploreTeam[id].membersName.ContainsKey(Me));
+            game.Until(() => !Post(game, "/team/getMyTeams", Me)["data"]["teams"].Any(), what: "out of the team on the server");
+        }
+    }
+
+    [Fact]
+    public void TheLeaderDismissesTheTeamAndItsCardLeavesTheChat()
+    {
+        using (var game = Start())
+        {
+            var card = ListedTeam(game, byOther: false);
+            string id = TribeTeamExploreMgr.Instance.m_exploreTeam.Keys.Single();
+            Assert.Equal((true, false), (card.m_btnDissolve.activeSelf, card.m_btnJoin.activeSelf));
+            card.OnBtnDismissClick();
+            game.Until(() => game.Requests("/team/dismiss") == 1, what: "dismiss sent");
+            Assert.Equal(id, game.Server.Received.Last(r => r.Path == "/team/dismiss").Form["teamID"]);
+            game.Until(() => card == null, what: "card gone");
+            game.Until(() => !Post(game, "/team/list", Me)["data"]["teams"].Any(), what: "team gone on the server");
+        }
+    }
+
     /// <summary>The TribeRequestUI prefab, as authored: a row template of four item icons and the row's Select panel.</summary>
     static void AuthorRequestPrefab()
     {
@@ -605,10 +688,12 @@ public class TribeTests
             Post(game, "/tribe/supportAskFor", other, "askForID", id);
             int items = StorageMgr.Instance.GetItemCount(2101);
 
+            game.Until(() => game.Requests("/team/list") == 1, what: "the chat's team list asked");
+            game.Frames(20); // the chat's history is shown before the player taps the next tab
             ui.OnBtnMyRequestClick();
             var mine = ui.m_memberTribeItems[2].GetComponentInChildren<TribeChatUI>();
             game.Until(() => mine.GetComponentsInChildren<TribeRequestItem>().Any(c => c.name == "askForReward(Clone)"), what: "the help received");
-            Assert.Equal(1, game.Requests("/tribe/queryMyAskFor"));
+            Assert.Equal(2, game.Requests("/tribe/queryMyAskFor")); // the chat's opening asks too
             Assert.Equal(id, game.Server.Received.Last(r => r.Path == "/tribe/queryAskForDetail").Form["askForID"]);
             var reward = mine.GetComponentsInChildren<TribeRequestItem>().First(c => c.name == "askForReward(Clone)");
             Assert.Equal("Player" + other, reward.userName.text);

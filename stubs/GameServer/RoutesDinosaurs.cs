@@ -229,6 +229,7 @@ namespace GameServer
             {
                 var p = r.P;
                 p.AddItem(CurrencyItems, r.I("itemID"), -System.Math.Max(1, r.I("itemNum")));
+                p.AddCurrency("coin", -SeedInt("identifyStoneCoins", 100)); // the stone's authenticateCost (config: 1#100, coins)
                 int tid = SeedInt("identifyStoneTid", p.Stones.Select(s => (int?)s["tid"]).FirstOrDefault() ?? 1);
                 var stone = new JObject { { "id", "stone" + p.Uid + "_" + p.NextStone++ }, { "tid", tid }, { "power", 0 } };
                 p.Stones.Add(stone);

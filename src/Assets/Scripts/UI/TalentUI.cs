@@ -298,8 +298,8 @@ public class TalentUI : BaseUI
         AnalyticsMgr.OnEvent(AnalyticsMgr.AnalyticsEvent.talent_identify, AnalyticsMgr.GetParam("id", stoneData.m_cfgData.id, "rarity", stoneData.m_cfgData.rarity,"tag",stoneData.m_cfgData.tag));
 
         // 分析鉴定任务
-        MsgMgr.Instance.BroadCast(MsgType.AnalysisQuest, QuestCatigory.Identify_stone, itemCostData.id);
-        MsgMgr.Instance.BroadCast(MsgType.AnalysisQuest, QuestCatigory.Identify_stone_daily, itemCostData.id);
+        MsgMgr.Instance.BroadCast(MsgType.AnalysisQuest, QuestCatigory.Identify_stone, itemCostData.id.ToString());
+        MsgMgr.Instance.BroadCast(MsgType.AnalysisQuest, QuestCatigory.Identify_stone_daily, itemCostData.id.ToString());
     }
 
     // 读条，打开鉴定石头的详细界面
