@@ -9,20 +9,9 @@ using Xunit;
 
 public class DinosaurTests
 {
-    /// <summary>The game's plain singletons (Singleton&lt;T&gt;) live in statics: a new game in the same test process
-    /// starts them afresh, as a new app process would.</summary>
-    static void ForgetSingletons()
+    static Game Start(System.Action<GameServer.Server> configure = null)
     {
-        foreach (Type t in typeof(MainUI).Assembly.GetTypes())
-            for (Type b = t.BaseType; b != null; b = b.BaseType)
-                if (b.IsGenericType && b.GetGenericTypeDefinition() == typeof(Singleton<>) && !b.ContainsGenericParameters)
-                    b.GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-    }
-
-    static Game Start()
-    {
-        ForgetSingletons();
-        var game = new Game();
+        var game = new Game(configure);
         game.Until(() => Game.IsOpen<MainUI>() && Game.IsOpen<PlayerInfoTopUI>() && Farmland.BuildingMgr.Instance.isLoaded, what: "MainUI and the island's buildings");
         return game;
     }
@@ -218,11 +207,9 @@ public class DinosaurTests
         }
     }
 
-    [Fact]
-    public void BreedHousePairsAMaleAndAFemaleAndPaysForDinoBreed()
+    /// <summary>Taps the breeding house (9) and picks its male (3) and female (2) from the dinosaur lists.</summary>
+    static BreedHouseUI PickBreedPair(Game game)
     {
-        using (var game = Start())
-        {
             AuthorDinoList();
             AuthorCurrencyConfirm();
             // The breed house's tag icons: three per parent in the prefab.
@@ -246,7 +233,15 @@ public class DinosaurTests
             Game.Find<DinoListUI>().OnBtnOK();
             Assert.Equal(3, house.Male.m_rtData.m_id);
             Assert.Equal(2, house.Female.m_rtData.m_id);
+            return house;
+    }
 
+    [Fact]
+    public void BreedHousePairsAMaleAndAFemaleAndPaysForDinoBreed()
+    {
+        using (var game = Start())
+        {
+            var house = PickBreedPair(game);
             int coin = Player.m_coin;
             house.OnBtnOK();
             var confirm = Game.Find<CurrencyConfirmUI>();
@@ -262,6 +257,45 @@ public class DinosaurTests
             Assert.Equal(3, record.m_maleID);
             Assert.Equal(2, record.m_femaleID);
             game.Until(() => Game.IsOpen<MainUI>(), what: "back on the island");
+        }
+    }
+
+    [Fact]
+    public void BreedWithDiamondsThenCompleteNowAndBeginHatchInTheCave()
+    {
+        // A player short of coins, with diamonds for the breeding's 600-diamond price (60 coins at exchangeRateCoin 0.1).
+        using (var game = Start(s => s.EditProfile = p => { p["currencyInfo"]["coin"] = 0; p["currencyInfo"]["diamond"] = 1000; }))
+        {
+            var house = PickBreedPair(game);
+            int diamond = Player.m_diamond;
+            house.OnBtnOK();
+            Game.Find<CurrencyConfirmUI>().OnBtnOK();
+            game.Until(() => Game.IsOpen<GemConvertUI>(), what: "GemConvertUI");
+            Game.Find<GemConvertUI>().OnBtnOK();
+            game.Until(() => BreedingMgr.Instance.GetBreedingData(9) != null, what: "the breeding record");
+            Assert.Equal("1:60", game.Server.Received.Single(r => r.Path == "/item/buy").Form["items"]);
+            Assert.Equal(1, game.Requests("/dinosaur/breed"));
+            Assert.Equal(diamond - 600, Player.m_diamond);
+            game.Until(() => Game.IsOpen<MainUI>(), what: "back on the island");
+
+            // Speed-up: the tap on the breeding house shows the finish tip, whose button pays complete_now.
+            game.Until(() => (Farmland.BuildingMgr.Instance.GetBuildingByID(9) as BreedHouse)?.m_breedingProgressUI != null, what: "the breeding house's progress");
+            var building = (BreedHouse)Farmland.BuildingMgr.Instance.GetBuildingByID(9);
+            building.On_SimpleTap();
+            building.m_breedingProgressUI.m_finishUI.OnBtnFinishBreeding();
+            game.Until(() => game.Requests("/player/completeNow") == 1, what: "complete_now");
+            var sent = game.Server.Received.Last(r => r.Path == "/player/completeNow").Form;
+            Assert.Equal(new[] { "4", "9" }, new[] { sent["completeType"], sent["targetID"] });
+            Assert.True(int.Parse(sent["diamond"]) > 0);
+            game.Until(() => BreedingMgr.Instance.GetBreedingData(9).m_leftTime <= 0, what: "the breeding finished");
+            // The tap takes the egg once the end time has passed (m_leftTime below 0: the next whole second).
+            game.Until(() => BreedingMgr.Instance.GetBreedingData(9).m_leftTime < 0, maxFrames: 100000, what: "the end time passed");
+
+            // The finished breeding's tap takes the egg into the hatch cave.
+            building.On_SimpleTap();
+            game.Until(() => game.Requests("/dinosaur/beginHatch") == 1, what: "dino_begin_hatch");
+            Assert.Equal("9", game.Server.Received.Last(r => r.Path == "/dinosaur/beginHatch").Form["breedingHouseID"]);
+            game.Until(() => BreedingMgr.Instance.GetBreedingData(9) == null, what: "the breeding record cleared");
         }
     }
 

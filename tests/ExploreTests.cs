@@ -21,21 +21,10 @@ public class ExploreTests
         return go;
     }
 
-    /// <summary>The game's plain singletons (Singleton&lt;T&gt;: MsgMgr's listeners, the data managers) live as long as the
-    /// process; a new game starts them afresh as a new process would, so a previous test's listeners don't answer.</summary>
-    static void FreshSingletons()
-    {
-        foreach (var t in typeof(MsgMgr).Assembly.GetTypes())
-            for (var b = t.BaseType; b != null; b = b.BaseType)
-                if (b.IsGenericType && b.GetGenericTypeDefinition() == typeof(Singleton<>) && !b.ContainsGenericParameters)
-                    b.GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-    }
-
     /// <summary>Logged in on the island with its buildings; the explore screens' authored slots laid on their prefabs.</summary>
-    static Game Start()
+    static Game Start(System.Action<GameServer.Server> configure = null)
     {
-        FreshSingletons();
-        var game = new Game();
+        var game = new Game(configure);
         game.Until(() => Game.IsOpen<MainUI>() && BuildingMgr.Instance.isLoaded, what: "MainUI and the buildings");
         var entry = Prefab("UI/ExploreEntryUI").GetComponent<ExploreEntryUI>();
         var panel = entry.m_selectWorld.AddComponent<SelectWorldPanel>();
@@ -172,6 +161,32 @@ public class ExploreTests
             Assert.Equal(1, ExploreMgr.Instance.CurrentIsland);
             Assert.Equal("Fern Meadow", pre.transform.Find("Map/name").GetComponent<Text>().text);
             Assert.Equal("2/20", pre.transform.Find("BtnGo/Energy").GetComponent<Text>().text);
+        }
+    }
+
+    [Fact]
+    public void SurvivalAtDockLevel2QueriesItsMapsAndShowsTheirRemainingTime()
+    {
+        using (var game = Start(s => s.EditProfile = pr =>
+        {
+            foreach (var b in pr["islandInfo"]["buildings"]) if ((int)b["tid"] == 1015) b["level"] = 2;
+        }))
+        {
+            // The survival title's tag icons with their separators, as the prefab has them.
+            var desc = Prefab("UI/ExploreEntryUI").GetComponent<ExploreEntryUI>().m_selectWorld.transform.Find("title/descsurvival");
+            foreach (var n in new[] { "tag1", "line1", "tag2", "line2", "tag3" }) desc.Find(n);
+            var boat = TapDock(game);
+            Charts(boat).GetComponentsInChildren<Button>(true).Where(b => b.name == "m_chartPre(Clone)").ElementAt(1).onClick.Invoke();
+            game.Until(() => Game.IsOpen<ExploreEntryUI>() && !Game.Find<SelectWorldPanel>().transform.Find("mask").gameObject.activeSelf, what: "the survival world view");
+            Assert.Equal(Chart.Survival, Game.Find<ExploreEntryUI>().GetChart());
+            Assert.Equal("2", game.Server.Received.Single(r => r.Path == "/map/query").Form["mode"]);
+            Assert.Equal(4, ExploreMgr.Instance.CurrentWorld);
+            var group = ExploreSurvivalMgr.Instance.GetMapByWorldId(4);
+            Assert.Equal(new[] { 4 }, group.tags);
+            Assert.InRange(group.refreshRemainTime, 1209600 - 60, 1209600);
+            var time = Game.Find<SelectWorldPanel>().transform.Find("title/descsurvival/timebg/Text").GetComponent<Text>().text;
+            Assert.Equal(Utility.GetTimeBySeconds(group.refreshRemainTime, true), time);
+            Assert.StartsWith("33", time);
         }
     }
 

@@ -1095,6 +1095,7 @@ CREATE TABLE `mapWorld` (
 INSERT INTO `mapWorld` VALUES (1, 'Fern Valley', 'Green valleys full of bubbles.', 'Icon/World/fern', 2, 'UI/World/fern_title', 'UI/World/fern_bg', 'UI/World/fern_btn', 1);
 INSERT INTO `mapWorld` VALUES (2, 'Ash Hills', 'Warm hills near the volcano.', 'Icon/World/ash', 1, 'UI/World/ash_title', 'UI/World/ash_bg', 'UI/World/ash_btn', 1);
 INSERT INTO `mapWorld` VALUES (3, 'Tribe Wilds', 'Wilds a tribe team explores together.', 'Icon/World/fern', 1, 'UI/World/fern_title', 'UI/World/fern_bg', 'UI/World/fern_btn', 3);
+INSERT INTO `mapWorld` VALUES (4, 'Raptor Run', 'Wilds that change every two weeks.', 'Icon/World/fern', 1, 'UI/World/fern_title', 'UI/World/fern_bg', 'UI/World/fern_btn', 2);
 
 -- mapGroup2: MapGroupData (Assets/UXF/Scripts/Configs/MapGroup.cs) (+ firstEnter, named in DataMgr where clauses)
 DROP TABLE IF EXISTS `mapGroup2`;
@@ -1124,6 +1125,7 @@ INSERT INTO `mapGroup2` VALUES (1, 1, 1001, 1, 0, 'Fern Meadow', 1, 2, 0, '1', '
 INSERT INTO `mapGroup2` VALUES (1, 2, 1002, 2, 0, 'Fern Creek', 1, 2, 0, '2', 'Picture/Map/1002', 'Icon/Dino/1001_adult', '10_30_60', '1#50_1#100_3#5', '5#10', '1#30', '1', '4', 1, 0);
 INSERT INTO `mapGroup2` VALUES (2, 1, 2001, 3, 0, 'Ash Slope', 1, 2, 0, '3', 'Picture/Map/2001', 'Icon/Dino/1001_adult', '10_30_60', '1#50_1#100_3#5', '5#10', '1#30', '1', '4', 1, 0);
 INSERT INTO `mapGroup2` VALUES (3, 1, 3001, 1, 0, 'Wild Trail', 1, 2, 0, '1', 'Picture/Map/1001', 'Icon/Dino/1001_adult', '10_30_60', '1#50_1#100_3#5', '5#10', '1#30', '1', '4', 1, 0);
+INSERT INTO `mapGroup2` VALUES (4, 1, 4001, 1, 0, 'Raptor Trail', 1, 2, 0, '1', 'Picture/Map/1001', 'Icon/Dino/1001_adult', '10_30_60', '1#50_1#100_3#5', '5#10', '1#30', '1', '4', 1, 0);
 INSERT INTO `mapGroup2` VALUES (1, 1, 1000, 1, 0, 'Fern Meadow', 1, 2, 1, '1', 'Picture/Map/1001', 'Icon/Dino/1001_adult', '10_30_60', '1#50_1#100_3#5', '5#10', '1#30', '1', '4', 1, 1);
 
 -- mapList: MapData (Assets/UXF/Scripts/Configs/MapData.cs)
