@@ -51,12 +51,20 @@ public class PokedexListUI : BaseUI
             datas.Insert(0, first);
         }
 
+        Display(m_listView, datas);
+    }
+
+    /// <summary>
+    /// 按顺序把恐龙显示在图鉴列表里
+    /// </summary>
+    public static void Display(ListView listView, List<DinosaurBaseConfigData> datas)
+    {
         List<BaseViewItem> views = new List<BaseViewItem>();
         foreach (var data in datas)
         {
             views.Add(new PokedexViewItem(data));
         }
-        m_listView.Display(views);
+        listView.Display(views);
     }
 
     public void OnBtnClose()

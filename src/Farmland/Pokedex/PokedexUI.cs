@@ -132,12 +132,7 @@ public class PokedexUI : BaseUI, IBeginDragHandler, IDragHandler, IEndDragHandle
     {
         List<DinosaurBaseConfigData> datas = new TagDataHandle(active).FuzzyMatch(active);
         datas.Sort((x, y) => y.pediaSort - x.pediaSort);
-        List<BaseViewItem> views = new List<BaseViewItem>();
-        foreach (var data in datas)
-        {
-            views.Add(new PokedexViewItem(data));
-        }
-        m_listView.Display(views);
+        PokedexListUI.Display(m_listView, datas);
     }
 
     public void OnBtnClose()
