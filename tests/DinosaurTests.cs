@@ -378,11 +378,17 @@ public class DinosaurTests
         using (var game = Start())
         {
             AuthorCurrencyConfirm();
+            // The stable's sign board (shown while the dino is away) holds its text in the prefab.
+            PreHoldEffectMgr.instance.m_stableBoard.transform.Find("text").gameObject.AddComponent<TextMesh>();
             var ui = OpenStable(game, 6);
             ui.OnBtnActivity();
             game.Until(() => game.Requests("/dinosaur/beginActivity") == 1, what: "begin_Activity");
             Assert.Equal("2", game.Server.Received.Last(r => r.Path == "/dinosaur/beginActivity").Form["dinosaurID"]);
             game.Until(() => ui.m_freeRoamingUI.isActiveAndEnabled, what: "ActivityFreeRoamingUI");
+            // The dino is away: its stable shows the sign board in its place.
+            var stable = StableOf(game, 6);
+            Assert.Null(stable.dinoAnimCtrl);
+            Assert.Equal("Stegosaurus\n" + LocalizationMgr.Instance.GetString("UI_Text_0069"), stable.board.GetComponentInChildren<TextMesh>().text);
             var roam = ui.m_freeRoamingUI;
             game.Frames(2);
             Assert.Matches("^00:59:5[0-9]$", roam.m_txtTime.text); // an hour of roaming, counting down
@@ -399,6 +405,9 @@ public class DinosaurTests
             Assert.False(roam.m_btnSkip.activeSelf);
 
             game.Until(() => StableOf(game, 6).activityData.m_finished, what: "the activity timer's finish");
+            // Back from roaming: the dino in its stable again, the sign board gone.
+            game.Until(() => stable.dinoAnimCtrl != null, what: "the dino back in its stable");
+            Assert.True(stable.board == null);
             roam.OnBtnGetReward();
             game.Until(() => game.Requests("/dinosaur/completeActivity") == 1, what: "complete_Activity");
             Assert.Equal("2", game.Server.Received.Last(r => r.Path == "/dinosaur/completeActivity").Form["dinosaurID"]);
@@ -702,7 +711,7 @@ public class DinosaurTests
     {
         AuthorCurrencyConfirm();
         // HatchCaveUI's warm-up panel: the egg's and the target's three hatch parameters.
-        var warm = Resources.Load<GameObject>("UI/HatchCaveUI").GetComponent<HatchCaveUI>().m_eggWarmUpUI;
+        var warm = Resources.Load<GameObject>("UI/HatchCave/HatchCaveUI").GetComponent<HatchCaveUI>().m_eggWarmUpUI;
         for (int i = 0; i < 3; i++)
         {
             warm.m_eggParam.Add(warm.transform.Find("egg/param" + i).gameObject.AddComponent<Text>());
@@ -760,6 +769,174 @@ public class DinosaurTests
             Assert.Equal(12, ui.m_hatchEggUI.EggShellDatas.Count);
             Assert.All(ui.m_hatchEggUI.EggShellDatas, e => Assert.False(e.Opend));
             Assert.True(ui.m_hatchEggUI.m_btnHatch.activeSelf);
+        }
+    }
+
+    /// <summary>Dino 2 (stable 6) with a sleep of an hour to begin in place of its free roaming.</summary>
+    static void Sleeper(GameServer.Server s)
+    {
+        s.EditProfile = p => { var a = p["dinosaursInfo"]["dinosaurs"][1]["activity"]; a["type"] = 7; a["name"] = "Sleep"; };
+    }
+
+    [Fact]
+    public void SleepBeginsKeepsTheDinoAsleepIsSkippedAndCompletesWithExperienceAndMood()
+    {
+        using (var game = Start(Sleeper))
+        {
+            AuthorCurrencyConfirm();
+            var ui = OpenStable(game, 6);
+            var stable = StableOf(game, 6);
+            ui.OnBtnActivity();
+            game.Until(() => game.Requests("/dinosaur/beginActivity") == 1, what: "begin_Activity");
+            Assert.Equal("2", game.Server.Received.Last(r => r.Path == "/dinosaur/beginActivity").Form["dinosaurID"]);
+            game.Until(() => ui.m_sleepUI.isActiveAndEnabled, what: "ActivitySleepUI");
+            // The sleeping dino stays in its stable (no sign board: that is for a dino away roaming).
+            Assert.NotNull(stable.dinoAnimCtrl);
+            Assert.Null(stable.board);
+            var sleep = ui.m_sleepUI;
+            game.Frames(2);
+            Assert.Matches("^00:59:5[0-9]$", sleep.m_txtTime.text);
+
+            int diamond = Player.m_diamond, playerExp = Player.m_exp;
+            sleep.OnBtnSkip();
+            Game.Find<CurrencyConfirmUI>().OnBtnOK();
+            game.Until(() => sleep.m_btnReward.activeSelf, what: "the skipped sleep");
+            var skip = game.Server.Received.Last(r => r.Path == "/player/completeNow").Form;
+            Assert.Equal(new[] { "6", "2" }, new[] { skip["completeType"], skip["targetID"] });
+            Assert.Equal(diamond - int.Parse(skip["diamond"]), Player.m_diamond);
+
+            game.Until(() => stable.activityData.m_finished, what: "the sleep timer's finish");
+            sleep.OnBtnGetReward();
+            game.Until(() => game.Requests("/dinosaur/completeActivity") == 1, what: "complete_Activity");
+            Assert.Equal("2", game.Server.Received.Last(r => r.Path == "/dinosaur/completeActivity").Form["dinosaurID"]);
+            Assert.Equal(playerExp + 2, Player.m_exp);
+            // The server's record: the sleep's experience, and the dino cheered up (until its next mood check).
+            game.Until(() => DinosaurDataMgr.Instance.GetDinoByID(2).m_rtData.m_curExp == 10 && DinosaurDataMgr.Instance.GetDinoByID(2).m_rtData.m_mood == DinoMood.Happy, what: "the sleep's experience and mood");
+            game.Until(() => Game.IsOpen<HarvestEffectUI>() || ui.m_mainUI.gameObject.activeSelf, what: "back to the stable's main panel");
+        }
+    }
+
+    /// <summary>A drag on the explore touch pad held for some frames (as ExploreTests walks the dinosaur).</summary>
+    static void Drag(Game game, Vector2 dir, int frames)
+    {
+        var pad = UITouchPad.Instance;
+        var from = new Vector2(300, 300);
+        pad.TouchBegin(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { pointerId = 0, position = from });
+        pad.Drag(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { pointerId = 0, position = from + dir });
+        game.Frames(frames);
+        pad.TouchEnd(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { pointerId = 0, position = from + dir });
+    }
+
+    static void Press(Component ui, string path) { ui.transform.Find(path).GetComponent<Button>().onClick.Invoke(); }
+
+    [Fact]
+    public void DreamingRaptorsDreamRunEndsInItsStableWithTheStoryAndCompleteDream()
+    {
+        using (var game = Start())
+        {
+            // The dream's dinosaur model (Velociraptor, level 3) carries the "Player" tag in its prefab.
+            var dream = DinosaurDataMgr.Instance.GetDinoDreamConfigData(1);
+            var avatar = DinosaurDataMgr.Instance.GetDinoAvatar(DinosaurDataMgr.Instance.GetDinoUpgradeData(dream.dreamDinoID, dream.dreamDinoLevel).avatar);
+            ((GameObject)ResourceCacheMgr.Instance.Load(avatar.prefab_out)).tag = "Player";
+            // Dino 3 in stable 7 dreams: the stable shows its dreaming bubble; the tap starts the dream run. (The dinos'
+            // first mood check renews their records, the dreamer's too: the tap comes after it, as OpenStable waits.)
+            game.Until(() => Game.IsOpen<DreamingUI>() && DinosaurDataMgr.Instance.GetDinoByID(3).m_rtData.m_mood == DinoMood.Boring, what: "DreamingUI and the mood check");
+            var dino = DinosaurDataMgr.Instance.GetDinoByID(3);
+            int exp = dino.m_rtData.m_curExp;
+            Game.Find<DreamingUI>().OnClick();
+            game.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Map_Fern_01" && Game.IsOpen<ExploreMainUI>() && !ExploreMgr.Instance.DinoCtrller.IsUnavailable(), what: "the dream's map");
+            Assert.True(ExploreMgr.Instance.CurrentDinosaurData.m_isDreaming);
+            Assert.Equal(1003, ExploreMgr.Instance.CurrentDinosaurData.m_cfgData.id);
+            Assert.Equal(0, game.Requests("/map/entry")); // a dream costs no run on the server
+            game.Frames(2);
+
+            // Into the exit portal: the result, then the rewards' close goes back to the dreamer's stable.
+            Drag(game, new Vector2(100, -100), 30);
+            game.Until(() => Game.IsOpen<EndBattleUI>(), maxFrames: 600, what: "EndBattleUI");
+            Press(Game.Find<EndBattleUI>(), "BtnNext");
+            game.Until(() => Game.IsOpen<RewardUI>(), what: "RewardUI");
+            Press(Game.Find<RewardUI>(), "BtnClose");
+            game.Until(() => Game.IsOpen<StableUI>() && Game.IsOpen<StoryUI>(), what: "the stable and the dream's story");
+            var story = Game.Find<StoryUI>();
+            Assert.Equal("Your dinosaur is dreaming of a faraway valley.", story.transform.Find("panel/content").GetComponent<Text>().text);
+            Press(story, "panel");
+            Assert.Equal("Roar!", story.transform.Find("panel/content").GetComponent<Text>().text);
+            Press(story, "panel");
+            game.Until(() => game.Requests("/dinosaur/completeDream") == 1, what: "complete_dream");
+            Assert.Equal("3", game.Server.Received.Last(r => r.Path == "/dinosaur/completeDream").Form["dinosaurID"]);
+            Assert.Equal(0, DinosaurDataMgr.Instance.GetDinoByID(3).m_rtData.m_dreamID);
+            // The dream's reward comes as a talking activity's end: complete_Activity, the dream's experience.
+            game.Until(() => game.Requests("/dinosaur/completeActivity") == 1, what: "complete_Activity");
+            Assert.Equal("3", game.Server.Received.Last(r => r.Path == "/dinosaur/completeActivity").Form["dinosaurID"]);
+            Assert.Equal(exp + dream.dinoXP, DinosaurDataMgr.Instance.GetDinoByID(3).m_rtData.m_curExp);
+        }
+    }
+
+    [Fact]
+    public void FeedingABabyToTheAdultLevelRunsTheGrowUpSequenceToAnimalLevelupUI()
+    {
+        // The baby Brontosaurus (dino 4, level 1) is 10 experience short of level 2, the adult level; its feed gives 10.
+        using (var game = Start(s => s.EditProfile = p => p["dinosaursInfo"]["dinosaurs"][3]["exp"] = 10))
+        {
+            var prefab = Resources.Load<GameObject>("UI/AnimalLevelupUI").GetComponent<AnimalLevelupUI>();
+            prefab.m_cards = Enumerable.Range(0, 2).Select(i => prefab.transform.Find("cards/" + i).gameObject.AddComponent<AnimalLevelupCardUI>()).ToList();
+            var ui = OpenStable(game, 8);
+            var stable = StableOf(game, 8);
+            var baby = stable.dinoAnimCtrl;
+            Assert.Contains("baby", baby.name);
+            ui.OnBtnActivity();
+            game.Until(() => ui.m_feedUI.isActiveAndEnabled, what: "ActivityFeedUI");
+            game.Frames(1);
+            var food = ui.m_feedUI.m_imgFood.GetComponent<FeedItem>();
+            var drag = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { position = new Vector2(100, 100) };
+            food.OnBeginDrag(drag); food.OnDrag(drag); food.OnEndDrag(drag);
+
+            // The transition: the grow-up camera takes over from the stable's camera (its clip plays the rest).
+            var growCam = GameObject.Find("GrowUpCamera").GetComponent<Camera>();
+            game.Until(() => growCam.enabled, what: "the grow-up camera");
+            Assert.Equal(1, game.Requests("/dinosaur/completeActivity"));
+            Assert.Equal(2, DinosaurDataMgr.Instance.GetDinoByID(4).m_rtData.m_level);
+            Assert.False(ui.StableCamera.GetComponent<Camera>().enabled);
+
+            // The clips' events, delivered as the clips would (no clips here): the baby's model gives way to the adult's,
+            // the adult's grow animation ends, then the camera's last clip ends and the level-up window opens.
+            MsgMgr.Instance.BroadCast(MsgType.BabyDinoGrowUpEnd);
+            game.Frames(1);
+            Assert.True(baby == null);
+            Assert.Contains("adult", stable.dinoAnimCtrl.name);
+            MsgMgr.Instance.BroadCast(MsgType.AdultDinoGrowUpEnd);
+            MsgMgr.Instance.BroadCast(MsgType.DinoGrowUpEnd);
+            game.Until(() => Game.IsOpen<AnimalLevelupUI>(), what: "AnimalLevelupUI");
+            Assert.True(ui.StableCamera.GetComponent<Camera>().enabled);
+            Assert.False(growCam.enabled);
+            var levelup = Game.Find<AnimalLevelupUI>();
+            var first = levelup.m_cards.OrderBy(c => c.transform.GetSiblingIndex()).Last();
+            Assert.Equal("Go! Explore!", first.m_txtName.text); // the adult level's card comes first
+            while (!levelup.m_btnOK.activeSelf) levelup.OnBtnNext();
+            levelup.OnBtnOK();
+            game.Until(() => !Game.IsOpen<AnimalLevelupUI>() && ui.m_mainUI.gameObject.activeSelf, what: "back in the stable");
+        }
+    }
+
+    [Fact]
+    public void SkippingASleepShortOfDiamondsOpensTheStoreAndTheSleepGoesOn()
+    {
+        using (var game = Start(s => { Sleeper(s); var edit = s.EditProfile; s.EditProfile = p => { edit(p); p["currencyInfo"]["diamond"] = 0; }; }))
+        {
+            AuthorCurrencyConfirm();
+            var ui = OpenStable(game, 6);
+            ui.OnBtnActivity();
+            game.Until(() => ui.m_sleepUI.isActiveAndEnabled, what: "ActivitySleepUI");
+            game.Frames(1);
+            ui.m_sleepUI.OnBtnSkip();
+            Game.Find<CurrencyConfirmUI>().OnBtnOK();
+            game.Until(() => Game.IsOpen<StoreUI>(), what: "the store");
+            game.Frames(5);
+            Assert.Equal(0, game.Requests("/player/completeNow"));
+            Assert.Equal(0, Player.m_diamond);
+            Assert.False(StableOf(game, 6).activityData.m_finished);
+            Assert.True(ui.m_sleepUI.m_btnSkip.activeSelf);
+            Assert.False(ui.m_sleepUI.m_btnReward.activeSelf);
         }
     }
 }

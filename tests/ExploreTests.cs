@@ -93,15 +93,21 @@ public class ExploreTests
     static void EnterMap(Game game)
     {
         var pre = TapIsland(game, OpenAdventure(game), 0);
-        pre.transform.Find("DinoSelect/need/select/select").GetComponent<Button>().onClick.Invoke();
+        PickDinosaurAndGo(game, pre, "DinoSelect/need/select/select");
+        game.Until(() => SceneManager.GetActiveScene().name == "Map_Fern_01" && Game.IsOpen<ExploreMainUI>() && !ExploreMgr.Instance.DinoCtrller.IsUnavailable(), what: "the map");
+        game.Frames(2);
+    }
+
+    /// <summary>The preview's select button → DinoListUI: dinosaur 1, OK → Go.</summary>
+    static void PickDinosaurAndGo(Game game, PreBattle.PreBattleUI pre, string select)
+    {
+        pre.transform.Find(select).GetComponent<Button>().onClick.Invoke();
         game.Frames(2);
         var list = Game.Find<DinoListUI>();
         list.GetComponentsInChildren<DinoItemBase>().First(i => i.DinoData.m_rtData.m_id == 1).OnPointerClick(null);
         list.OnBtnOK();
         game.Frames(2);
         pre.transform.Find("BtnGo").GetComponent<Button>().onClick.Invoke();
-        game.Until(() => SceneManager.GetActiveScene().name == "Map_Fern_01" && Game.IsOpen<ExploreMainUI>() && !ExploreMgr.Instance.DinoCtrller.IsUnavailable(), what: "the map");
-        game.Frames(2);
     }
 
     static void Drag(Game game, Vector2 dir, int frames)
@@ -164,20 +170,31 @@ public class ExploreTests
         }
     }
 
+    static Game StartAtDockLevel2()
+    {
+        return Start(s => s.EditProfile = pr =>
+        {
+            foreach (var b in pr["islandInfo"]["buildings"]) if ((int)b["tid"] == 1015) b["level"] = 2;
+        });
+    }
+
+    /// <summary>The dock's second mode, Survival, until its world view shows.</summary>
+    static void OpenSurvival(Game game)
+    {
+        // The survival title's tag icons with their separators, as the prefab has them.
+        var desc = Prefab("UI/ExploreEntryUI").GetComponent<ExploreEntryUI>().m_selectWorld.transform.Find("title/descsurvival");
+        foreach (var n in new[] { "tag1", "line1", "tag2", "line2", "tag3" }) desc.Find(n);
+        var boat = TapDock(game);
+        Charts(boat).GetComponentsInChildren<Button>(true).Where(b => b.name == "m_chartPre(Clone)").ElementAt(1).onClick.Invoke();
+        game.Until(() => Game.IsOpen<ExploreEntryUI>() && !Game.Find<SelectWorldPanel>().transform.Find("mask").gameObject.activeSelf, what: "the survival world view");
+    }
+
     [Fact]
     public void SurvivalAtDockLevel2QueriesItsMapsAndShowsTheirRemainingTime()
     {
-        using (var game = Start(s => s.EditProfile = pr =>
+        using (var game = StartAtDockLevel2())
         {
-            foreach (var b in pr["islandInfo"]["buildings"]) if ((int)b["tid"] == 1015) b["level"] = 2;
-        }))
-        {
-            // The survival title's tag icons with their separators, as the prefab has them.
-            var desc = Prefab("UI/ExploreEntryUI").GetComponent<ExploreEntryUI>().m_selectWorld.transform.Find("title/descsurvival");
-            foreach (var n in new[] { "tag1", "line1", "tag2", "line2", "tag3" }) desc.Find(n);
-            var boat = TapDock(game);
-            Charts(boat).GetComponentsInChildren<Button>(true).Where(b => b.name == "m_chartPre(Clone)").ElementAt(1).onClick.Invoke();
-            game.Until(() => Game.IsOpen<ExploreEntryUI>() && !Game.Find<SelectWorldPanel>().transform.Find("mask").gameObject.activeSelf, what: "the survival world view");
+            OpenSurvival(game);
             Assert.Equal(Chart.Survival, Game.Find<ExploreEntryUI>().GetChart());
             Assert.Equal("2", game.Server.Received.Single(r => r.Path == "/map/query").Form["mode"]);
             Assert.Equal(4, ExploreMgr.Instance.CurrentWorld);
@@ -380,28 +397,248 @@ public class ExploreTests
         }
     }
 
+    /// <summary>Enters the map with a buried chest (dig time 1 s) beside the dinosaur and walks onto it until the dig begins.</summary>
+    static Treasure DigAChest(Game game)
+    {
+        Spawnables();
+        // The chest prefab's dig time and the loot its projector spawner throws, as the prefab has them.
+        var chestPrefab = Prefab("Explore/Spawnable/Chest/Treasure");
+        chestPrefab.GetComponent<Treasure>().m_digTime = 1;
+        chestPrefab.gameObject.AddComponent<ProjectorSpawner>().m_loot = 903;
+        EnterMap(game);
+        // A buried chest beside the dinosaur, as the map's treasure spawner (loot 906) places one.
+        GOISys.Instance.DynamicAddSpawner(DinoPos, 906);
+        Treasure chest = null;
+        game.Until(() => (chest = Object.FindObjectOfType<Treasure>()) != null, what: "the chest");
+        for (int i = 0; i < 40 && Vector3.Distance(chest.transform.position, DinoPos) > 0.5f; i++) WalkTo(game, chest, 1);
+        game.Until(() => Game.IsOpen<DigOperateUI>() && ExploreMgr.Instance.DinoCtrller.IsCharging(), what: "the dig");
+        return chest;
+    }
+
     [Fact]
     public void StandingOnABuriedChestDigsItOutAndThrowsItsLoot()
     {
         using (var game = Start())
         {
-            Spawnables();
-            // The chest prefab's dig time and the loot its projector spawner throws, as the prefab has them.
-            var chestPrefab = Prefab("Explore/Spawnable/Chest/Treasure");
-            chestPrefab.GetComponent<Treasure>().m_digTime = 1;
-            chestPrefab.gameObject.AddComponent<ProjectorSpawner>().m_loot = 903;
-            EnterMap(game);
-            // A buried chest beside the dinosaur, as the map's treasure spawner (loot 906) places one.
-            GOISys.Instance.DynamicAddSpawner(DinoPos, 906);
-            Treasure chest = null;
-            game.Until(() => (chest = Object.FindObjectOfType<Treasure>()) != null, what: "the chest");
-            for (int i = 0; i < 40 && Vector3.Distance(chest.transform.position, DinoPos) > 0.5f; i++) WalkTo(game, chest, 1);
-            game.Until(() => Game.IsOpen<DigOperateUI>(), what: "the dig");
+            var chest = DigAChest(game);
             game.Frames(15);
             Assert.True(chest.GetComponent<Collider>().enabled, "still digging half-way through the dig time");
             game.Until(() => !chest.GetComponent<Collider>().enabled, what: "the chest dug out");
             Assert.False(Game.IsOpen<DigOperateUI>(), "the dig screen goes");
             game.Until(() => ExploreMgr.Instance.TotalCoin > 0 || Object.FindObjectsOfType<GPO_DefaultBorn>().Any(), what: "its loot");
+        }
+    }
+
+    [Fact]
+    public void DraggingOffTheChestWhileDiggingCancelsTheDig()
+    {
+        using (var game = Start())
+        {
+            var chest = DigAChest(game);
+            Drag(game, new Vector2(0, 100), 20);
+            Assert.False(ExploreMgr.Instance.DinoCtrller.IsCharging(), "the drag ends the dig");
+            Assert.False(Game.IsOpen<DigOperateUI>(), "the dig screen goes");
+            game.Frames(60);
+            Assert.True(chest.GetComponent<Collider>().enabled, "the chest stays buried");
+            Assert.Empty(Object.FindObjectsOfType<GPO_DefaultBorn>());
+            Assert.Equal(0, ExploreMgr.Instance.TotalCoin);
+        }
+    }
+
+    /// <summary>The combat parts of the dinosaur's and the animals' prefabs, as the prefabs have them: the animals'
+    /// capsule, a trigger body that the other side's damage zone hits (tag PhantomBody, on the layer the zone aims at)
+    /// and a trigger damage zone in front of the mouth.</summary>
+    static void Combatants()
+    {
+        var avatar = DinosaurDataMgr.Instance.GetDinoAvatar(DinosaurDataMgr.Instance.GetDinoByID(1).m_upgradeData.avatar);
+        foreach (var path in new[] { avatar.prefab_out, "Explore/Enemy/Raptor/SpawnableAnimal", "Explore/Enemy/Spitter/SpawnableAnimal", "Explore/Enemy/Dodo/SpawnableAnimal" })
+        {
+            Transform prefab = Prefab(path);
+            bool animal = path != avatar.prefab_out;
+            if (animal && prefab.GetComponent<Collider>() == null) prefab.gameObject.AddComponent<CapsuleCollider>();
+            if (!animal) { var trunk = prefab.gameObject.AddComponent<CapsuleCollider>(); trunk.height = 3; trunk.center = new Vector3(0, 1.5f, 0); } // the dinosaur's body, head high
+            var body = Child(prefab, "PhantomBody", typeof(PhantomBody), typeof(SphereCollider));
+            body.tag = "PhantomBody";
+            body.layer = LayerMask.NameToLayer(animal ? "Animal" : "Player");
+            body.GetComponent<SphereCollider>().isTrigger = true;
+            var zone = Child(prefab, "DamagingZone", typeof(DamagingZone), typeof(SphereCollider)).GetComponent<SphereCollider>();
+            zone.isTrigger = true;
+            zone.radius = path.Contains("Spitter") ? 5f : 1.5f; // the spitter's zone is its shot's reach
+            zone.center = new Vector3(0, 0, 1);
+        }
+    }
+
+    static DinosaurControl.DinosaurCtrl.State DinoState()
+    {
+        return (DinosaurControl.DinosaurCtrl.State)typeof(DinosaurControl.DinosaurCtrl).GetField("m_curState", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(ExploreMgr.Instance.DinoCtrller);
+    }
+
+    /// <summary>The animation clip's "attack" event on a model (the repository has no clips): its AnimEvent receives it.</summary>
+    static void AttackEvent(GameObject model) { model.GetComponentInChildren<AnimEvent>().SendMessage("RaiseEvent", "attack"); }
+
+    /// <summary>Places on Map_Fern_01 (8 x 8 cells of 2 m, walls all round, Respawn at 2,-2, the exit portal at 12,-12) where
+    /// a spawner (radius 3) stays inside the walls: its middle, and inward of Respawn, away from the portal.</summary>
+    static readonly Vector3 MapMiddle = new Vector3(7, 0, -7);
+    static readonly Vector3 BesideRespawn = new Vector3(4, 0, -4);
+
+    /// <summary>An animal brought out by a spawner at the place (the middle of the map if none), until it has come out.</summary>
+    static SpawnableAnimal Bring(Game game, int loot, int spawnable, Vector3? at = null)
+    {
+        var before = Object.FindObjectsOfType<SpawnableAnimal>();
+        GOISys.Instance.DynamicAddSpawner(at ?? MapMiddle, loot);
+        SpawnableAnimal animal = null;
+        game.Until(() => (animal = Object.FindObjectsOfType<SpawnableAnimal>().FirstOrDefault(a => a.m_spawnableId == spawnable && !before.Contains(a))) != null && !animal.m_isSpawning, what: "animal " + spawnable);
+        return animal;
+    }
+
+    [Fact]
+    public void TheDinosaursBitesKnockOutAWanderingDodoForScoreAndLoot()
+    {
+        using (var game = Start())
+        {
+            Spawnables();
+            Combatants();
+            EnterMap(game);
+            var dodo = Bring(game, 908, 8, BesideRespawn);
+            for (int i = 0; i < 200 && AiState(dodo) != AIState.die; i++)
+            {
+                if (DinoState() == DinosaurControl.DinosaurCtrl.State.attack) { AttackEvent(ExploreMgr.Instance.CurrentDinosaurGO); game.Frames(1); }
+                else if (Vector3.Distance(dodo.transform.position, DinoPos) > 1.5f) Step(game, dodo.transform.position);
+                else game.Frames(1);
+            }
+            Assert.Equal(AIState.die, AiState(dodo));
+            Assert.Equal(5, ExploreMgr.Instance.Score); // the raptor group's score per unit
+            var scoreText = Game.Find<ExploreMainUI>().transform.Find("top/score/text").GetComponent<Text>();
+            game.Until(() => scoreText.text == "5", maxFrames: 30, what: "the score on the HUD");
+            game.Until(() => !dodo.gameObject.activeInHierarchy, what: "the dodo knocked out of the map");
+            Assert.Contains(Object.FindObjectsOfType<Spawner>(), sp => sp.m_loot == 902); // its loot thrown out where it fell
+        }
+    }
+
+    [Fact]
+    public void ASpittersShotAndARaptorsBiteCostTheDinosaurStamina()
+    {
+        using (var game = Start())
+        {
+            Spawnables();
+            Combatants();
+            // A dinosaur without the QTE (qteCD -1), so the raptor's bite lands as a plain hit (the QTE battle has its own tests).
+            DinosaurDataMgr.Instance.GetDinoByID(1).m_upgradeData.qteCD = -1;
+            EnterMap(game);
+            var dino = ExploreMgr.Instance.DinoCtrller;
+            var staminaText = Game.Find<ExploreMainUI>().transform.Find("top/stamina/text").GetComponent<Text>();
+
+            var spitter = Bring(game, 907, 7);
+            game.Until(() => AiState(spitter) == AIState.attack, maxFrames: 1500, what: "the spitter attacking");
+            float stamina = dino.CurStamina;
+            AttackEvent(spitter.gameObject); // the spit clip's hit point
+            game.Frames(1);
+            Assert.Single(Object.FindObjectsOfType<Projectile>());
+            game.Until(() => !Object.FindObjectsOfType<Projectile>().Any(), maxFrames: 60, what: "the shot landing");
+            Assert.InRange(dino.CurStamina, stamina - 6, stamina - 5);
+            Assert.Equal(1, ExploreMgr.Instance.HurtedCnt);
+            game.Until(() => staminaText.text == dino.CurStamina.ToString(), maxFrames: 30, what: "the stamina on the HUD");
+
+            var raptor = Bring(game, 904, 4, BesideRespawn);
+            for (int i = 0; i < 200 && !(AiState(raptor) == AIState.attack && raptor.HasAttackTarget()); i++)
+                if (Vector3.Distance(raptor.transform.position, DinoPos) > 1.5f) Step(game, raptor.transform.position); else game.Frames(1);
+            Assert.Equal(AIState.attack, AiState(raptor));
+            Assert.False(dino.DinoDmgZone.HasTarget(), "an attacking raptor is no target for the dinosaur's bite");
+            stamina = dino.CurStamina;
+            AttackEvent(raptor.gameObject); // the bite clip's hit point
+            game.Frames(2);
+            Assert.InRange(dino.CurStamina, stamina - 6, stamina - 5);
+            Assert.Equal(2, ExploreMgr.Instance.HurtedCnt);
+        }
+    }
+
+    [Fact]
+    public void DiggingOutATrapLaysAPuddleThatKnocksOutARaptor()
+    {
+        using (var game = Start())
+        {
+            Spawnables();
+            Combatants();
+            // The trap prefab as authored: its trigger, a dig time, and the hidden puddle with its damaging zone.
+            var trapPrefab = Prefab("Explore/Spawnable/Puddle/Trap");
+            trapPrefab.gameObject.AddComponent<SphereCollider>().isTrigger = true;
+            var trap = trapPrefab.GetComponent<Trap>();
+            trap.m_digTime = 1;
+            trap.m_puddle.SetActive(false);
+            var puddle = Child(trap.m_puddle.transform, "zone", typeof(DamagingZone), typeof(SphereCollider)).GetComponent<SphereCollider>();
+            puddle.isTrigger = true;
+            puddle.radius = 4;
+            EnterMap(game);
+            GOISys.Instance.DynamicAddSpawner(BesideRespawn, 909);
+            Trap laid = null;
+            game.Until(() => (laid = Object.FindObjectOfType<Trap>()) != null, what: "the trap");
+            Bring(game, 904, 4, laid.transform.position); // a raptor about the trap (trapPossible; no target for the dinosaur's bite while it roams)
+            for (int i = 0; i < 40 && Vector3.Distance(laid.transform.position, DinoPos) > 0.5f; i++) WalkTo(game, laid, 1);
+            game.Until(() => Game.IsOpen<DigOperateUI>() && ExploreMgr.Instance.DinoCtrller.IsCharging(), what: "the dig");
+            game.Until(() => laid.m_puddle.activeSelf, maxFrames: 60, what: "the puddle");
+            Assert.False(laid.m_trap.activeSelf, "the trap is sprung");
+            game.Until(() => laid == null, maxFrames: 1800, what: "a raptor caught in the puddle");
+            Assert.True(ExploreMgr.Instance.Score >= 5, "the caught raptor counts as defeated (5 a raptor)");
+        }
+    }
+
+    [Fact]
+    public void ASurvivalRunEndsWhenStaminaRunsOutWithItsResultAndExploreComplete()
+    {
+        using (var game = StartAtDockLevel2())
+        {
+            // The battle preview's survival requirement: a frame and an icon per tag, then its label and select button; the map's tag icons.
+            var require = Prefab("UI/PreBattleUI").Find("DinoSelect/need/require");
+            for (int i = 0; i < 3; i++) { Child(require, "frame" + i); Child(require, "icon" + i, typeof(Image)); }
+            Child(require, "label", typeof(Text));
+            Child(require, "select", typeof(Image), typeof(Button));
+            var tags = Prefab("UI/PreBattleUI").Find("Map/survivalRequest/tags");
+            for (int i = 0; i < 3; i++) Child(tags, "tag" + i, typeof(Image));
+            OpenSurvival(game);
+            Game.Find<SelectWorldPanel>().transform.Find("island_go").GetComponent<Button>().onClick.Invoke();
+            game.Frames(2);
+            var pre = Game.Find<PreBattle.PreBattleUI>();
+            Assert.True(pre != null && pre.isActiveAndEnabled, "PreBattleUI opens for the survival map");
+            PickDinosaurAndGo(game, pre, "DinoSelect/need/require/select");
+            game.Until(() => Game.IsOpen<ExploreMainUI>() && ExploreMgr.Instance.DinoCtrller != null && !ExploreMgr.Instance.DinoCtrller.IsUnavailable(), what: "the survival map");
+            Assert.Equal(Chart.Survival, ExploreMgr.Instance.CurChart);
+            Assert.Equal("4001", game.Server.Received.Single(r => r.Path == "/map/entry").Form["mapGroupID"]);
+
+            ExploreMgr.Instance.OnHit_Player(100000); // stamina to 0: a survival run has no revive, it ends with its result
+            game.Until(() => game.Requests("/map/complete") == 1, what: "explore_complete");
+            var done = game.Server.Received.Single(r => r.Path == "/map/complete").Form;
+            Assert.Equal("1", done["end"]);
+            Assert.Equal("0", done["stamina"]);
+            Assert.Equal("4", done["buildingID"]);
+            Assert.False(Game.IsOpen<ExploreFailUI>(), "no revive offer in survival");
+            game.Until(() => Game.IsOpen<EndBattleUI>(), what: "EndBattleUI");
+        }
+    }
+
+    [Fact]
+    public void WalkingAboutTheMapBringsAnItemSpawnerOntoTheSpawnRingWithItsLoot()
+    {
+        using (var game = Start())
+        {
+            Spawnables();
+            EnterMap(game);
+            // Map_Fern_01 (mapList 1) plans an item spawn (goiType 2) every 5-10 s on the ring of cells 2 across / 4 along
+            // from the dinosaur; mapSpawner 1 is the one item spawner, throwing loot 900 (bubbles and coins, tag 1, levels 1-10).
+            Spawner ring = null;
+            for (int k = 0; k < 40 && ring == null; k++)
+            {
+                var to = k % 2 == 0 ? new Vector3(2, 0, -8) : new Vector3(2, 0, -3); // up and down beside Respawn, away from the exit
+                for (int i = 0; i < 40 && Vector3.Distance(to, DinoPos) > 1f; i++) Step(game, to);
+                ring = Object.FindObjectsOfType<Spawner>().FirstOrDefault(sp => sp.m_loot == 900);
+            }
+            Assert.True(ring != null, "an item spawner on the ring; the dinosaur at " + DinoPos + " (" + DinoState() + "), spawners: " + string.Join(";", Object.FindObjectsOfType<Spawner>().Select(sp => sp.name + " " + sp.m_loot)));
+            var cell = ring.GetComponent<MapCellInfo>();
+            Assert.Equal(1, cell.spawner_id);
+            Assert.Equal(3, cell.x); // two cells across from the dinosaur's column (x 1), where the ring runs
+            game.Until(() => Object.FindObjectsOfType<Spawnable>().Any(x => x.m_spawner == ring), maxFrames: 90, what: "its loot");
+            var loot = Object.FindObjectsOfType<Spawnable>().Where(x => x.m_spawner == ring).ToList();
+            Assert.All(loot, x => Assert.Contains(x.m_spawnableId, new[] { 1, 2 })); // mapSpawnable 1 Bubble, 2 Coin
+            Assert.All(loot, x => Assert.True(PoolsMgr.Instance.HasPool(x.name.Substring(0, x.name.IndexOf('_'))), "pooled: " + x.name));
         }
     }
 }

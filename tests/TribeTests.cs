@@ -1,6 +1,8 @@
 // Tribe jobs: the tribe window, recommended tribes, search, join, create, my tribe, edit, kick/hand over, leave,
-// join requests, chat over RTM, asking for items, helping, claiming help. The other member is a second player
-// driven by plain HTTP requests to the server stand-in (as that player's client would send them) and RTM hub calls.
+// join requests, chat over RTM and its history, asking for items, helping, claiming help, team exploration (create on
+// the team map, invite, the invites, accept/reject, join, choose a dinosaur, kick, leave, dismiss). The other member
+// is a second player driven by plain HTTP requests to the server stand-in (as that player's client would send them)
+// and RTM hub calls.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,14 +19,14 @@ public class TribeTests
     static readonly HttpClient s_http = new HttpClient();
 
     /// <summary>A player who has built the Clan Hall (building 16, type 1012), on the island with the HUD open.</summary>
-    static Game Start()
+    static Game Start(int dockLevel = 1)
     {
         // The managers are plain singletons that outlive a test; the engine's reset runs no OnDestroy, so the last
         // test's window is unloaded here as its OnDestroy would (else its stale handlers stay on TribeMgr's actions).
         if (TribeUI.Instance != null) typeof(TribeUI).GetMethod("Unload", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(TribeUI.Instance, null);
         var game = new Game(s => s.EditProfile = pr =>
         {
-            foreach (var b in pr["islandInfo"]["buildings"]) if ((int)b["tid"] == (int)BuildingType.Tribe) b["level"] = 1;
+            foreach (var b in pr["islandInfo"]["buildings"]) if ((int)b["tid"] == (int)BuildingType.Tribe) b["level"] = 1; else if ((int)b["tid"] == 1015) b["level"] = dockLevel;
         });
         game.Until(() => Game.IsOpen<MainUI>() && Core.Instance.CurrentIsland != null && Core.Instance.CurrentIsland.m_playModeCamera != null
             && Farmland.BuildingMgr.Instance.GetBuilding((int)BuildingType.Tribe, 1) != null && RtmOnline(), what: "island and RTM sign-in");
@@ -503,10 +505,13 @@ public class TribeTests
     {
         using (var game = Start())
         {
+            AuthorTeamCard();
             var ui = CreateTribeInWindow(game, "Raptors");
+            game.Until(() => game.Requests("/team/list") == 1, what: "the chat's team list asked");
+            game.Until(NoRequestPending, what: "the chat's lists answered"); // the chat's history is shown: the team arrives live
             int gid = PlayerMgr.Instance.playerInfo.m_tribeId, other = OtherPlayer(game, "other");
             Post(game, "/tribe/join", other, "tribeID", gid.ToString());
-            Post(game, "/team/create", other, "accessType", "0", "dinosaurID", "1", "mapGroupID", "1000");
+            Post(game, "/team/create", other, "accessType", "0", "dinosaurID", "1", "mapGroupID", "3001");
             var chat = ui.m_memberTribeItems[0].GetComponentInChildren<TribeChatUI>();
             game.Until(() => chat.GetComponentsInChildren<TribeTeamExploreItem>().Any(c => c.name == "teamExplore(Clone)"), what: "the team in the chat");
 
@@ -516,14 +521,30 @@ public class TribeTests
             Assert.Equal(team["id"].ToString(), game.Server.Received.Last(r => r.Path == "/team/join").Form["teamID"]);
             game.Until(() => Post(game, "/team/getMyTeams", Me)["data"]["teams"].Count() == 1, what: "in the team on the server");
             Assert.Equal(new[] { other, Me }, Post(game, "/team/getMyTeams", Me)["data"]["teams"][0]["members"].Select(m => (int)m["player"]["uid"]).ToArray());
+            // The pushed team is the one the join's answer updates: the player is on it, and the game goes on (no return to the title).
+            game.Until(() => TribeTeamExploreMgr.Instance.m_exploreTeam.TryGetValue((string)team["id"], out var mine) && mine.membersName.ContainsKey(Me), what: "in the team in the game");
+            game.Frames(10);
+            Assert.Equal(1, game.Requests("/player/login"));
         }
     }
 
-    /// <summary>The chat's team card, as authored: three member slots (head, name, tag root with three tags), two invite marks, three theme tags.</summary>
+    /// <summary>No request of the game's networking service waits for its answer.</summary>
+    static bool NoRequestPending()
+    {
+        return new[] { "m_queuedRequestList", "m_commonRequestList" }.All(f => ((System.Collections.IList)typeof(NetworkingService)
+            .GetField(f, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(NetworkingService.Instance)).Count == 0);
+    }
+
+    /// <summary>The team card of the chat and of My requests, as authored: three member slots (head, name, tag root with three tags), two invite marks, three theme tags.</summary>
     static void AuthorTeamCard()
     {
-        var tab = (TribeTabItemChat)Resources.Load<GameObject>("UI/TribeUI").GetComponent<TribeUI>().m_memberTribeItems[0];
-        var card = tab.m_chatUI.GetComponent<TribeChatUI>().m_teamExploreItem.GetComponent<TribeTeamExploreItem>();
+        var items = Resources.Load<GameObject>("UI/TribeUI").GetComponent<TribeUI>().m_memberTribeItems;
+        AuthorTeamCard(((TribeTabItemChat)items[0]).m_chatUI.GetComponent<TribeChatUI>().m_teamExploreItem.GetComponent<TribeTeamExploreItem>());
+        AuthorTeamCard(((TribeTabItemMyRequest)items[2]).m_requestUI.GetComponent<TribeChatUI>().m_teamExploreItem.GetComponent<TribeTeamExploreItem>());
+    }
+
+    static void AuthorTeamCard(TribeTeamExploreItem card)
+    {
         List<T> Slots<T>(string name, int n) where T : Component => Enumerable.Range(0, n).Select(i => card.transform.Find(name + i).gameObject.AddComponent<T>()).ToList();
         List<GameObject> Objects(string name, int n) => Enumerable.Range(0, n).Select(i => card.transform.Find(name + i).gameObject).ToList();
         card.m_members = Slots<Image>("slot", 3).Select(slot => slot.transform.Find("head").gameObject.AddComponent<Image>()).ToList();
@@ -689,7 +710,7 @@ public class TribeTests
             int items = StorageMgr.Instance.GetItemCount(2101);
 
             game.Until(() => game.Requests("/team/list") == 1, what: "the chat's team list asked");
-            game.Frames(20); // the chat's history is shown before the player taps the next tab
+            game.Until(NoRequestPending, what: "the chat's lists answered"); // the chat's history is shown before the player taps the next tab
             ui.OnBtnMyRequestClick();
             var mine = ui.m_memberTribeItems[2].GetComponentInChildren<TribeChatUI>();
             game.Until(() => mine.GetComponentsInChildren<TribeRequestItem>().Any(c => c.name == "askForReward(Clone)"), what: "the help received");
@@ -703,6 +724,294 @@ public class TribeTests
             Assert.Equal(other.ToString(), game.Server.Received.Last(r => r.Path == "/tribe/gainAskFor").Form["targetUID"]);
             Assert.Equal(items + 1, StorageMgr.Instance.GetItemCount(2101));
             game.Until(() => (bool)Post(game, "/tribe/queryAskForDetail", Me, "askForID", id)["data"]["askForDetail"]["supporters"][0]["hasGot"], what: "claimed on the server");
+        }
+    }
+
+    [Fact]
+    public void TheChatHistoryShowsOnReopeningTheWindow()
+    {
+        using (var game = Start())
+        {
+            var ui = CreateTribeInWindow(game, "Raptors");
+            int gid = PlayerMgr.Instance.playerInfo.m_tribeId, other = OtherPlayer(game, "other");
+            Post(game, "/tribe/join", other, "tribeID", gid.ToString());
+            RtmHub.PushGroupMessage(gid, other, 99, Line(other, "Player" + other, "Hi there"));
+            game.Until(() => ChatLines(ui, "chatOther").Count == 1, what: "the other member's line");
+            var chat = ui.m_memberTribeItems[0].GetComponentInChildren<TribeChatUI>();
+            chat.m_input.text = "Hello all";
+            chat.OnInputEnd();
+
+            ui.OnBtnCloseClick();
+            game.Until(() => Game.IsOpen<MainUI>() && TribeUI.Instance == null, what: "window closed");
+            ui = OpenTribeWindow(game); // a new window: its lines come from the group's history
+            game.Until(() => ChatLines(ui, "chatSelf").Count == 1, what: "the history");
+            Assert.Equal(new[] { "Player" + other + ": Hi there" }, ChatLines(ui, "chatOther"));
+            Assert.Equal(new[] { PlayerMgr.Instance.playerInfo.m_strName + ": Hello all" }, ChatLines(ui, "chatSelf"));
+            var lines = ui.m_memberTribeItems[0].GetComponentsInChildren<TribeChatItem>().Where(c => c.name == "chatOther(Clone)" || c.name == "chatSelf(Clone)").Select(c => c.sentence.text);
+            Assert.Equal(new[] { "Hi there", "Hello all" }, lines); // oldest first
+            Assert.Equal(1, game.Requests("/player/login"));
+        }
+    }
+
+    /// <summary>The screens on the way to a team map's battle preview, as their prefabs have them: the entry's world panel
+    /// (tags, the team title's nine tag icons with their separators), the preview's tag slots, the dinosaur list's property rows.</summary>
+    static void AuthorTeamMapScreens()
+    {
+        Transform Prefab(string path) => ((GameObject)ResourceCacheMgr.Instance.Load(path)).transform;
+        var panel = Prefab("UI/ExploreEntryUI").GetComponent<ExploreEntryUI>().m_selectWorld.AddComponent<SelectWorldPanel>();
+        panel.m_levelDino.transform.Find("dino");
+        for (int i = 0; i < 3; i++) panel.transform.Find("tags/tag" + i);
+        for (int i = 1; i <= 9; i++) { panel.transform.Find("title/DescTeamSurvival/tags/tag" + i); if (i < 9) panel.transform.Find("title/DescTeamSurvival/tags/line" + i); }
+        for (int i = 0; i < 3; i++) { Prefab("UI/PreBattleUI").Find("DinoSelect/dino/tags/t" + i); Prefab("UI/PreBattleUI").Find("Map/survivalRequest/tags/t" + i); }
+        for (int i = 0; i < 4; i++) Prefab("UI/DinoListUI").Find("DinoInfoUI/dinoInfoRoot/details/property/p" + i);
+    }
+
+    /// <summary>Another member's RTM client signs in (the player's client shows only online members to invite).</summary>
+    static void SignInRtm(int uid)
+    {
+        var cli = new TRtmClient(new TSocketClient("127.0.0.1:13325"), new QuietProcessor());
+        cli.AsyncConnect((ok, e) => { });
+        cli.client.Auth(0, uid, "token", new RtmClientCallback());
+    }
+
+    sealed class QuietProcessor : RtmClientProcessor
+    {
+        public override void KickedOut() { }
+        public override void RecvNotify(byte mtype, long from, string message, int time) { }
+        public override void RecvMessageBroadcast(long from, byte mtype, string message, long mid, int time) { }
+        public override void RecvNotifyBroadcast(long from, byte mtype, string message, int time) { }
+        public override void RecvMessage(long from, byte mtype, string message, long mid, int time) { }
+        public override void RecvMessageGroup(long group_id, long from, byte mtype, string message, long mid, int time) { }
+        public override void RecvNotifyGroup(byte mtype, long group_id, long from, string message, int time) { }
+    }
+
+    static TribeTeamExploreItem Card(TribeUI ui, int tab) { return ui.m_memberTribeItems[tab].GetComponentsInChildren<TribeTeamExploreItem>().SingleOrDefault(c => c.name == "teamExplore(Clone)"); }
+
+    /// <summary>From the island (the egg on the dock gathered first), a task's Go to the team map "Wild Trail" (world 3,
+    /// island 1), as the quest and order lists send it: the battle preview opens in team mode.</summary>
+    static PreBattle.PreBattleUI TeamMapPreview(Game game)
+    {
+        var dock = (Farmland.Dock)Farmland.BuildingMgr.Instance.GetBuilding(1015, 1);
+        dock.On_SimpleTap();
+        game.Until(() => DinoEggMgr.Instance.GetBuilidngEggData(dock.buildData.m_rtData.m_id) == null, what: "the egg gathered");
+        MsgMgr.Instance.BroadCast(MsgType.OpenExplore, 3, 1);
+        game.Until(() => Game.IsOpen<PreBattle.PreBattleUI>(), what: "the team map's battle preview");
+        return Game.Find<PreBattle.PreBattleUI>();
+    }
+
+    static DinoItemTeamExplore ChooseDinosaur(Game game, PreBattle.PreBattleUI pre)
+    {
+        pre.transform.Find("DinoSelect/need/select/select").GetComponent<Button>().onClick.Invoke();
+        game.Frames(2);
+        var item = Game.Find<DinoListUI>().GetComponentsInChildren<DinoItemTeamExplore>().First(d => d.active);
+        item.OnPointerClick(null);
+        Game.Find<DinoListUI>().OnBtnOK();
+        game.Frames(2);
+        return item;
+    }
+
+    [Fact]
+    public void ThePlayerCreatesAPrivateTeamOnTheTeamMapInvitesAMemberAndKicksHim()
+    {
+        using (var game = Start(dockLevel: 3))
+        {
+            AuthorTeamCard();
+            AuthorTeamMapScreens();
+            var ui = CreateTribeInWindow(game, "Raptors");
+            int gid = PlayerMgr.Instance.playerInfo.m_tribeId, other = OtherPlayer(game, "other");
+            Post(game, "/tribe/join", other, "tribeID", gid.ToString());
+            SignInRtm(other);
+            ui.OnBtnCloseClick();
+            game.Until(() => Game.IsOpen<MainUI>() && TribeUI.Instance == null, what: "window closed");
+            var pre = TeamMapPreview(game);
+            Assert.Equal("Wild Trail", pre.transform.Find("Map/name").GetComponent<Text>().text);
+            Assert.True(pre.transform.Find("TeamCreate").gameObject.activeSelf);
+            var item = ChooseDinosaur(game, pre);
+            pre.transform.Find("TeamCreate/status/private").GetComponent<Button>().onClick.Invoke();
+            int energy = DockEnergyMgr.Instance.dockEnergyData.CurrentEnergy;
+            pre.transform.Find("TeamCreate/BtnGo").GetComponent<Button>().onClick.Invoke();
+
+            game.Until(() => TribeUI.Instance != null && TribeUI.Instance.CurTab == TribeTab.MyRequest && Card(TribeUI.Instance, 2) != null, what: "the team in My requests");
+            ui = TribeUI.Instance;
+            var sent = game.Server.Received.Single(r => r.Path == "/team/create").Form;
+            Assert.Equal(("1", item.DinoData.m_rtData.m_id.ToString(), "3001"), (sent["accessType"], sent["dinosaurID"], sent["mapGroupID"]));
+            Assert.Equal(energy - TribeTeamExploreMgr.Instance.GetMapByGroupId(3001).energy, DockEnergyMgr.Instance.dockEnergyData.CurrentEnergy);
+            var card = Card(ui, 2);
+            Assert.Equal((PlayerMgr.Instance.playerInfo.m_strName, "Wild Trail"), (card.m_names[0].text, card.m_textTheme.text));
+            Assert.Equal((true, true), (card.m_btnStart.activeSelf, card.m_btnDissolve.activeSelf));
+            Assert.True(card.m_btnStart.GetComponent<Button>().interactable, "the leader's dinosaur covers the map's tag");
+            Assert.Equal(1, game.Requests("/team/getMyTeams"));
+            string id = (string)Post(game, "/team/getMyTeams", Me)["data"]["teams"].Single()["id"];
+
+            // Invite: the card's invite mark opens the members with their invite buttons (online members only).
+            card.OnInviteClick();
+            game.Until(() => ui.CurTab == TribeTab.MyTribe && Members().Any(m => m.isActiveAndEnabled && m.transform.Find("bg/BtnInvite").gameObject.activeSelf), what: "the member to invite");
+            Members().Single(m => m.isActiveAndEnabled && m.transform.Find("bg/BtnInvite").gameObject.activeSelf).OnBtnInviteClick();
+            game.Until(() => game.Requests("/team/invite") == 1, what: "invite sent");
+            Assert.Equal((other.ToString(), id), (game.Server.Received.Last(r => r.Path == "/team/invite").Form["targetUID"], game.Server.Received.Last(r => r.Path == "/team/invite").Form["teamID"]));
+            string invite = (string)Post(game, "/team/listInvite", other)["data"]["invites"].Single()["inviteId"];
+
+            // The member accepts; the Join_Team push puts him on the card; the leader taps his slot and kicks him.
+            Post(game, "/team/operateInvite", other, "inviteId", invite, "option", "1");
+            game.Until(() => card.m_names[1].text == "Player" + other, what: "the member on the card");
+            card.OnChangeDinoClick2();
+            Assert.True(card.m_kick.activeSelf);
+            card.OnBtnKickClick();
+            game.Until(() => Game.IsOpen<MessageBoxUI>(), what: "kick confirmation");
+            Assert.Equal("Remove from team: Player" + other, Game.Find<MessageBoxUI>().m_txtContent.text);
+            Game.Find<MessageBoxUI>().OnBtnOK();
+            game.Until(() => game.Requests("/team/kick") == 1, what: "kick sent");
+            Assert.Equal(other.ToString(), game.Server.Received.Last(r => r.Path == "/team/kick").Form["memberUID"]);
+            Assert.False(TribeTeamExploreMgr.Instance.m_exploreTeam[id].membersName.ContainsKey(other));
+            game.Until(() => !Post(game, "/team/getMyTeams", other)["data"]["teams"].Any(), what: "the member out of the team on the server");
+            Assert.Equal(1, game.Requests("/player/login"));
+        }
+    }
+
+    static MyTribeMemberItem[] Members() { return UnityEngine.Object.FindObjectsOfType<MyTribeMemberItem>(); }
+
+    static TribeTeamExploreInviteUI InviteCard(TribeUI ui, int tab) { return ui.m_memberTribeItems[tab].GetComponentsInChildren<TribeTeamExploreInviteUI>().SingleOrDefault(c => c.name == "teamExploreInvite(Clone)"); }
+
+    /// <summary>Another member of the player's tribe makes a private team on map group 3001 and invites the player.</summary>
+    static void InvitedBy(Game game, int leader)
+    {
+        Post(game, "/tribe/join", leader, "tribeID", PlayerMgr.Instance.playerInfo.m_tribeId.ToString());
+        Post(game, "/team/create", leader, "accessType", "1", "dinosaurID", "1", "mapGroupID", "3001");
+        Post(game, "/team/invite", leader, "targetUID", Me.ToString(), "teamID", (string)Post(game, "/team/getMyTeams", leader)["data"]["teams"].Single()["id"]);
+    }
+
+    [Fact]
+    public void APushedTeamInviteShowsInTheChatAndJoiningAcceptsIt()
+    {
+        using (var game = Start(dockLevel: 3))
+        {
+            AuthorTeamCard();
+            var ui = CreateTribeInWindow(game, "Raptors");
+            game.Until(() => game.Requests("/team/list") == 1, what: "the chat's team list asked");
+            game.Until(NoRequestPending, what: "the chat's lists answered"); // the chat's history is shown
+            int leader = OtherPlayer(game, "leader");
+            InvitedBy(game, leader);
+            game.Until(() => InviteCard(ui, 0) != null, what: "the invite in the chat");
+            var invite = InviteCard(ui, 0);
+            Assert.Equal("Player" + leader + " invited you to explore.", invite.transform.Find("bg/text").GetComponent<Text>().text);
+            int energy = DockEnergyMgr.Instance.dockEnergyData.m_rtData.m_curEnergy;
+            Assert.Equal("Join 2/" + energy, invite.transform.Find("bg/btnJoin/Join").GetComponent<Text>().text); // map group 3001 costs 2
+
+            invite.transform.Find("bg/btnJoin").GetComponent<Button>().onClick.Invoke();
+            game.Until(() => game.Requests("/team/operateInvite") == 1, what: "accept sent");
+            var sent = game.Server.Received.Last(r => r.Path == "/team/operateInvite").Form;
+            Assert.Equal("1", sent["option"]);
+            game.Until(() => Card(ui, 0) != null && Card(ui, 0).m_names[1].text == PlayerMgr.Instance.playerInfo.m_strName, what: "the player on the team's card");
+            Assert.Equal("Player" + leader, Card(ui, 0).m_names[0].text);
+            Assert.Equal((false, true), (Card(ui, 0).m_btnJoin.activeSelf, Card(ui, 0).m_btnLeave.activeSelf));
+            var team = Post(game, "/team/getMyTeams", Me)["data"]["teams"].Single();
+            Assert.Equal(new[] { leader, Me }, team["members"].Select(m => (int)m["player"]["uid"]).ToArray());
+            Assert.Empty(Post(game, "/team/listInvite", Me)["data"]["invites"]);
+            Assert.Equal(1, game.Requests("/player/login"));
+        }
+    }
+
+    [Fact]
+    public void MyRequestsListTheTeamInvitesAndRejectingOneDropsIt()
+    {
+        using (var game = Start(dockLevel: 3))
+        {
+            AuthorTeamCard();
+            var ui = CreateTribeInWindow(game, "Raptors");
+            int leader = OtherPlayer(game, "leader");
+            InvitedBy(game, leader);
+            game.Until(() => InviteCard(ui, 0) != null, what: "the invite in the chat");
+            game.Until(NoRequestPending, what: "the chat's lists answered"); // the chat's history is shown before the player taps the next tab
+
+            ui.OnBtnMyRequestClick();
+            game.Until(() => InviteCard(ui, 2) != null, what: "the invite in My requests");
+            Assert.Equal(1, game.Requests("/team/listInvite"));
+            var invite = InviteCard(ui, 2);
+            Assert.Equal("Player" + leader + " invited you to explore.", invite.transform.Find("bg/text").GetComponent<Text>().text);
+            string id = (string)Post(game, "/team/listInvite", Me)["data"]["invites"].Single()["inviteId"];
+
+            invite.transform.Find("bg/btnReject").GetComponent<Button>().onClick.Invoke();
+            game.Until(() => game.Requests("/team/operateInvite") == 1 && invite == null, what: "reject sent, the invite gone");
+            var sent = game.Server.Received.Last(r => r.Path == "/team/operateInvite").Form;
+            Assert.Equal((id, "2"), (sent["inviteId"], sent["option"]));
+            Assert.Empty(Post(game, "/team/listInvite", Me)["data"]["invites"]);
+            Assert.Empty(Post(game, "/team/getMyTeams", Me)["data"]["teams"]);
+        }
+    }
+
+    [Fact]
+    public void JoiningAnInvitedTeamIsRefusedBelowTheTeamModesDockLevel()
+    {
+        using (var game = Start())
+        {
+            var ui = CreateTribeInWindow(game, "Raptors");
+            InvitedBy(game, OtherPlayer(game, "leader"));
+            game.Until(() => InviteCard(ui, 0) != null, what: "the invite in the chat");
+            InviteCard(ui, 0).transform.Find("bg/btnJoin").GetComponent<Button>().onClick.Invoke();
+            game.Until(() => Game.IsOpen<MessageBoxUI>(), what: "refusal");
+            Assert.Equal("Upgrade the dock to level 3 to join.", Game.Find<MessageBoxUI>().m_txtContent.text);
+            Assert.Equal(0, game.Requests("/team/operateInvite"));
+        }
+    }
+
+    [Fact]
+    public void JoiningATeamTheServerFindsFullShowsTheMessageAndTheGameGoesOn()
+    {
+        using (var game = Start(dockLevel: 3))
+        {
+            AuthorTeamCard();
+            var ui = CreateTribeInWindow(game, "Raptors");
+            game.Until(() => game.Requests("/team/list") == 1, what: "the chat's team list asked");
+            game.Until(NoRequestPending, what: "the chat's lists answered"); // the chat's history is shown: the team arrives live
+            int gid = PlayerMgr.Instance.playerInfo.m_tribeId, leader = OtherPlayer(game, "leader");
+            Post(game, "/tribe/join", leader, "tribeID", gid.ToString());
+            Post(game, "/team/create", leader, "accessType", "0", "dinosaurID", "1", "mapGroupID", "3001");
+            game.Until(() => Card(ui, 0) != null, what: "the team in the chat");
+            string id = (string)Post(game, "/team/list", leader)["data"]["teams"].Single()["id"];
+            foreach (var name in new[] { "m1", "m2" })
+            {
+                int m = OtherPlayer(game, name);
+                Post(game, "/tribe/join", m, "tribeID", gid.ToString());
+                Post(game, "/team/join", m, "teamID", id);
+            }
+
+            Card(ui, 0).OnJoinClick(); // the card still shows two free places
+            game.Until(() => Game.IsOpen<MessageBoxUI>(), what: "the refusal");
+            Assert.Equal("This team is full.", Game.Find<MessageBoxUI>().m_txtContent.text);
+            Assert.Equal(id, game.Server.Received.Last(r => r.Path == "/team/join").Form["teamID"]);
+            Assert.Equal(3, Post(game, "/team/list", leader)["data"]["teams"].Single()["members"].Count());
+            Assert.False(TribeTeamExploreMgr.Instance.m_exploreTeam[id].membersName.ContainsKey(Me));
+            game.Frames(10);
+            Assert.Equal(1, game.Requests("/player/login"));
+        }
+    }
+
+    [Fact]
+    public void ALeaderWithATeamIsRefusedASecondOneOnTheTeamMap()
+    {
+        using (var game = Start(dockLevel: 3))
+        {
+            AuthorTeamCard();
+            AuthorTeamMapScreens();
+            var ui = CreateTribeInWindow(game, "Raptors");
+            ui.OnBtnCloseClick();
+            game.Until(() => Game.IsOpen<MainUI>() && TribeUI.Instance == null, what: "window closed");
+            var pre = TeamMapPreview(game);
+            ChooseDinosaur(game, pre);
+            pre.transform.Find("TeamCreate/BtnGo").GetComponent<Button>().onClick.Invoke();
+            game.Until(() => TribeUI.Instance != null && Card(TribeUI.Instance, 2) != null, what: "the team in My requests");
+            TribeUI.Instance.OnBtnCloseClick();
+            game.Until(() => Game.IsOpen<MainUI>() && TribeUI.Instance == null, what: "window closed");
+
+            MsgMgr.Instance.BroadCast(MsgType.OpenExplore, 3, 1);
+            game.Until(() => Game.IsOpen<PreBattle.PreBattleUI>(), what: "the battle preview again");
+            Game.Find<PreBattle.PreBattleUI>().transform.Find("BtnClose").GetComponent<Button>().onClick.Invoke();
+            game.Until(() => Game.IsOpen<SelectWorldPanel>() && !Game.IsOpen<PreBattle.PreBattleUI>(), what: "the team world map");
+            Game.Find<SelectWorldPanel>().transform.Find("island_go").GetComponent<Button>().onClick.Invoke();
+            game.Until(() => Game.IsOpen<MessageBoxUI>(), what: "the refusal");
+            Assert.Equal("You already created a team on this map.", Game.Find<MessageBoxUI>().m_txtContent.text);
+            Assert.False(Game.IsOpen<PreBattle.PreBattleUI>());
+            Assert.Equal(1, game.Requests("/team/create"));
         }
     }
 }

@@ -116,7 +116,7 @@ INSERT INTO `translation` VALUES ('UI_Text_0022', 'Unlock the {0} first.');
 INSERT INTO `translation` VALUES ('UI_Text_0023', 'You are already dashing.');
 INSERT INTO `translation` VALUES ('UI_Text_0024', 'Notice');
 INSERT INTO `translation` VALUES ('UI_Text_0025', 'Your storage is full. Sell or use some items first.');
-INSERT INTO `translation` VALUES ('UI_Text_0026', 'All stables are full. Build another stable.');
+INSERT INTO `translation` VALUES ('UI_Text_0026', 'Keep at least three dinosaurs: this one cannot be sold.');
 INSERT INTO `translation` VALUES ('UI_Text_0027', 'Speed up');
 INSERT INTO `translation` VALUES ('UI_Text_0028', 'Leave the huge habitat?');
 INSERT INTO `translation` VALUES ('UI_Text_0033', 'Sell {0}?');
@@ -202,11 +202,11 @@ INSERT INTO `translation` VALUES ('UI_Text_0142', 'You can ask again later.');
 INSERT INTO `translation` VALUES ('UI_Text_0143', 'Upgrade the dock to level {0} to join.');
 INSERT INTO `translation` VALUES ('UI_Text_0144', 'You do not have this item.');
 INSERT INTO `translation` VALUES ('UI_Text_0145', 'Not enough dock energy.');
-INSERT INTO `translation` VALUES ('UI_Text_0146', 'This team is full.');
-INSERT INTO `translation` VALUES ('UI_Text_0147', 'This team was not found.');
+INSERT INTO `translation` VALUES ('UI_Text_0146', 'You are already in this team.');
+INSERT INTO `translation` VALUES ('UI_Text_0147', 'This team is full.');
 INSERT INTO `translation` VALUES ('UI_Text_0148', 'Remove from team: ');
 INSERT INTO `translation` VALUES ('UI_Text_0149', 'Leave this team?');
-INSERT INTO `translation` VALUES ('UI_Text_0150', 'The team is full.');
+INSERT INTO `translation` VALUES ('UI_Text_0150', 'This team was not found.');
 INSERT INTO `translation` VALUES ('UI_Text_0151', 'The team has already started.');
 INSERT INTO `translation` VALUES ('UI_Text_0152', 'The team exploration has not begun.');
 INSERT INTO `translation` VALUES ('UI_Text_0153', 'The team was dismissed.');
@@ -642,7 +642,7 @@ INSERT INTO `dinosaurLevel` VALUES (1002, 4, 10021, 80, '1#200', 5.0, 7.0, 10, 1
 INSERT INTO `dinosaurLevel` VALUES (1002, 5, 10021, 100, '1#250', 6.0, 7.5, 10, 17.0, 50, 6, 100, 10, 5, 150, 2, 1.0, 1.0, 1.0, 50, 1, 1, 20, '1', 2.0, 30, 20, 10.0);
 INSERT INTO `dinosaurLevel` VALUES (1003, 1, 10030, 20, '1#50', 2.0, 5.5, 10, 13.0, 10, 6, 100, 10, 5, 110, 2, 1.0, 1.0, 1.0, 50, 1, 1, 12, '1', 2.0, 30, 12, 10.0);
 INSERT INTO `dinosaurLevel` VALUES (1003, 2, 10031, 40, '1#100', 3.0, 6.0, 10, 14.0, 20, 6, 100, 10, 5, 120, 2, 1.0, 1.0, 1.0, 50, 1, 1, 14, '1', 2.0, 30, 14, 10.0);
-INSERT INTO `dinosaurLevel` VALUES (1003, 3, 10031, 60, '1#150', 4.0, 6.5, 10, 15.0, 30, 6, 100, 10, 5, 130, 2, 1.0, 1.0, 1.0, 50, 1, 1, 16, '1', 2.0, 30, 16, 10.0);
+INSERT INTO `dinosaurLevel` VALUES (1003, 3, 10031, 60, '1#150', 4.0, 6.5, 10, 15.0, 30, 6, 100, 10, 5, 130, 2, 1.0, 1.0, 1.0, 50, 1, 1, 16, '1_1_1', 2.0, 30, 16, 10.0);
 INSERT INTO `dinosaurLevel` VALUES (1003, 4, 10031, 80, '1#200', 5.0, 7.0, 10, 16.0, 40, 6, 100, 10, 5, 140, 2, 1.0, 1.0, 1.0, 50, 1, 1, 18, '1', 2.0, 30, 18, 10.0);
 INSERT INTO `dinosaurLevel` VALUES (1003, 5, 10031, 100, '1#250', 6.0, 7.5, 10, 17.0, 50, 6, 100, 10, 5, 150, 2, 1.0, 1.0, 1.0, 50, 1, 1, 20, '1', 2.0, 30, 20, 10.0);
 INSERT INTO `dinosaurLevel` VALUES (1004, 1, 10040, 20, '1#50', 2.0, 5.5, 10, 13.0, 10, 6, 100, 10, 5, 110, 2, 1.0, 1.0, 1.0, 50, 1, 1, 12, '1', 2.0, 30, 12, 10.0);
@@ -1231,6 +1231,9 @@ INSERT INTO `mapSpawnable` VALUES (3, 3, 3, 'Speed Leaf', 'Explore/Spawnable/Spe
 INSERT INTO `mapSpawnable` VALUES (4, 4, 6, 'Little Raptor', 'Explore/Enemy/Raptor/SpawnableAnimal', 1);
 INSERT INTO `mapSpawnable` VALUES (5, 5, 4, 'Buried Chest', 'Explore/Spawnable/Chest/Treasure', 903);
 INSERT INTO `mapSpawnable` VALUES (6, 2, 2, 'Berries', 'Explore/Spawnable/Berries/GPO_Stone', 3);
+INSERT INTO `mapSpawnable` VALUES (7, 4, 6, 'Spitting Raptor', 'Explore/Enemy/Spitter/SpawnableAnimal', 2);
+INSERT INTO `mapSpawnable` VALUES (8, 4, 6, 'Dodo', 'Explore/Enemy/Dodo/SpawnableAnimal', 3);
+INSERT INTO `mapSpawnable` VALUES (9, 0, 5, 'Mud Puddle', 'Explore/Spawnable/Puddle/Trap', 0);
 
 -- mapLoot: MapLootData (Assets/UXF/Scripts/Configs/MapLoot.cs) (+ tag, levelMin, levelMax, named in DataMgr where clauses)
 DROP TABLE IF EXISTS `mapLoot`;
@@ -1254,6 +1257,10 @@ INSERT INTO `mapLoot` VALUES (903, 6, 2, 5, 2, 1, 1, 10);
 INSERT INTO `mapLoot` VALUES (904, 4, 1, 10, 2, 1, 1, 10);
 INSERT INTO `mapLoot` VALUES (905, 3, 1, 10, 2, 1, 1, 10);
 INSERT INTO `mapLoot` VALUES (906, 5, 1, 10, 2, 1, 1, 10);
+INSERT INTO `mapLoot` VALUES (907, 7, 1, 10, 2, 1, 1, 10);
+INSERT INTO `mapLoot` VALUES (908, 8, 1, 10, 2, 1, 1, 10);
+INSERT INTO `mapLoot` VALUES (909, 9, 1, 10, 2, 1, 1, 10);
+INSERT INTO `mapLoot` VALUES (910, 4, 1, 10, 2, 1, 1, 10);
 
 -- mapReward: MapRewardData (Assets/Scripts/Data/Config/Script/Data/_Game/MapReward.cs)
 DROP TABLE IF EXISTS `mapReward`;
@@ -1340,7 +1347,9 @@ CREATE TABLE `mapEnemy` (
   `rangedAttackPeak` REAL NOT NULL,
   `disturbMinDistance` REAL NOT NULL
 );
-INSERT INTO `mapEnemy` VALUES (1, 1, 5, 1, 1, 4.0, 10, 1.2, 1.0, 3.0, 5.0, 6.0, 10.0, 8.0, 90.0, 1.0, 12.0, 1.0, 45.0, 1.0, 1.0, 1.0, 1, 2.0, 5.0, 1, 1, 1, 15.0, 1.0, 0, 0.5, 0, 0, 1.0, 902, 1, 2, 3, 2, 5, 10.0, 0.1, 3.0, 6.0, 0.5, 0.5, 1.0, 2.0, 50, 1, 30.0, '1_1_1', 30, 0.0, 1.0, 901, 10.0, 0.5, 0.05, 0.01, '0.3_0.7', 10.0, 2.0, 3.0);
+INSERT INTO `mapEnemy` VALUES (1, 1, 5, 1, 1, 4.0, 10, 1.2, 1.0, 3.0, 5.0, 6.0, 10.0, 8.0, 90.0, 1.0, 12.0, 1.0, 45.0, 1.0, 1.0, 1.0, 1, 2.0, 5.0, 1, 1, 1, 15.0, 1.0, 0, 0.5, 0, 0, 1.0, 902, 1, 2, 3, 2, 5, 10.0, 0.1, 3.0, 6.0, 0.5, 0.5, 1.0, 2.0, 50, 1, 30.0, '1_1_1', 30, 0.0, 1.0, 901, 10.0, 5.0, 0.05, 0.01, '3_7', 10.0, 2.0, 3.0);
+INSERT INTO `mapEnemy` VALUES (2, 1, 5, 2, 0, 4.0, 10, 1.2, 1.0, 3.0, 5.0, 6.0, 10.0, 8.0, 180.0, 1.0, 12.0, 1.0, 45.0, 1.0, 1.0, 1.0, 1, 2.0, 5.0, 1, 1, 1, 15.0, 1.0, 0, 0.5, 0, 0, 1.0, 902, 1, 2, 3, 2, 5, 10.0, 0.0, 3.0, 6.0, 0.5, 0.5, 1.0, 2.0, 50, 1, 30.0, '1_1_1', 30, 0.0, 1.0, 901, 10.0, 0.5, 0.05, 0.01, '0.3_0.7', 10.0, 2.0, 3.0);
+INSERT INTO `mapEnemy` VALUES (3, 1, 0, 1, 0, 2.0, 10, 1.2, 1.0, 3.0, 5.0, 6.0, 10.0, 8.0, 90.0, 1.0, 12.0, 1.0, 45.0, 1.0, 1.0, 1.0, 3, 2.0, 5.0, 1, 1, 1, 15.0, 1.0, 1, 0.5, 0, 0, 1.0, 902, 1, 2, 3, 2, 5, 10.0, 0.0, 3.0, 6.0, 0.5, 0.5, 1.0, 2.0, 1, 1, 30.0, '1_1_1', 20, 0.0, 1.0, 901, 10.0, 0.5, 0.05, 0.01, '0.3_0.7', 10.0, 2.0, 3.0);
 
 -- mapEnemyGroup: MapEnemyGroupData (Assets/UXF/Scripts/Configs/MapEnemyGroup.cs)
 DROP TABLE IF EXISTS `mapEnemyGroup`;

@@ -87,6 +87,7 @@ namespace GameServer
                 while (xpTo?[(level + 1).ToString()] != null && exp >= (int)xpTo[level.ToString()]) { exp -= (int)xpTo[level.ToString()]; level++; }
                 d["exp"] = exp;
                 d["level"] = level;
+                d["moodId"] = 1001; // DinoMood.Happy: a done activity cheers the dino up
                 var lv = Obj(p.Data, "levelInfo");
                 lv["exp"] = ((int?)lv["exp"] ?? 0) + ((int?)a[fav ? "fXPForPlayer" : "xpForPlayer"] ?? 0);
                 a["remainTime"] = ((int?)a["totalTime"] ?? 0) + 1;
@@ -139,8 +140,9 @@ namespace GameServer
             On("/dinosaur/setHatchTarget", r => { Hatch(r)["targetDinosaurTID"] = r.I("dinosaurTID"); return null; });
             On("/dinosaur/regulateHatchEnv", r =>
             {
+                // t/h/i are the changes (RegulateEggParamItem.deltaParam) to the egg's environment.
                 var h = Hatch(r);
-                h["env"] = new JObject { { "t", r.I("t") }, { "h", r.I("h") }, { "i", r.I("i") } };
+                foreach (string k in new[] { "t", "h", "i" }) h["env"][k] = (int)h["env"][k] + r.I(k);
                 foreach (var kv in ParseItems(r.S("costs"))) r.P.AddItem(CurrencyItems, kv.Key, -kv.Value);
                 return null;
             });

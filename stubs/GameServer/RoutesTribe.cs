@@ -231,7 +231,8 @@ namespace GameServer
                     { "members", new JArray(TeamMember(p, did)) }, { "tribeID", t["id"] },
                 };
                 m_teams.Add(team);
-                Push(Members(t), new JObject { { "type", CreateTeam }, { "data", new JObject { { "team", team.DeepClone() } } } });
+                // A private team is shown to its leader only (as the client's own team list keeps it).
+                Push(r.I("accessType") == 0 ? Members(t) : new[] { p.Uid }, new JObject { { "type", CreateTeam }, { "data", new JObject { { "team", team.DeepClone() } } } });
                 return null;
             });
             On("/team/edit", r =>

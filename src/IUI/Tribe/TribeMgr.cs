@@ -132,6 +132,8 @@ public class TribeMgr : Singleton<TribeMgr>
                 inviteData.m_memberId = id;
                 inviteData.m_sentence = inviteId;
                 inviteData.m_memberName = name;
+                inviteData.m_team = new TribeExploreTeam();
+                inviteData.m_team.mapGroupId = int.Parse(invite["mapGroupID"].ToString());
                 if (AddNewMessageAction != null)
                 {
                     AddNewMessageAction.Invoke(inviteData);

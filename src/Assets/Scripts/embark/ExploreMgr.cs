@@ -605,6 +605,11 @@ public class ExploreMgr : MonoBehaviour {
 
     public void BackToHomeland()
     {
+        if (CurrentDinosaurData.m_isDreaming)
+        {
+            SingletonMonoBehaviour<Core>.Instance.ExploreToStable("Stable");
+            return;
+        }
         SingletonMonoBehaviour<GameLoader>.Instance.BlackLoading();
         SingletonMonoBehaviour<Core>.Instance.GoToIsland();
     }

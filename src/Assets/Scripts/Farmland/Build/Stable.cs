@@ -171,7 +171,7 @@ public class Stable : Build
         int dinoID = (int)param[0];
         if (dinoID == curAnimalData.m_rtData.m_id)
         {
-            if (activityData.m_actType == (int)AnimalActivity.Sleep)
+            if (activityData.m_actType == (int)AnimalActivity.FreeRoaming)
             {
                 InitAnimal();
             }
@@ -259,7 +259,7 @@ public class Stable : Build
         }
 
         bool isAlarm = false;
-        if(activityData != null && activityData.m_actType == (int)AnimalActivity.Sleep && activityData.m_start && !activityData.m_finished)
+        if(activityData != null && activityData.m_actType == (int)AnimalActivity.FreeRoaming && activityData.m_start && !activityData.m_finished)
         {
             isAlarm = true;
         }
@@ -859,7 +859,7 @@ public class Stable : Build
             m_board.transform.localScale = Vector3.one;
             m_board.transform.localPosition = Vector3.zero;
             m_board.transform.localEulerAngles = Vector3.zero;
-            TextMesh text = m_board.GetComponentInChildren<TextMesh>();
+            TextMesh text = m_board.GetComponentInChildren<TextMesh>(true);
             if (curAnimalData.m_rtData.m_animalStatus == AnimalStatus.Free)
             {
                 if (curAnimalData.IsFreeRoaming)

@@ -863,6 +863,7 @@ public class TribeTeamExploreMgr : Singleton<TribeTeamExploreMgr>
 
         TribeExploreTeam team = GetTeam(jTeam["team"]);
         m_allExploreTeam.Add(team.id, team);
+        m_exploreTeam[team.id] = team;
         if (TribeUIAddMessageAction != null)
         {
             ChatData ChatData = new ChatData();

@@ -1,0 +1,259 @@
+// Exploration's QTE battle: a raptor's bite while the QTE is ready opens the QTE scene, taps push the bar against
+// the raptor, and the end is a special dash (win) or a bite (lose) - from the start as the player reaches it.
+// The repository has no animation clips or controllers: the raptor's "attack" animation event and the QTE camera
+// state's OnQteBattleReadyToFight (an SMB_OnEnterEvent) are delivered by the test to the game's own receivers, as
+// the clip and the state would deliver them; the dinosaur's dash clip ending in "idle" is played on its animator.
+using System.Linq;
+using Farmland;
+using Farmland.Data;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+public class QteTests
+{
+    static Transform Prefab(string path) { return ((GameObject)ResourceCacheMgr.Instance.Load(path)).transform; }
+
+    static GameObject Child(Transform parent, string name, params System.Type[] comps)
+    {
+        var go = new GameObject(name, comps);
+        go.transform.SetParent(parent, false);
+        return go;
+    }
+
+    /// <summary>Logged in on the island; the explore screens' authored slots and the combat parts of the dinosaur's
+    /// and the raptor's prefabs laid on them, as the prefabs have them (a trigger body tagged PhantomBody on the layer
+    /// the other side's damage zone aims at, and a trigger damage zone in front of the mouth).</summary>
+    static Game Start()
+    {
+        var game = new Game();
+        game.Until(() => Game.IsOpen<MainUI>() && BuildingMgr.Instance.isLoaded, what: "MainUI and the buildings");
+        var panel = Prefab("UI/ExploreEntryUI").GetComponent<ExploreEntryUI>().m_selectWorld.AddComponent<SelectWorldPanel>();
+        panel.m_levelDino.transform.Find("dino");
+        for (int i = 0; i < 3; i++) panel.transform.Find("tags/tag" + i);
+        for (int i = 0; i < 2; i++)
+        {
+            var island = Child(panel.transform.Find("island_group"), "island_" + i, typeof(Image), typeof(Button)).transform;
+            Child(island, "dot");
+            var stars = Child(island, "allstar").transform;
+            for (int j = 0; j < 3; j++) Child(stars, j.ToString(), typeof(Image));
+        }
+        for (int i = 0; i < 3; i++) Prefab("UI/PreBattleUI").Find("DinoSelect/dino/tags/t" + i);
+        for (int i = 0; i < 4; i++) Prefab("UI/DinoListUI").Find("DinoInfoUI/dinoInfoRoot/details/property/p" + i);
+        var avatar = DinosaurDataMgr.Instance.GetDinoAvatar(DinosaurDataMgr.Instance.GetDinoByID(1).m_upgradeData.avatar);
+        Prefab(avatar.prefab_out).gameObject.tag = "Player";
+        foreach (var path in new[] { avatar.prefab_out, "Explore/Enemy/Raptor/SpawnableAnimal" })
+        {
+            Transform prefab = Prefab(path);
+            bool animal = path != avatar.prefab_out;
+            if (animal) prefab.gameObject.AddComponent<CapsuleCollider>();
+            var body = Child(prefab, "PhantomBody", typeof(PhantomBody), typeof(SphereCollider));
+            body.tag = "PhantomBody";
+            body.layer = LayerMask.NameToLayer(animal ? "Animal" : "Player");
+            body.GetComponent<SphereCollider>().isTrigger = true;
+            var zone = Child(prefab, "DamagingZone", typeof(DamagingZone), typeof(SphereCollider)).GetComponent<SphereCollider>();
+            zone.isTrigger = true;
+            zone.radius = 1.5f;
+            zone.center = new Vector3(0, 0, 1);
+        }
+        return game;
+    }
+
+    /// <summary>The dock, Adventure, island 1, dinosaur 1, Go: until the map scene runs with its HUD.</summary>
+    static void EnterMap(Game game)
+    {
+        Dock dock = (Dock)BuildingMgr.Instance.GetBuilding(1015, 1);
+        dock.On_SimpleTap();
+        game.Until(() => DinoEggMgr.Instance.GetBuilidngEggData(dock.buildData.m_rtData.m_id) == null, what: "the egg gathered");
+        dock.On_SimpleTap();
+        game.Frames(2);
+        Game.Find<ExploreBoatUI>().m_chartPre.transform.parent.GetComponentsInChildren<Button>(true).First(b => b.name == "m_chartPre(Clone)").onClick.Invoke();
+        game.Until(() => Game.IsOpen<ExploreEntryUI>() && !Game.Find<SelectWorldPanel>().transform.Find("mask").gameObject.activeSelf, what: "the world map");
+        Game.Find<SelectWorldPanel>().transform.Find("island_group/island_0").GetComponent<Button>().onClick.Invoke();
+        game.Frames(2);
+        var pre = Game.Find<PreBattle.PreBattleUI>();
+        pre.transform.Find("DinoSelect/need/select/select").GetComponent<Button>().onClick.Invoke();
+        game.Frames(2);
+        var list = Game.Find<DinoListUI>();
+        list.GetComponentsInChildren<DinoItemBase>().First(i => i.DinoData.m_rtData.m_id == 1).OnPointerClick(null);
+        list.OnBtnOK();
+        game.Frames(2);
+        pre.transform.Find("BtnGo").GetComponent<Button>().onClick.Invoke();
+        game.Until(() => SceneManager.GetActiveScene().name == "Map_Fern_01" && Game.IsOpen<ExploreMainUI>() && !ExploreMgr.Instance.DinoCtrller.IsUnavailable(), what: "the map");
+        game.Frames(2);
+    }
+
+    /// <summary>A raptor thrown out beside the dinosaur, as a map's animal spawner places one (loot 910: the raptor).</summary>
+    static SpawnableAnimal Raptor(Game game)
+    {
+        var before = Object.FindObjectsOfType<SpawnableAnimal>();
+        Vector3 at = DinoPos + new Vector3(3, 0, 0);
+        GOISys.Instance.DynamicAddSpawner(at, 910);
+        SpawnableAnimal raptor = null;
+        game.Until(() => (raptor = Object.FindObjectsOfType<SpawnableAnimal>().Where(a => !before.Contains(a)).OrderBy(a => Vector3.Distance(a.transform.position, at)).FirstOrDefault()) != null && !raptor.m_isSpawning, what: "the raptor");
+        return raptor;
+    }
+
+    static T Private<T>(object o, string field)
+    {
+        return (T)o.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(o);
+    }
+
+    static AIState AiState(SpawnableAnimal animal) { return Private<AICommon>(animal, "m_ai").GetCurrentState(); }
+
+    static DinosaurControl.DinosaurCtrl.State DinoState() { return Private<DinosaurControl.DinosaurCtrl.State>(ExploreMgr.Instance.DinoCtrller, "m_curState"); }
+
+    static Vector3 DinoPos { get { return ExploreMgr.Instance.CurrentDinosaurGO.transform.position; } }
+
+    /// <summary>A short drag on the touch pad towards a point (a drag turns by the camera's yaw).</summary>
+    static void Step(Game game, Vector3 to)
+    {
+        Vector3 d = Quaternion.Inverse(Quaternion.Euler(0, ExploreMgr.Instance.CameraYawByTrigger + ExploreMgr.Instance.CameraFixedYaw, 0)) * (to - DinoPos);
+        var pad = UITouchPad.Instance;
+        var from = new Vector2(300, 300);
+        pad.TouchBegin(new PointerEventData(EventSystem.current) { pointerId = 0, position = from });
+        pad.Drag(new PointerEventData(EventSystem.current) { pointerId = 0, position = from + new Vector2(d.x, d.z).normalized * 100 });
+        game.Frames(2);
+        pad.TouchEnd(new PointerEventData(EventSystem.current) { pointerId = 0, position = from });
+    }
+
+    /// <summary>Walks the dinosaur into the raptor's reach until the raptor attacks, then its clip's "attack" event.</summary>
+    static void Bitten(Game game, SpawnableAnimal raptor)
+    {
+        Vector3 portal = GameObject.FindGameObjectWithTag("PortalBoard").transform.position; // kept away from: it ends the map
+        for (int i = 0; i < 400 && AiState(raptor) != AIState.attack; i++) // a dozing raptor wakes within its sleep time
+        {
+            if (Vector3.Distance(raptor.transform.position, portal) < 6f) Step(game, GameObject.FindGameObjectWithTag("Respawn").transform.position);
+            else if (Vector3.Distance(raptor.transform.position, DinoPos) > 1f) Step(game, raptor.transform.position);
+            else game.Frames(1);
+        }
+        Assert.Equal(AIState.attack, AiState(raptor));
+        raptor.GetComponentInChildren<AnimEvent>().SendMessage("RaiseEvent", "attack");
+    }
+
+    static bool QteLoaded { get { return SceneManager.GetSceneByName("QTE").isLoaded; } }
+
+    /// <summary>Bitten while the QTE is ready: the QTE scene up, its camera state's ready message, the bar in place.</summary>
+    static QteBattleUI EnterQte(Game game, SpawnableAnimal raptor)
+    {
+        Bitten(game, raptor);
+        game.Until(() => Game.Find<QteBattleEntry>() != null && Game.Find<QteBattleEntry>().cameraRoot.gameObject.activeSelf, what: "the QTE scene");
+        var entry = Game.Find<QteBattleEntry>();
+        new SMB_OnEnterEvent { msg = MsgType.OnQteBattleReadyToFight }.OnStateEnter(entry.cameraRoot.GetComponent<Animator>(), default(AnimatorStateInfo), 0);
+        var ui = Game.Find<QteBattleUI>();
+        game.Until(() => ui.transform.Find("root/nodes/lighting").gameObject.activeSelf, what: "the QTE bar in place");
+        return ui;
+    }
+
+    static void Tap(QteBattleUI ui) { ui.transform.Find("clickArea").GetComponent<EventTrigger>().OnPointerClick(new PointerEventData(EventSystem.current)); }
+
+    /// <summary>An effect PreHoldEffectMgr shows (its instances are its children).</summary>
+    static bool Effect(string prefab) { return PreHoldEffectMgr.instance.transform.Cast<Transform>().Any(t => t.name == prefab + "(Clone)"); }
+
+    static float Bar(QteBattleUI ui) { return ((RectTransform)ui.transform.Find("root/mask/mid")).anchoredPosition.x; }
+
+    [Fact]
+    public void ARaptorsBiteOpensTheQteBattleWhereTapsWinASpecialDashThatStunsAndHurtsIt()
+    {
+        using (var game = Start())
+        {
+            EnterMap(game);
+            var raptor = Raptor(game);
+            int requests = game.Server.Received.Count;
+            var ui = EnterQte(game, raptor);
+            var entry = Game.Find<QteBattleEntry>();
+            Assert.True(ExploreMgr.Instance.DinoCtrller.IsUnavailable(), "the run waits while the QTE plays");
+            Assert.False(Core.Instance.m_canvasRoot.gameObject.activeSelf, "the HUD's canvas is hidden");
+            Assert.Equal("dino_1001_adult(Clone)", entry.playerRoot.GetChild(0).name);
+            Assert.Equal("qte_raptor(Clone)", entry.bossRoot.GetChild(0).name);
+            Assert.Equal(LayerMask.NameToLayer("QTE_object"), entry.bossRoot.GetChild(0).gameObject.layer);
+            Assert.True(entry.environmentRoot.Find("Grass").gameObject.activeSelf, "the map's grass environment");
+            Assert.Equal(0f, Bar(ui));
+
+            Tap(ui); // the first tap starts the battle
+            Assert.False(ui.transform.Find("clickArea/outer/offset/text").gameObject.activeSelf, "the tap tip goes");
+            Assert.Equal(new[] { "0", "1" }, ui.transform.Find("root/nodes").Cast<Transform>().Select(t => t.name).Where(n => n.Length == 1));
+            bool slowed = false;
+            for (int i = 0; i < 200 && QteLoaded; i++)
+            {
+                Tap(ui);
+                game.Frames(1);
+                slowed |= QteLoaded && Time.timeScale < 1 && !ui.transform.Find("root/nodes/1/offset").gameObject.activeSelf;
+            }
+            Assert.True(slowed, "passing the second break point slows the battle down and breaks its node");
+            Assert.False(QteLoaded, "the bar pushed past the raptor ends the QTE");
+            game.Until(() => Game.IsOpen<QteResultUI>(), what: "the QTE result");
+            Assert.Equal(AIState.flaw_qte, AiState(raptor));
+            Assert.True(Effect("qte_prepare"), "the raptor's flaw effect");
+            Assert.Equal(DinosaurControl.DinosaurCtrl.State.special_dash, DinoState());
+            Assert.True(Core.Instance.m_canvasRoot.gameObject.activeSelf, "the HUD is back");
+            Assert.Equal(1f, Time.timeScale);
+            Assert.False(ExploreMgr.Instance.DinoCtrller.IsQteBattleAvailable(), "the QTE cools down");
+
+            Game.Find<ExploreMainUI>().transform.Find("bottom/boost_button (1)/boost_button (2)").GetComponent<Button>().onClick.Invoke();
+            Assert.Equal(AIState.dizzy_special_dash, AiState(raptor));
+            Assert.True(Effect("qte_success"), "the special dash hit effect");
+            game.Until(() => AiState(raptor) == AIState.attack_idle, what: "the stunned raptor hurt");
+            Assert.Equal(30 - ExploreMgr.Instance.CurrentDinosaurData.CommonAtk, Private<int>(raptor, "m_hp"));
+            Assert.Equal(requests, game.Server.Received.Count);
+
+            ExploreMgr.Instance.DinoCtrller.AnimHandler.animator.Play("idle"); // the dash clip ends in idle
+            game.Frames(2);
+            Assert.Equal(DinosaurControl.DinosaurCtrl.State.normal, DinoState());
+        }
+    }
+
+    [Fact]
+    public void AQteLeftToTheRaptorEndsInItsBiteAndItsNextBiteIsAPlainOneUntilTheCooldownEnds()
+    {
+        using (var game = Start())
+        {
+            EnterMap(game);
+            var raptor = Raptor(game);
+            var ui = EnterQte(game, raptor);
+            float start = Bar(ui);
+            Tap(ui);
+            game.Frames(30);
+            Assert.True(Bar(ui) < start, "the raptor pushes the bar back");
+            int stamina = ExploreMgr.Instance.DinoCtrller.CurStamina;
+            game.Until(() => Game.IsOpen<QteResultUI>(), maxFrames: 300, what: "the QTE lost");
+            Assert.False(QteLoaded);
+            Assert.Equal(1, ExploreMgr.Instance.HurtedCnt);
+            Assert.InRange(ExploreMgr.Instance.DinoCtrller.CurStamina, stamina - 5 - 6, stamina - 5);
+            Assert.True(Effect("qte_fail"), "the QTE fail effect");
+            var hud = Game.Find<ExploreMainUI>().transform;
+            game.Until(() => hud.Find("top/stamina/text").GetComponent<Text>().text == ExploreMgr.Instance.DinoCtrller.CurStamina.ToString(), maxFrames: 30, what: "the stamina on the HUD");
+
+            stamina = ExploreMgr.Instance.DinoCtrller.CurStamina;
+            Bitten(game, raptor);
+            game.Frames(10);
+            Assert.False(QteLoaded, "no QTE within its cooldown");
+            Assert.Equal(2, ExploreMgr.Instance.HurtedCnt);
+            Assert.True(ExploreMgr.Instance.DinoCtrller.CurStamina <= stamina - 5, "the plain bite costs its attack in stamina");
+
+            game.Frames((int)(ExploreMgr.Instance.CurrentDinosaurData.QteCD * 30));
+            Assert.True(ExploreMgr.Instance.DinoCtrller.IsQteBattleAvailable(), "the QTE is ready again after its cooldown");
+        }
+    }
+
+    [Fact]
+    public void AWonSpecialDashMissesWhenItsButtonComesAfterTwoSeconds()
+    {
+        using (var game = Start())
+        {
+            EnterMap(game);
+            var raptor = Raptor(game);
+            var ui = EnterQte(game, raptor);
+            for (int i = 0; i < 200 && QteLoaded; i++) { Tap(ui); game.Frames(1); }
+            game.Until(() => Game.IsOpen<QteResultUI>(), what: "the QTE won");
+            game.Frames(2 * 30 + 5);
+            Game.Find<ExploreMainUI>().transform.Find("bottom/boost_button (1)/boost_button (2)").GetComponent<Button>().onClick.Invoke();
+            game.Frames(30);
+            Assert.NotEqual(AIState.dizzy_special_dash, AiState(raptor));
+            Assert.False(Effect("qte_success"), "no special dash hit");
+            Assert.Equal(30, Private<int>(raptor, "m_hp"));
+        }
+    }
+}
