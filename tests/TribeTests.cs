@@ -506,6 +506,7 @@ public class TribeTests
         using (var game = Start())
         {
             AuthorTeamCard();
+            for (int i = 0; i < 4; i++) Resources.Load<GameObject>("UI/DinoListUI").transform.Find("DinoInfoUI/dinoInfoRoot/details/property/" + i + "/bg/fill"); // the info panel's property rows (joining opens the dinosaur choice)
             var ui = CreateTribeInWindow(game, "Raptors");
             game.Until(() => game.Requests("/team/list") == 1, what: "the chat's team list asked");
             game.Until(NoRequestPending, what: "the chat's lists answered"); // the chat's history is shown: the team arrives live
@@ -1012,6 +1013,37 @@ public class TribeTests
             Assert.Equal("You already created a team on this map.", Game.Find<MessageBoxUI>().m_txtContent.text);
             Assert.False(Game.IsOpen<PreBattle.PreBattleUI>());
             Assert.Equal(1, game.Requests("/team/create"));
+        }
+    }
+
+    [Fact]
+    public void TheLeaderStartsTheTeamAndTheTeamMapLoadsWithTheTeamsDinosaurs()
+    {
+        using (var game = Start(dockLevel: 3))
+        {
+            AuthorTeamCard();
+            AuthorTeamMapScreens();
+            var ui = CreateTribeInWindow(game, "Raptors");
+            ui.OnBtnCloseClick();
+            game.Until(() => Game.IsOpen<MainUI>() && TribeUI.Instance == null, what: "window closed");
+            var pre = TeamMapPreview(game);
+            ChooseDinosaur(game, pre);
+            pre.transform.Find("TeamCreate/BtnGo").GetComponent<Button>().onClick.Invoke();
+            game.Until(() => TribeUI.Instance != null && Card(TribeUI.Instance, 2) != null, what: "the team in My requests");
+            var card = Card(TribeUI.Instance, 2);
+            int sent = game.Server.Received.Count;
+
+            card.OnStartClick(); // the card's Start button
+            game.Until(() => Game.IsOpen<ExploreMainUI>() && UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Map_Fern_01", what: "the team map with its HUD");
+            Assert.Equal(3001, ExploreMgr.Instance.CurLevelGroup.tid);
+            Assert.Equal(new[] { 1021, 1022, 1023 }, ExploreTeamMgr.Instance.GetDinoDatas().Select(d => d.m_cfgData.id).ToArray());
+            Assert.Same(ExploreTeamMgr.Instance.GetDinoData(0), ExploreMgr.Instance.CurrentDinosaurData);
+            Assert.True(ExploreMgr.Instance.CurrentDinosaurGO.activeInHierarchy);
+            var stamina = Game.Find<ExploreMainUI>().transform.Find("top/stamina/text").GetComponent<Text>();
+            game.Until(() => stamina.text.Length > 0, maxFrames: 60, what: "the HUD's stamina");
+            Assert.Equal("200", stamina.text); // the leading dinosaur's full stamina (1021 at level 10)
+            Assert.Equal(new string[0], game.Server.Received.Skip(sent).Select(r => r.Path).Where(p => p != "/map/query").ToArray()); // the start sends nothing
+            Assert.Null(Core.Instance.CurrentIsland);
         }
     }
 }

@@ -597,6 +597,9 @@ INSERT INTO `dinosaur` VALUES (1001, 'Triceratops', 1, 1, 5, 'A friendly Tricera
 INSERT INTO `dinosaur` VALUES (1002, 'Stegosaurus', 0, 1, 5, 'A friendly Stegosaurus.', 'Icon/Dino/1002_adult', 'Icon/Dino/1002_baby', 'Picture/Dino/1002', '', '', '', '4', 1, 'Ceratopsia', 1, 1, 2, 'Stegosaurus lives on warm islands.', 'Stegosaurus loves fresh feed.', 'Icon/Pedia/1002', '3#5', '4_1', '1_3', '5_5_5');
 INSERT INTO `dinosaur` VALUES (1003, 'Velociraptor', 1, 2, 5, 'A friendly Velociraptor.', 'Icon/Dino/1003_adult', 'Icon/Dino/1003_baby', 'Picture/Dino/1003', '', '', '', '5', 2, 'Raptors', 1, 2, 3, 'Velociraptor lives on warm islands.', 'Velociraptor loves fresh feed.', 'Icon/Pedia/1003', '3#5', '5_1', '1_3', '7_3_5');
 INSERT INTO `dinosaur` VALUES (1004, 'Brontosaurus', 0, 2, 5, 'A friendly Brontosaurus.', 'Icon/Dino/1004_adult', 'Icon/Dino/1004_baby', 'Picture/Dino/1004', '', '', '', '6', 2, 'Raptors', 1, 2, 4, 'Brontosaurus lives on warm islands.', 'Brontosaurus loves fresh feed.', 'Icon/Pedia/1004', '3#5', '6_1', '1_3', '3_7_5');
+INSERT INTO `dinosaur` VALUES (1021, 'Parasaurolophus', 1, 2, 15, 'A friendly Parasaurolophus.', 'Icon/Dino/1021_adult', 'Icon/Dino/1021_baby', 'Picture/Dino/1021', '', '', '', '4', 1, 'Ceratopsia', 0, 1, 0, 'Parasaurolophus lives on warm islands.', 'Parasaurolophus loves fresh feed.', 'Icon/Pedia/1021', '3#5', '4_1', '1_3', '3_3_3');
+INSERT INTO `dinosaur` VALUES (1022, 'Ankylosaurus', 0, 2, 15, 'A friendly Ankylosaurus.', 'Icon/Dino/1022_adult', 'Icon/Dino/1022_baby', 'Picture/Dino/1022', '', '', '', '4', 1, 'Ceratopsia', 0, 1, 0, 'Ankylosaurus lives on warm islands.', 'Ankylosaurus loves fresh feed.', 'Icon/Pedia/1022', '3#5', '4_1', '1_3', '3_3_3');
+INSERT INTO `dinosaur` VALUES (1023, 'Spinosaurus', 1, 2, 15, 'A friendly Spinosaurus.', 'Icon/Dino/1023_adult', 'Icon/Dino/1023_baby', 'Picture/Dino/1023', '', '', '', '5', 2, 'Raptors', 0, 2, 0, 'Spinosaurus lives on warm islands.', 'Spinosaurus loves fresh feed.', 'Icon/Pedia/1023', '3#5', '5_1', '1_3', '3_3_3');
 
 -- dinosaurLevel: DinosaurUpgradeData (Assets/UXF/Scripts/Configs/DinosaurUpgradeData.cs)
 DROP TABLE IF EXISTS `dinosaurLevel`;
@@ -650,6 +653,9 @@ INSERT INTO `dinosaurLevel` VALUES (1004, 2, 10041, 40, '1#100', 3.0, 6.0, 10, 1
 INSERT INTO `dinosaurLevel` VALUES (1004, 3, 10041, 60, '1#150', 4.0, 6.5, 10, 15.0, 30, 6, 100, 10, 5, 130, 2, 1.0, 1.0, 1.0, 50, 1, 1, 16, '1', 2.0, 30, 16, 10.0);
 INSERT INTO `dinosaurLevel` VALUES (1004, 4, 10041, 80, '1#200', 5.0, 7.0, 10, 16.0, 40, 6, 100, 10, 5, 140, 2, 1.0, 1.0, 1.0, 50, 1, 1, 18, '1', 2.0, 30, 18, 10.0);
 INSERT INTO `dinosaurLevel` VALUES (1004, 5, 10041, 100, '1#250', 6.0, 7.5, 10, 17.0, 50, 6, 100, 10, 5, 150, 2, 1.0, 1.0, 1.0, 50, 1, 1, 20, '1', 2.0, 30, 20, 10.0);
+INSERT INTO `dinosaurLevel` VALUES (1021, 10, 10211, 200, '1#500', 8.0, 9.0, 10, 20.0, 100, 6, 100, 10, 5, 200, 2, 1.0, 1.0, 1.0, 50, 1, 1, 30, '1_1_1', 2.0, 30, 30, 10.0);
+INSERT INTO `dinosaurLevel` VALUES (1022, 10, 10221, 200, '1#500', 8.0, 9.0, 10, 20.0, 100, 6, 100, 10, 5, 200, 2, 1.0, 1.0, 1.0, 50, 1, 1, 30, '1_1_1', 2.0, 30, 30, 10.0);
+INSERT INTO `dinosaurLevel` VALUES (1023, 10, 10231, 200, '1#500', 8.0, 9.0, 10, 20.0, 100, 6, 100, 10, 5, 200, 2, 1.0, 1.0, 1.0, 50, 1, 1, 30, '1_1_1', 2.0, 30, 30, 10.0);
 
 -- dinosaurAvatar: DinosaurAvatarData (Assets/UXF/Scripts/Configs/DinosaurAvatarData.cs)
 DROP TABLE IF EXISTS `dinosaurAvatar`;
@@ -699,6 +705,9 @@ INSERT INTO `dinosaurAvatar` VALUES (10030, 'Dino/Home/dino_1003_baby', 'Dino/Ou
 INSERT INTO `dinosaurAvatar` VALUES (10031, 'Dino/Home/dino_1003_adult', 'Dino/Out/dino_1003_adult', 'Dino/Habitat/dino_1003_adult', 'Dino/Qte/dino_1003_adult', '#C8A064FF', '#8C643CFF', '#503C28FF', '#FFFFFFFF', '#000000FF', '', '#000000FF', '', '#FFFFFFFF', '', '', 0.0, 0.0, '', '', '', '', '', '', '', '', '', '', '', '', '', '', '', '', '', '');
 INSERT INTO `dinosaurAvatar` VALUES (10040, 'Dino/Home/dino_1004_baby', 'Dino/Out/dino_1004_baby', 'Dino/Habitat/dino_1004_baby', 'Dino/Qte/dino_1004_baby', '#C8A064FF', '#8C643CFF', '#503C28FF', '#FFFFFFFF', '#000000FF', '', '#000000FF', '', '#FFFFFFFF', '', '', 0.0, 0.0, '', '', '', '', '', '', '', '', '', '', '', '', '', '', '', '', '', '');
 INSERT INTO `dinosaurAvatar` VALUES (10041, 'Dino/Home/dino_1004_adult', 'Dino/Out/dino_1004_adult', 'Dino/Habitat/dino_1004_adult', 'Dino/Qte/dino_1004_adult', '#C8A064FF', '#8C643CFF', '#503C28FF', '#FFFFFFFF', '#000000FF', '', '#000000FF', '', '#FFFFFFFF', '', '', 0.0, 0.0, '', '', '', '', '', '', '', '', '', '', '', '', '', '', '', '', '', '');
+INSERT INTO `dinosaurAvatar` VALUES (10211, 'Dino/Home/dino_1021_adult', 'Dino/Out/dino_1021_adult', 'Dino/Habitat/dino_1021_adult', 'Dino/Qte/dino_1021_adult', '#C8A064FF', '#8C643CFF', '#503C28FF', '#FFFFFFFF', '#000000FF', '', '#000000FF', '', '#FFFFFFFF', '', '', 0.0, 0.0, '', '', '', '', '', '', '', '', '', '', '', '', '', '', '', '', '', '');
+INSERT INTO `dinosaurAvatar` VALUES (10221, 'Dino/Home/dino_1022_adult', 'Dino/Out/dino_1022_adult', 'Dino/Habitat/dino_1022_adult', 'Dino/Qte/dino_1022_adult', '#C8A064FF', '#8C643CFF', '#503C28FF', '#FFFFFFFF', '#000000FF', '', '#000000FF', '', '#FFFFFFFF', '', '', 0.0, 0.0, '', '', '', '', '', '', '', '', '', '', '', '', '', '', '', '', '', '');
+INSERT INTO `dinosaurAvatar` VALUES (10231, 'Dino/Home/dino_1023_adult', 'Dino/Out/dino_1023_adult', 'Dino/Habitat/dino_1023_adult', 'Dino/Qte/dino_1023_adult', '#C8A064FF', '#8C643CFF', '#503C28FF', '#FFFFFFFF', '#000000FF', '', '#000000FF', '', '#FFFFFFFF', '', '', 0.0, 0.0, '', '', '', '', '', '', '', '', '', '', '', '', '', '', '', '', '', '');
 
 -- dinosaurMood: DinoMoodConfigData (Assets/UXF/Scripts/Configs/DinoMoodConfigData.cs)
 DROP TABLE IF EXISTS `dinosaurMood`;

@@ -481,6 +481,7 @@ public class TribeTeamExploreItem : MonoBehaviour
 
     public void OnStartClick()
     {
+        ExploreMgr.Instance.CurLevelGroup = TribeTeamExploreMgr.Instance.GetMapByGroupId(m_team.mapGroupId);
         TribeTeamExploreMgr.Instance.SendStartTeamExplore(m_team.id);
         m_team.status = TeamStatus.Going;
         ChangeTeamStatus(null);
