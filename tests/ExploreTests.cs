@@ -641,4 +641,23 @@ public class ExploreTests
             Assert.All(loot, x => Assert.True(PoolsMgr.Instance.HasPool(x.name.Substring(0, x.name.IndexOf('_'))), "pooled: " + x.name));
         }
     }
+
+    [Fact]
+    public void SimpleLevelLoadersDebugStartEntersItsMapFromItsInspectorValues()
+    {
+        using (var game = Start())
+        {
+            // As the editor's Play of a map scene that holds the loader (Map_Ash_01's manifest): no "Player" yet, so it
+            // loads the level itself from its inspector values (Velociraptor 1001 at level 3, map level 1); _Core, UIRoot
+            // and EventSystem already stand (Boot ran), so nothing editor-only is loaded.
+            SceneManager.LoadScene("Map_Ash_01");
+            game.Until(() => Game.IsOpen<ExploreMainUI>() && Core.Instance.gameLocation == GameLocation.Explore, what: "the map loaded again for the run, with its HUD");
+            Assert.Equal("Map_Ash_01", SceneManager.GetActiveScene().name);
+            Assert.Equal(1001, ExploreMgr.Instance.CurrentDinosaurData.m_cfgData.id);
+            Assert.Equal(3, ExploreMgr.Instance.CurLevel.id); // mapList 3, found by the scene's name
+            Assert.Equal(GameObject.FindGameObjectWithTag("Respawn").transform.position, DinoPos);
+            Assert.Equal(99, (int)ExploreMgr.Instance.DinoCtrller.CurStamina);
+            Assert.Equal(0, game.Requests("/map/entry")); // a local start: the server is not asked
+        }
+    }
 }
