@@ -349,8 +349,9 @@ public class ExploreTests
             GOISys.Instance.DynamicAddSpawner(DinoPos, 901);
             GOISys.Instance.DynamicAddSpawner(DinoPos, 905);
             game.Frames(40);
-            foreach (var pickup in Object.FindObjectsOfType<GPO_DefaultBorn>()) WalkTo(game, pickup);
-            Assert.Empty(Object.FindObjectsOfType<GPO_DefaultBorn>());
+            var thrown = Object.FindObjectsOfType<GPO_DefaultBorn>(); // (the map's own item ring may throw more later)
+            foreach (var pickup in thrown) WalkTo(game, pickup);
+            Assert.Empty(thrown.Where(p => p != null && p.isActiveAndEnabled));
             var hud = Game.Find<ExploreMainUI>().transform;
             Assert.Equal(2, ExploreMgr.Instance.CurrentIslandBubble);
             Assert.Equal("2", hud.Find("bottom/collection/bubble/num").GetComponent<Text>().text);
