@@ -24,6 +24,7 @@ public sealed class Game : IDisposable
         Debug.Echo = false;
         lock (Debug.Lines) { Debug.Lines.Clear(); Debug.Errors.Clear(); }
         Time.SteppedClock = true;
+        UnityEngine.Random.seed = 1; // the same random draws each run (animal AI, loot throws)
         UnityEngine.Application.dataPath = s_src;
         UnityEngine.Application.streamingAssetsPath = Path.Combine(s_src, "StreamingAssets");
         Persistent = Path.Combine(Path.GetTempPath(), "dino-tests", Guid.NewGuid().ToString("N"));
