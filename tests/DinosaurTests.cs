@@ -26,7 +26,7 @@ public class DinosaurTests
 
     /// <summary>CurrencyConfirmUI hides its time row (m_txtTime's parent) for an item price: the row is a child of
     /// the window in the prefab, not the window itself.</summary>
-    static void AuthorCurrencyConfirm()
+    internal static void AuthorCurrencyConfirm()
     {
         var prefab = Resources.Load<GameObject>("UI/CurrencyConfirmUI");
         prefab.GetComponent<CurrencyConfirmUI>().m_txtTime.transform.SetParent(prefab.transform.Find("time"), false);

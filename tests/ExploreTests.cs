@@ -12,9 +12,9 @@ using Xunit;
 
 public class ExploreTests
 {
-    static Transform Prefab(string path) { return ((GameObject)ResourceCacheMgr.Instance.Load(path)).transform; }
+    internal static Transform Prefab(string path) { return ((GameObject)ResourceCacheMgr.Instance.Load(path)).transform; }
 
-    static GameObject Child(Transform parent, string name, params System.Type[] comps)
+    internal static GameObject Child(Transform parent, string name, params System.Type[] comps)
     {
         var go = new GameObject(name, comps);
         go.transform.SetParent(parent, false);
@@ -22,7 +22,7 @@ public class ExploreTests
     }
 
     /// <summary>Logged in on the island with its buildings; the explore screens' authored slots laid on their prefabs.</summary>
-    static Game Start(System.Action<GameServer.Server> configure = null)
+    internal static Game Start(System.Action<GameServer.Server> configure = null)
     {
         var game = new Game(configure);
         game.Until(() => Game.IsOpen<MainUI>() && BuildingMgr.Instance.isLoaded, what: "MainUI and the buildings");
@@ -90,7 +90,7 @@ public class ExploreTests
     static string[] Tips() { return Object.FindObjectsOfType<SimpleTipUI>().Where(t => t.isActiveAndEnabled).Select(t => t.m_txtTip.text).ToArray(); }
 
     /// <summary>Island 1 of Fern Valley, dinosaur 1 picked in the list, Go: until the map scene runs with its HUD.</summary>
-    static void EnterMap(Game game)
+    internal static void EnterMap(Game game)
     {
         var pre = TapIsland(game, OpenAdventure(game), 0);
         PickDinosaurAndGo(game, pre, "DinoSelect/need/select/select");
@@ -126,13 +126,13 @@ public class ExploreTests
         for (int i = 0; i < steps && target != null; i++) Step(game, target.transform.position);
     }
 
-    static void Step(Game game, Vector3 to)
+    internal static void Step(Game game, Vector3 to)
     {
         Vector3 d = Quaternion.Inverse(Quaternion.Euler(0, ExploreMgr.Instance.CameraYawByTrigger + ExploreMgr.Instance.CameraFixedYaw, 0)) * (to - DinoPos);
         Drag(game, new Vector2(d.x, d.z).normalized * 100, 2);
     }
 
-    static Vector3 DinoPos { get { return ExploreMgr.Instance.CurrentDinosaurGO.transform.position; } }
+    internal static Vector3 DinoPos { get { return ExploreMgr.Instance.CurrentDinosaurGO.transform.position; } }
 
     [Fact]
     public void DockOpensItsBoatWithTheModesAndAdventureOpensTheWorldMap()
@@ -368,7 +368,7 @@ public class ExploreTests
     }
 
     /// <summary>The animal's AI state (its AICommon is private to it).</summary>
-    static AIState AiState(SpawnableAnimal animal)
+    internal static AIState AiState(SpawnableAnimal animal)
     {
         var ai = (AICommon)typeof(SpawnableAnimal).GetField("m_ai", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(animal);
         return ai.GetCurrentState();
@@ -449,7 +449,7 @@ public class ExploreTests
     /// <summary>The combat parts of the dinosaur's and the animals' prefabs, as the prefabs have them: the animals'
     /// capsule, a trigger body that the other side's damage zone hits (tag PhantomBody, on the layer the zone aims at)
     /// and a trigger damage zone in front of the mouth.</summary>
-    static void Combatants()
+    internal static void Combatants()
     {
         var avatar = DinosaurDataMgr.Instance.GetDinoAvatar(DinosaurDataMgr.Instance.GetDinoByID(1).m_upgradeData.avatar);
         foreach (var path in new[] { avatar.prefab_out, "Explore/Enemy/Raptor/SpawnableAnimal", "Explore/Enemy/Spitter/SpawnableAnimal", "Explore/Enemy/Dodo/SpawnableAnimal" })
@@ -469,7 +469,7 @@ public class ExploreTests
         }
     }
 
-    static DinosaurControl.DinosaurCtrl.State DinoState()
+    internal static DinosaurControl.DinosaurCtrl.State DinoState()
     {
         return (DinosaurControl.DinosaurCtrl.State)typeof(DinosaurControl.DinosaurCtrl).GetField("m_curState", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(ExploreMgr.Instance.DinoCtrller);
     }

@@ -23,20 +23,12 @@ public class HatchTests
 
     static PlayerData Player { get { return PlayerMgr.Instance.playerInfo; } }
 
-    /// <summary>CurrencyConfirmUI hides its time row (m_txtTime's parent) for an item price: the row is a child of
-    /// the window in the prefab, not the window itself.</summary>
-    static void AuthorCurrencyConfirm()
-    {
-        var prefab = Resources.Load<GameObject>("UI/CurrencyConfirmUI");
-        prefab.GetComponent<CurrencyConfirmUI>().m_txtTime.transform.SetParent(prefab.transform.Find("time"), false);
-    }
-
     /// <summary>The hatch cave's authored prefab content that the code counts or reads: the rows of three hatch
     /// parameters (temperature, humidity, light) of the warm-up, the target browser and the regulation, the shells'
     /// marks and the breakable egg.</summary>
     static void AuthorHatchCave()
     {
-        AuthorCurrencyConfirm();
+        DinosaurTests.AuthorCurrencyConfirm();
         // The coins' flight after a sale is a passing window (its prefab is AutoDestroy), not a step of the UI stack.
         Resources.Load<GameObject>("UI/HarvestEffectUI").GetComponent<HarvestEffectUI>().m_uiShowType = UIShowType.AutoDestroy;
         var warm = Resources.Load<GameObject>("UI/HatchCave/HatchCaveUI").GetComponent<HatchCaveUI>().m_eggWarmUpUI;

@@ -11,78 +11,17 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static ExploreTests;
 
 public class QteTests
 {
-    static Transform Prefab(string path) { return ((GameObject)ResourceCacheMgr.Instance.Load(path)).transform; }
-
-    static GameObject Child(Transform parent, string name, params System.Type[] comps)
-    {
-        var go = new GameObject(name, comps);
-        go.transform.SetParent(parent, false);
-        return go;
-    }
-
-    /// <summary>Logged in on the island; the explore screens' authored slots and the combat parts of the dinosaur's
-    /// and the raptor's prefabs laid on them, as the prefabs have them (a trigger body tagged PhantomBody on the layer
-    /// the other side's damage zone aims at, and a trigger damage zone in front of the mouth).</summary>
+    /// <summary>Logged in on the island with the explore screens' authored slots (ExploreTests.Start) and the combat
+    /// parts of the dinosaur's and the animals' prefabs laid on them, as the prefabs have them (ExploreTests.Combatants).</summary>
     static Game Start()
     {
-        var game = new Game();
-        game.Until(() => Game.IsOpen<MainUI>() && BuildingMgr.Instance.isLoaded, what: "MainUI and the buildings");
-        var panel = Prefab("UI/ExploreEntryUI").GetComponent<ExploreEntryUI>().m_selectWorld.AddComponent<SelectWorldPanel>();
-        panel.m_levelDino.transform.Find("dino");
-        for (int i = 0; i < 3; i++) panel.transform.Find("tags/tag" + i);
-        for (int i = 0; i < 2; i++)
-        {
-            var island = Child(panel.transform.Find("island_group"), "island_" + i, typeof(Image), typeof(Button)).transform;
-            Child(island, "dot");
-            var stars = Child(island, "allstar").transform;
-            for (int j = 0; j < 3; j++) Child(stars, j.ToString(), typeof(Image));
-        }
-        for (int i = 0; i < 3; i++) Prefab("UI/PreBattleUI").Find("DinoSelect/dino/tags/t" + i);
-        for (int i = 0; i < 4; i++) Prefab("UI/DinoListUI").Find("DinoInfoUI/dinoInfoRoot/details/property/p" + i);
-        var avatar = DinosaurDataMgr.Instance.GetDinoAvatar(DinosaurDataMgr.Instance.GetDinoByID(1).m_upgradeData.avatar);
-        Prefab(avatar.prefab_out).gameObject.tag = "Player";
-        foreach (var path in new[] { avatar.prefab_out, "Explore/Enemy/Raptor/SpawnableAnimal" })
-        {
-            Transform prefab = Prefab(path);
-            bool animal = path != avatar.prefab_out;
-            if (animal) prefab.gameObject.AddComponent<CapsuleCollider>();
-            var body = Child(prefab, "PhantomBody", typeof(PhantomBody), typeof(SphereCollider));
-            body.tag = "PhantomBody";
-            body.layer = LayerMask.NameToLayer(animal ? "Animal" : "Player");
-            body.GetComponent<SphereCollider>().isTrigger = true;
-            var zone = Child(prefab, "DamagingZone", typeof(DamagingZone), typeof(SphereCollider)).GetComponent<SphereCollider>();
-            zone.isTrigger = true;
-            zone.radius = 1.5f;
-            zone.center = new Vector3(0, 0, 1);
-        }
+        var game = ExploreTests.Start();
+        Combatants();
         return game;
-    }
-
-    /// <summary>The dock, Adventure, island 1, dinosaur 1, Go: until the map scene runs with its HUD.</summary>
-    static void EnterMap(Game game)
-    {
-        Dock dock = (Dock)BuildingMgr.Instance.GetBuilding(1015, 1);
-        dock.On_SimpleTap();
-        game.Until(() => DinoEggMgr.Instance.GetBuilidngEggData(dock.buildData.m_rtData.m_id) == null, what: "the egg gathered");
-        dock.On_SimpleTap();
-        game.Frames(2);
-        Game.Find<ExploreBoatUI>().m_chartPre.transform.parent.GetComponentsInChildren<Button>(true).First(b => b.name == "m_chartPre(Clone)").onClick.Invoke();
-        game.Until(() => Game.IsOpen<ExploreEntryUI>() && !Game.Find<SelectWorldPanel>().transform.Find("mask").gameObject.activeSelf, what: "the world map");
-        Game.Find<SelectWorldPanel>().transform.Find("island_group/island_0").GetComponent<Button>().onClick.Invoke();
-        game.Frames(2);
-        var pre = Game.Find<PreBattle.PreBattleUI>();
-        pre.transform.Find("DinoSelect/need/select/select").GetComponent<Button>().onClick.Invoke();
-        game.Frames(2);
-        var list = Game.Find<DinoListUI>();
-        list.GetComponentsInChildren<DinoItemBase>().First(i => i.DinoData.m_rtData.m_id == 1).OnPointerClick(null);
-        list.OnBtnOK();
-        game.Frames(2);
-        pre.transform.Find("BtnGo").GetComponent<Button>().onClick.Invoke();
-        game.Until(() => SceneManager.GetActiveScene().name == "Map_Fern_01" && Game.IsOpen<ExploreMainUI>() && !ExploreMgr.Instance.DinoCtrller.IsUnavailable(), what: "the map");
-        game.Frames(2);
     }
 
     /// <summary>A raptor thrown out beside the dinosaur, as a map's animal spawner places one (loot 910: the raptor).</summary>
@@ -99,24 +38,6 @@ public class QteTests
     static T Private<T>(object o, string field)
     {
         return (T)o.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(o);
-    }
-
-    static AIState AiState(SpawnableAnimal animal) { return Private<AICommon>(animal, "m_ai").GetCurrentState(); }
-
-    static DinosaurControl.DinosaurCtrl.State DinoState() { return Private<DinosaurControl.DinosaurCtrl.State>(ExploreMgr.Instance.DinoCtrller, "m_curState"); }
-
-    static Vector3 DinoPos { get { return ExploreMgr.Instance.CurrentDinosaurGO.transform.position; } }
-
-    /// <summary>A short drag on the touch pad towards a point (a drag turns by the camera's yaw).</summary>
-    static void Step(Game game, Vector3 to)
-    {
-        Vector3 d = Quaternion.Inverse(Quaternion.Euler(0, ExploreMgr.Instance.CameraYawByTrigger + ExploreMgr.Instance.CameraFixedYaw, 0)) * (to - DinoPos);
-        var pad = UITouchPad.Instance;
-        var from = new Vector2(300, 300);
-        pad.TouchBegin(new PointerEventData(EventSystem.current) { pointerId = 0, position = from });
-        pad.Drag(new PointerEventData(EventSystem.current) { pointerId = 0, position = from + new Vector2(d.x, d.z).normalized * 100 });
-        game.Frames(2);
-        pad.TouchEnd(new PointerEventData(EventSystem.current) { pointerId = 0, position = from });
     }
 
     /// <summary>Walks the dinosaur into the raptor's reach until the raptor attacks, then its clip's "attack" event.</summary>

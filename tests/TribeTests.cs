@@ -811,6 +811,21 @@ public class TribeTests
         return item;
     }
 
+    /// <summary>The player's tribe, its window closed; the team map's preview → a dinosaur → Go: the open team's card in My requests.</summary>
+    static TribeTeamExploreItem CreateTeamOnTheTeamMap(Game game)
+    {
+        AuthorTeamCard();
+        AuthorTeamMapScreens();
+        var ui = CreateTribeInWindow(game, "Raptors");
+        ui.OnBtnCloseClick();
+        game.Until(() => Game.IsOpen<MainUI>() && TribeUI.Instance == null, what: "window closed");
+        var pre = TeamMapPreview(game);
+        ChooseDinosaur(game, pre);
+        pre.transform.Find("TeamCreate/BtnGo").GetComponent<Button>().onClick.Invoke();
+        game.Until(() => TribeUI.Instance != null && Card(TribeUI.Instance, 2) != null, what: "the team in My requests");
+        return Card(TribeUI.Instance, 2);
+    }
+
     [Fact]
     public void ThePlayerCreatesAPrivateTeamOnTheTeamMapInvitesAMemberAndKicksHim()
     {
@@ -992,15 +1007,7 @@ public class TribeTests
     {
         using (var game = Start(dockLevel: 3))
         {
-            AuthorTeamCard();
-            AuthorTeamMapScreens();
-            var ui = CreateTribeInWindow(game, "Raptors");
-            ui.OnBtnCloseClick();
-            game.Until(() => Game.IsOpen<MainUI>() && TribeUI.Instance == null, what: "window closed");
-            var pre = TeamMapPreview(game);
-            ChooseDinosaur(game, pre);
-            pre.transform.Find("TeamCreate/BtnGo").GetComponent<Button>().onClick.Invoke();
-            game.Until(() => TribeUI.Instance != null && Card(TribeUI.Instance, 2) != null, what: "the team in My requests");
+            CreateTeamOnTheTeamMap(game);
             TribeUI.Instance.OnBtnCloseClick();
             game.Until(() => Game.IsOpen<MainUI>() && TribeUI.Instance == null, what: "window closed");
 
@@ -1021,16 +1028,7 @@ public class TribeTests
     {
         using (var game = Start(dockLevel: 3))
         {
-            AuthorTeamCard();
-            AuthorTeamMapScreens();
-            var ui = CreateTribeInWindow(game, "Raptors");
-            ui.OnBtnCloseClick();
-            game.Until(() => Game.IsOpen<MainUI>() && TribeUI.Instance == null, what: "window closed");
-            var pre = TeamMapPreview(game);
-            ChooseDinosaur(game, pre);
-            pre.transform.Find("TeamCreate/BtnGo").GetComponent<Button>().onClick.Invoke();
-            game.Until(() => TribeUI.Instance != null && Card(TribeUI.Instance, 2) != null, what: "the team in My requests");
-            var card = Card(TribeUI.Instance, 2);
+            var card = CreateTeamOnTheTeamMap(game);
             int sent = game.Server.Received.Count;
 
             card.OnStartClick(); // the card's Start button
