@@ -157,14 +157,14 @@ public class CoreTests
         }
     }
 
-    /// <summary>Types a line into the open console and presses Enter: the field ends its edit (the prefab's onEndEdit
-    /// calls LoseFocus) in the frame of the key.</summary>
+    /// <summary>Taps the open console's field, types a line and presses Enter: the field ends its edit (Boot's
+    /// onEndEdit listener calls LoseFocus) in the frame of the key.</summary>
     static void RunCommand(Game game, string line)
     {
         var tool = Game.Find<CommandTool>();
+        tool.m_input.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
         tool.m_input.text = line;
         Input.TapKey(KeyCode.Return);
-        tool.LoseFocus(line);
         game.Frames(1);
     }
 

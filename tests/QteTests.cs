@@ -62,7 +62,6 @@ public class QteTests
         Bitten(game, raptor);
         game.Until(() => Game.Find<QteBattleEntry>() != null && Game.Find<QteBattleEntry>().cameraRoot.gameObject.activeSelf, what: "the QTE scene");
         var entry = Game.Find<QteBattleEntry>();
-        new SMB_OnEnterEvent { msg = MsgType.OnQteBattleReadyToFight }.OnStateEnter(entry.cameraRoot.GetComponent<Animator>(), default(AnimatorStateInfo), 0);
         var ui = Game.Find<QteBattleUI>();
         game.Until(() => ui.transform.Find("root/nodes/lighting").gameObject.activeSelf, what: "the QTE bar in place");
         return ui;

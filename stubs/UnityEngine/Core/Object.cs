@@ -161,6 +161,7 @@ namespace UnityEngine
         static object Remap(object v, Dictionary<Object, Object> map)
         {
             if (v is Object o) return map.TryGetValue(o, out var m) ? m : v;
+            if (v is Events.UnityEventBase ev) return ev.CloneFor(t => t != null && map.TryGetValue(t, out var mt) ? mt : t);
             if (v is Array arr && !arr.GetType().GetElementType().IsPrimitive)
             {
                 var na = Array.CreateInstance(arr.GetType().GetElementType(), arr.Length);

@@ -1,8 +1,11 @@
 // Stand-in for UnityEngine.Animator, AnimatorStateInfo, AnimatorClipInfo, AnimatorControllerParameter, AnimatorUpdateMode,
 // RuntimeAnimatorController, AnimationClip, StateMachineBehaviour, Animation and AnimationState (Unity engine API):
 // written from the game's calls. The repository has no controllers or clips: an Animator keeps its parameters and
-// the state last asked for by Play/CrossFade (an empty state, 1 second long, as Unity times a state without motion);
-// no state machine runs, so no StateMachineBehaviour is called and no animation event fires.
+// the state last asked for by Play/CrossFade (an empty state, 1 second long, as Unity times a state without motion).
+// Where a job waits for a clip's event or a state's end, the object's manifest gives the Animator its "states" (name,
+// length, "entry" for the default state entered on enable, the clip's "events" with time, function and argument,
+// the StateMachineBehaviours, "next"): playing one, or setting a trigger or bool of its name, runs it; its events
+// reach the object's components by SendMessage at their times, as a clip's do, and "next" follows at its end.
 using System;
 using System.Collections.Generic;
 
@@ -48,8 +51,23 @@ namespace UnityEngine
         public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
 
-    public class Animator : Behaviour
+    public class Animator : Behaviour, ICloneHook
     {
+        /// <summary>A state of the manifest: what its clip sends and when, and the state that follows it.</summary>
+        internal sealed class State
+        {
+            public string name;
+            public float length = 1f;
+            public bool entry;
+            public ClipEvent[] events = new ClipEvent[0];
+            public StateMachineBehaviour[] behaviours = new StateMachineBehaviour[0];
+            public string next;
+        }
+        internal sealed class ClipEvent { public float time; public string function; public string argument; }
+
+        internal List<State> states = new List<State>();
+        int m_run;
+
         readonly Dictionary<int, object> m_values = new Dictionary<int, object>();
         readonly Dictionary<int, AnimatorControllerParameter> m_byIndex = new Dictionary<int, AnimatorControllerParameter>();
         readonly HashSet<int> m_triggers = new HashSet<int>();
@@ -88,7 +106,7 @@ namespace UnityEngine
         static int Param(string name) { return StringToHash(name); }
         T Get<T>(int id) { return m_values.TryGetValue(id, out object v) && v is T t ? t : default(T); }
 
-        public void SetBool(string name, bool value) { m_values[Param(name)] = value; }
+        public void SetBool(string name, bool value) { m_values[Param(name)] = value; if (value) Enter(name); }
         public bool GetBool(string name) { return Get<bool>(Param(name)); }
         public void SetFloat(string name, float value) { m_values[Param(name)] = value; }
         public void SetInteger(string name, int value) { m_values[Param(name)] = value; }
@@ -96,7 +114,7 @@ namespace UnityEngine
         public int GetInteger(string name) { return Get<int>(Param(name)); }
         public int GetInteger(int id) { return Get<int>(id); }
         /// <summary>A trigger stays set until reset (no state machine consumes it).</summary>
-        public void SetTrigger(string name) { m_triggers.Add(Param(name)); }
+        public void SetTrigger(string name) { m_triggers.Add(Param(name)); Enter(name); }
         public void ResetTrigger(string name) { m_triggers.Remove(Param(name)); }
 
         /// <summary>Without a controller's list, the index-th parameter is made on first ask (named "Parameter index").</summary>
@@ -108,7 +126,7 @@ namespace UnityEngine
         }
 
         // ---- states ----
-        public void Play(string stateName) { m_state = stateName; m_stateStart = Now; }
+        public void Play(string stateName) { m_state = stateName; m_stateStart = Now; Run(Find(stateName)); }
         public void CrossFade(string stateName, float normalizedTransitionDuration) { Play(stateName); }
         public bool IsInTransition(int layerIndex) { return false; }
 
@@ -116,8 +134,53 @@ namespace UnityEngine
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             if (layerIndex != 0 || m_state == null) return default(AnimatorStateInfo);
-            return new AnimatorStateInfo { m_Name = m_state, m_NormalizedTime = (Now - m_stateStart) * speed / 1f };
+            State s = Find(m_state);
+            float length = s != null && s.length > 0f ? s.length : 1f;
+            return new AnimatorStateInfo { m_Name = m_state, m_NormalizedTime = (Now - m_stateStart) * speed / length };
         }
+
+        State Find(string name) { return states.Find(s => s.name == name); }
+        void Enter(string name) { if (Find(name) != null) Play(name); }
+
+        internal override void CallEnable()
+        {
+            base.CallEnable();
+            State entry = states.Find(s => s.entry);
+            if (entry != null) Play(entry.name);
+        }
+        internal override void CallDisable() { base.CallDisable(); m_run++; }
+
+        /// <summary>Runs a manifest state: its behaviours' enter, its clip's events at their times, then the next state.</summary>
+        void Run(State s)
+        {
+            int run = ++m_run;
+            if (s == null) return;
+            var info = new AnimatorStateInfo { m_Name = s.name };
+            foreach (StateMachineBehaviour b in s.behaviours) b.OnStateEnter(this, info, 0);
+            foreach (ClipEvent e in s.events)
+                After(e.time, run, () => { if (e.argument == null) gameObject.SendMessage(e.function, SendMessageOptions.DontRequireReceiver); else gameObject.SendMessage(e.function, e.argument, SendMessageOptions.DontRequireReceiver); });
+            After(s.length, run, () =>
+            {
+                foreach (StateMachineBehaviour b in s.behaviours) b.OnStateExit(this, info, 0);
+                if (!string.IsNullOrEmpty(s.next)) Play(s.next);
+            });
+        }
+
+        void After(float seconds, int run, Action a)
+        {
+            float at = Now + seconds / (speed > 0f ? speed : 1f);
+            bool unscaled = updateMode == AnimatorUpdateMode.UnscaledTime;
+            Action check = null;
+            check = () =>
+            {
+                if (run != m_run || m_destroyed || !isActiveAndEnabled) return;
+                if ((unscaled ? Time.unscaledTime : Time.time) < at) { Engine.QueueDelayed(0f, check); return; }
+                a();
+            };
+            Engine.QueueDelayed(0f, check);
+        }
+
+        void ICloneHook.OnCloned(Component copy) { ((Animator)copy).states = states; }
 
         /// <summary>No clips play: empty.</summary>
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) { return new AnimatorClipInfo[0]; }

@@ -70,7 +70,7 @@ namespace UnityEngine.UI
         public float value { get { return m_Value; } set { m_Value = Mathf.Clamp01(value); } }
     }
 
-    public class InputField : Selectable
+    public class InputField : Selectable, IPointerClickHandler
     {
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
@@ -98,6 +98,13 @@ namespace UnityEngine.UI
         }
 
         public void ActivateInputField() { if (IsActive() && interactable) m_Focused = true; }
+        /// <summary>A tap on the field focuses it for typing.</summary>
+        public virtual void OnPointerClick(PointerEventData eventData) { ActivateInputField(); }
+        /// <summary>Enter (or the keypad's) on a focused field ends its edit, as the keyboard's submit does.</summary>
+        void Update()
+        {
+            if (m_Focused && (Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter))) DeactivateInputField();
+        }
         /// <summary>Ends editing: a focused field loses focus and raises onEndEdit with its text.</summary>
         public void DeactivateInputField()
         {
