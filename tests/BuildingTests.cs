@@ -21,8 +21,6 @@ public class BuildingTests
         game.Until(() => Game.IsOpen<MainUI>() && BuildingMgr.Instance != null && BuildingMgr.Instance.isLoaded, what: "the island's buildings");
         foreach (Build b in Object.FindObjectsOfType<Build>()) Collide(b);
         WireBuildingList();
-        var top = Game.Find<PlayerInfoTopUI>();
-        top.m_txtCoin.m_speed = top.m_txtDiamond.m_speed = 10f; // the prefab's count-up speed
         return game;
     }
 

@@ -717,9 +717,6 @@ public class DinosaurTests
             warm.m_eggParam.Add(warm.transform.Find("egg/param" + i).gameObject.AddComponent<Text>());
             warm.m_dinoParam.Add(warm.transform.Find("dino/param" + i).gameObject.AddComponent<Text>());
         }
-        // The top bar stays registered while a building scene hides it (HarvestEffectUI flies coins to it there):
-        // the prefab keeps it in memory.
-        Game.Find<PlayerInfoTopUI>().m_inMemory = true;
         UnityEngine.Object.FindObjectsOfType<EggUI>().Single().OnBtnEgg();
         game.Until(() => HatchEggMgr.Instance.GetHatchEggData(10) != null, what: "the egg in the hatch cave");
 

@@ -30,7 +30,6 @@ public class HatchTests
     {
         DinosaurTests.AuthorCurrencyConfirm();
         // The coins' flight after a sale is a passing window (its prefab is AutoDestroy), not a step of the UI stack.
-        Resources.Load<GameObject>("UI/HarvestEffectUI").GetComponent<HarvestEffectUI>().m_uiShowType = UIShowType.AutoDestroy;
         var warm = Resources.Load<GameObject>("UI/HatchCave/HatchCaveUI").GetComponent<HatchCaveUI>().m_eggWarmUpUI;
         // The target's add button sits in its own row of the warm-up panel (the row hides below the cave's level 2).
         warm.m_btnAdd.transform.SetParent(warm.transform.Find("target"), false);
