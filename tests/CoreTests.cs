@@ -147,6 +147,7 @@ public class CoreTests
             game.Frames(2);
             Assert.True(root.gameObject.activeSelf);
             Press(exit, "root/close");
+            Assert.Equal("click_common", AudioSource.Played.Last().Split('/').Last());
             Assert.False(root.gameObject.activeSelf);
             Assert.False(Engine.QuitRequested);
 
@@ -212,13 +213,13 @@ public class CoreTests
         {
             Assert.Contains("bgm_farm", AudioSource.Played.Select(c => c.Split('/').Last()));
 
-            // a button of a window, as its prefab holds it
-            var go = new GameObject("btnOK");
-            go.AddComponent<Button>();
-            go.AddComponent<SoundButton>();
+            // a button of a window that its prefab gives a SoundButton
+            Game.Find<MainUI>().OnBtnSetting();
             game.Frames(1);
-            go.GetComponent<Button>().onClick.Invoke();
-            Assert.Equal("click_common", AudioSource.Played.Last().Split('/').Last());
+            int before = AudioSource.Played.Count;
+            Press(Game.Find<SettingPanelUI>(), "panel/uid/copy");
+            Assert.Equal("click_common", AudioSource.Played.Skip(before).Single().Split('/').Last());
+            Press(Game.Find<SettingPanelUI>(), "close");
 
             int heard = AudioSource.Played.Count;
             game.Frames(30 * 11); // the bird sounds come every 5 to 10 s
