@@ -141,6 +141,7 @@ public class DestroyDecorationUI : MonoBehaviour
                 }
                 else
                 {
+                    PlayerMgr.Instance.ConsumeCurrency((Currency)m_cost.m_cfgData.itemID, m_cost.m_rtData.m_cnt);
                     DestroyDecoration();
                 }
             }
@@ -173,7 +174,6 @@ public class DestroyDecorationUI : MonoBehaviour
     private void DestroyDecoration()
     {
         Singleton<NetworkingInterface>.Instance.SendBuildingDelete(m_decoration.buildData.m_rtData.m_id);
-        PlayerMgr.Instance.ConsumeCurrency((Currency)m_cost.m_cfgData.itemID, m_cost.m_rtData.m_cnt);
         m_decoration.DestroyDecoration();
         gameObject.SetActive(false);
 

@@ -12,47 +12,22 @@ using Xunit;
 
 public class BuildingTests
 {
-    // ---- helpers: the start, the prefab content placeholders do not give, the player's hands
+    // ---- helpers: the start and the player's hands
 
-    /// <summary>Starts the game and waits for the island's buildings.</summary>
-    static Game StartOnIsland()
+    /// <summary>Starts the game (with the server's starting profile changed, if given) and waits for the island's buildings.</summary>
+    internal static Game StartOnIsland(System.Action<Newtonsoft.Json.Linq.JObject> profile = null)
     {
-        var game = new Game();
+        var game = new Game(profile == null ? null : (System.Action<GameServer.Server>)(s => s.EditProfile = profile));
         game.Until(() => Game.IsOpen<MainUI>() && BuildingMgr.Instance != null && BuildingMgr.Instance.isLoaded, what: "the island's buildings");
-        foreach (Build b in Object.FindObjectsOfType<Build>()) Collide(b);
-        WireBuildingList();
         return game;
     }
 
-    /// <summary>The building model prefab's collider (Build.AddModelCollider copies it onto the root): the footprint, 2 high.</summary>
-    static void Collide(Build b)
-    {
-        if (b.GetComponent<Collider>() != null) return;
-        var box = b.gameObject.AddComponent<BoxCollider>();
-        box.size = new Vector3(b.buildData.m_cfgData.gridSizeX, 2f, b.buildData.m_cfgData.gridSizeZ) * World.Instance.CellSize;
-        box.center = Vector3.up;
-    }
-
-    /// <summary>The BuildingListUI prefab's inspector wiring: its three tabs and the item prefab of each tab.</summary>
-    static void WireBuildingList()
-    {
-        var prefab = Resources.Load<GameObject>("UI/BuildingListUI").GetComponent<BuildingListUI>();
-        prefab.m_buildingPrefab = Resources.Load<CommonBuildingItem>("UI/CommonBuildingItem");
-        prefab.m_decorationPrefab = Resources.Load<DecorationBuildingItem>("UI/DecorationBuildingItem");
-        prefab.m_bagBuildPrefab = Resources.Load<BagBuildingItem>("UI/BagBuildingItem");
-        // CurrencyConfirmUI's time text sits in its own group (InitItem hides the group)
-        var confirm = Resources.Load<GameObject>("UI/CurrencyConfirmUI").GetComponent<CurrencyConfirmUI>();
-        confirm.m_txtTime.transform.SetParent(confirm.transform.Find("TimeGroup"));
-        if (prefab.m_listTabs.Count == 0)
-            for (int i = 0; i < 3; i++) prefab.m_listTabs.Add(Object.Instantiate(Resources.Load<BuildingTabItem>("UI/BuildingTabItem"), prefab.transform));
-    }
-
-    static Build Building(int id) { return BuildingMgr.Instance.GetBuildingByID(id); }
+    internal static Build Building(int id) { return BuildingMgr.Instance.GetBuildingByID(id); }
 
     /// <summary>The world point over grid cell (x, z) of an odd-sized building, a little inside the cell.</summary>
     static Vector3 Cell(int x, int z) { float cs = World.Instance.CellSize; return new Vector3((x + 0.3f) * cs, 0f, (z + 0.3f) * cs); }
 
-    static Vector2 Screen(Vector3 world) { return Camera.main.WorldToScreenPoint(world); }
+    internal static Vector2 Screen(Vector3 world) { return Camera.main.WorldToScreenPoint(world); }
 
     static bool CellFree(int x, int z)
     {
@@ -60,17 +35,19 @@ public class BuildingTests
         return ChunkMgr.Instance.GetChunk(x / w, z / w).IsCellFree(x % w, z % w);
     }
 
+    /// <summary>A tap on the island away from the buildings (it puts a hidden building list away, BuildingListUI.Update).</summary>
+    static void TapAway(Game game)
+    {
+        Input.PointerDown(new Vector2(5, 5));
+        game.Frames(2);
+        Input.PointerUp(new Vector2(5, 5));
+        game.Frames(2);
+    }
+
     /// <summary>MainUI's building button, then the tab button (Common is the first tab shown).</summary>
     static List<BuildingItem> OpenList(Game game, BuildingTab tab)
     {
-        if (BuildingListUI.instance != null)
-        {
-            // a tap on the island away from the list puts the hidden list away (BuildingListUI.Update)
-            Input.PointerDown(new Vector2(5, 5));
-            game.Frames(2);
-            Input.PointerUp(new Vector2(5, 5));
-            game.Frames(2);
-        }
+        if (BuildingListUI.instance != null) TapAway(game);
         Game.Find<MainUI>().OnBtnBuildingList();
         game.Frames(2);
         var list = BuildingListUI.instance;
@@ -102,8 +79,18 @@ public class BuildingTests
         return built;
     }
 
+    /// <summary>A screen's spade dragged from below onto a building (its UGUI drag handlers; the pointer follows).</summary>
+    internal static void DragSpade(DragableItemBase spade, Build onto)
+    {
+        Vector2 at = Screen(onto.transform.position + Vector3.up);
+        spade.OnBeginDrag(new PointerEventData(EventSystem.current) { position = at - new Vector2(0, 200) });
+        Input.MovePointer(at);
+        spade.OnDrag(new PointerEventData(EventSystem.current) { position = at });
+        spade.OnEndDrag(new PointerEventData(EventSystem.current) { position = at });
+    }
+
     /// <summary>A tap on a building through GestureMgr: pointer down and up over it.</summary>
-    static void Tap(Game game, Build b)
+    internal static void Tap(Game game, Build b)
     {
         Vector2 at = Screen(b.transform.position + Vector3.up);
         Input.PointerDown(at);
@@ -125,7 +112,7 @@ public class BuildingTests
     }
 
     /// <summary>A long tap on a building through GestureMgr, released where it was pressed.</summary>
-    static void LongTap(Game game, Build b)
+    internal static void LongTap(Game game, Build b)
     {
         Vector2 at = Screen(b.transform.position + Vector3.up);
         Input.PointerDown(at);
@@ -156,8 +143,8 @@ public class BuildingTests
 
             var buy = game.Server.Received.Single(r => r.Path == "/building/buy").Form;
             Assert.Equal(new[] { "1003", "1", "29", "29", "0" }, new[] { buy["buildingTID"], buy["island"], buy["x"], buy["z"], buy["angle"] });
-            Assert.Equal(20, stable.buildData.m_rtData.m_id);
-            Assert.Same(stable, Building(20));
+            Assert.Equal(21, stable.buildData.m_rtData.m_id);
+            Assert.Same(stable, Building(21));
             Assert.Equal(5, stable.buildData.m_rtData.m_index);
             Assert.Equal(BuildingUpgradeStage.Upgrading, stable.buildData.m_rtData.m_upgradeStage);
             Assert.NotNull(stable.m_levelUpProgressUI);
@@ -286,8 +273,8 @@ public class BuildingTests
             var unpack = game.Server.Received.Single(r => r.Path == "/building/unpack").Form;
             Assert.Equal(new[] { "1013", "1", "29", "27", "0" }, new[] { unpack["buildingTID"], unpack["island"], unpack["x"], unpack["z"], unpack["angle"] });
             Assert.Equal(0, game.Requests("/building/buy"));
-            Assert.Equal(20, bed.buildData.m_rtData.m_id);
-            Assert.Same(bed, Building(20));
+            Assert.Equal(21, bed.buildData.m_rtData.m_id);
+            Assert.Same(bed, Building(21));
             Assert.Equal(1, bed.buildData.m_rtData.m_level);
             Assert.Equal(Build.BuildState.Show, bed.buildState);
             Assert.False(CellFree(29, 27));
@@ -311,12 +298,7 @@ public class BuildingTests
             Assert.True(Game.IsOpen<DestroyDecorationUI>());
             Assert.Equal("50", ui.m_txtPrice.text);
 
-            Vector2 at = Screen(stump.transform.position + Vector3.up);
-            var d = new PointerEventData(EventSystem.current) { position = at - new Vector2(0, 200) };
-            ui.m_dragSpade.OnBeginDrag(d);
-            Input.MovePointer(at);
-            ui.m_dragSpade.OnDrag(new PointerEventData(EventSystem.current) { position = at });
-            ui.m_dragSpade.OnEndDrag(new PointerEventData(EventSystem.current) { position = at });
+            DragSpade(ui.m_dragSpade, stump);
             game.Until(() => game.Requests("/building/delete") == 1, what: "building_delete");
             game.Frames(2);
 
@@ -353,27 +335,21 @@ public class BuildingTests
     [Fact]
     public void BelowItsUnlockLevelALevelZeroBuildingOpensItsDescriptionAndUnlocksForDiamonds()
     {
-        using (var game = new Game(start: false))
+        using (var game = StartOnIsland())
         {
-            UnityEngine.SceneManagement.SceneManager.LoadScene("Boot");
-            // the clan hall's config asks level 2 (the player is level 1), read before the island is built
-            game.Until(() => game.Requests("/player/login") == 1, what: "the login");
-            BuildingDataMgr.Instance.GetBuildingUpgradeData(1012, 1, 1).unlockLevel = 2;
-            game.Until(() => Game.IsOpen<MainUI>() && BuildingMgr.Instance != null && BuildingMgr.Instance.isLoaded, what: "the island's buildings");
-            Build hall = Building(16);
-            Collide(hall);
-            Assert.Equal(BuildingUpgradeStage.Free, hall.buildData.m_rtData.m_upgradeStage);
-
-            Tap(game, hall);
+            // the second eleme station (pre-placed, level 0) unlocks at level 2; the player is level 1
+            Build station = Building(20);
+            Assert.Equal(BuildingUpgradeStage.Free, station.buildData.m_rtData.m_upgradeStage);
+            Tap(game, station);
             var desc = Game.Find<BuildingDescUI>();
             Assert.True(Game.IsOpen<BuildingDescUI>());
             Assert.Equal("Unlock at level 2", desc.m_txtUnlock.text);
             Assert.True(desc.m_btnUnlock.activeSelf);
             desc.OnBtnUnlock();
-            game.Until(() => hall.buildData.m_rtData.m_upgradeStage == BuildingUpgradeStage.Upgrading, what: "the unlock's level-up");
+            game.Until(() => station.buildData.m_rtData.m_upgradeStage == BuildingUpgradeStage.Upgrading, what: "the unlock's level-up");
 
             var unlock = game.Server.Received.Single(r => r.Path == "/building/unlock").Form;
-            Assert.Equal(new[] { "16", "True" }, new[] { unlock["buildingID"], unlock["costDiamond"] });
+            Assert.Equal(new[] { "20", "True" }, new[] { unlock["buildingID"], unlock["costDiamond"] });
             Assert.Equal(295, PlayerMgr.Instance.GetCurrencyValue(Currency.Diamond));
             Assert.Equal(5000, PlayerMgr.Instance.GetCurrencyValue(Currency.Coin));
         }
@@ -418,7 +394,7 @@ public class BuildingTests
     [Fact]
     public void ADropOnATakenOrLockedSpotIsRefused_ShortOfCoinsTheBuyGoesThroughGemConvertAndItemBuy()
     {
-        using (var game = StartOnIsland())
+        using (var game = StartOnIsland(p => { p["currencyInfo"]["coin"] = 10; p["currencyInfo"]["diamond"] = 1000; })) // the flower bed costs 30
         {
             Build refused = DragOut(game, OpenList(game, BuildingTab.Decoration).Single(), Cell(36, 36));
             Assert.True(refused == null);
@@ -429,7 +405,6 @@ public class BuildingTests
             Assert.True(DragOut(game, OpenList(game, BuildingTab.Decoration).Single(), Cell(56, 8)) == null, "a locked spot is refused");
             Assert.False(Game.IsOpen<BuildingMoveUI>());
 
-            PlayerMgr.Instance.ConsumeCurrency(Currency.Coin, 4990); // 10 coins left, the flower bed costs 30
             Build bed = DragOut(game, OpenList(game, BuildingTab.Decoration).Single(), Cell(29, 27));
             BuildingMoveUI.Instance.m_btnConfirm.onClick.Invoke();
             Assert.True(Game.IsOpen<GemConvertUI>());
@@ -440,8 +415,19 @@ public class BuildingTests
             Assert.Equal("1:30", game.Server.Received.Single(r => r.Path == "/item/buy").Form["items"]);
             Assert.Equal(1, game.Requests("/building/buy"));
             Assert.Equal(10, PlayerMgr.Instance.GetCurrencyValue(Currency.Coin));
-            Assert.Equal(300 - Utility.CurrencyConvertToGem(Currency.Coin, 30), PlayerMgr.Instance.GetCurrencyValue(Currency.Diamond));
-            Assert.True(PlayerMgr.Instance.GetCurrencyValue(Currency.Diamond) < 300);
+            Assert.Equal(700, PlayerMgr.Instance.GetCurrencyValue(Currency.Diamond)); // 10 diamonds a coin
+
+            // the stump's 50 coins are bought the same way; the bought coins are spent on it, not taken again
+            TapAway(game); // puts the hidden building list away
+            Tap(game, Building(19));
+            DragSpade(Game.Find<DestroyDecorationUI>().m_dragSpade, Building(19));
+            Assert.True(Game.IsOpen<GemConvertUI>());
+            Game.Find<GemConvertUI>().OnBtnOK();
+            game.Until(() => game.Requests("/building/delete") == 1, what: "building_delete");
+            Assert.Equal("1:50", game.Server.Received.Last(r => r.Path == "/item/buy").Form["items"]);
+            Assert.Equal(10, PlayerMgr.Instance.GetCurrencyValue(Currency.Coin));
+            Assert.Equal(200, PlayerMgr.Instance.GetCurrencyValue(Currency.Diamond));
+            Assert.True(Building(19) == null);
         }
     }
 }
