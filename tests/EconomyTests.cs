@@ -6,31 +6,26 @@ using Farmland.Data;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 public class EconomyTests
 {
-    static Game Start(System.Action<JObject> seeds = null)
+    /// <summary>The game from its start; the server's starting seeds and profile and Boot's SDK switch may be chosen.</summary>
+    static Game Start(System.Action<JObject> seeds = null, System.Action<JObject> profile = null, bool sdk = false)
     {
-        var game = new Game();
+        var game = new Game(s => s.EditProfile = profile, start: false);
         seeds?.Invoke(game.Server.Seeds);
+        void SetUp(Scene s, LoadSceneMode m) { if (s.name == "Boot") Game.Find<Core>().enableIxnelixSdk = sdk; }
+        SceneManager.sceneLoaded += SetUp;
+        SceneManager.LoadScene("Boot");
         game.Until(() => Game.IsOpen<MainUI>() && OrderDataMgr.Instance.orderData != null && Game.Find<Farmland.BuildingMgr>()?.isLoaded == true, what: "MainUI, the order and the buildings");
+        SceneManager.sceneLoaded -= SetUp;
         return game;
     }
 
-    /// <summary>The prefab of a UI path with blank children under a root (as the authored prefab has its slots).</summary>
-    static T Prefab<T>(string path) where T : Component { return ((GameObject)ResourceCacheMgr.Instance.Load(path)).GetComponent<T>(); }
-    static void Slots(Transform root, int n) { for (int i = root.childCount; i < n; i++) root.Find("slot" + i); }
-
-    /// <summary>Moves a widget of a prefab under a container of its own (the code hides the widget's parent).</summary>
-    static void Nest(Component widget, string container) { widget.transform.SetParent(widget.transform.parent.Find(container)); }
-
     static OrderUI OpenOrderBoard(Game game, bool byTap = false)
     {
-        var prefab = Prefab<OrderUI>("UI/OrderUI");
-        Slots(prefab.m_orderListUI.m_imgRewardRoot, 3);
-        Slots(prefab.m_orderListUI.m_txtRewardCntRoot, 3);
-        Slots(prefab.m_orderListUI.m_tagRoot, 3);
         if (byTap) Object.FindObjectsOfType<Farmland.Build>().First(b => b is OrderBoard).On_SimpleTap();
         else Game.Find<MainUI>().OnBtnOrder();
         game.Frames(2);
@@ -116,7 +111,6 @@ public class EconomyTests
         using (var game = Start())
         {
             var ui = OpenOrderBoard(game);
-            Slots(Prefab<DinoListUI>("UI/DinoListUI").transform.Find("DinoInfoUI/dinoInfoRoot/details/property"), 4);
             ui.m_orderListUI.OnBtnSelectDino();
             game.Frames(2);
             var list = Game.Find<DinoListUI>();
@@ -151,20 +145,23 @@ public class EconomyTests
             Assert.Equal(1, game.Requests("/order/gainExtraReward"));
             Assert.Equal(coins + 200 + 100, Coins); // the extra reward's experience also reaches level 2 (100 coins)
 
-            // Cooling down: the board shows the waiting page; diamonds skip the cooldown.
-            OrderDataMgr.Instance.SendQueryOrderList();
+            // Cooling down: the board turns to the waiting page with the server's cooldown (an hour: 20 diamonds).
             game.Until(() => game.Requests("/order/query") == 2 && Game.IsOpen<OrderUnActiveUI>(), what: "OrderUnActiveUI");
+            game.Frames(20);
+            Assert.StartsWith("00:59:", ui.m_unActiveUI.m_txtReturnTime.text);
+            Assert.Equal("20", ui.m_unActiveUI.m_txtSpeedUpPrice.text);
             int diamonds = Diamonds;
-            Nest(Prefab<CurrencyConfirmUI>("UI/CurrencyConfirmUI").m_txtTime, "time");
             ui.OnBtnSpeedUp();
             game.Frames(2);
             var confirm = Game.Find<CurrencyConfirmUI>();
             Assert.True(confirm != null && confirm.isActiveAndEnabled, "CurrencyConfirmUI opens");
-            int price = int.Parse(confirm.m_txtPrice.text);
+            Assert.Equal("20", confirm.m_txtPrice.text);
             confirm.OKCallback();
             game.Until(() => game.Requests("/order/query") == 3 && OrderDataMgr.Instance.orderData.m_bActive, what: "the order again");
-            Assert.Equal("3", game.Server.Received.Last(r => r.Path == "/player/completeNow").Form["completeType"]);
-            Assert.Equal(diamonds - price, Diamonds);
+            var sent = game.Server.Received.Last(r => r.Path == "/player/completeNow").Form;
+            Assert.Equal("3", sent["completeType"]);
+            Assert.Equal("20", sent["diamond"]);
+            Assert.Equal(diamonds - 20, Diamonds);
         }
     }
 
@@ -175,10 +172,6 @@ public class EconomyTests
     {
         using (var game = Start())
         {
-            Slots(Prefab<DinoListUI>("UI/DinoListUI").transform.Find("DinoInfoUI/dinoInfoRoot/details/property"), 4);
-            var sending = Prefab<ElemeUI>("UI/ElemeUI").m_mapListUI.transform.Find("Content/Item/Sending").GetComponent<ElemeOrderSending>();
-            sending.m_dinos = Enumerable.Range(0, 2).Select(i => sending.transform.Find("Dino" + i).gameObject).ToList();
-            sending.m_boxs = Enumerable.Range(0, 4).Select(i => sending.transform.Find("Box" + i).gameObject).ToList();
             Game.Find<MainUI>().OnBtnEleme();
             game.Until(() => Game.IsOpen<ElemeOrderItem>(), what: "the convoy list");
             var item = Game.Find<ElemeUI>().GetItemDataByIndex(0);
@@ -219,6 +212,7 @@ public class EconomyTests
             Game.Find<ElemeUI>().m_mapListUI.m_skipTipUI.m_btnBuy.onClick.Invoke();
             game.Until(() => game.Requests("/convoy/skip") == 1);
             game.Until(() => item.Data.m_state == ElemeData.ElemeState.Idle, what: "the convoy free again");
+            Assert.Empty(Debug.Errors);
         }
     }
 
@@ -252,12 +246,36 @@ public class EconomyTests
         }
     }
 
+    [Fact]
+    public void ShortOfCoinsTheMarketAsksTheirPriceInDiamonds()
+    {
+        using (var game = Start(profile: p => p["currencyInfo"]["coin"] = 100))
+        {
+            Game.Find<Farmland.Market>().On_SimpleTap();
+            game.Until(() => Game.IsOpen<Farmland.MarketUI>() && Game.Find<Farmland.MarketUI>().transform.Find("Attr").gameObject.activeSelf, what: "MarketUI's goods");
+            var ui = Game.Find<Farmland.MarketUI>().transform;
+            ui.FindInChilds("BtnSummon*Normal").GetComponent<Button>().onClick.Invoke();
+            Click(ui, "BtnRight/Normal");
+            Assert.Equal("A gentle Brontosaurus.", ui.Find("Attr/Desc").GetComponent<Text>().text); // 500 coins
+            int diamonds = Diamonds;
+            ui.Find("Attr/BtnBuy").GetComponent<Button>().onClick.Invoke();
+            game.Frames(2);
+            var confirm = Game.Find<CurrencyConfirmUI>();
+            Assert.Equal("50", confirm.m_txtPrice.text); // ten coins a diamond
+            confirm.OKCallback();
+            game.Until(() => game.Requests("/market/buy") == 1);
+            Assert.Equal("2", game.Server.Received.Last(r => r.Path == "/market/buy").Form["marketItemID"]);
+            Assert.Equal(diamonds - 50, Diamonds);
+            Assert.Equal(100, Coins);
+        }
+    }
+
     static Transform Row(Component ui, string name) { return ui.GetComponentsInChildren<Text>().First(t => t.name == "Name" && t.text == name).transform.parent; }
 
     [Fact]
     public void StoreSellsForGameCurrencyAndRealMoneyOnlyWhenPaid()
     {
-        using (var game = Start())
+        using (var game = Start(sdk: true)) // the SDK's sign-in registers the game's payment delegate
         {
             Game.Find<PlayerInfoTopUI>().OnBtnDiamond();
             game.Until(() => Game.IsOpen<StoreUI>() && Game.Find<StoreUI>().GetComponentsInChildren<Text>().Any(t => t.text == "Bag of Coins"), what: "the store's products");
@@ -277,8 +295,7 @@ public class EconomyTests
             game.Frames(5);
             Assert.Equal(diamonds, Diamonds);
 
-            // Paid (test switch). The SDK's sign-in registers the game's payment delegate; Boot runs without the SDK.
-            Ixnelix.IxnelixPayment.Instance.SetDelegate(Game.Find<IxnelixSDKEntry>());
+            // Paid (the payment stand-in's test switch).
             Ixnelix.IxnelixPayment.StandInPaid = true;
             Row(store, "Pile of Diamonds").Find("BtnBuy").GetComponent<Button>().onClick.Invoke();
             game.Until(() => Diamonds == diamonds + 200, what: "the paid diamonds with the first-purchase bonus");
@@ -290,14 +307,12 @@ public class EconomyTests
     {
         using (var game = Start())
         {
-            var detail = Prefab<QuestUI>("UI/QuestUI").m_detailUI;
-            detail.m_imgRewards = Enumerable.Range(0, 2).Select(i => detail.transform.Find("reward" + i).GetComponent<Image>()).ToList();
-            detail.m_txtRewards = Enumerable.Range(0, 2).Select(i => detail.transform.Find("reward" + i + "/txt").GetComponent<Text>()).ToList();
             Game.Find<MainUI>().OnBtnQuest();
             game.Frames(2);
             var ui = Game.Find<QuestUI>();
             Assert.Equal("Fresh harvest", ui.m_detailUI.m_txtTitle.text);
             Assert.Equal("6/5", ui.m_detailUI.m_txtCnt.text);
+            Assert.Equal(new[] { "100", "10" }, ui.m_detailUI.m_txtRewards.Select(t => t.text));
 
             int coins = Coins;
             ui.OnBtnClaim();
@@ -307,6 +322,13 @@ public class EconomyTests
             Assert.Equal("A new home", QuestMgr.Instance.GetQuestByType((QuestType)1001).m_cfgData.title);
             game.Frames(40);
             Assert.Equal("Dino friends", ui.m_detailUI.m_txtTitle.text); // the page turns to a quest ready to claim first
+            Assert.Equal(new[] { "5", "10" }, ui.m_detailUI.m_txtRewards.Select(t => t.text));
+
+            // The main quest's tab shows it again.
+            ui.m_topMenuUI.transform.Find("1001").GetComponent<QuestTypeItem>().OnClickItem();
+            Assert.Equal("A new home", ui.m_detailUI.m_txtTitle.text);
+            Assert.True(ui.m_topMenuUI.transform.Find("1001").GetComponent<QuestTypeItem>().m_selected);
+            Assert.Empty(Debug.Errors);
         }
     }
 
@@ -373,8 +395,10 @@ public class EconomyTests
     {
         using (var game = Start())
         {
-            // Nothing in the game's code opens AchievementUI (its entry is a prefab button): opened as that button would.
-            UIMgr.Instance.OpenUI(UIResource.AchievementUI);
+            Game.Find<MainUI>().OnBtnDinoMemo(); // its red dot: a reward can be claimed
+            Assert.True(Game.Find<MainUI>().m_imgDinoMemoRedDot.gameObject.activeSelf);
+            game.Frames(2);
+            Click(Game.Find<PokedexUI>().transform, "btnAchievement");
             game.Frames(2);
             var items = Game.Find<AchievementUI>().m_grid.GetComponentsInChildren<AchievementItem>();
             var item = items.First(i => i.name == "1");
@@ -396,10 +420,6 @@ public class EconomyTests
     {
         using (var game = Start())
         {
-            var prefab = Prefab<PlayerLevelUpUI>("UI/PlayerLevelUpUI");
-            prefab.m_imgRewards = Enumerable.Range(0, 2).Select(i => prefab.transform.Find("reward" + i).GetComponent<Image>()).ToList();
-            prefab.m_txtRewards = Enumerable.Range(0, 2).Select(i => prefab.transform.Find("reward" + i + "/txt").GetComponent<Text>()).ToList();
-            prefab.m_Cards = Enumerable.Range(0, 2).Select(i => prefab.transform.Find("card" + i).GetComponent<PlayerLevelupCardUI>()).ToArray();
             int energy = DockEnergyMgr.Instance.dockEnergyData.CurrentEnergy;
 
             DeliverTheOrder(game); // 18 + 20 experience: past level 1's 20
@@ -442,9 +462,10 @@ public class EconomyTests
             Assert.Equal(2, game.Requests("/market/buy"));
             Click(market, "btnClose");
 
-            // The decoration page of a stable (StableUI.OnBtnDecoration opens it so; StableUI lives in the stable's
-            // interior scene) → the fragment page.
-            UIMgr.Instance.OpenUI(UIResource.InternalDecorationUI, Object.FindObjectsOfType<Stable>().First(b => b.buildData.m_rtData.m_level > 0));
+            // The stable's window → its decoration page → the fragment page.
+            var stable = Object.FindObjectsOfType<Stable>().First(b => b.buildData.m_rtData.m_level > 0);
+            for (int i = 0; i < 3 && !Game.IsOpen<StableUI>(); i++) { stable.On_SimpleTap(); game.Frames(30); } // a waiting bubble is collected first
+            Game.Find<StableUI>().OnBtnDecoration();
             game.Frames(2);
             Game.Find<InternalDecorationUI>().OnBtnFragment();
             game.Frames(2);

@@ -78,7 +78,7 @@ CREATE TABLE `config` (
   `HarvestMinPropField` REAL NOT NULL,
   `DailyQuestUnlockLevel` INTEGER NOT NULL
 );
-INSERT INTO `config` VALUES (2, 2, 'https://www.social.example/game-fanpage/', 'Emma', 1000, 1, 10, 5, 5, 0.1, 0.1, 20.0, 200.0, 300.0, 50.0, 100.0, 1.0, 10.0, 10.0, 1.0, 1.0, 0.5, '0_0_0', '10_10_10', 2, 3, '5_5_5', -1, 0.1, 0.5, 0.1, 1.0, 0.15, 0.4, 0.01, 0.05, 1.0, 0.0, 1.0, 0.0, 1.0, 0.0, '301', 10, 5.0, 0.5, 0.5, 1);
+INSERT INTO `config` VALUES (2, 2, 'https://www.social.example/game-fanpage/', 'Emma', 1000, 1, 10, 5, 5, 10.0, 10.0, 20.0, 200.0, 300.0, 50.0, 100.0, 1.0, 10.0, 10.0, 1.0, 1.0, 0.5, '0_0_0', '10_10_10', 2, 3, '5_5_5', -1, 0.1, 0.5, 0.1, 1.0, 0.15, 0.4, 0.01, 0.05, 1.0, 0.0, 1.0, 0.0, 1.0, 0.0, '301', 10, 5.0, 0.5, 0.5, 1);
 
 -- dialogue: StoryConfigData (Assets/UXF/Scripts/Configs/StoryConfigData.cs)
 DROP TABLE IF EXISTS `dialogue`;
@@ -1041,7 +1041,7 @@ CREATE TABLE `questList` (
 );
 INSERT INTO `questList` VALUES (1, 1, 'Fresh harvest', 'Have 5 Wheat in storage.', 1017, 1001, 5, 1, 2101, 0, '1#100_5#10', 'Icon/Resource/wheat', 'Icon/Resource/wheat', 2, '', 1004, 1);
 INSERT INTO `questList` VALUES (2, 1, 'A new home', 'Own 5 stables.', 1007, 1001, 5, 1, 1003, 1, '1#150_5#15', 'Icon/Building/stable', 'Icon/Building/stable', 2, '', 1003, 5);
-INSERT INTO `questList` VALUES (101, 1, 'Dino friends', 'Own 4 dinosaurs.', 1010, 1002, 4, 1, -1, 1, '3#5', 'Icon/Dino/1001_adult', 'Icon/Dino/1001_adult', 0, '', 0, 0);
+INSERT INTO `questList` VALUES (101, 1, 'Dino friends', 'Own 4 dinosaurs.', 1010, 1002, 4, 1, -1, 1, '3#5_5#10', 'Icon/Dino/1001_adult', 'Icon/Dino/1001_adult', 0, '', 0, 0);
 INSERT INTO `questList` VALUES (201, 2, 'Harvest', 'Harvest a field once.', 2008, 1002, 1, 1, -1, 0, '1#50', 'Icon/Resource/wheat', 'Icon/Resource/wheat', 0, '', 0, 0);
 INSERT INTO `questList` VALUES (202, 2, 'Play time', 'Do one activity with a dinosaur.', 2014, 1002, 1, 1, -1, 0, '2#20', 'Icon/Mood/1001', 'Icon/Mood/1001', 0, '', 0, 0);
 INSERT INTO `questList` VALUES (203, 2, 'New life', 'Finish breeding once.', 2004, 1002, 1, 1, -1, 0, '3#2', 'Icon/Egg/egg_jungle', 'Icon/Egg/egg_jungle', 0, '', 0, 0);

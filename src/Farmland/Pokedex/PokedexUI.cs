@@ -41,6 +41,7 @@ public class PokedexUI : BaseUI, IBeginDragHandler, IDragHandler, IEndDragHandle
         }
 
         transform.Find("btnClose").GetComponent<Button>().onClick.AddListener(OnBtnClose);
+        transform.Find("btnAchievement").GetComponent<Button>().onClick.AddListener(() => Singleton<UIMgr>.Instance.OpenUI(UIResource.AchievementUI));
     }
 
     public override void OnEnter(params object[] objs)

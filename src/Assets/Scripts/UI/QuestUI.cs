@@ -15,12 +15,14 @@ public class QuestUI : BaseUI {
     public override void OnEnter(params object[] objs)
     {
         base.OnEnter(objs);
+        Singleton<MsgMgr>.Instance.Attach(MsgType.SelectQuestType, OnSelectQuestType);
         InitUI();
     }
 
     public override void OnExit()
     {
         base.OnExit();
+        Singleton<MsgMgr>.Instance.Detach(MsgType.SelectQuestType, OnSelectQuestType);
     }
 
     void InitUI()

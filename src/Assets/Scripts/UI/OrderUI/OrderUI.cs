@@ -120,6 +120,7 @@ public class OrderUI : BaseUI
         // Change to InActive
         OrderData orderData = OrderDataMgr.Instance.orderData;
         orderData.m_endTime = DateTime.Now;
+        orderData.m_updateTime = true;
         orderData.m_bActive = false;
         SoundMgr.instace.PlaySound(SoundType.FinishOrder, false);
         OrderDataMgr.Instance.UpdateOrderItemCount();
