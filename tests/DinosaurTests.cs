@@ -263,7 +263,7 @@ public class DinosaurTests
     [Fact]
     public void BreedWithDiamondsThenCompleteNowAndBeginHatchInTheCave()
     {
-        // A player short of coins, with diamonds for the breeding's 600-diamond price (60 coins at exchangeRateCoin 0.1).
+        // A player short of coins, with diamonds for the breeding's 6-diamond price (60 coins at exchangeRateCoin 10, coins a diamond).
         using (var game = Start(s => s.EditProfile = p => { p["currencyInfo"]["coin"] = 0; p["currencyInfo"]["diamond"] = 1000; }))
         {
             var house = PickBreedPair(game);
@@ -275,7 +275,7 @@ public class DinosaurTests
             game.Until(() => BreedingMgr.Instance.GetBreedingData(9) != null, what: "the breeding record");
             Assert.Equal("1:60", game.Server.Received.Single(r => r.Path == "/item/buy").Form["items"]);
             Assert.Equal(1, game.Requests("/dinosaur/breed"));
-            Assert.Equal(diamond - 600, Player.m_diamond);
+            Assert.Equal(diamond - 6, Player.m_diamond);
             game.Until(() => Game.IsOpen<MainUI>(), what: "back on the island");
 
             // Speed-up: the tap on the breeding house shows the finish tip, whose button pays complete_now.
