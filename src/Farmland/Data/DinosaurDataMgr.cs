@@ -473,6 +473,7 @@ public class DinosaurDataMgr : Singleton<DinosaurDataMgr>
             {
                 dino.m_rtData.m_islandId = m_dicDinos[dino.m_rtData.m_id].m_rtData.m_islandId;
             }
+            dino.m_isDreaming = m_dicDinos[dino.m_rtData.m_id].m_isDreaming;
             m_dicDinos[dino.m_rtData.m_id] = dino;
         }
         else

@@ -57,8 +57,8 @@ public class HugeHabitatDinosaurMgr : Singleton<HugeHabitatDinosaurMgr> {
             for(int i=0;i<dinos.Count;i++)
             {
                 AddDinosaurToHugeHabitatGround(dinos[i],spawns[i]);
-                dinos.Remove(dinos[i]); 
             }
+            dinos.Clear();
         }
         else
         {

@@ -59,8 +59,8 @@ public class ActivityTalkingDinoUI : ActivityBaseUI {
         if (m_answerAble)
         {
             m_answerAble = false;
-            m_talkingBubble.SetActive(false);
             m_talkingBubble.GetComponentInChildren<Text>().text = m_talkingDinoData.react2;
+            m_talkingBubble.SetActive(false);
             m_btnAnswers[1].GetComponent<TalkingDinoAnswer>().SetSelected(true);
             StartCoroutine("PlayReactAnim");
         }
@@ -70,8 +70,8 @@ public class ActivityTalkingDinoUI : ActivityBaseUI {
         if (m_answerAble)
         {
             m_answerAble = false;
-            m_talkingBubble.SetActive(false);
             m_talkingBubble.GetComponentInChildren<Text>().text = m_talkingDinoData.react3;
+            m_talkingBubble.SetActive(false);
 
             m_btnAnswers[2].GetComponent<TalkingDinoAnswer>().SetSelected(true);
             StartCoroutine("PlayReactAnim");
