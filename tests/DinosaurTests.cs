@@ -16,34 +16,11 @@ public class DinosaurTests
         return game;
     }
 
-    /// <summary>Authored prefab content the code counts (rows of a list the prefab holds): made as blank children
-    /// of the prefab's placeholder, which every instance copies.</summary>
-    static void Author(string prefab, params string[] paths)
-    {
-        var root = Resources.Load<GameObject>(prefab).transform;
-        foreach (string p in paths) root.Find(p);
-    }
-
-    /// <summary>CurrencyConfirmUI hides its time row (m_txtTime's parent) for an item price: the row is a child of
-    /// the window in the prefab, not the window itself.</summary>
-    internal static void AuthorCurrencyConfirm()
-    {
-        var prefab = Resources.Load<GameObject>("UI/CurrencyConfirmUI");
-        prefab.GetComponent<CurrencyConfirmUI>().m_txtTime.transform.SetParent(prefab.transform.Find("time"), false);
-    }
-
     static PlayerData Player { get { return PlayerMgr.Instance.playerInfo; } }
-
-    /// <summary>The dino list's info panel: four property rows (stamina, boost, speed, strength) in the prefab.</summary>
-    static void AuthorDinoList()
-    {
-        Author("UI/DinoListUI", Enumerable.Range(0, 4).Select(i => "DinoInfoUI/dinoInfoRoot/details/property/" + i + "/bg/fill").ToArray());
-    }
 
     /// <summary>MainUI's animal-list handler (its button shows from player level 3; the new player is level 1).</summary>
     static DinoListUI OpenDinoList(Game game)
     {
-        AuthorDinoList();
         Game.Find<MainUI>().OnBtnAnimalList();
         game.Until(() => Game.IsOpen<DinoListUI>(), what: "DinoListUI");
         return Game.Find<DinoListUI>();
@@ -81,7 +58,6 @@ public class DinosaurTests
     {
         using (var game = Start())
         {
-            AuthorCurrencyConfirm();
             OpenDinoList(game).OnBtnDetail();
             var detail = Game.Find<AnimalDetail>();
             int coin = Player.m_coin;
@@ -150,7 +126,6 @@ public class DinosaurTests
     {
         using (var game = Start())
         {
-            AuthorDinoList();
             // The guard panel's stone row holds three stone icons in the prefab.
             var stones = Resources.Load<GameObject>("UI/ProduceUI").GetComponent<ProduceUI>().m_guardDino.m_stoneRoot.transform;
             for (int i = 0; i < 3; i++) stones.Find(i + "/icon");
@@ -210,15 +185,6 @@ public class DinosaurTests
     /// <summary>Taps the breeding house (9) and picks its male (3) and female (2) from the dinosaur lists.</summary>
     static BreedHouseUI PickBreedPair(Game game)
     {
-            AuthorDinoList();
-            AuthorCurrencyConfirm();
-            // The breed house's tag icons: three per parent in the prefab.
-            var prefab = Resources.Load<GameObject>("UI/BreedHouseUI").GetComponent<BreedHouseUI>();
-            for (int i = 0; i < 3; i++)
-            {
-                prefab.m_maleTags.Add(prefab.transform.Find("maleTags/" + i).gameObject.AddComponent<Image>());
-                prefab.m_femaleTags.Add(prefab.transform.Find("femaleTags/" + i).gameObject.AddComponent<Image>());
-            }
             Farmland.BuildingMgr.Instance.GetBuildingByID(9).On_SimpleTap();
             game.Until(() => Game.IsOpen<BreedHouseUI>(), what: "BreedHouseUI");
             var house = Game.Find<BreedHouseUI>();
@@ -317,10 +283,6 @@ public class DinosaurTests
     {
         using (var game = Start())
         {
-            // The talking window's bubble text and three answer buttons in the prefab.
-            var prefab = Resources.Load<GameObject>("UI/StableUI").GetComponent<StableUI>().m_talkingDinoUI;
-            prefab.m_talkingBubble.transform.Find("txt").gameObject.AddComponent<Text>();
-            prefab.m_btnAnswers = Enumerable.Range(0, 3).Select(i => { var b = prefab.m_talkingDinoRoot.transform.Find("answers/" + i).gameObject; b.AddComponent<TalkingDinoAnswer>(); b.transform.Find("txt").gameObject.AddComponent<Text>(); return b; }).ToArray();
             var ui = OpenStable(game, 7);
             var dino = DinosaurDataMgr.Instance.GetDinoByID(3);
             int exp = dino.m_rtData.m_curExp, playerExp = Player.m_exp;
@@ -377,7 +339,6 @@ public class DinosaurTests
     {
         using (var game = Start())
         {
-            AuthorCurrencyConfirm();
             // The stable's sign board (shown while the dino is away) holds its text in the prefab.
             PreHoldEffectMgr.instance.m_stableBoard.transform.Find("text").gameObject.AddComponent<TextMesh>();
             var ui = OpenStable(game, 6);
@@ -420,9 +381,6 @@ public class DinosaurTests
     {
         using (var game = Start())
         {
-            // AnimalLevelupUI's prefab holds two cards it deals in turn.
-            var prefab = Resources.Load<GameObject>("UI/AnimalLevelupUI").GetComponent<AnimalLevelupUI>();
-            prefab.m_cards = Enumerable.Range(0, 2).Select(i => prefab.transform.Find("cards/" + i).gameObject.AddComponent<AnimalLevelupCardUI>()).ToList();
             var ui = OpenStable(game, 5);
             // The Triceratops is 5 experience short of level 4; its feed gives 10.
             ui.OnBtnActivity();
@@ -457,7 +415,6 @@ public class DinosaurTests
     {
         using (var game = Start())
         {
-            AuthorCurrencyConfirm();
             var list = OpenDinoList(game);
             for (int sold = 0; sold < 2; sold++)
             {
@@ -484,7 +441,6 @@ public class DinosaurTests
     {
         using (var game = Start())
         {
-            AuthorCurrencyConfirm();
             // The first tap on a full stable collects its income; the next opens the stable.
             var stable = StableOf(game, 8);
             game.Until(() => stable.listTasks != null, what: "the stable's income task");
@@ -510,16 +466,6 @@ public class DinosaurTests
     /// <summary>The talent temple (building 14) → TalentUI, the Triceratops (dino 1) picked in its dino list.</summary>
     static TalentUI OpenTalentTemple(Game game, bool pickDino = true)
     {
-        AuthorDinoList();
-        // TalentUI's prefab: two slot buttons in a row, and each stone grid inside its own scroll view.
-        var prefab = Resources.Load<GameObject>("UI/TalentUI").GetComponent<TalentUI>();
-        var main = prefab.m_talentMainUI;
-        if (main.m_slotItems == null) main.m_slotItems = new System.Collections.Generic.List<TalentSlotItem>();
-        for (int i = 0; i < 2; i++) main.m_slotItems.Add(main.transform.Find("slots/" + i).gameObject.AddComponent<TalentSlotItem>());
-        var lists = prefab.m_talentListUI;
-        lists.m_gridStone.SetParent(lists.transform.Find("stoneScroll/viewport"), false);
-        lists.m_gridUnidentify.SetParent(lists.transform.Find("unidentifyScroll/viewport"), false);
-        Resources.Load<GameObject>("Stone/stone_swift").transform.Find("stone"); // the stone model under its root
 
         Farmland.BuildingMgr.Instance.GetBuildingByID(14).On_SimpleTap();
         game.Until(() => Game.IsOpen<TalentUI>(), what: "TalentUI");
@@ -561,7 +507,6 @@ public class DinosaurTests
         using (var game = Start())
         {
             var ui = OpenTalentTemple(game, pickDino: false);
-            Resources.Load<GameObject>("Stone/stone_rough").transform.Find("stone"); // the stone model under its root
             ui.OnBtnUnidentifyStone();
             var grid = ui.m_talentListUI.m_gridUnidentify;
             Assert.Equal(1, grid.childCount); // the player's two Rough Stones (item 9601), selected
@@ -709,14 +654,6 @@ public class DinosaurTests
     /// <summary>The dock's egg taken into the hatch cave (as in the job above), then the cave tapped: HatchCaveUI warms it.</summary>
     static HatchCaveUI OpenHatchCaveWithTheDocksEgg(Game game)
     {
-        AuthorCurrencyConfirm();
-        // HatchCaveUI's warm-up panel: the egg's and the target's three hatch parameters.
-        var warm = Resources.Load<GameObject>("UI/HatchCave/HatchCaveUI").GetComponent<HatchCaveUI>().m_eggWarmUpUI;
-        for (int i = 0; i < 3; i++)
-        {
-            warm.m_eggParam.Add(warm.transform.Find("egg/param" + i).gameObject.AddComponent<Text>());
-            warm.m_dinoParam.Add(warm.transform.Find("dino/param" + i).gameObject.AddComponent<Text>());
-        }
         UnityEngine.Object.FindObjectsOfType<EggUI>().Single().OnBtnEgg();
         game.Until(() => HatchEggMgr.Instance.GetHatchEggData(10) != null, what: "the egg in the hatch cave");
 
@@ -780,7 +717,6 @@ public class DinosaurTests
     {
         using (var game = Start(Sleeper))
         {
-            AuthorCurrencyConfirm();
             var ui = OpenStable(game, 6);
             var stable = StableOf(game, 6);
             ui.OnBtnActivity();
@@ -875,8 +811,6 @@ public class DinosaurTests
         // The baby Brontosaurus (dino 4, level 1) is 10 experience short of level 2, the adult level; its feed gives 10.
         using (var game = Start(s => s.EditProfile = p => p["dinosaursInfo"]["dinosaurs"][3]["exp"] = 10))
         {
-            var prefab = Resources.Load<GameObject>("UI/AnimalLevelupUI").GetComponent<AnimalLevelupUI>();
-            prefab.m_cards = Enumerable.Range(0, 2).Select(i => prefab.transform.Find("cards/" + i).gameObject.AddComponent<AnimalLevelupCardUI>()).ToList();
             var ui = OpenStable(game, 8);
             var stable = StableOf(game, 8);
             var baby = stable.dinoAnimCtrl;
@@ -920,7 +854,6 @@ public class DinosaurTests
     {
         using (var game = Start(s => { Sleeper(s); var edit = s.EditProfile; s.EditProfile = p => { edit(p); p["currencyInfo"]["diamond"] = 0; }; }))
         {
-            AuthorCurrencyConfirm();
             var ui = OpenStable(game, 6);
             ui.OnBtnActivity();
             game.Until(() => ui.m_sleepUI.isActiveAndEnabled, what: "ActivitySleepUI");

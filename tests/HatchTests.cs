@@ -23,49 +23,6 @@ public class HatchTests
 
     static PlayerData Player { get { return PlayerMgr.Instance.playerInfo; } }
 
-    /// <summary>The hatch cave's authored prefab content that the code counts or reads: the rows of three hatch
-    /// parameters (temperature, humidity, light) of the warm-up, the target browser and the regulation, the shells'
-    /// marks and the breakable egg.</summary>
-    static void AuthorHatchCave()
-    {
-        DinosaurTests.AuthorCurrencyConfirm();
-        // The coins' flight after a sale is a passing window (its prefab is AutoDestroy), not a step of the UI stack.
-        var warm = Resources.Load<GameObject>("UI/HatchCave/HatchCaveUI").GetComponent<HatchCaveUI>().m_eggWarmUpUI;
-        // The target's add button sits in its own row of the warm-up panel (the row hides below the cave's level 2).
-        warm.m_btnAdd.transform.SetParent(warm.transform.Find("target"), false);
-        var regulate = warm.m_regulateUI;
-        for (int i = 0; i < 3; i++)
-        {
-            warm.m_eggParam.Add(warm.transform.Find("egg/param" + i).gameObject.AddComponent<Text>());
-            warm.m_dinoParam.Add(warm.transform.Find("dino/param" + i).gameObject.AddComponent<Text>());
-            warm.m_browseDinoUI.m_txtListProperty.Add(warm.m_browseDinoUI.transform.Find("param" + i).gameObject.AddComponent<Text>());
-            regulate.m_txtDinoParams.Add(regulate.transform.Find("dino/param" + i).gameObject.AddComponent<Text>());
-            regulate.m_listRegulateItems.Add(regulate.transform.Find("param" + i).gameObject.AddComponent<RegulateEggParamItem>());
-        }
-        // The shell game: a row of three marks for each of the (up to four) children the twelve shells can show,
-        // and the breakable egg's effect for each child's mark (on a closed shell and on an opened one).
-        var hatch = Resources.Load<GameObject>("UI/HatchCave/HatchCaveUI").GetComponent<HatchCaveUI>().m_hatchEggUI;
-        var egg = Resources.Load<GameObject>("Egg/Jungle/BreedingEgg").GetComponent<BreedingEgg>();
-        egg.m_signEffect = new GameObject[4];
-        egg.m_birdEffect = new GameObject[4];
-        for (int v = 0; v < 4; v++)
-        {
-            var row = hatch.transform.Find("signs/" + v).gameObject.AddComponent<BreedSignItem>();
-            for (int k = 0; k < 3; k++) row.m_listSigns.Add(row.transform.Find("sign" + k).gameObject.AddComponent<Image>());
-            hatch.m_listSigns.Add(row);
-            egg.m_signEffect[v] = egg.transform.Find("effects/sign" + v).gameObject;
-            egg.m_birdEffect[v] = egg.transform.Find("effects/bird" + v).gameObject;
-        }
-        // The twelve shells in a row a unit above the egg's foot, each with its collider (taps pick them with a ray).
-        for (int i = 0; i < 12; i++)
-        {
-            Transform shell = egg.m_shellRoot.Find(i.ToString());
-            shell.localPosition = new Vector3(0f, 1f, (i - 5.5f) * 0.6f);
-            shell.localScale = Vector3.one * 0.5f;
-            shell.gameObject.AddComponent<BoxCollider>();
-        }
-    }
-
     [Fact]
     public void TheEggWarmsToItsTargetThenItsShellsAreBrokenAndTheNewDinoIsPlaced()
     {
@@ -353,8 +310,6 @@ public class HatchTests
     /// <summary>The dock's egg taken into the hatch cave, then the cave tapped: HatchCaveUI.</summary>
     static HatchCaveUI OpenHatchCaveWithTheDocksEgg(Game game)
     {
-        AuthorHatchCave();
-        Game.Find<PlayerInfoTopUI>().m_inMemory = true;
         UnityEngine.Object.FindObjectsOfType<EggUI>().Single().OnBtnEgg();
         game.Until(() => HatchEggMgr.Instance.GetHatchEggData(10) != null, what: "the egg in the hatch cave");
         Farmland.BuildingMgr.Instance.GetBuildingByID(10).On_SimpleTap();
