@@ -126,9 +126,6 @@ public class DinosaurTests
     {
         using (var game = Start())
         {
-            // The guard panel's stone row holds three stone icons in the prefab.
-            var stones = Resources.Load<GameObject>("UI/ProduceUI").GetComponent<ProduceUI>().m_guardDino.m_stoneRoot.transform;
-            for (int i = 0; i < 3; i++) stones.Find(i + "/icon");
             game.Until(() => Farmland.BuildingMgr.Instance.GetBuildingByID(12) != null, what: "feed mill");
             var mill = Farmland.BuildingMgr.Instance.GetBuildingByID(12);
             mill.On_SimpleTap();
@@ -339,8 +336,6 @@ public class DinosaurTests
     {
         using (var game = Start())
         {
-            // The stable's sign board (shown while the dino is away) holds its text in the prefab.
-            PreHoldEffectMgr.instance.m_stableBoard.transform.Find("text").gameObject.AddComponent<TextMesh>();
             var ui = OpenStable(game, 6);
             ui.OnBtnActivity();
             game.Until(() => game.Requests("/dinosaur/beginActivity") == 1, what: "begin_Activity");
@@ -349,7 +344,7 @@ public class DinosaurTests
             // The dino is away: its stable shows the sign board in its place.
             var stable = StableOf(game, 6);
             Assert.Null(stable.dinoAnimCtrl);
-            Assert.Equal("Stegosaurus\n" + LocalizationMgr.Instance.GetString("UI_Text_0069"), stable.board.GetComponentInChildren<TextMesh>().text);
+            Assert.Equal("Stegosaurus\n is out roaming.", stable.board.GetComponentInChildren<TextMesh>().text);
             var roam = ui.m_freeRoamingUI;
             game.Frames(2);
             Assert.Matches("^00:59:5[0-9]$", roam.m_txtTime.text); // an hour of roaming, counting down
@@ -767,10 +762,7 @@ public class DinosaurTests
     {
         using (var game = Start())
         {
-            // The dream's dinosaur model (Velociraptor, level 3) carries the "Player" tag in its prefab.
             var dream = DinosaurDataMgr.Instance.GetDinoDreamConfigData(1);
-            var avatar = DinosaurDataMgr.Instance.GetDinoAvatar(DinosaurDataMgr.Instance.GetDinoUpgradeData(dream.dreamDinoID, dream.dreamDinoLevel).avatar);
-            ((GameObject)ResourceCacheMgr.Instance.Load(avatar.prefab_out)).tag = "Player";
             // Dino 3 in stable 7 dreams: the stable shows its dreaming bubble; the tap starts the dream run. (The dinos'
             // first mood check renews their records, the dreamer's too: the tap comes after it, as OpenStable waits.)
             game.Until(() => Game.IsOpen<DreamingUI>() && DinosaurDataMgr.Instance.GetDinoByID(3).m_rtData.m_mood == DinoMood.Boring, what: "DreamingUI and the mood check");
@@ -822,21 +814,17 @@ public class DinosaurTests
             var drag = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { position = new Vector2(100, 100) };
             food.OnBeginDrag(drag); food.OnDrag(drag); food.OnEndDrag(drag);
 
-            // The transition: the grow-up camera takes over from the stable's camera (its clip plays the rest).
+            // The transition: the grow-up camera takes over from the stable's camera.
             var growCam = GameObject.Find("GrowUpCamera").GetComponent<Camera>();
             game.Until(() => growCam.enabled, what: "the grow-up camera");
             Assert.Equal(1, game.Requests("/dinosaur/completeActivity"));
             Assert.Equal(2, DinosaurDataMgr.Instance.GetDinoByID(4).m_rtData.m_level);
             Assert.False(ui.StableCamera.GetComponent<Camera>().enabled);
 
-            // The clips' events, delivered as the clips would (no clips here): the baby's model gives way to the adult's,
-            // the adult's grow animation ends, then the camera's last clip ends and the level-up window opens.
-            MsgMgr.Instance.BroadCast(MsgType.BabyDinoGrowUpEnd);
-            game.Frames(1);
-            Assert.True(baby == null);
+            // The grow-up camera's clips: the baby's model gives way to the adult's, whose grow ends in the camera's
+            // last clip, and the level-up window opens.
+            game.Until(() => baby == null && stable.dinoAnimCtrl != null, what: "the adult's model");
             Assert.Contains("adult", stable.dinoAnimCtrl.name);
-            MsgMgr.Instance.BroadCast(MsgType.AdultDinoGrowUpEnd);
-            MsgMgr.Instance.BroadCast(MsgType.DinoGrowUpEnd);
             game.Until(() => Game.IsOpen<AnimalLevelupUI>(), what: "AnimalLevelupUI");
             Assert.True(ui.StableCamera.GetComponent<Camera>().enabled);
             Assert.False(growCam.enabled);
