@@ -21,95 +21,16 @@ public class TribeTests
     /// <summary>A player who has built the Clan Hall (building 16, type 1012), on the island with the HUD open.</summary>
     static Game Start(int dockLevel = 1)
     {
-        // The managers are plain singletons that outlive a test; the engine's reset runs no OnDestroy, so the last
-        // test's window is unloaded here as its OnDestroy would (else its stale handlers stay on TribeMgr's actions).
-        if (TribeUI.Instance != null) typeof(TribeUI).GetMethod("Unload", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(TribeUI.Instance, null);
         var game = new Game(s => s.EditProfile = pr =>
         {
             foreach (var b in pr["islandInfo"]["buildings"]) if ((int)b["tid"] == (int)BuildingType.Tribe) b["level"] = 1; else if ((int)b["tid"] == 1015) b["level"] = dockLevel;
         });
         game.Until(() => Game.IsOpen<MainUI>() && Core.Instance.CurrentIsland != null && Core.Instance.CurrentIsland.m_playModeCamera != null
             && Farmland.BuildingMgr.Instance.GetBuilding((int)BuildingType.Tribe, 1) != null && RtmOnline(), what: "island and RTM sign-in");
-        AuthorTribePrefab();
         return game;
     }
 
     static bool RtmOnline() { return PlayerMgr.Instance.Uid != null && Rtm.Rpc.RtmHub.IsOnline(long.Parse(PlayerMgr.Instance.Uid)); }
-
-    /// <summary>The TribeUI prefab's inspector lists, as authored: the tab items under their tab roots.</summary>
-    static void AuthorTribePrefab()
-    {
-        var ui = Resources.Load<GameObject>("UI/TribeUI").GetComponent<TribeUI>();
-        Transform alone = ui.transform.Find("aloneTabRoot"), member = ui.transform.Find("memberTabRoot");
-        ui.m_aloneTribeItems = new List<TribeTabItem> { Tab<TribeTabItemTribes>(alone, "tribes"), Tab<TribeTabItemCreate>(alone, "create"), Tab<TribeTabItemSearch>(alone, "search") };
-        ui.m_memberTribeItems = new List<TribeTabItem>
-        {
-            Tab<TribeTabItemChat>(member, "chat"), Tab<TribeTabItemMyTribe>(member, "myTribe"), Tab<TribeTabItemMyRequest>(member, "myRequest"), Tab<TribeTabItemSearch>(member, "search"),
-        };
-    }
-
-    static T Tab<T>(Transform root, string name) where T : Component
-    {
-        var tab = root.Find(name).gameObject.AddComponent<T>();
-        if (tab is TribeTabItemSearch search) search.m_searchUI = SearchUI(tab.transform);
-        if (tab is TribeTabItemMyTribe my) my.m_members = MembersUI(tab.transform);
-        if (tab is TribeTabItemChat chat) chat.m_chatUI = ChatUI(tab.transform);
-        if (tab is TribeTabItemMyRequest mine) mine.m_requestUI = ChatUI(tab.transform);
-        return tab;
-    }
-
-    // The lists' item templates sit, inactive, in a scroll content that keeps its length.
-    static Transform Content(Transform owner)
-    {
-        var c = owner.Find("content");
-        c.gameObject.AddComponent<ContentDynamicRegulationLength>();
-        return c;
-    }
-
-    static GameObject Template<T>(Transform content, string name) where T : Component
-    {
-        var t = content.Find(name).gameObject;
-        t.AddComponent<T>();
-        t.SetActive(false);
-        return t;
-    }
-
-    static GameObject SearchUI(Transform tab)
-    {
-        var ui = tab.Find("searchUI").gameObject.AddComponent<TribeSearchUI>();
-        var content = Content(ui.transform);
-        ui.m_teamItemPre = Template<TribeItem>(content, "teamItemPre");
-        ui.m_teamItemNotFound = Template<RectTransform>(content, "notFound");
-        return ui.gameObject;
-    }
-
-    static GameObject MembersUI(Transform tab)
-    {
-        var ui = tab.Find("MemberItems").gameObject.AddComponent<TribeMyTribeUI>(); // the name MyTribeMemberItem finds it by
-        ui.m_userInfo = Template<MyTribeMemberItem>(Content(ui.transform), "userInfo");
-        var item = ui.m_userInfo.GetComponent<MyTribeMemberItem>();
-        item.m_myTribe = ui;
-        item.m_ctrPanel = ui.transform.Find("ctr").gameObject;
-        item.m_ctrPanel.AddComponent<TribeOperateMember>();
-        foreach (var go in new[] { item.m_ctrPanel, item.gameObject, item.transform.parent.gameObject }) if (go.GetComponent<RectTransform>() == null) go.AddComponent<RectTransform>();
-        item.m_ctrPanel.SetActive(false); // the member menu shows on a member's tap
-        return ui.gameObject;
-    }
-
-    static GameObject ChatUI(Transform tab)
-    {
-        var ui = tab.Find("chatUI").gameObject.AddComponent<TribeChatUI>();
-        var content = Content(ui.transform);
-        ui.m_chatSelfItem = Template<TribeChatItem>(content, "chatSelf");
-        ui.m_chatOtherItem = Template<TribeChatItem>(content, "chatOther");
-        ui.m_askForItem = Template<TribeRequestItem>(content, "askFor");
-        ui.m_myAskForItem = Template<TribeRequestItem>(content, "myAskFor");
-        ui.m_askForRewardItem = Template<TribeRequestItem>(content, "askForReward");
-        ui.m_teamExploreItem = Template<TribeTeamExploreItem>(content, "teamExplore");
-        ui.m_teamExploreInvite = Template<TribeTeamExploreInviteUI>(content, "teamExploreInvite");
-        ui.m_chatTime = Template<TribeChatItem>(content, "chatTime").GetComponent<TribeChatItem>();
-        return ui.gameObject;
-    }
 
     /// <summary>Another player's client: account entry, then routes with its uid. Answers the whole reply.</summary>
     static int OtherPlayer(Game game, string pid)
@@ -505,8 +426,6 @@ public class TribeTests
     {
         using (var game = Start())
         {
-            AuthorTeamCard();
-            for (int i = 0; i < 4; i++) Resources.Load<GameObject>("UI/DinoListUI").transform.Find("DinoInfoUI/dinoInfoRoot/details/property/" + i + "/bg/fill"); // the info panel's property rows (joining opens the dinosaur choice)
             var ui = CreateTribeInWindow(game, "Raptors");
             game.Until(() => game.Requests("/team/list") == 1, what: "the chat's team list asked");
             game.Until(NoRequestPending, what: "the chat's lists answered"); // the chat's history is shown: the team arrives live
@@ -536,34 +455,10 @@ public class TribeTests
             .GetField(f, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(NetworkingService.Instance)).Count == 0);
     }
 
-    /// <summary>The team card of the chat and of My requests, as authored: three member slots (head, name, tag root with three tags), two invite marks, three theme tags.</summary>
-    static void AuthorTeamCard()
-    {
-        var items = Resources.Load<GameObject>("UI/TribeUI").GetComponent<TribeUI>().m_memberTribeItems;
-        AuthorTeamCard(((TribeTabItemChat)items[0]).m_chatUI.GetComponent<TribeChatUI>().m_teamExploreItem.GetComponent<TribeTeamExploreItem>());
-        AuthorTeamCard(((TribeTabItemMyRequest)items[2]).m_requestUI.GetComponent<TribeChatUI>().m_teamExploreItem.GetComponent<TribeTeamExploreItem>());
-    }
-
-    static void AuthorTeamCard(TribeTeamExploreItem card)
-    {
-        List<T> Slots<T>(string name, int n) where T : Component => Enumerable.Range(0, n).Select(i => card.transform.Find(name + i).gameObject.AddComponent<T>()).ToList();
-        List<GameObject> Objects(string name, int n) => Enumerable.Range(0, n).Select(i => card.transform.Find(name + i).gameObject).ToList();
-        card.m_members = Slots<Image>("slot", 3).Select(slot => slot.transform.Find("head").gameObject.AddComponent<Image>()).ToList();
-        card.m_names = Slots<Text>("name", 3);
-        card.m_tag_roots = Objects("tagRoot", 3);
-        card.m_imgInvite = Objects("invite", 2);
-        card.m_tags_player1 = Slots<Image>("tagA", 3);
-        card.m_tags_player2 = Slots<Image>("tagB", 3);
-        card.m_tags_player3 = Slots<Image>("tagC", 3);
-        card.m_imgThemeTags = Slots<Image>("theme", 3);
-    }
-
     /// <summary>The player's tribe with another member; the other member (<paramref name="byOther"/>) or the player made an open team
     /// on the team-explore map group 3001 while the window was closed; the window reopens and lists it: its chat card.</summary>
     static TribeTeamExploreItem ListedTeam(Game game, bool byOther)
     {
-        AuthorTeamCard();
-        for (int i = 0; i < 4; i++) Resources.Load<GameObject>("UI/DinoListUI").transform.Find("DinoInfoUI/dinoInfoRoot/details/property/" + i + "/bg/fill"); // the info panel's property rows
         var ui = CreateTribeInWindow(game, "Raptors");
         int gid = PlayerMgr.Instance.playerInfo.m_tribeId, other = OtherPlayer(game, "other");
         Post(game, "/tribe/join", other, "tribeID", gid.ToString());
@@ -624,33 +519,11 @@ public class TribeTests
         }
     }
 
-    /// <summary>The TribeRequestUI prefab, as authored: a row template of four item icons and the row's Select panel.</summary>
-    static void AuthorRequestPrefab()
-    {
-        var ui = Resources.Load<GameObject>("UI/TribeRequestUI").GetComponent<TribeRequestUI>();
-        var content = ui.transform.Find("BG/ViewPort/content");
-        content.gameObject.AddComponent<ContentDynamicRegulationLength>();
-        var row = content.Find("row").gameObject;
-        row.AddComponent<RectTransform>();
-        for (int i = 0; i < 4; i++)
-        {
-            var icon = row.transform.Find("icon" + i).gameObject;
-            icon.AddComponent<RectTransform>();
-            icon.AddComponent<Image>();
-            icon.AddComponent<Button>();
-            icon.AddComponent<TribeRequestIcon>();
-        }
-        row.transform.Find("Select/btnSend").gameObject.AddComponent<Button>();
-        row.SetActive(false);
-        ui.m_iconItemPre = row;
-    }
-
     [Fact]
     public void AskTheTribeForAResourceAndTheCooldownRefusesTheNextAsk()
     {
         using (var game = Start())
         {
-            AuthorRequestPrefab();
             var ui = CreateTribeInWindow(game, "Raptors");
             var chat = ui.m_memberTribeItems[0].GetComponentInChildren<TribeChatUI>();
             chat.OnBtnAskForResource();
@@ -814,8 +687,6 @@ public class TribeTests
     /// <summary>The player's tribe, its window closed; the team map's preview → a dinosaur → Go: the open team's card in My requests.</summary>
     static TribeTeamExploreItem CreateTeamOnTheTeamMap(Game game)
     {
-        AuthorTeamCard();
-        AuthorTeamMapScreens();
         var ui = CreateTribeInWindow(game, "Raptors");
         ui.OnBtnCloseClick();
         game.Until(() => Game.IsOpen<MainUI>() && TribeUI.Instance == null, what: "window closed");
@@ -831,8 +702,6 @@ public class TribeTests
     {
         using (var game = Start(dockLevel: 3))
         {
-            AuthorTeamCard();
-            AuthorTeamMapScreens();
             var ui = CreateTribeInWindow(game, "Raptors");
             int gid = PlayerMgr.Instance.playerInfo.m_tribeId, other = OtherPlayer(game, "other");
             Post(game, "/tribe/join", other, "tribeID", gid.ToString());
@@ -901,7 +770,6 @@ public class TribeTests
     {
         using (var game = Start(dockLevel: 3))
         {
-            AuthorTeamCard();
             var ui = CreateTribeInWindow(game, "Raptors");
             game.Until(() => game.Requests("/team/list") == 1, what: "the chat's team list asked");
             game.Until(NoRequestPending, what: "the chat's lists answered"); // the chat's history is shown
@@ -932,7 +800,6 @@ public class TribeTests
     {
         using (var game = Start(dockLevel: 3))
         {
-            AuthorTeamCard();
             var ui = CreateTribeInWindow(game, "Raptors");
             int leader = OtherPlayer(game, "leader");
             InvitedBy(game, leader);
@@ -975,7 +842,6 @@ public class TribeTests
     {
         using (var game = Start(dockLevel: 3))
         {
-            AuthorTeamCard();
             var ui = CreateTribeInWindow(game, "Raptors");
             game.Until(() => game.Requests("/team/list") == 1, what: "the chat's team list asked");
             game.Until(NoRequestPending, what: "the chat's lists answered"); // the chat's history is shown: the team arrives live

@@ -168,8 +168,8 @@ INSERT INTO `translation` VALUES ('UI_Text_0098', 'Leave this tribe?');
 INSERT INTO `translation` VALUES ('UI_Text_0099', 'You are already in a tribe.');
 INSERT INTO `translation` VALUES ('UI_Text_0100', 'Your level is too low for this tribe.');
 INSERT INTO `translation` VALUES ('UI_Text_0101', 'This tribe is full.');
-INSERT INTO `translation` VALUES ('UI_Text_0102', 'Please enter a tribe name.');
-INSERT INTO `translation` VALUES ('UI_Text_0103', 'This tribe name is taken.');
+INSERT INTO `translation` VALUES ('UI_Text_0102', 'This tribe name is taken.');
+INSERT INTO `translation` VALUES ('UI_Text_0103', 'Please enter a tribe name.');
 INSERT INTO `translation` VALUES ('UI_Text_0104', 'Possible dinosaurs:');
 INSERT INTO `translation` VALUES ('UI_Text_0105', 'Restore stamina');
 INSERT INTO `translation` VALUES ('UI_Text_0106', 'Restore full stamina now?');
@@ -321,7 +321,7 @@ CREATE TABLE `resource` (
   `clanRequestReward` TEXT NOT NULL
 );
 INSERT INTO `resource` VALUES (101, 'Wheat', 'Resource/res_wheat', 'Icon/Resource/wheat', 1, 1004, 1, 2, 1, 1, '3#1', '', 5, '1#20');
-INSERT INTO `resource` VALUES (102, 'Berries', 'Resource/res_berries', 'Icon/Resource/berries', 1, 0, 1, 0, 1, 0, '3#1', '', 0, '1#0');
+INSERT INTO `resource` VALUES (102, 'Berries', 'Resource/res_berries', 'Icon/Resource/berries', 1, 0, 1, 0, 1, 0, '3#1', '', 3, '1#30');
 INSERT INTO `resource` VALUES (201, 'Dino Feed', 'Resource/res_dinofeed', 'Icon/Resource/dinofeed', 1, 1005, 1, 3, 1, 2, '3#1', '2101#2', 0, '1#0');
 INSERT INTO `resource` VALUES (202, 'Berry Pie', 'Resource/res_berrypie', 'Icon/Resource/berrypie', 1, 1005, 1, 4, 1, 3, '3#1', '2101#1_2102#2', 0, '1#0');
 INSERT INTO `resource` VALUES (203, 'Deluxe Feed', 'Resource/res_deluxefeed', 'Icon/Resource/deluxefeed', 1, 1005, 2, 6, 1, 5, '3#1', '2201#1_2102#1', 0, '1#0');

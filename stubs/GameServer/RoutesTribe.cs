@@ -248,7 +248,6 @@ namespace GameServer
                 var team = TeamById(r.S("teamID"));
                 if (r.I("targetUID") == p.Uid) throw new GameError(TeamInvite_InviteSelf, "invite self");
                 if (!TeamUids(team).Contains(p.Uid)) throw new GameError(TeamOprate_NotMember, "not a member");
-                if ((int)team["accessType"] == 0) throw new GameError(TeamJoin_OpenTeam, "open team: no invite needed");
                 var inv = new JObject
                 {
                     { "inviteId", "invite" + m_nextInvite++ }, { "createAt", Now }, { "inviter", new JObject { { "uid", p.Uid }, { "name", p.Name } } },

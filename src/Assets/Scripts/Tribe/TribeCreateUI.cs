@@ -207,7 +207,7 @@ public class TribeCreateUI : MonoBehaviour
         m_tribe.tribe.tribeName = m_tribeNameEdit.text;
 
         TribeMgr.Instance.SendTribeCreate(m_tribe.tribe);
-        StorageMgr.Instance.ConsumeItem(ConfigDataMgr.Instance.tribeCreateCosts.Key, ConfigDataMgr.Instance.tribeCreateCosts.Value);
+        PlayerMgr.Instance.ConsumeCurrency((Currency)StorageMgr.Instance.GetItemConfigData(ConfigDataMgr.Instance.tribeCreateCosts.Key).itemID, ConfigDataMgr.Instance.tribeCreateCosts.Value);
     }
 
     public void Hide()

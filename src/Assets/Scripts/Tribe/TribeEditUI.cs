@@ -206,12 +206,12 @@ public class TribeEditUI : BaseUI
 
     public void OnBtnChangeName()
     {
-        TribeMgr.Instance.SendTribeChangeName(m_tribe.tribe.tribeId, m_tribe.tribe.tribeName, TribeChangeNameCallBack);
+        TribeMgr.Instance.SendTribeChangeName(m_tribe.tribe.tribeId, m_tribeName.text, TribeChangeNameCallBack);
     }
 
     private void TribeChangeNameCallBack(string str)
     {
-        TribeMgr.Instance.MyTribe.tribe.tribeName = m_tribe.tribe.tribeName;
+        TribeMgr.Instance.MyTribe.tribe.tribeName = m_tribeName.text;
         TribeMgr.Instance.UpdataTribeName();
     }
 

@@ -291,7 +291,7 @@ public class TribeRequestUI : CallbackUI
         Singleton<UIMgr>.Instance.Exit();
         OKCallback();
 
-        ItemConfigData cfg = StorageMgr.Instance.GetItemCfgDataByTypeIdAndItemId(ItemType.Resource, RequestItemId);
+        ItemConfigData cfg = StorageMgr.Instance.GetItemCfgDataByTypeIdAndItemId(requestType == (int)RequestType.WallPaper ? ItemType.bluePrintPiece : ItemType.Resource, RequestItemId);
         if (requestType == (int)RequestType.Resource)
         {
             AnalyticsMgr.OnEvent(AnalyticsMgr.AnalyticsEvent.tribe_resource_ask, AnalyticsMgr.GetParam("resourceId", cfg.id, "resourceNum", GetResource(RequestItemId).clanRequestNum));

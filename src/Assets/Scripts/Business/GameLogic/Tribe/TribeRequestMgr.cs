@@ -262,6 +262,7 @@ public class TribeRequestMgr : Singleton<TribeRequestMgr> {
     public void SendQueryMyRequest (RequestType resquestType, Action<List<TribeMemberRequest>> HelpsCallBack) {
         HelpCallBack = null;
         HelpCallBack += HelpsCallBack;
+        GotRequests = false;
         NetworkingInterface.Instance.SendQueryMyRequest (resquestType, QueryMyRequestCallBack);
     }
 
