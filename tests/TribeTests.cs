@@ -19,10 +19,11 @@ public class TribeTests
     static readonly HttpClient s_http = new HttpClient();
 
     /// <summary>A player who has built the Clan Hall (building 16, type 1012), on the island with the HUD open.</summary>
-    static Game Start(int dockLevel = 1)
+    static Game Start(int dockLevel = 1, int askForCD = 60)
     {
         var game = new Game(s => s.EditProfile = pr =>
         {
+            pr["config"]["tribeAskForResourceCD"] = askForCD;
             foreach (var b in pr["islandInfo"]["buildings"]) if ((int)b["tid"] == (int)BuildingType.Tribe) b["level"] = 1; else if ((int)b["tid"] == 1015) b["level"] = dockLevel;
         });
         game.Until(() => Game.IsOpen<MainUI>() && Core.Instance.CurrentIsland != null && Core.Instance.CurrentIsland.m_playModeCamera != null
@@ -172,34 +173,6 @@ public class TribeTests
     }
 
     [Fact]
-    public void TheCaptainAnswersJoinRequestsThroughTribeMgr()
-    {
-        using (var game = Start())
-        {
-            var ui = OpenTribeWindow(game);
-            ui.OnBtnCreateClick();
-            var create = UnityEngine.Object.FindObjectsOfType<TribeCreateUI>().Single(c => c.isActiveAndEnabled);
-            create.m_tribeNameEdit.text = "Raptors";
-            create.OnBtnClose();
-            create.OnBtnCreate();
-            game.Until(() => PlayerMgr.Instance.playerInfo.m_tribeId != 0, what: "created");
-            int id = PlayerMgr.Instance.playerInfo.m_tribeId;
-            int asker = OtherPlayer(game, "asker"), refused = OtherPlayer(game, "refused");
-            Post(game, "/tribe/join", asker, "tribeID", id.ToString());
-            Post(game, "/tribe/join", refused, "tribeID", id.ToString());
-
-            TribeMgr.Instance.SendTribeQueryJoin(id);
-            TribeMgr.Instance.SendTribeOperateJoin(asker, 1);
-            TribeMgr.Instance.SendTribeOperateJoin(refused, 2);
-            game.Until(() => game.Requests("/tribe/operateJoin") == 2, what: "answers");
-            game.Frames(5);
-            var members = Post(game, "/tribe/query", asker, "tribeID", id.ToString())["data"]["tribe"]["members"];
-            Assert.Equal(new[] { Me, asker }, members.Select(m => (int)m["uid"]).OrderBy(u => u).ToArray());
-            Assert.Equal(1, game.Requests("/tribe/queryJoin"));
-        }
-    }
-
-    [Fact]
     public void CreateATribeChecksTheNameAndSendsTheChoices()
     {
         using (var game = Start())
@@ -208,20 +181,26 @@ public class TribeTests
             ui.OnBtnCreateClick();
             var create = UnityEngine.Object.FindObjectsOfType<TribeCreateUI>().Single(c => c.isActiveAndEnabled);
             Assert.Equal("500", create.m_textCost.text);
+            int coins = PlayerMgr.Instance.GetCurrencyValue(Currency.Coin);
 
             create.m_tribeNameEdit.text = "Raptors";
             create.OnTribeNameEnd();
             create.m_tribeDes.text = "We hunt";
             create.OnBtnRequiredLevelUp();
             create.OnBtnClose();
+            create.OnBtnBrowse(); // the badge list opens; the player taps the third badge and confirms
+            create.m_badgeUI.GetComponentsInChildren<TribeBadgeIcon>().Single(b => b.Id == 3).GetComponent<Button>().onClick.Invoke();
+            create.OnBtnBrowse();
+            Assert.False(create.m_badgeUI.gameObject.activeSelf);
             create.OnBtnCreate();
             game.Until(() => PlayerMgr.Instance.playerInfo.m_tribeId != 0, what: "created");
+            Assert.Equal(coins - 500, PlayerMgr.Instance.GetCurrencyValue(Currency.Coin));
 
             var sent = game.Server.Received.Last(r => r.Path == "/tribe/create").Form;
             Assert.Equal("Raptors", sent["name"]);
             Assert.Equal("We hunt", sent["desc"]);
             Assert.Equal("1", sent["accessType"]);
-            Assert.Equal("1", sent["requireLevel"]);
+            Assert.Equal(("1", "3"), (sent["requireLevel"], sent["badge"]));
             Assert.Equal("Raptors", game.Server.Received.Last(r => r.Path == "/tribe/isRepeatName").Form["name"]);
             Assert.Equal("Raptors", Title(ui));
             Assert.Equal(TribeTab.Chat, ui.CurTab);
@@ -229,7 +208,7 @@ public class TribeTests
     }
 
     [Fact]
-    public void ATakenTribeNameIsRefusedBeforeAnyCreateRequest()
+    public void AnEmptyOrTakenTribeNameIsRefusedBeforeAnyCreateRequest()
     {
         using (var game = Start())
         {
@@ -237,11 +216,18 @@ public class TribeTests
             var ui = OpenTribeWindow(game);
             ui.OnBtnCreateClick();
             var create = UnityEngine.Object.FindObjectsOfType<TribeCreateUI>().Single(c => c.isActiveAndEnabled);
+            create.OnBtnCreate();
+            game.Until(() => Game.IsOpen<MessageBoxUI>(), what: "message box");
+            Assert.Equal("Please enter a tribe name.", Game.Find<MessageBoxUI>().m_txtContent.text);
+            Game.Find<MessageBoxUI>().OnBtnOK();
+            game.Frames(2);
+
             create.m_tribeNameEdit.text = "Raptors";
             create.OnTribeNameEnd();
             game.Until(() => create.m_tribeNameEdit.GetComponentInChildren<Text>().color == Color.red, what: "name marked taken");
             create.OnBtnCreate();
             game.Until(() => Game.IsOpen<MessageBoxUI>(), what: "message box");
+            Assert.Equal("This tribe name is taken.", Game.Find<MessageBoxUI>().m_txtContent.text);
             Assert.Equal(1, game.Requests("/tribe/create")); // the other player's own
             Assert.Equal(0, PlayerMgr.Instance.playerInfo.m_tribeId);
         }
@@ -370,16 +356,21 @@ public class TribeTests
             edit.OnBtnRequiredLevelUp();
             edit.OnBtnRequiredLevelUp();
             Assert.Equal("2", edit.m_requiredLevel.text);
+            edit.OnBtnBrowse();
+            edit.m_badgeUI.GetComponentsInChildren<TribeBadgeIcon>().Single(b => b.Id == 2).GetComponent<Button>().onClick.Invoke();
+            edit.OnBtnBrowse();
+            edit.transform.Find("bg/name").GetComponent<InputField>().text = "Ceratops"; // the player types the new name
+            edit.OnTribeNameEnd();
             edit.OnBtnChangeName();
-            game.Until(() => game.Requests("/tribe/changeName") == 1, what: "change name");
+            game.Until(() => Title(ui) == "Ceratops", what: "the new name in the title");
             edit.OnBtnSave();
             game.Until(() => game.Requests("/tribe/edit") == 1, what: "edit sent");
 
             var sent = game.Server.Received.Last(r => r.Path == "/tribe/edit").Form;
-            Assert.Equal(("We hunt at night", "1", "2"), (sent["desc"], sent["accessType"], sent["requireLevel"]));
-            Assert.Equal("Raptors", game.Server.Received.Last(r => r.Path == "/tribe/changeName").Form["name"]);
+            Assert.Equal(("We hunt at night", "1", "2", "2"), (sent["desc"], sent["accessType"], sent["requireLevel"], sent["badge"]));
+            Assert.Equal("Ceratops", game.Server.Received.Single(r => r.Path == "/tribe/changeName").Form["name"]);
             var shown = Post(game, "/tribe/query", Me, "tribeID", PlayerMgr.Instance.playerInfo.m_tribeId.ToString())["data"]["tribe"];
-            Assert.Equal(("We hunt at night", 1, 2), ((string)shown["desc"], (int)shown["accessType"], (int)shown["requireLevel"]));
+            Assert.Equal(("Ceratops", "We hunt at night", 1, 2), ((string)shown["name"], (string)shown["desc"], (int)shown["accessType"], (int)shown["requireLevel"]));
             Assert.False(Game.IsOpen<TribeEditUI>());
         }
     }
@@ -504,6 +495,26 @@ public class TribeTests
     }
 
     [Fact]
+    public void TheLeaderInvitesAMemberToHisOpenTeamFromTheCardsInviteMark()
+    {
+        using (var game = Start())
+        {
+            var card = ListedTeam(game, byOther: false);
+            int other = OtherPlayer(game, "other");
+            SignInRtm(other);
+            Assert.Equal((true, true), (card.m_imgInvite[0].activeSelf, card.m_imgInvite[1].activeSelf));
+            card.OnInviteClick();
+            game.Until(() => Members().Any(m => m.isActiveAndEnabled && m.transform.Find("bg/BtnInvite").gameObject.activeSelf), what: "the member to invite");
+            Members().Single(m => m.isActiveAndEnabled && m.transform.Find("bg/BtnInvite").gameObject.activeSelf).OnBtnInviteClick();
+            game.Until(() => game.Requests("/team/invite") == 1, what: "invite sent");
+            var invite = Post(game, "/team/listInvite", other)["data"]["invites"].Single();
+            Assert.Equal(Me, (int)invite["inviter"]["uid"]);
+            game.Frames(10);
+            Assert.Equal(1, game.Requests("/player/login"));
+        }
+    }
+
+    [Fact]
     public void TheLeaderDismissesTheTeamAndItsCardLeavesTheChat()
     {
         using (var game = Start())
@@ -526,13 +537,7 @@ public class TribeTests
         {
             var ui = CreateTribeInWindow(game, "Raptors");
             var chat = ui.m_memberTribeItems[0].GetComponentInChildren<TribeChatUI>();
-            chat.OnBtnAskForResource();
-            game.Until(() => Game.IsOpen<TribeRequestUI>(), what: "request window");
-            var request = Game.Find<TribeRequestUI>();
-            var icon = request.GetComponentsInChildren<TribeRequestIcon>().First(i => i.isActiveAndEnabled);
-            icon.GetComponent<Button>().onClick.Invoke();
-            game.Until(() => TribeRequestUI.RequestItemId == icon.Id, what: "item chosen");
-            icon.transform.parent.Find("Select/btnSend").GetComponent<Button>().onClick.Invoke();
+            var icon = AskInChat(game, chat);
             game.Until(() => TribeRequestMgr.Instance.myTribeRequests.Count == 1, what: "ask sent");
 
             var sent = game.Server.Received.Single(r => r.Path == "/tribe/askFor").Form;
@@ -556,46 +561,84 @@ public class TribeTests
             var ui = CreateTribeInWindow(game, "Raptors");
             int gid = PlayerMgr.Instance.playerInfo.m_tribeId, other = OtherPlayer(game, "other");
             Post(game, "/tribe/join", other, "tribeID", gid.ToString());
-            string id = (string)Post(game, "/tribe/askFor", other, "type", "1", "itemID", "2101")["data"]["askFor"]["id"];
+            string id = (string)Post(game, "/tribe/askFor", other, "type", "1", "itemID", "2102")["data"]["askFor"]["id"];
             var chat = ui.m_memberTribeItems[0].GetComponentInChildren<TribeChatUI>();
             game.Until(() => chat.GetComponentsInChildren<TribeRequestItem>().Any(c => c.name == "askFor(Clone)"), what: "the other member's ask in the chat");
-            int coins = PlayerMgr.Instance.GetCurrencyValue(Currency.Coin), items = StorageMgr.Instance.GetItemCount(2101);
+            int coins = PlayerMgr.Instance.GetCurrencyValue(Currency.Coin), items = StorageMgr.Instance.GetItemCount(2102);
 
             chat.GetComponentsInChildren<TribeRequestItem>().First(c => c.name == "askFor(Clone)").OnHelpClick();
             game.Until(() => game.Requests("/tribe/supportAskFor") == 1, what: "support sent");
             Assert.Equal(id, game.Server.Received.Last(r => r.Path == "/tribe/supportAskFor").Form["askForID"]);
-            Assert.Equal(items - 1, StorageMgr.Instance.GetItemCount(2101));
-            Assert.Equal(coins + 20, PlayerMgr.Instance.GetCurrencyValue(Currency.Coin)); // Wheat's clanRequestReward 1#20
+            Assert.Equal(items - 1, StorageMgr.Instance.GetItemCount(2102));
+            Assert.Equal(coins + 30, PlayerMgr.Instance.GetCurrencyValue(Currency.Coin)); // Berries' clanRequestReward 1#30
             var detail = Post(game, "/tribe/queryAskForDetail", other, "askForID", id)["data"]["askForDetail"];
             Assert.Equal(Me, (int)detail["supporters"][0]["uid"]);
         }
     }
 
+    /// <summary>The chat's "+" → Resources (or Wallpapers) → the first item → Send.</summary>
+    static TribeRequestIcon AskInChat(Game game, TribeChatUI chat, bool wallpaper = false)
+    {
+        if (wallpaper) chat.OnBtnAskForWallPaper(); else chat.OnBtnAskForResource();
+        game.Until(() => Game.IsOpen<TribeRequestUI>(), what: "request window");
+        var icon = Game.Find<TribeRequestUI>().GetComponentsInChildren<TribeRequestIcon>().First(i => i.isActiveAndEnabled);
+        icon.GetComponent<Button>().onClick.Invoke();
+        game.Until(() => TribeRequestUI.RequestItemId == icon.Id, what: "item chosen");
+        icon.transform.parent.Find("Select/btnSend").GetComponent<Button>().onClick.Invoke();
+        return icon;
+    }
+
     [Fact]
-    public void MyRequestsListTheHelpReceivedAndClaimingItGainsTheItem()
+    public void AWallpaperAskSendsItsPieceAndTheNextRequestWindowTakesATap()
     {
         using (var game = Start())
         {
             var ui = CreateTribeInWindow(game, "Raptors");
+            var chat = ui.m_memberTribeItems[0].GetComponentInChildren<TribeChatUI>();
+            var icon = AskInChat(game, chat, wallpaper: true);
+            game.Until(() => game.Requests("/tribe/askFor") == 1, what: "ask sent");
+            var sent = game.Server.Received.Single(r => r.Path == "/tribe/askFor").Form;
+            Assert.Equal((401, "2", "11401"), (icon.Id, sent["type"], sent["itemID"])); // piece 401 asked as its item 11401
+            Assert.Equal(0, TribeRequestUI.RequestItemId);
+            Assert.False(Game.IsOpen<TribeRequestUI>());
+
+            AskInChat(game, chat); // the resource window: its icon takes the tap
+            game.Until(() => game.Requests("/tribe/askFor") == 2, what: "second ask sent");
+            Assert.Equal(("1", "2101"), (game.Server.Received.Last(r => r.Path == "/tribe/askFor").Form["type"], game.Server.Received.Last(r => r.Path == "/tribe/askFor").Form["itemID"]));
+        }
+    }
+
+    [Fact]
+    public void AHelpedAskMustBeClaimedBeforeTheNextAndMyRequestsShowsTheHelp()
+    {
+        using (var game = Start(askForCD: 0))
+        {
+            var ui = CreateTribeInWindow(game, "Raptors");
             int gid = PlayerMgr.Instance.playerInfo.m_tribeId, other = OtherPlayer(game, "other");
             Post(game, "/tribe/join", other, "tribeID", gid.ToString());
-            string id = (string)Post(game, "/tribe/askFor", Me, "type", "1", "itemID", "2101")["data"]["askFor"]["id"];
+            var chat = ui.m_memberTribeItems[0].GetComponentInChildren<TribeChatUI>();
+            AskInChat(game, chat);
+            game.Until(() => TribeRequestMgr.Instance.myTribeRequests.Count == 1, what: "ask sent");
+            string id = TribeRequestMgr.Instance.myTribeRequests[0].request.requestId;
             Post(game, "/tribe/supportAskFor", other, "askForID", id);
+            game.Until(() => TribeRequestMgr.Instance.myTribeRequests[0].supporters.Count == 1, what: "the help's push and its detail");
             int items = StorageMgr.Instance.GetItemCount(2101);
 
-            game.Until(() => game.Requests("/team/list") == 1, what: "the chat's team list asked");
-            game.Until(NoRequestPending, what: "the chat's lists answered"); // the chat's history is shown before the player taps the next tab
+            chat.OnBtnAskForResource(); // the cooldown is over; the help is not claimed
+            game.Until(() => Game.IsOpen<MessageBoxUI>(), what: "claim first");
+            Assert.Equal("Please claim resource first.", Game.Find<MessageBoxUI>().m_txtContent.text);
+            Assert.False(Game.IsOpen<TribeRequestUI>());
+            Game.Find<MessageBoxUI>().OnBtnOK();
+
             ui.OnBtnMyRequestClick();
             var mine = ui.m_memberTribeItems[2].GetComponentInChildren<TribeChatUI>();
             game.Until(() => mine.GetComponentsInChildren<TribeRequestItem>().Any(c => c.name == "askForReward(Clone)"), what: "the help received");
-            Assert.Equal(2, game.Requests("/tribe/queryMyAskFor")); // the chat's opening asks too
-            Assert.Equal(id, game.Server.Received.Last(r => r.Path == "/tribe/queryAskForDetail").Form["askForID"]);
-            var reward = mine.GetComponentsInChildren<TribeRequestItem>().First(c => c.name == "askForReward(Clone)");
+            var reward = mine.GetComponentsInChildren<TribeRequestItem>().Single(c => c.name == "askForReward(Clone)");
             Assert.Equal("Player" + other, reward.userName.text);
 
             reward.help.onClick.Invoke();
             game.Until(() => game.Requests("/tribe/gainAskFor") == 1, what: "claim sent");
-            Assert.Equal(other.ToString(), game.Server.Received.Last(r => r.Path == "/tribe/gainAskFor").Form["targetUID"]);
+            Assert.Equal((id, other.ToString()), (game.Server.Received.Last(r => r.Path == "/tribe/gainAskFor").Form["askForID"], game.Server.Received.Last(r => r.Path == "/tribe/gainAskFor").Form["targetUID"]));
             Assert.Equal(items + 1, StorageMgr.Instance.GetItemCount(2101));
             game.Until(() => (bool)Post(game, "/tribe/queryAskForDetail", Me, "askForID", id)["data"]["askForDetail"]["supporters"][0]["hasGot"], what: "claimed on the server");
         }

@@ -361,6 +361,7 @@ public class TribeRequestMgr : Singleton<TribeRequestMgr> {
     public void ReveiceGetSupportRequest (JObject data) {
         var json = JsonConvert.DeserializeObject (data["data"].ToString ()) as JObject;
         TribeMemberRequest request = GetRequest (json["askFor"]);
+        if (request.request.memberId == PlayerMgr.Instance.playerInfo.m_id) SendQueryRequestDetial (request.request.requestId);
         if (myRequests.ContainsKey (request.request.requestId)) {
             for (int i = 0; i < myTribeRequests.Count; i++) {
                 if (myTribeRequests[i].request.requestId == request.request.requestId) {
