@@ -24,6 +24,7 @@ public class TribeTests
         var game = new Game(s => s.EditProfile = pr =>
         {
             pr["config"]["tribeAskForResourceCD"] = askForCD;
+            pr["server"]["order"]["units"][2]["gatherMap"] = new JArray(3, 1); // the Berries order is gathered on the team map
             foreach (var b in pr["islandInfo"]["buildings"]) if ((int)b["tid"] == (int)BuildingType.Tribe) b["level"] = 1; else if ((int)b["tid"] == 1015) b["level"] = dockLevel;
         });
         game.Until(() => Game.IsOpen<MainUI>() && Core.Instance.CurrentIsland != null && Core.Instance.CurrentIsland.m_playModeCamera != null
@@ -670,19 +671,6 @@ public class TribeTests
         }
     }
 
-    /// <summary>The screens on the way to a team map's battle preview, as their prefabs have them: the entry's world panel
-    /// (tags, the team title's nine tag icons with their separators), the preview's tag slots, the dinosaur list's property rows.</summary>
-    static void AuthorTeamMapScreens()
-    {
-        Transform Prefab(string path) => ((GameObject)ResourceCacheMgr.Instance.Load(path)).transform;
-        var panel = Prefab("UI/ExploreEntryUI").GetComponent<ExploreEntryUI>().m_selectWorld.AddComponent<SelectWorldPanel>();
-        panel.m_levelDino.transform.Find("dino");
-        for (int i = 0; i < 3; i++) panel.transform.Find("tags/tag" + i);
-        for (int i = 1; i <= 9; i++) { panel.transform.Find("title/DescTeamSurvival/tags/tag" + i); if (i < 9) panel.transform.Find("title/DescTeamSurvival/tags/line" + i); }
-        for (int i = 0; i < 3; i++) { Prefab("UI/PreBattleUI").Find("DinoSelect/dino/tags/t" + i); Prefab("UI/PreBattleUI").Find("Map/survivalRequest/tags/t" + i); }
-        for (int i = 0; i < 4; i++) Prefab("UI/DinoListUI").Find("DinoInfoUI/dinoInfoRoot/details/property/p" + i);
-    }
-
     /// <summary>Another member's RTM client signs in (the player's client shows only online members to invite).</summary>
     static void SignInRtm(int uid)
     {
@@ -704,16 +692,24 @@ public class TribeTests
 
     static TribeTeamExploreItem Card(TribeUI ui, int tab) { return ui.m_memberTribeItems[tab].GetComponentsInChildren<TribeTeamExploreItem>().SingleOrDefault(c => c.name == "teamExplore(Clone)"); }
 
-    /// <summary>From the island (the egg on the dock gathered first), a task's Go to the team map "Wild Trail" (world 3,
-    /// island 1), as the quest and order lists send it: the battle preview opens in team mode.</summary>
+    /// <summary>From the island (the egg on the dock gathered first): the order board, the Berries order gathered on the
+    /// team map "Wild Trail" (world 3, island 1: the starting order of Start(teamOrder: true)), Go: the battle preview opens.</summary>
     static PreBattle.PreBattleUI TeamMapPreview(Game game)
     {
         var dock = (Farmland.Dock)Farmland.BuildingMgr.Instance.GetBuilding(1015, 1);
         dock.On_SimpleTap();
         game.Until(() => DinoEggMgr.Instance.GetBuilidngEggData(dock.buildData.m_rtData.m_id) == null, what: "the egg gathered");
-        MsgMgr.Instance.BroadCast(MsgType.OpenExplore, 3, 1);
+        TeamMapPreviewAgain(game);
         game.Until(() => Game.IsOpen<PreBattle.PreBattleUI>(), what: "the team map's battle preview");
         return Game.Find<PreBattle.PreBattleUI>();
+    }
+
+    static void TeamMapPreviewAgain(Game game)
+    {
+        Game.Find<MainUI>().OnBtnOrder();
+        game.Until(() => Game.IsOpen<OrderUI>(), what: "the order board");
+        Game.Find<OrderUI>().m_orderListUI.m_grid.GetComponentsInChildren<OrderItem>().Single(i => i.itemData.m_rtData.m_worldID == 3).OnClickItem();
+        Game.Find<OrderUI>().m_orderListUI.OnBtnGo();
     }
 
     static DinoItemTeamExplore ChooseDinosaur(Game game, PreBattle.PreBattleUI pre)
@@ -920,7 +916,7 @@ public class TribeTests
             TribeUI.Instance.OnBtnCloseClick();
             game.Until(() => Game.IsOpen<MainUI>() && TribeUI.Instance == null, what: "window closed");
 
-            MsgMgr.Instance.BroadCast(MsgType.OpenExplore, 3, 1);
+            TeamMapPreviewAgain(game);
             game.Until(() => Game.IsOpen<PreBattle.PreBattleUI>(), what: "the battle preview again");
             Game.Find<PreBattle.PreBattleUI>().transform.Find("BtnClose").GetComponent<Button>().onClick.Invoke();
             game.Until(() => Game.IsOpen<SelectWorldPanel>() && !Game.IsOpen<PreBattle.PreBattleUI>(), what: "the team world map");
