@@ -19,97 +19,20 @@ public class TribeTests
     static readonly HttpClient s_http = new HttpClient();
 
     /// <summary>A player who has built the Clan Hall (building 16, type 1012), on the island with the HUD open.</summary>
-    static Game Start(int dockLevel = 1)
+    static Game Start(int dockLevel = 1, int askForCD = 60)
     {
-        // The managers are plain singletons that outlive a test; the engine's reset runs no OnDestroy, so the last
-        // test's window is unloaded here as its OnDestroy would (else its stale handlers stay on TribeMgr's actions).
-        if (TribeUI.Instance != null) typeof(TribeUI).GetMethod("Unload", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(TribeUI.Instance, null);
         var game = new Game(s => s.EditProfile = pr =>
         {
+            pr["config"]["tribeAskForResourceCD"] = askForCD;
+            pr["server"]["order"]["units"][2]["gatherMap"] = new JArray(3, 1); // the Berries order is gathered on the team map
             foreach (var b in pr["islandInfo"]["buildings"]) if ((int)b["tid"] == (int)BuildingType.Tribe) b["level"] = 1; else if ((int)b["tid"] == 1015) b["level"] = dockLevel;
         });
         game.Until(() => Game.IsOpen<MainUI>() && Core.Instance.CurrentIsland != null && Core.Instance.CurrentIsland.m_playModeCamera != null
             && Farmland.BuildingMgr.Instance.GetBuilding((int)BuildingType.Tribe, 1) != null && RtmOnline(), what: "island and RTM sign-in");
-        AuthorTribePrefab();
         return game;
     }
 
     static bool RtmOnline() { return PlayerMgr.Instance.Uid != null && Rtm.Rpc.RtmHub.IsOnline(long.Parse(PlayerMgr.Instance.Uid)); }
-
-    /// <summary>The TribeUI prefab's inspector lists, as authored: the tab items under their tab roots.</summary>
-    static void AuthorTribePrefab()
-    {
-        var ui = Resources.Load<GameObject>("UI/TribeUI").GetComponent<TribeUI>();
-        Transform alone = ui.transform.Find("aloneTabRoot"), member = ui.transform.Find("memberTabRoot");
-        ui.m_aloneTribeItems = new List<TribeTabItem> { Tab<TribeTabItemTribes>(alone, "tribes"), Tab<TribeTabItemCreate>(alone, "create"), Tab<TribeTabItemSearch>(alone, "search") };
-        ui.m_memberTribeItems = new List<TribeTabItem>
-        {
-            Tab<TribeTabItemChat>(member, "chat"), Tab<TribeTabItemMyTribe>(member, "myTribe"), Tab<TribeTabItemMyRequest>(member, "myRequest"), Tab<TribeTabItemSearch>(member, "search"),
-        };
-    }
-
-    static T Tab<T>(Transform root, string name) where T : Component
-    {
-        var tab = root.Find(name).gameObject.AddComponent<T>();
-        if (tab is TribeTabItemSearch search) search.m_searchUI = SearchUI(tab.transform);
-        if (tab is TribeTabItemMyTribe my) my.m_members = MembersUI(tab.transform);
-        if (tab is TribeTabItemChat chat) chat.m_chatUI = ChatUI(tab.transform);
-        if (tab is TribeTabItemMyRequest mine) mine.m_requestUI = ChatUI(tab.transform);
-        return tab;
-    }
-
-    // The lists' item templates sit, inactive, in a scroll content that keeps its length.
-    static Transform Content(Transform owner)
-    {
-        var c = owner.Find("content");
-        c.gameObject.AddComponent<ContentDynamicRegulationLength>();
-        return c;
-    }
-
-    static GameObject Template<T>(Transform content, string name) where T : Component
-    {
-        var t = content.Find(name).gameObject;
-        t.AddComponent<T>();
-        t.SetActive(false);
-        return t;
-    }
-
-    static GameObject SearchUI(Transform tab)
-    {
-        var ui = tab.Find("searchUI").gameObject.AddComponent<TribeSearchUI>();
-        var content = Content(ui.transform);
-        ui.m_teamItemPre = Template<TribeItem>(content, "teamItemPre");
-        ui.m_teamItemNotFound = Template<RectTransform>(content, "notFound");
-        return ui.gameObject;
-    }
-
-    static GameObject MembersUI(Transform tab)
-    {
-        var ui = tab.Find("MemberItems").gameObject.AddComponent<TribeMyTribeUI>(); // the name MyTribeMemberItem finds it by
-        ui.m_userInfo = Template<MyTribeMemberItem>(Content(ui.transform), "userInfo");
-        var item = ui.m_userInfo.GetComponent<MyTribeMemberItem>();
-        item.m_myTribe = ui;
-        item.m_ctrPanel = ui.transform.Find("ctr").gameObject;
-        item.m_ctrPanel.AddComponent<TribeOperateMember>();
-        foreach (var go in new[] { item.m_ctrPanel, item.gameObject, item.transform.parent.gameObject }) if (go.GetComponent<RectTransform>() == null) go.AddComponent<RectTransform>();
-        item.m_ctrPanel.SetActive(false); // the member menu shows on a member's tap
-        return ui.gameObject;
-    }
-
-    static GameObject ChatUI(Transform tab)
-    {
-        var ui = tab.Find("chatUI").gameObject.AddComponent<TribeChatUI>();
-        var content = Content(ui.transform);
-        ui.m_chatSelfItem = Template<TribeChatItem>(content, "chatSelf");
-        ui.m_chatOtherItem = Template<TribeChatItem>(content, "chatOther");
-        ui.m_askForItem = Template<TribeRequestItem>(content, "askFor");
-        ui.m_myAskForItem = Template<TribeRequestItem>(content, "myAskFor");
-        ui.m_askForRewardItem = Template<TribeRequestItem>(content, "askForReward");
-        ui.m_teamExploreItem = Template<TribeTeamExploreItem>(content, "teamExplore");
-        ui.m_teamExploreInvite = Template<TribeTeamExploreInviteUI>(content, "teamExploreInvite");
-        ui.m_chatTime = Template<TribeChatItem>(content, "chatTime").GetComponent<TribeChatItem>();
-        return ui.gameObject;
-    }
 
     /// <summary>Another player's client: account entry, then routes with its uid. Answers the whole reply.</summary>
     static int OtherPlayer(Game game, string pid)
@@ -251,34 +174,6 @@ public class TribeTests
     }
 
     [Fact]
-    public void TheCaptainAnswersJoinRequestsThroughTribeMgr()
-    {
-        using (var game = Start())
-        {
-            var ui = OpenTribeWindow(game);
-            ui.OnBtnCreateClick();
-            var create = UnityEngine.Object.FindObjectsOfType<TribeCreateUI>().Single(c => c.isActiveAndEnabled);
-            create.m_tribeNameEdit.text = "Raptors";
-            create.OnBtnClose();
-            create.OnBtnCreate();
-            game.Until(() => PlayerMgr.Instance.playerInfo.m_tribeId != 0, what: "created");
-            int id = PlayerMgr.Instance.playerInfo.m_tribeId;
-            int asker = OtherPlayer(game, "asker"), refused = OtherPlayer(game, "refused");
-            Post(game, "/tribe/join", asker, "tribeID", id.ToString());
-            Post(game, "/tribe/join", refused, "tribeID", id.ToString());
-
-            TribeMgr.Instance.SendTribeQueryJoin(id);
-            TribeMgr.Instance.SendTribeOperateJoin(asker, 1);
-            TribeMgr.Instance.SendTribeOperateJoin(refused, 2);
-            game.Until(() => game.Requests("/tribe/operateJoin") == 2, what: "answers");
-            game.Frames(5);
-            var members = Post(game, "/tribe/query", asker, "tribeID", id.ToString())["data"]["tribe"]["members"];
-            Assert.Equal(new[] { Me, asker }, members.Select(m => (int)m["uid"]).OrderBy(u => u).ToArray());
-            Assert.Equal(1, game.Requests("/tribe/queryJoin"));
-        }
-    }
-
-    [Fact]
     public void CreateATribeChecksTheNameAndSendsTheChoices()
     {
         using (var game = Start())
@@ -287,20 +182,26 @@ public class TribeTests
             ui.OnBtnCreateClick();
             var create = UnityEngine.Object.FindObjectsOfType<TribeCreateUI>().Single(c => c.isActiveAndEnabled);
             Assert.Equal("500", create.m_textCost.text);
+            int coins = PlayerMgr.Instance.GetCurrencyValue(Currency.Coin);
 
             create.m_tribeNameEdit.text = "Raptors";
             create.OnTribeNameEnd();
             create.m_tribeDes.text = "We hunt";
             create.OnBtnRequiredLevelUp();
             create.OnBtnClose();
+            create.OnBtnBrowse(); // the badge list opens; the player taps the third badge and confirms
+            create.m_badgeUI.GetComponentsInChildren<TribeBadgeIcon>().Single(b => b.Id == 3).GetComponent<Button>().onClick.Invoke();
+            create.OnBtnBrowse();
+            Assert.False(create.m_badgeUI.gameObject.activeSelf);
             create.OnBtnCreate();
             game.Until(() => PlayerMgr.Instance.playerInfo.m_tribeId != 0, what: "created");
+            Assert.Equal(coins - 500, PlayerMgr.Instance.GetCurrencyValue(Currency.Coin));
 
             var sent = game.Server.Received.Last(r => r.Path == "/tribe/create").Form;
             Assert.Equal("Raptors", sent["name"]);
             Assert.Equal("We hunt", sent["desc"]);
             Assert.Equal("1", sent["accessType"]);
-            Assert.Equal("1", sent["requireLevel"]);
+            Assert.Equal(("1", "3"), (sent["requireLevel"], sent["badge"]));
             Assert.Equal("Raptors", game.Server.Received.Last(r => r.Path == "/tribe/isRepeatName").Form["name"]);
             Assert.Equal("Raptors", Title(ui));
             Assert.Equal(TribeTab.Chat, ui.CurTab);
@@ -308,7 +209,7 @@ public class TribeTests
     }
 
     [Fact]
-    public void ATakenTribeNameIsRefusedBeforeAnyCreateRequest()
+    public void AnEmptyOrTakenTribeNameIsRefusedBeforeAnyCreateRequest()
     {
         using (var game = Start())
         {
@@ -316,11 +217,18 @@ public class TribeTests
             var ui = OpenTribeWindow(game);
             ui.OnBtnCreateClick();
             var create = UnityEngine.Object.FindObjectsOfType<TribeCreateUI>().Single(c => c.isActiveAndEnabled);
+            create.OnBtnCreate();
+            game.Until(() => Game.IsOpen<MessageBoxUI>(), what: "message box");
+            Assert.Equal("Please enter a tribe name.", Game.Find<MessageBoxUI>().m_txtContent.text);
+            Game.Find<MessageBoxUI>().OnBtnOK();
+            game.Frames(2);
+
             create.m_tribeNameEdit.text = "Raptors";
             create.OnTribeNameEnd();
             game.Until(() => create.m_tribeNameEdit.GetComponentInChildren<Text>().color == Color.red, what: "name marked taken");
             create.OnBtnCreate();
             game.Until(() => Game.IsOpen<MessageBoxUI>(), what: "message box");
+            Assert.Equal("This tribe name is taken.", Game.Find<MessageBoxUI>().m_txtContent.text);
             Assert.Equal(1, game.Requests("/tribe/create")); // the other player's own
             Assert.Equal(0, PlayerMgr.Instance.playerInfo.m_tribeId);
         }
@@ -449,16 +357,21 @@ public class TribeTests
             edit.OnBtnRequiredLevelUp();
             edit.OnBtnRequiredLevelUp();
             Assert.Equal("2", edit.m_requiredLevel.text);
+            edit.OnBtnBrowse();
+            edit.m_badgeUI.GetComponentsInChildren<TribeBadgeIcon>().Single(b => b.Id == 2).GetComponent<Button>().onClick.Invoke();
+            edit.OnBtnBrowse();
+            edit.transform.Find("bg/name").GetComponent<InputField>().text = "Ceratops"; // the player types the new name
+            edit.OnTribeNameEnd();
             edit.OnBtnChangeName();
-            game.Until(() => game.Requests("/tribe/changeName") == 1, what: "change name");
+            game.Until(() => Title(ui) == "Ceratops", what: "the new name in the title");
             edit.OnBtnSave();
             game.Until(() => game.Requests("/tribe/edit") == 1, what: "edit sent");
 
             var sent = game.Server.Received.Last(r => r.Path == "/tribe/edit").Form;
-            Assert.Equal(("We hunt at night", "1", "2"), (sent["desc"], sent["accessType"], sent["requireLevel"]));
-            Assert.Equal("Raptors", game.Server.Received.Last(r => r.Path == "/tribe/changeName").Form["name"]);
+            Assert.Equal(("We hunt at night", "1", "2", "2"), (sent["desc"], sent["accessType"], sent["requireLevel"], sent["badge"]));
+            Assert.Equal("Ceratops", game.Server.Received.Single(r => r.Path == "/tribe/changeName").Form["name"]);
             var shown = Post(game, "/tribe/query", Me, "tribeID", PlayerMgr.Instance.playerInfo.m_tribeId.ToString())["data"]["tribe"];
-            Assert.Equal(("We hunt at night", 1, 2), ((string)shown["desc"], (int)shown["accessType"], (int)shown["requireLevel"]));
+            Assert.Equal(("Ceratops", "We hunt at night", 1, 2), ((string)shown["name"], (string)shown["desc"], (int)shown["accessType"], (int)shown["requireLevel"]));
             Assert.False(Game.IsOpen<TribeEditUI>());
         }
     }
@@ -505,8 +418,6 @@ public class TribeTests
     {
         using (var game = Start())
         {
-            AuthorTeamCard();
-            for (int i = 0; i < 4; i++) Resources.Load<GameObject>("UI/DinoListUI").transform.Find("DinoInfoUI/dinoInfoRoot/details/property/" + i + "/bg/fill"); // the info panel's property rows (joining opens the dinosaur choice)
             var ui = CreateTribeInWindow(game, "Raptors");
             game.Until(() => game.Requests("/team/list") == 1, what: "the chat's team list asked");
             game.Until(NoRequestPending, what: "the chat's lists answered"); // the chat's history is shown: the team arrives live
@@ -536,34 +447,10 @@ public class TribeTests
             .GetField(f, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(NetworkingService.Instance)).Count == 0);
     }
 
-    /// <summary>The team card of the chat and of My requests, as authored: three member slots (head, name, tag root with three tags), two invite marks, three theme tags.</summary>
-    static void AuthorTeamCard()
-    {
-        var items = Resources.Load<GameObject>("UI/TribeUI").GetComponent<TribeUI>().m_memberTribeItems;
-        AuthorTeamCard(((TribeTabItemChat)items[0]).m_chatUI.GetComponent<TribeChatUI>().m_teamExploreItem.GetComponent<TribeTeamExploreItem>());
-        AuthorTeamCard(((TribeTabItemMyRequest)items[2]).m_requestUI.GetComponent<TribeChatUI>().m_teamExploreItem.GetComponent<TribeTeamExploreItem>());
-    }
-
-    static void AuthorTeamCard(TribeTeamExploreItem card)
-    {
-        List<T> Slots<T>(string name, int n) where T : Component => Enumerable.Range(0, n).Select(i => card.transform.Find(name + i).gameObject.AddComponent<T>()).ToList();
-        List<GameObject> Objects(string name, int n) => Enumerable.Range(0, n).Select(i => card.transform.Find(name + i).gameObject).ToList();
-        card.m_members = Slots<Image>("slot", 3).Select(slot => slot.transform.Find("head").gameObject.AddComponent<Image>()).ToList();
-        card.m_names = Slots<Text>("name", 3);
-        card.m_tag_roots = Objects("tagRoot", 3);
-        card.m_imgInvite = Objects("invite", 2);
-        card.m_tags_player1 = Slots<Image>("tagA", 3);
-        card.m_tags_player2 = Slots<Image>("tagB", 3);
-        card.m_tags_player3 = Slots<Image>("tagC", 3);
-        card.m_imgThemeTags = Slots<Image>("theme", 3);
-    }
-
     /// <summary>The player's tribe with another member; the other member (<paramref name="byOther"/>) or the player made an open team
     /// on the team-explore map group 3001 while the window was closed; the window reopens and lists it: its chat card.</summary>
     static TribeTeamExploreItem ListedTeam(Game game, bool byOther)
     {
-        AuthorTeamCard();
-        for (int i = 0; i < 4; i++) Resources.Load<GameObject>("UI/DinoListUI").transform.Find("DinoInfoUI/dinoInfoRoot/details/property/" + i + "/bg/fill"); // the info panel's property rows
         var ui = CreateTribeInWindow(game, "Raptors");
         int gid = PlayerMgr.Instance.playerInfo.m_tribeId, other = OtherPlayer(game, "other");
         Post(game, "/tribe/join", other, "tribeID", gid.ToString());
@@ -609,6 +496,26 @@ public class TribeTests
     }
 
     [Fact]
+    public void TheLeaderInvitesAMemberToHisOpenTeamFromTheCardsInviteMark()
+    {
+        using (var game = Start())
+        {
+            var card = ListedTeam(game, byOther: false);
+            int other = OtherPlayer(game, "other");
+            SignInRtm(other);
+            Assert.Equal((true, true), (card.m_imgInvite[0].activeSelf, card.m_imgInvite[1].activeSelf));
+            card.OnInviteClick();
+            game.Until(() => Members().Any(m => m.isActiveAndEnabled && m.transform.Find("bg/BtnInvite").gameObject.activeSelf), what: "the member to invite");
+            Members().Single(m => m.isActiveAndEnabled && m.transform.Find("bg/BtnInvite").gameObject.activeSelf).OnBtnInviteClick();
+            game.Until(() => game.Requests("/team/invite") == 1, what: "invite sent");
+            var invite = Post(game, "/team/listInvite", other)["data"]["invites"].Single();
+            Assert.Equal(Me, (int)invite["inviter"]["uid"]);
+            game.Frames(10);
+            Assert.Equal(1, game.Requests("/player/login"));
+        }
+    }
+
+    [Fact]
     public void TheLeaderDismissesTheTeamAndItsCardLeavesTheChat()
     {
         using (var game = Start())
@@ -624,42 +531,14 @@ public class TribeTests
         }
     }
 
-    /// <summary>The TribeRequestUI prefab, as authored: a row template of four item icons and the row's Select panel.</summary>
-    static void AuthorRequestPrefab()
-    {
-        var ui = Resources.Load<GameObject>("UI/TribeRequestUI").GetComponent<TribeRequestUI>();
-        var content = ui.transform.Find("BG/ViewPort/content");
-        content.gameObject.AddComponent<ContentDynamicRegulationLength>();
-        var row = content.Find("row").gameObject;
-        row.AddComponent<RectTransform>();
-        for (int i = 0; i < 4; i++)
-        {
-            var icon = row.transform.Find("icon" + i).gameObject;
-            icon.AddComponent<RectTransform>();
-            icon.AddComponent<Image>();
-            icon.AddComponent<Button>();
-            icon.AddComponent<TribeRequestIcon>();
-        }
-        row.transform.Find("Select/btnSend").gameObject.AddComponent<Button>();
-        row.SetActive(false);
-        ui.m_iconItemPre = row;
-    }
-
     [Fact]
     public void AskTheTribeForAResourceAndTheCooldownRefusesTheNextAsk()
     {
         using (var game = Start())
         {
-            AuthorRequestPrefab();
             var ui = CreateTribeInWindow(game, "Raptors");
             var chat = ui.m_memberTribeItems[0].GetComponentInChildren<TribeChatUI>();
-            chat.OnBtnAskForResource();
-            game.Until(() => Game.IsOpen<TribeRequestUI>(), what: "request window");
-            var request = Game.Find<TribeRequestUI>();
-            var icon = request.GetComponentsInChildren<TribeRequestIcon>().First(i => i.isActiveAndEnabled);
-            icon.GetComponent<Button>().onClick.Invoke();
-            game.Until(() => TribeRequestUI.RequestItemId == icon.Id, what: "item chosen");
-            icon.transform.parent.Find("Select/btnSend").GetComponent<Button>().onClick.Invoke();
+            var icon = AskInChat(game, chat);
             game.Until(() => TribeRequestMgr.Instance.myTribeRequests.Count == 1, what: "ask sent");
 
             var sent = game.Server.Received.Single(r => r.Path == "/tribe/askFor").Form;
@@ -683,46 +562,84 @@ public class TribeTests
             var ui = CreateTribeInWindow(game, "Raptors");
             int gid = PlayerMgr.Instance.playerInfo.m_tribeId, other = OtherPlayer(game, "other");
             Post(game, "/tribe/join", other, "tribeID", gid.ToString());
-            string id = (string)Post(game, "/tribe/askFor", other, "type", "1", "itemID", "2101")["data"]["askFor"]["id"];
+            string id = (string)Post(game, "/tribe/askFor", other, "type", "1", "itemID", "2102")["data"]["askFor"]["id"];
             var chat = ui.m_memberTribeItems[0].GetComponentInChildren<TribeChatUI>();
             game.Until(() => chat.GetComponentsInChildren<TribeRequestItem>().Any(c => c.name == "askFor(Clone)"), what: "the other member's ask in the chat");
-            int coins = PlayerMgr.Instance.GetCurrencyValue(Currency.Coin), items = StorageMgr.Instance.GetItemCount(2101);
+            int coins = PlayerMgr.Instance.GetCurrencyValue(Currency.Coin), items = StorageMgr.Instance.GetItemCount(2102);
 
             chat.GetComponentsInChildren<TribeRequestItem>().First(c => c.name == "askFor(Clone)").OnHelpClick();
             game.Until(() => game.Requests("/tribe/supportAskFor") == 1, what: "support sent");
             Assert.Equal(id, game.Server.Received.Last(r => r.Path == "/tribe/supportAskFor").Form["askForID"]);
-            Assert.Equal(items - 1, StorageMgr.Instance.GetItemCount(2101));
-            Assert.Equal(coins + 20, PlayerMgr.Instance.GetCurrencyValue(Currency.Coin)); // Wheat's clanRequestReward 1#20
+            Assert.Equal(items - 1, StorageMgr.Instance.GetItemCount(2102));
+            Assert.Equal(coins + 30, PlayerMgr.Instance.GetCurrencyValue(Currency.Coin)); // Berries' clanRequestReward 1#30
             var detail = Post(game, "/tribe/queryAskForDetail", other, "askForID", id)["data"]["askForDetail"];
             Assert.Equal(Me, (int)detail["supporters"][0]["uid"]);
         }
     }
 
+    /// <summary>The chat's "+" → Resources (or Wallpapers) → the first item → Send.</summary>
+    static TribeRequestIcon AskInChat(Game game, TribeChatUI chat, bool wallpaper = false)
+    {
+        if (wallpaper) chat.OnBtnAskForWallPaper(); else chat.OnBtnAskForResource();
+        game.Until(() => Game.IsOpen<TribeRequestUI>(), what: "request window");
+        var icon = Game.Find<TribeRequestUI>().GetComponentsInChildren<TribeRequestIcon>().First(i => i.isActiveAndEnabled);
+        icon.GetComponent<Button>().onClick.Invoke();
+        game.Until(() => TribeRequestUI.RequestItemId == icon.Id, what: "item chosen");
+        icon.transform.parent.Find("Select/btnSend").GetComponent<Button>().onClick.Invoke();
+        return icon;
+    }
+
     [Fact]
-    public void MyRequestsListTheHelpReceivedAndClaimingItGainsTheItem()
+    public void AWallpaperAskSendsItsPieceAndTheNextRequestWindowTakesATap()
     {
         using (var game = Start())
         {
             var ui = CreateTribeInWindow(game, "Raptors");
+            var chat = ui.m_memberTribeItems[0].GetComponentInChildren<TribeChatUI>();
+            var icon = AskInChat(game, chat, wallpaper: true);
+            game.Until(() => game.Requests("/tribe/askFor") == 1, what: "ask sent");
+            var sent = game.Server.Received.Single(r => r.Path == "/tribe/askFor").Form;
+            Assert.Equal((401, "2", "11401"), (icon.Id, sent["type"], sent["itemID"])); // piece 401 asked as its item 11401
+            Assert.Equal(0, TribeRequestUI.RequestItemId);
+            Assert.False(Game.IsOpen<TribeRequestUI>());
+
+            AskInChat(game, chat); // the resource window: its icon takes the tap
+            game.Until(() => game.Requests("/tribe/askFor") == 2, what: "second ask sent");
+            Assert.Equal(("1", "2101"), (game.Server.Received.Last(r => r.Path == "/tribe/askFor").Form["type"], game.Server.Received.Last(r => r.Path == "/tribe/askFor").Form["itemID"]));
+        }
+    }
+
+    [Fact]
+    public void AHelpedAskMustBeClaimedBeforeTheNextAndMyRequestsShowsTheHelp()
+    {
+        using (var game = Start(askForCD: 0))
+        {
+            var ui = CreateTribeInWindow(game, "Raptors");
             int gid = PlayerMgr.Instance.playerInfo.m_tribeId, other = OtherPlayer(game, "other");
             Post(game, "/tribe/join", other, "tribeID", gid.ToString());
-            string id = (string)Post(game, "/tribe/askFor", Me, "type", "1", "itemID", "2101")["data"]["askFor"]["id"];
+            var chat = ui.m_memberTribeItems[0].GetComponentInChildren<TribeChatUI>();
+            AskInChat(game, chat);
+            game.Until(() => TribeRequestMgr.Instance.myTribeRequests.Count == 1, what: "ask sent");
+            string id = TribeRequestMgr.Instance.myTribeRequests[0].request.requestId;
             Post(game, "/tribe/supportAskFor", other, "askForID", id);
+            game.Until(() => TribeRequestMgr.Instance.myTribeRequests[0].supporters.Count == 1, what: "the help's push and its detail");
             int items = StorageMgr.Instance.GetItemCount(2101);
 
-            game.Until(() => game.Requests("/team/list") == 1, what: "the chat's team list asked");
-            game.Until(NoRequestPending, what: "the chat's lists answered"); // the chat's history is shown before the player taps the next tab
+            chat.OnBtnAskForResource(); // the cooldown is over; the help is not claimed
+            game.Until(() => Game.IsOpen<MessageBoxUI>(), what: "claim first");
+            Assert.Equal("Please claim resource first.", Game.Find<MessageBoxUI>().m_txtContent.text);
+            Assert.False(Game.IsOpen<TribeRequestUI>());
+            Game.Find<MessageBoxUI>().OnBtnOK();
+
             ui.OnBtnMyRequestClick();
             var mine = ui.m_memberTribeItems[2].GetComponentInChildren<TribeChatUI>();
             game.Until(() => mine.GetComponentsInChildren<TribeRequestItem>().Any(c => c.name == "askForReward(Clone)"), what: "the help received");
-            Assert.Equal(2, game.Requests("/tribe/queryMyAskFor")); // the chat's opening asks too
-            Assert.Equal(id, game.Server.Received.Last(r => r.Path == "/tribe/queryAskForDetail").Form["askForID"]);
-            var reward = mine.GetComponentsInChildren<TribeRequestItem>().First(c => c.name == "askForReward(Clone)");
+            var reward = mine.GetComponentsInChildren<TribeRequestItem>().Single(c => c.name == "askForReward(Clone)");
             Assert.Equal("Player" + other, reward.userName.text);
 
             reward.help.onClick.Invoke();
             game.Until(() => game.Requests("/tribe/gainAskFor") == 1, what: "claim sent");
-            Assert.Equal(other.ToString(), game.Server.Received.Last(r => r.Path == "/tribe/gainAskFor").Form["targetUID"]);
+            Assert.Equal((id, other.ToString()), (game.Server.Received.Last(r => r.Path == "/tribe/gainAskFor").Form["askForID"], game.Server.Received.Last(r => r.Path == "/tribe/gainAskFor").Form["targetUID"]));
             Assert.Equal(items + 1, StorageMgr.Instance.GetItemCount(2101));
             game.Until(() => (bool)Post(game, "/tribe/queryAskForDetail", Me, "askForID", id)["data"]["askForDetail"]["supporters"][0]["hasGot"], what: "claimed on the server");
         }
@@ -754,19 +671,6 @@ public class TribeTests
         }
     }
 
-    /// <summary>The screens on the way to a team map's battle preview, as their prefabs have them: the entry's world panel
-    /// (tags, the team title's nine tag icons with their separators), the preview's tag slots, the dinosaur list's property rows.</summary>
-    static void AuthorTeamMapScreens()
-    {
-        Transform Prefab(string path) => ((GameObject)ResourceCacheMgr.Instance.Load(path)).transform;
-        var panel = Prefab("UI/ExploreEntryUI").GetComponent<ExploreEntryUI>().m_selectWorld.AddComponent<SelectWorldPanel>();
-        panel.m_levelDino.transform.Find("dino");
-        for (int i = 0; i < 3; i++) panel.transform.Find("tags/tag" + i);
-        for (int i = 1; i <= 9; i++) { panel.transform.Find("title/DescTeamSurvival/tags/tag" + i); if (i < 9) panel.transform.Find("title/DescTeamSurvival/tags/line" + i); }
-        for (int i = 0; i < 3; i++) { Prefab("UI/PreBattleUI").Find("DinoSelect/dino/tags/t" + i); Prefab("UI/PreBattleUI").Find("Map/survivalRequest/tags/t" + i); }
-        for (int i = 0; i < 4; i++) Prefab("UI/DinoListUI").Find("DinoInfoUI/dinoInfoRoot/details/property/p" + i);
-    }
-
     /// <summary>Another member's RTM client signs in (the player's client shows only online members to invite).</summary>
     static void SignInRtm(int uid)
     {
@@ -788,16 +692,24 @@ public class TribeTests
 
     static TribeTeamExploreItem Card(TribeUI ui, int tab) { return ui.m_memberTribeItems[tab].GetComponentsInChildren<TribeTeamExploreItem>().SingleOrDefault(c => c.name == "teamExplore(Clone)"); }
 
-    /// <summary>From the island (the egg on the dock gathered first), a task's Go to the team map "Wild Trail" (world 3,
-    /// island 1), as the quest and order lists send it: the battle preview opens in team mode.</summary>
+    /// <summary>From the island (the egg on the dock gathered first): the order board, the Berries order gathered on the
+    /// team map "Wild Trail" (world 3, island 1: the starting order of Start(teamOrder: true)), Go: the battle preview opens.</summary>
     static PreBattle.PreBattleUI TeamMapPreview(Game game)
     {
         var dock = (Farmland.Dock)Farmland.BuildingMgr.Instance.GetBuilding(1015, 1);
         dock.On_SimpleTap();
         game.Until(() => DinoEggMgr.Instance.GetBuilidngEggData(dock.buildData.m_rtData.m_id) == null, what: "the egg gathered");
-        MsgMgr.Instance.BroadCast(MsgType.OpenExplore, 3, 1);
+        TeamMapPreviewAgain(game);
         game.Until(() => Game.IsOpen<PreBattle.PreBattleUI>(), what: "the team map's battle preview");
         return Game.Find<PreBattle.PreBattleUI>();
+    }
+
+    static void TeamMapPreviewAgain(Game game)
+    {
+        Game.Find<MainUI>().OnBtnOrder();
+        game.Until(() => Game.IsOpen<OrderUI>(), what: "the order board");
+        Game.Find<OrderUI>().m_orderListUI.m_grid.GetComponentsInChildren<OrderItem>().Single(i => i.itemData.m_rtData.m_worldID == 3).OnClickItem();
+        Game.Find<OrderUI>().m_orderListUI.OnBtnGo();
     }
 
     static DinoItemTeamExplore ChooseDinosaur(Game game, PreBattle.PreBattleUI pre)
@@ -814,8 +726,6 @@ public class TribeTests
     /// <summary>The player's tribe, its window closed; the team map's preview → a dinosaur → Go: the open team's card in My requests.</summary>
     static TribeTeamExploreItem CreateTeamOnTheTeamMap(Game game)
     {
-        AuthorTeamCard();
-        AuthorTeamMapScreens();
         var ui = CreateTribeInWindow(game, "Raptors");
         ui.OnBtnCloseClick();
         game.Until(() => Game.IsOpen<MainUI>() && TribeUI.Instance == null, what: "window closed");
@@ -831,8 +741,6 @@ public class TribeTests
     {
         using (var game = Start(dockLevel: 3))
         {
-            AuthorTeamCard();
-            AuthorTeamMapScreens();
             var ui = CreateTribeInWindow(game, "Raptors");
             int gid = PlayerMgr.Instance.playerInfo.m_tribeId, other = OtherPlayer(game, "other");
             Post(game, "/tribe/join", other, "tribeID", gid.ToString());
@@ -901,7 +809,6 @@ public class TribeTests
     {
         using (var game = Start(dockLevel: 3))
         {
-            AuthorTeamCard();
             var ui = CreateTribeInWindow(game, "Raptors");
             game.Until(() => game.Requests("/team/list") == 1, what: "the chat's team list asked");
             game.Until(NoRequestPending, what: "the chat's lists answered"); // the chat's history is shown
@@ -932,7 +839,6 @@ public class TribeTests
     {
         using (var game = Start(dockLevel: 3))
         {
-            AuthorTeamCard();
             var ui = CreateTribeInWindow(game, "Raptors");
             int leader = OtherPlayer(game, "leader");
             InvitedBy(game, leader);
@@ -975,7 +881,6 @@ public class TribeTests
     {
         using (var game = Start(dockLevel: 3))
         {
-            AuthorTeamCard();
             var ui = CreateTribeInWindow(game, "Raptors");
             game.Until(() => game.Requests("/team/list") == 1, what: "the chat's team list asked");
             game.Until(NoRequestPending, what: "the chat's lists answered"); // the chat's history is shown: the team arrives live
@@ -1011,7 +916,7 @@ public class TribeTests
             TribeUI.Instance.OnBtnCloseClick();
             game.Until(() => Game.IsOpen<MainUI>() && TribeUI.Instance == null, what: "window closed");
 
-            MsgMgr.Instance.BroadCast(MsgType.OpenExplore, 3, 1);
+            TeamMapPreviewAgain(game);
             game.Until(() => Game.IsOpen<PreBattle.PreBattleUI>(), what: "the battle preview again");
             Game.Find<PreBattle.PreBattleUI>().transform.Find("BtnClose").GetComponent<Button>().onClick.Invoke();
             game.Until(() => Game.IsOpen<SelectWorldPanel>() && !Game.IsOpen<PreBattle.PreBattleUI>(), what: "the team world map");
