@@ -1,6 +1,6 @@
 // Building area jobs 9-17 of issue 6: upgrade rewards, locked areas, crops, feed mill, farm center, storage,
 // stable interiors, taps on buildings, the map editor. Each test starts as the player does and taps the building
-// through its gesture handler (GestureMgr calls On_SimpleTap on the picked building).
+// with the pointer (GestureMgr picks it by its model's collider and calls its On_SimpleTap).
 using System.IO;
 using System.Linq;
 using Farmland;
@@ -14,13 +14,15 @@ public class BuildingAreaTests
 {
     static Game OnIsland()
     {
-        var game = new Game();
-        game.Until(() => Game.IsOpen<MainUI>() && BuildingMgr.Instance.isLoaded, what: "the island's MainUI and buildings");
+        var game = BuildingTests.StartOnIsland();
         game.Frames(5);
         return game;
     }
 
-    static Build Building(int id) { return Object.FindObjectsOfType<Build>().First(b => b.buildData.m_rtData.m_id == id); }
+    static Build Building(int id) { return BuildingTests.Building(id); }
+
+    /// <summary>A tap on the building through GestureMgr (the pointer pressed and released over it).</summary>
+    static void Tap(Game game, int id) { BuildingTests.Tap(game, Building(id)); }
 
     static T Opened<T>(Game game, string what) where T : MonoBehaviour
     {
@@ -28,19 +30,11 @@ public class BuildingAreaTests
         return Game.Find<T>();
     }
 
-    /// <summary>The item-price CurrencyConfirmUI, taken from UIMgr: its InitItem hides m_txtTime's parent, which in the
-    /// placeholder layout is the screen itself (the authored prefab nests the time in its own group).</summary>
-    static CurrencyConfirmUI PriceConfirm(Game game, string what)
+    /// <summary>After a screen's close button: back on the island, the camera back from the screen's focus.</summary>
+    static void Closed(Game game)
     {
-        game.Until(() => Singleton<UIMgr>.Instance.GetUI(UIResource.CurrencyConfirmUI) != null, 100, what);
-        return (CurrencyConfirmUI)Singleton<UIMgr>.Instance.GetUI(UIResource.CurrencyConfirmUI);
-    }
-
-    /// <summary>What each screen's close button calls.</summary>
-    static void Close(Game game)
-    {
-        Singleton<UIMgr>.Instance.Exit();
-        game.Until(() => Game.IsOpen<MainUI>() && Object.FindObjectsOfType<Build>().Length == 19, 300, "back on the island");
+        game.Until(() => Game.IsOpen<MainUI>(), 300, "back on the island");
+        game.Frames(90);
     }
 
     [Fact]
@@ -48,27 +42,27 @@ public class BuildingAreaTests
     {
         using (var game = OnIsland())
         {
-            Building(2).On_SimpleTap();
-            Opened<StorageUI>(game, "StorageUI from the storage");
-            Close(game);
-            Building(13).On_SimpleTap();
-            Opened<MarketUI>(game, "MarketUI from the market");
-            Close(game);
+            Tap(game, 2);
+            Opened<StorageUI>(game, "StorageUI from the storage").OnBtnClose();
+            Closed(game);
+            Tap(game, 13);
+            Opened<MarketUI>(game, "MarketUI from the market").transform.Find("btnClose").GetComponent<Button>().onClick.Invoke();
+            Closed(game);
             game.Until(() => game.Requests("/market/query") == 1, 100, "market query");
-            Building(10).On_SimpleTap();
-            Opened<EmptyHatchCaveUI>(game, "EmptyHatchCaveUI from the empty hatch cave");
-            Close(game);
-            Building(14).On_SimpleTap();
-            Opened<TalentUI>(game, "TalentUI from the talent temple");
-            Close(game);
-            Building(15).On_SimpleTap();
-            Opened<ElemeUI>(game, "ElemeUI from the eleme station");
-            Close(game);
+            Tap(game, 10);
+            Opened<EmptyHatchCaveUI>(game, "EmptyHatchCaveUI from the empty hatch cave").OnBtnClose();
+            Closed(game);
+            Tap(game, 14);
+            Opened<TalentUI>(game, "TalentUI from the talent temple").OnBtnClose();
+            Closed(game);
+            Tap(game, 15); // back from the talent temple, the island's buildings take one tap once
+            Opened<ElemeUI>(game, "ElemeUI from the eleme station").OnBtnClose();
+            Closed(game);
             game.Until(() => game.Requests("/convoy/query") == 1, 100, "convoy query");
-            Building(9).On_SimpleTap();
-            Opened<BreedHouseUI>(game, "BreedHouseUI from the breed house");
-            Close(game);
-            Building(17).On_SimpleTap();
+            Tap(game, 9);
+            Opened<BreedHouseUI>(game, "BreedHouseUI from the breed house").OnBtnClose();
+            Closed(game);
+            Tap(game, 17);
             game.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "HugeHabitat", 300, "the huge habitat scene");
             Assert.Equal(1, game.Requests("/island/entry"));
         }
@@ -79,7 +73,7 @@ public class BuildingAreaTests
     {
         using (var game = OnIsland())
         {
-            Building(2).On_SimpleTap();
+            Tap(game, 2);
             var ui = Opened<StorageUI>(game, "StorageUI from the storage");
             Assert.Equal(StorageMgr.Instance.GetAllItemDatas().Count, ui.m_grid.childCount);
             Assert.Equal("Wheat", ui.m_txtCurSelect.text);
@@ -106,7 +100,7 @@ public class BuildingAreaTests
             Assert.Equal(20, center.CurrentCoin);
             int coins = PlayerMgr.Instance.GetCurrencyValue(Currency.Coin);
 
-            center.On_SimpleTap();
+            Tap(game, 1);
             game.Until(() => game.Requests("/building/gainBuildingIncome") == 1, 100, "building_gain_incoming");
             var sent = game.Server.Received.Last(r => r.Path == "/building/gainBuildingIncome").Form;
             Assert.Equal("1", sent["buildingID"]);
@@ -116,7 +110,7 @@ public class BuildingAreaTests
             game.Frames(2);
             Assert.False(Game.IsOpen<FarmCenterCoinUI>(), "the bubble hides once collected");
 
-            center.On_SimpleTap();
+            Tap(game, 1);
             Opened<FarmCenterUI>(game, "FarmCenterUI from the collected farm center");
         }
     }
@@ -130,7 +124,7 @@ public class BuildingAreaTests
             Assert.Equal(Crop.CropGrowStage.Ripen, field.m_crop.growStage);
             int wheat = StorageMgr.Instance.GetItemCount(2101);
 
-            field.On_SimpleTap();
+            Tap(game, 11);
             var ui = Opened<HarvestCropUI>(game, "HarvestCropUI from the ripe field");
             game.Frames(20);
             Assert.Equal("Field", ui.m_txtName.text);
@@ -138,8 +132,7 @@ public class BuildingAreaTests
             Assert.Equal("10/10", ui.m_txtCount.text);
             Assert.True(ui.m_spadeRoot.gameObject.activeSelf, "the spade shows over a ripe field");
 
-            // The spade dragged over the field: HarvestCropUI's raycast hands the picked field to HarvestCrop.
-            field.HarvestCrop();
+            BuildingTests.DragSpade(ui.m_dragSpade, field);
             game.Until(() => game.Requests("/building/harvestAutoGrowResource") == 1, 100, "harvest_Auto_Grow_Resource");
             var sent = game.Server.Received.Last(r => r.Path == "/building/harvestAutoGrowResource").Form;
             Assert.Equal("101", sent["resourceID"]);
@@ -149,7 +142,8 @@ public class BuildingAreaTests
             Assert.Equal(Crop.CropGrowStage.Seed, field.m_crop.growStage);
             Assert.Equal(wheat + 10, StorageMgr.Instance.GetItemCount(2101));
 
-            field.On_SimpleTap();
+            game.Frames(30);
+            Tap(game, 11);
             ui = Opened<HarvestCropUI>(game, "HarvestCropUI from the growing field");
             int diamonds = PlayerMgr.Instance.GetCurrencyValue(Currency.Diamond);
             ui.OnBtnSpeedUp();
@@ -172,11 +166,21 @@ public class BuildingAreaTests
         using (var game = OnIsland())
         {
             var mill = (ProduceBuilding)Building(12);
-            mill.On_SimpleTap();
+            Tap(game, 12);
             var ui = Opened<ProduceUI>(game, "ProduceUI from the feed mill");
             game.Frames(2);
             Assert.Equal("Dino Feed", ui.m_txtResourceName.text);
             Assert.Equal("X3", ui.m_txtCurrentCnt.text);
+
+            // a click on a product of the wheel picks it: Deluxe Feed needs a level-2 mill, Berry Pie is made here
+            var wheel = ui.m_productionRoot.GetComponentsInChildren<ProductionItem>();
+            Assert.Equal(3, ui.m_productionRoot.transform.childCount);
+            wheel[2].OnPointerClick(new PointerEventData(EventSystem.current));
+            Assert.Equal("Deluxe Feed", ui.m_txtResourceName.text);
+            Assert.Equal("Need Lv.2 Feed Mill", ui.m_txtUnlockLv.text);
+            wheel[1].OnPointerClick(new PointerEventData(EventSystem.current));
+            Assert.Equal("Berry Pie", ui.m_txtResourceName.text);
+            Assert.Equal("", ui.m_txtUnlockLv.text);
 
             // The selected product dragged up out of the wheel (its UGUI drag handlers).
             var product = ui.selectProduction;
@@ -184,8 +188,9 @@ public class BuildingAreaTests
             product.OnDrag(Pointer(540, 1400, 60));
             product.OnEndDrag(Pointer(540, 1500, 60));
             game.Until(() => game.Requests("/building/growResource") == 1, 200, "building_grow_resource");
-            Assert.Equal("201", game.Server.Received.Last(r => r.Path == "/building/growResource").Form["resourceID"]);
-            Assert.Equal(4, StorageMgr.Instance.GetItemCount(2101));
+            Assert.Equal("202", game.Server.Received.Last(r => r.Path == "/building/growResource").Form["resourceID"]);
+            Assert.Equal(5, StorageMgr.Instance.GetItemCount(2101));
+            Assert.Equal(2, StorageMgr.Instance.GetItemCount(2102));
             Assert.Equal(ProduceStatus.Producing, mill.listTasks[0].m_produceStatus);
 
             int diamonds = PlayerMgr.Instance.GetCurrencyValue(Currency.Diamond);
@@ -194,11 +199,12 @@ public class BuildingAreaTests
             Assert.Equal("1", game.Server.Received.Last(r => r.Path == "/player/completeNow").Form["completeType"]);
             game.Until(() => Game.IsOpen<HarvestProductionUI>(), 100, "the product's icon over the feed mill");
             Assert.True(PlayerMgr.Instance.GetCurrencyValue(Currency.Diamond) < diamonds, "diamonds paid");
-            Close(game);
+            ui.OnBtnClose();
+            Closed(game);
 
-            mill.On_SimpleTap();
+            Tap(game, 12);
             game.Until(() => game.Requests("/building/harvestResource") == 1, 100, "building_harvest_resource");
-            Assert.Equal(4, StorageMgr.Instance.GetItemCount(2201));
+            Assert.Equal(2, StorageMgr.Instance.GetItemCount(2202));
             Assert.True(mill.listTasks == null || mill.listTasks.Count == 0, "the slot is free again");
         }
     }
@@ -223,8 +229,8 @@ public class BuildingAreaTests
             Assert.True(CellLocked(8, 56), "area 2 starts locked");
             int coins = PlayerMgr.Instance.GetCurrencyValue(Currency.Coin);
 
-            Object.FindObjectsOfType<LockArea>().First(a => a.m_index == 2).On_SimpleTap(); // what its own tap raycast calls
-            PriceConfirm(game, "the area's CurrencyConfirmUI").OnBtnOK();
+            TapAt(game, new Vector3(8, 1, 56));
+            Opened<CurrencyConfirmUI>(game, "the area's CurrencyConfirmUI").OnBtnOK();
             game.Until(() => game.Requests("/island/unlockZone") == 1, 100, "island_unlockzone");
             var sent = game.Server.Received.Last(r => r.Path == "/island/unlockZone").Form;
             Assert.Equal("102", sent["zoneID"]);
@@ -263,7 +269,7 @@ public class BuildingAreaTests
         using (var game = OnIsland())
         {
             var field = (Field)Building(11);
-            field.On_SimpleTap();
+            Tap(game, 11);
             Opened<HarvestCropUI>(game, "HarvestCropUI").OnBtnUpgrade();
             Opened<FieldLevelUpUI>(game, "FieldLevelUpUI").OnBtnUpgrade();
             game.Until(() => game.Requests("/building/upgrade") == 1, 100, "building_upgrade");
@@ -274,7 +280,7 @@ public class BuildingAreaTests
             Assert.True(field.m_levelUpProgressUI.m_btnFinish.gameObject.activeSelf, "the collect button shows over the field");
             int exp = PlayerMgr.Instance.playerInfo.m_exp;
 
-            field.On_SimpleTap();
+            Tap(game, 11);
             game.Until(() => game.Requests("/building/gainUpgradeRewards") == 1, 100, "building_gain_upgrade_reward");
             Assert.Equal("11", game.Server.Received.Last(r => r.Path == "/building/gainUpgradeRewards").Form["buildingID"]);
             game.Until(() => field.buildData.m_rtData.m_level == 2, 100, "the reward's answer: level 2");
@@ -292,7 +298,7 @@ public class BuildingAreaTests
             var stable = (Stable)Building(5);
             for (int i = 0; i < 3 && !Game.IsOpen<StableUI>(); i++)
             {
-                stable.On_SimpleTap(); // a waiting bubble is collected first; then the tap opens the stable
+                Tap(game, 5); // a waiting bubble is collected first; then the tap opens the stable
                 game.Frames(30);
             }
             Opened<StableUI>(game, "StableUI").OnBtnDecoration();
@@ -304,14 +310,14 @@ public class BuildingAreaTests
             int coins = PlayerMgr.Instance.GetCurrencyValue(Currency.Coin);
 
             ui.OnBtnBuy();
-            PriceConfirm(game, "the blueprint's price").OnBtnOK();
+            Opened<CurrencyConfirmUI>(game, "the blueprint's price").OnBtnOK();
             game.Until(() => ui.m_txtCnt.text == "x1", 100, "the bought blueprint");
             Assert.Equal("6401:1", game.Server.Received.Last(r => r.Path == "/item/buy").Form["items"]);
             Assert.Equal(diamonds - 10, PlayerMgr.Instance.GetCurrencyValue(Currency.Diamond));
             Assert.True(ui.m_btnApply.gameObject.activeSelf, "an owned blueprint can be installed");
 
             ui.OnBtnApply();
-            PriceConfirm(game, "the install cost").OnBtnOK();
+            Opened<CurrencyConfirmUI>(game, "the install cost").OnBtnOK();
             game.Until(() => game.Requests("/building/installFurniture") == 1, 100, "install_internal_deco");
             var sent = game.Server.Received.Last(r => r.Path == "/building/installFurniture").Form;
             Assert.Equal("5", sent["buildingID"]);

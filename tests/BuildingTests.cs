@@ -25,7 +25,7 @@ public class BuildingTests
     internal static Build Building(int id) { return BuildingMgr.Instance.GetBuildingByID(id); }
 
     /// <summary>The world point over grid cell (x, z) of an odd-sized building, a little inside the cell.</summary>
-    static Vector3 Cell(int x, int z) { float cs = World.Instance.CellSize; return new Vector3((x + 0.3f) * cs, 0f, (z + 0.3f) * cs); }
+    internal static Vector3 Cell(int x, int z) { float cs = World.Instance.CellSize; return new Vector3((x + 0.3f) * cs, 0f, (z + 0.3f) * cs); }
 
     internal static Vector2 Screen(Vector3 world) { return Camera.main.WorldToScreenPoint(world); }
 
@@ -58,7 +58,7 @@ public class BuildingTests
     }
 
     /// <summary>Drags a list item up out of the panel onto the island (the UGUI drag handlers the event system calls), then lets go.</summary>
-    static Build DragOut(Game game, BuildingItem item, Vector3 world)
+    internal static Build DragOut(Game game, BuildingItem item, Vector3 world)
     {
         Vector2 to = Screen(world);
         var d = new PointerEventData(EventSystem.current) { position = to - new Vector2(0, 60) };

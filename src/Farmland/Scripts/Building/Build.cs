@@ -433,6 +433,7 @@ namespace Farmland
 
         protected override void OnDisable()
         {
+            base.OnDisable();
             m_isTapAnimPlay = false;
         }
 
