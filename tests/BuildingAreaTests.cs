@@ -336,16 +336,11 @@ public class BuildingAreaTests
     }
 
     /// <summary>The Boot variant of the map editor: Core.m_editorMode set as Boot loads, over a copy of the
-    /// streaming assets (the editor saves the world and builds files there) whose builds file holds the storage.</summary>
+    /// streaming assets (the editor saves the world and builds files there).</summary>
     static Game InEditor(string assets)
     {
         var game = new Game(start: false);
-        if (!Directory.Exists(assets))
-        {
-            CopyDir(UnityEngine.Application.streamingAssetsPath, assets);
-            File.WriteAllText(Path.Combine(assets, "World", "builds"),
-                "[{\"id\":1,\"tid\":1002,\"index\":1,\"level\":1,\"gridX\":26,\"gridZ\":32,\"angle\":0,\"island\":1}]");
-        }
+        if (!Directory.Exists(assets)) CopyDir(UnityEngine.Application.streamingAssetsPath, assets);
         UnityEngine.Application.streamingAssetsPath = assets;
         System.Action<UnityEngine.SceneManagement.Scene, UnityEngine.SceneManagement.LoadSceneMode> editorMode = null;
         editorMode = (scene, mode) =>
@@ -389,10 +384,19 @@ public class BuildingAreaTests
             using (var game = InEditor(assets))
             {
                 Assert.Equal(0, game.Requests("/player/login"));
-                Assert.Single(Object.FindObjectsOfType<Build>());
+                Assert.Empty(Object.FindObjectsOfType<Build>());
                 Assert.Equal((int)Farmland.CellType.free, CellTypeAt(30, 44));
 
                 var ui = Game.Find<EditMainUI>();
+                // the storage placed from the editor's building list (the pre-placed buildings)
+                ui.OnBtnBuildingList();
+                game.Frames(2);
+                var storageItem = BuildingListUI.instance.m_grid.GetComponentsInChildren<BuildingItem>().Single(i => i.name == "1002");
+                Build storage = BuildingTests.DragOut(game, storageItem, BuildingTests.Cell(24, 30));
+                BuildingMoveUI.Instance.m_btnConfirm.onClick.Invoke();
+                game.Frames(2);
+                Assert.Equal(Build.BuildState.Show, storage.buildState);
+
                 ui.OnBtnEdit();
                 Assert.True(ui.m_eidtRoot.activeSelf, "the edit buttons show");
                 DragOver(game, new Vector3(30, 0, 44), new Vector3(31, 0, 45));
@@ -408,7 +412,7 @@ public class BuildingAreaTests
                 Assert.Equal((int)Farmland.CellType.unavailable, CellTypeAt(31, 45));
                 var storage = Object.FindObjectsOfType<Build>().Single();
                 Assert.Equal(1002, storage.buildData.m_rtData.m_type);
-                Assert.Equal(26, storage.buildData.m_rtData.m_posX);
+                Assert.Equal(new[] { 24, 30 }, new[] { storage.buildData.m_rtData.m_posX, storage.buildData.m_rtData.m_posZ });
             }
         }
         finally { Directory.Delete(assets, true); }
