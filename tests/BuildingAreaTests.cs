@@ -24,10 +24,17 @@ public class BuildingAreaTests
     /// <summary>A tap on the building through GestureMgr (the pointer pressed and released over it).</summary>
     static void Tap(Game game, int id) { BuildingTests.Tap(game, Building(id)); }
 
+    /// <summary>The screen, once open and no request blocks the input (the networking block overlay is hidden).</summary>
     static T Opened<T>(Game game, string what) where T : MonoBehaviour
     {
-        game.Until(() => Game.IsOpen<T>(), 100, what);
+        game.Until(() => Game.IsOpen<T>() && !Blocked(), 100, what);
         return Game.Find<T>();
+    }
+
+    static bool Blocked()
+    {
+        Transform block = Game.Find<NetworkingBlockUI>().transform;
+        return block.childCount > 0 && block.GetChild(0).gameObject.activeSelf;
     }
 
     /// <summary>After a screen's close button: back on the island, the camera back from the screen's focus.</summary>
