@@ -507,7 +507,14 @@ public class DinosaurTests
             Assert.Equal(1, grid.childCount); // the player's two Rough Stones (item 9601), selected
             int coins = Player.m_coin;
             ui.m_talentListUI.OnBtnIdentify();
-            ui.IdentifyStone(); // the third tap on the stone model
+            // The stone model: the first two taps crack it, the third breaks it open.
+            Vector3 p = Camera.main.WorldToScreenPoint(ui.objStone.transform.position);
+            for (int tap = 0; tap < 3; tap++)
+            {
+                Assert.Equal(0, game.Requests("/talent/identifyStone"));
+                Input.PointerDown(new Vector2(p.x, p.y)); game.Frames(1);
+                Input.PointerUp(new Vector2(p.x, p.y)); game.Frames(1);
+            }
             game.Until(() => game.Requests("/talent/identifyStone") == 1, what: "identify_stone");
             // The reveal's four (slowed) seconds: then the new stone's detail opens.
             game.Until(() => ui.m_talentStoneDetailUI.m_txtName.text == "Swift Stone", what: "the new stone's detail");
@@ -571,26 +578,35 @@ public class DinosaurTests
     }
 
     [Fact]
-    public void HugeHabitatGateVisitsTheHabitatListsItsDinosAndGoesBack()
+    public void HugeHabitatGateVisitsTheHabitatShowsItsDinosViewsOneAndGoesBack()
     {
-        using (var game = Start())
+        // Dinos 2 and 3 live in the huge habitat (retired there before this start).
+        using (var game = Start(s => s.EditProfile = p =>
         {
-            // A dino retired there first (as in the retire job).
-            OpenDinoList(game).OnBtnDetail();
-            Btn(Game.Find<AnimalDetail>(), "Group/button/Retire").onClick.Invoke();
-            Game.Find<MessageBoxUI>().OnBtnOK();
-            game.Until(() => game.Requests("/dinosaur/retire") == 1, what: "dino_place_hugehabitat");
+            foreach (var d in p["dinosaursInfo"]["dinosaurs"].Where(d => (int)d["id"] == 2 || (int)d["id"] == 3)) { d["hasRetired"] = true; d["bid"] = 17; d["island"] = 101; }
+        }))
+        {
             Farmland.BuildingMgr.Instance.GetBuildingByID(17).On_SimpleTap();
             game.Until(() => Game.IsOpen<HugeHabitatUI>(), what: "HugeHabitatUI");
             Assert.Equal("101", game.Server.Received.Last(r => r.Path == "/island/entry").Form["islandTID"]);
             Assert.Equal(101, Farmland.IslandDataMgr.Instance.CurrentIsland.id);
+            // Both walk about the habitat.
+            game.Until(() => HugeHabitatDinosaurMgr.Instance.GetDinoInHugeHabitat().Count == 2, what: "the habitat's dinos");
+            Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<HugeHabitatDinosaur>().Length);
 
+            // The list's OK views the picked dino: the habitat's camera turns to it.
             var ui = Game.Find<HugeHabitatUI>();
             ui.OnBtnAnimalList();
             var list = Game.Find<DinoListUI>();
-            Assert.Equal(new[] { 3 }, list.m_dinoItemListUI.m_grid.GetComponentsInChildren<DinoItemHugeHabitat>().Select(i => i.DinoData.m_rtData.m_id));
-            list.OnBtnExit();
-            ui.OnBtnGoBack();
+            Assert.Equal(new[] { 2, 3 }, list.m_dinoItemListUI.m_grid.GetComponentsInChildren<DinoItemHugeHabitat>().Select(i => i.DinoData.m_rtData.m_id).OrderBy(i => i));
+            list.OnBtnOK();
+            game.Until(() => Game.IsOpen<HugeHabitatInteractUI>(), what: "the dino shown");
+            Assert.True(HugeHabitatDinosaurMgr.Instance.ShowDinosaur);
+            Assert.Empty(Debug.Errors);
+            // Back to the habitat view, then to the village.
+            Game.Find<HugeHabitatInteractUI>().OnBtnGoBack();
+            game.Until(() => Game.IsOpen<HugeHabitatUI>(), what: "HugeHabitatUI again");
+            Game.Find<HugeHabitatUI>().OnBtnGoBack();
             game.Until(() => Game.IsOpen<MainUI>() && Farmland.IslandDataMgr.Instance.CurrentIsland.id == 1, what: "back in the village");
             Assert.Equal("1", game.Server.Received.Last(r => r.Path == "/island/entry").Form["islandTID"]);
         }
