@@ -332,6 +332,24 @@ public class DinosaurTests
     }
 
     [Fact]
+    public void AShortRoamingsRewardTappedAsSoonAsItShowsCompletesTheActivity()
+    {
+        // Dino 2's roaming lasts two seconds (of the clock); the reward is tapped the frame it shows.
+        using (var game = Start(s => s.EditProfile = p => p["dinosaursInfo"]["dinosaurs"][1]["activity"]["totalTime"] = 2))
+        {
+            var ui = OpenStable(game, 6);
+            ui.OnBtnActivity();
+            game.Until(() => ui.m_freeRoamingUI.isActiveAndEnabled, what: "ActivityFreeRoamingUI");
+            var roam = ui.m_freeRoamingUI;
+            game.Until(() => { System.Threading.Thread.Sleep(5); return roam.m_btnReward.activeSelf; }, what: "the reward button");
+            roam.OnBtnGetReward();
+            game.Until(() => game.Requests("/dinosaur/completeActivity") == 1, what: "complete_Activity");
+            Assert.Equal("2", game.Server.Received.Last(r => r.Path == "/dinosaur/completeActivity").Form["dinosaurID"]);
+            Assert.False(roam.m_btnReward.activeSelf);
+        }
+    }
+
+    [Fact]
     public void FreeRoamingBeginsRunsItsTimerIsSkippedForDiamondsAndRewards()
     {
         using (var game = Start())

@@ -40,7 +40,7 @@ public class ActivityDurationUI : ActivityBaseUI
 
     protected virtual void Update()
     {
-        if (!m_stable.activityData.m_finished)
+        if (m_btnSkip.activeSelf)
         {
             TimeSpan ts = m_stable.activityData.m_endTime - DateTime.Now;
             if (ts.TotalSeconds > 0)
@@ -110,7 +110,7 @@ public class ActivityDurationUI : ActivityBaseUI
 
     IEnumerator ActivityEndAnim()
     {
-        yield return null;
+        yield return new WaitUntil(() => m_stable.activityData.m_finished);
         if (m_stable.activityData.m_finished)
         {
             bool isHappy = m_stable.curAnimalData.m_rtData.m_mood == DinoMood.Happy;
