@@ -77,6 +77,7 @@ public class HatchCave : Farmland.Build {
     }
     protected override UnityEngine.GameObject CreateFreeModel() {
         UnityEngine.GameObject gameObject = base.CreateFreeModel();
+        CancelInvoke("CreateEggModel");
         if (eggData != null) {
             Invoke("CreateEggModel", 0.5f);
         }
