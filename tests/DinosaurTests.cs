@@ -288,8 +288,9 @@ public class DinosaurTests
             var talk = ui.m_talkingDinoUI;
             Assert.Equal("Hello! Did you sleep well?", talk.m_talkingBubble.GetComponentInChildren<Text>().text);
             Assert.Equal("Yes, thank you.", talk.m_btnAnswers[0].GetComponentInChildren<Text>().text);
-            talk.OnBtn1();
-            Assert.Equal("Great!", talk.m_talkingBubble.GetComponentInChildren<Text>().text);
+            Assert.Equal("Not really.", talk.m_btnAnswers[1].GetComponentInChildren<Text>().text);
+            talk.OnBtn2();
+            Assert.Equal("Oh no...", talk.m_talkingBubble.GetComponentInChildren<Text>().text);
             game.Until(() => game.Requests("/dinosaur/completeActivity") == 1, what: "complete_Activity");
             var sent = game.Server.Received.Last(r => r.Path == "/dinosaur/completeActivity").Form;
             Assert.Equal("3", sent["dinosaurID"]);
@@ -297,6 +298,31 @@ public class DinosaurTests
             Assert.Equal(playerExp + 2, Player.m_exp);
             game.Until(() => DinosaurDataMgr.Instance.GetDinoByID(3) != dino, what: "the server's dino record");
             Assert.Equal(exp + 10, DinosaurDataMgr.Instance.GetDinoByID(3).m_rtData.m_curExp);
+        }
+    }
+
+    [Fact]
+    public void TheBathStartsOnTheDinosBodyAndWaitsForItsWashedShare()
+    {
+        // Dino 1 (stable 5) wants a bath.
+        using (var game = Start(s => s.EditProfile = p => { var a = p["dinosaursInfo"]["dinosaurs"][0]["activity"]; a["type"] = 3; a["name"] = "Bath"; }))
+        {
+            var ui = OpenStable(game, 5);
+            ui.OnBtnActivity();
+            game.Until(() => ui.m_bathUI.isActiveAndEnabled, what: "ActivityBathUI");
+            var bath = ui.m_bathUI;
+            // The brush grooms the model's body (its "male" renderer; the bubble gives way to the brush). The washed
+            // share is measured by the game's mask shader on the GPU, which cannot run here: the bath waits at its check.
+            Assert.False(bath.m_bubble.activeSelf);
+            game.Frames(3);
+            var brush = bath.m_dragBrush;
+            var drag = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { position = new Vector2(300, 300) };
+            brush.OnBeginDrag(drag);
+            for (int i = 0; i < 10; i++) { drag.position += new Vector2(10, 5); brush.OnDrag(drag); game.Frames(2); }
+            brush.OnEndDrag(drag);
+            game.Frames(30);
+            Assert.NotEqual("100%", bath.m_txtBathProgress.text);
+            Assert.Equal(0, game.Requests("/dinosaur/completeActivity"));
         }
     }
 
@@ -794,12 +820,13 @@ public class DinosaurTests
     [Fact]
     public void DreamingRaptorsDreamRunEndsInItsStableWithTheStoryAndCompleteDream()
     {
-        using (var game = Start())
+        using (var game = new Game())
         {
+            // Dino 3 in stable 7 dreams: the stable shows its dreaming bubble; the tap, before the dinos' first mood
+            // check (5 s after the start), starts the dream run (the check's answer renews the dreamer's record).
+            game.Until(() => { System.Threading.Thread.Sleep(5); return Game.IsOpen<DreamingUI>(); }, what: "DreamingUI");
+            Assert.Equal(0, game.Requests("/dinosaur/boring"));
             var dream = DinosaurDataMgr.Instance.GetDinoDreamConfigData(1);
-            // Dino 3 in stable 7 dreams: the stable shows its dreaming bubble; the tap starts the dream run. (The dinos'
-            // first mood check renews their records, the dreamer's too: the tap comes after it, as OpenStable waits.)
-            game.Until(() => Game.IsOpen<DreamingUI>() && DinosaurDataMgr.Instance.GetDinoByID(3).m_rtData.m_mood == DinoMood.Boring, what: "DreamingUI and the mood check");
             var dino = DinosaurDataMgr.Instance.GetDinoByID(3);
             int exp = dino.m_rtData.m_curExp;
             Game.Find<DreamingUI>().OnClick();

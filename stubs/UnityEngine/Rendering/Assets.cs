@@ -136,9 +136,11 @@ namespace UnityEngine
         public Mesh mesh { get { return m_mesh ?? (m_mesh = new Mesh()); } set { m_mesh = value; } }
     }
 
-    public class Renderer : Component
+    public class Renderer : Component, ICloneHook
     {
         Material[] m_materials;
+        /// <summary>An instance keeps the prefab's materials (a manifest may list them).</summary>
+        void ICloneHook.OnCloned(Component copy) { ((Renderer)copy).m_materials = m_materials == null ? null : (Material[])m_materials.Clone(); }
         public bool enabled { get; set; } = true;
         public Material[] sharedMaterials { get { return m_materials ?? (m_materials = new[] { new Material { name = name } }); } set { m_materials = value; } }
         public Material[] materials { get { return sharedMaterials; } set { m_materials = value; } }
