@@ -262,15 +262,17 @@ public class DinosaurTests
         }
     }
 
-    /// <summary>A stable's window: its tap collects a full stable's income first, so the window opens the way the
-    /// tap opens it once nothing is left to collect (Stable.OpenStableUI).</summary>
+    /// <summary>A stable's window: a tap on a full stable collects its income first, so it is tapped again.</summary>
     static StableUI OpenStable(Game game, int buildingId)
     {
         var stable = StableOf(game, buildingId);
         // The dinos' first mood check (5 s after the start) renews their activities: wait for it.
         game.Until(() => stable.curAnimalData != null && game.Requests("/dinosaur/boring") > 0, what: "the stable's dino and its mood check");
         game.Frames(1);
-        stable.OpenStableUI();
+        bool full = stable.CanCollectBubble;
+        stable.On_SimpleTap();
+        game.Frames(2);
+        if (full) stable.On_SimpleTap();
         game.Until(() => Game.IsOpen<StableUI>(), what: "StableUI");
         return Game.Find<StableUI>();
     }
@@ -278,7 +280,8 @@ public class DinosaurTests
     [Fact]
     public void TalkingDinoAnswerEndsTheActivityWithCompleteActivityAndExperience()
     {
-        using (var game = Start())
+        // Dino 3 without its dream (a tap on a dreamer's stable starts the dream).
+        using (var game = Start(s => s.EditProfile = p => p["dinosaursInfo"]["dinosaurs"][2]["dream"] = 0))
         {
             var ui = OpenStable(game, 7);
             var dino = DinosaurDataMgr.Instance.GetDinoByID(3);
