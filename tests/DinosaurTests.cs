@@ -262,15 +262,17 @@ public class DinosaurTests
         }
     }
 
-    /// <summary>A stable's window: its tap collects a full stable's income first, so the window opens the way the
-    /// tap opens it once nothing is left to collect (Stable.OpenStableUI).</summary>
+    /// <summary>A stable's window: a tap on a full stable collects its income first, so it is tapped again.</summary>
     static StableUI OpenStable(Game game, int buildingId)
     {
         var stable = StableOf(game, buildingId);
         // The dinos' first mood check (5 s after the start) renews their activities: wait for it.
         game.Until(() => stable.curAnimalData != null && game.Requests("/dinosaur/boring") > 0, what: "the stable's dino and its mood check");
         game.Frames(1);
-        stable.OpenStableUI();
+        bool full = stable.CanCollectBubble;
+        stable.On_SimpleTap();
+        game.Frames(2);
+        if (full) stable.On_SimpleTap();
         game.Until(() => Game.IsOpen<StableUI>(), what: "StableUI");
         return Game.Find<StableUI>();
     }
@@ -278,7 +280,8 @@ public class DinosaurTests
     [Fact]
     public void TalkingDinoAnswerEndsTheActivityWithCompleteActivityAndExperience()
     {
-        using (var game = Start())
+        // Dino 3 without its dream (a tap on a dreamer's stable starts the dream).
+        using (var game = Start(s => s.EditProfile = p => p["dinosaursInfo"]["dinosaurs"][2]["dream"] = 0))
         {
             var ui = OpenStable(game, 7);
             var dino = DinosaurDataMgr.Instance.GetDinoByID(3);
@@ -288,8 +291,9 @@ public class DinosaurTests
             var talk = ui.m_talkingDinoUI;
             Assert.Equal("Hello! Did you sleep well?", talk.m_talkingBubble.GetComponentInChildren<Text>().text);
             Assert.Equal("Yes, thank you.", talk.m_btnAnswers[0].GetComponentInChildren<Text>().text);
-            talk.OnBtn1();
-            Assert.Equal("Great!", talk.m_talkingBubble.GetComponentInChildren<Text>().text);
+            Assert.Equal("Not really.", talk.m_btnAnswers[1].GetComponentInChildren<Text>().text);
+            talk.OnBtn2();
+            Assert.Equal("Oh no...", talk.m_talkingBubble.GetComponentInChildren<Text>().text);
             game.Until(() => game.Requests("/dinosaur/completeActivity") == 1, what: "complete_Activity");
             var sent = game.Server.Received.Last(r => r.Path == "/dinosaur/completeActivity").Form;
             Assert.Equal("3", sent["dinosaurID"]);
@@ -297,6 +301,31 @@ public class DinosaurTests
             Assert.Equal(playerExp + 2, Player.m_exp);
             game.Until(() => DinosaurDataMgr.Instance.GetDinoByID(3) != dino, what: "the server's dino record");
             Assert.Equal(exp + 10, DinosaurDataMgr.Instance.GetDinoByID(3).m_rtData.m_curExp);
+        }
+    }
+
+    [Fact]
+    public void TheBathStartsOnTheDinosBodyAndWaitsForItsWashedShare()
+    {
+        // Dino 1 (stable 5) wants a bath.
+        using (var game = Start(s => s.EditProfile = p => { var a = p["dinosaursInfo"]["dinosaurs"][0]["activity"]; a["type"] = 3; a["name"] = "Bath"; }))
+        {
+            var ui = OpenStable(game, 5);
+            ui.OnBtnActivity();
+            game.Until(() => ui.m_bathUI.isActiveAndEnabled, what: "ActivityBathUI");
+            var bath = ui.m_bathUI;
+            // The brush grooms the model's body (its "male" renderer; the bubble gives way to the brush). The washed
+            // share is measured by the game's mask shader on the GPU, which cannot run here: the bath waits at its check.
+            Assert.False(bath.m_bubble.activeSelf);
+            game.Frames(3);
+            var brush = bath.m_dragBrush;
+            var drag = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { position = new Vector2(300, 300) };
+            brush.OnBeginDrag(drag);
+            for (int i = 0; i < 10; i++) { drag.position += new Vector2(10, 5); brush.OnDrag(drag); game.Frames(2); }
+            brush.OnEndDrag(drag);
+            game.Frames(30);
+            Assert.NotEqual("100%", bath.m_txtBathProgress.text);
+            Assert.Equal(0, game.Requests("/dinosaur/completeActivity"));
         }
     }
 
@@ -328,6 +357,24 @@ public class DinosaurTests
             var sent = game.Server.Received.Last(r => r.Path == "/dinosaur/completeActivity").Form;
             Assert.Equal(new[] { "4", "True" }, new[] { sent["dinosaurID"], sent["isFavourite"] });
             game.Until(() => DinosaurDataMgr.Instance.GetDinoByID(4).m_rtData.m_curExp == 15, what: "the favourite's experience");
+        }
+    }
+
+    [Fact]
+    public void AShortRoamingsRewardTappedAsSoonAsItShowsCompletesTheActivity()
+    {
+        // Dino 2's roaming lasts two seconds (of the clock); the reward is tapped the frame it shows.
+        using (var game = Start(s => s.EditProfile = p => p["dinosaursInfo"]["dinosaurs"][1]["activity"]["totalTime"] = 2))
+        {
+            var ui = OpenStable(game, 6);
+            ui.OnBtnActivity();
+            game.Until(() => ui.m_freeRoamingUI.isActiveAndEnabled, what: "ActivityFreeRoamingUI");
+            var roam = ui.m_freeRoamingUI;
+            game.Until(() => { System.Threading.Thread.Sleep(5); return roam.m_btnReward.activeSelf; }, what: "the reward button");
+            roam.OnBtnGetReward();
+            game.Until(() => game.Requests("/dinosaur/completeActivity") == 1, what: "complete_Activity");
+            Assert.Equal("2", game.Server.Received.Last(r => r.Path == "/dinosaur/completeActivity").Form["dinosaurID"]);
+            Assert.False(roam.m_btnReward.activeSelf);
         }
     }
 
@@ -507,7 +554,14 @@ public class DinosaurTests
             Assert.Equal(1, grid.childCount); // the player's two Rough Stones (item 9601), selected
             int coins = Player.m_coin;
             ui.m_talentListUI.OnBtnIdentify();
-            ui.IdentifyStone(); // the third tap on the stone model
+            // The stone model: the first two taps crack it, the third breaks it open.
+            Vector3 p = Camera.main.WorldToScreenPoint(ui.objStone.transform.position);
+            for (int tap = 0; tap < 3; tap++)
+            {
+                Assert.Equal(0, game.Requests("/talent/identifyStone"));
+                Input.PointerDown(new Vector2(p.x, p.y)); game.Frames(1);
+                Input.PointerUp(new Vector2(p.x, p.y)); game.Frames(1);
+            }
             game.Until(() => game.Requests("/talent/identifyStone") == 1, what: "identify_stone");
             // The reveal's four (slowed) seconds: then the new stone's detail opens.
             game.Until(() => ui.m_talentStoneDetailUI.m_txtName.text == "Swift Stone", what: "the new stone's detail");
@@ -571,26 +625,35 @@ public class DinosaurTests
     }
 
     [Fact]
-    public void HugeHabitatGateVisitsTheHabitatListsItsDinosAndGoesBack()
+    public void HugeHabitatGateVisitsTheHabitatShowsItsDinosViewsOneAndGoesBack()
     {
-        using (var game = Start())
+        // Dinos 2 and 3 live in the huge habitat (retired there before this start).
+        using (var game = Start(s => s.EditProfile = p =>
         {
-            // A dino retired there first (as in the retire job).
-            OpenDinoList(game).OnBtnDetail();
-            Btn(Game.Find<AnimalDetail>(), "Group/button/Retire").onClick.Invoke();
-            Game.Find<MessageBoxUI>().OnBtnOK();
-            game.Until(() => game.Requests("/dinosaur/retire") == 1, what: "dino_place_hugehabitat");
+            foreach (var d in p["dinosaursInfo"]["dinosaurs"].Where(d => (int)d["id"] == 2 || (int)d["id"] == 3)) { d["hasRetired"] = true; d["bid"] = 17; d["island"] = 101; }
+        }))
+        {
             Farmland.BuildingMgr.Instance.GetBuildingByID(17).On_SimpleTap();
             game.Until(() => Game.IsOpen<HugeHabitatUI>(), what: "HugeHabitatUI");
             Assert.Equal("101", game.Server.Received.Last(r => r.Path == "/island/entry").Form["islandTID"]);
             Assert.Equal(101, Farmland.IslandDataMgr.Instance.CurrentIsland.id);
+            // Both walk about the habitat.
+            game.Until(() => HugeHabitatDinosaurMgr.Instance.GetDinoInHugeHabitat().Count == 2, what: "the habitat's dinos");
+            Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<HugeHabitatDinosaur>().Length);
 
+            // The list's OK views the picked dino: the habitat's camera turns to it.
             var ui = Game.Find<HugeHabitatUI>();
             ui.OnBtnAnimalList();
             var list = Game.Find<DinoListUI>();
-            Assert.Equal(new[] { 3 }, list.m_dinoItemListUI.m_grid.GetComponentsInChildren<DinoItemHugeHabitat>().Select(i => i.DinoData.m_rtData.m_id));
-            list.OnBtnExit();
-            ui.OnBtnGoBack();
+            Assert.Equal(new[] { 2, 3 }, list.m_dinoItemListUI.m_grid.GetComponentsInChildren<DinoItemHugeHabitat>().Select(i => i.DinoData.m_rtData.m_id).OrderBy(i => i));
+            list.OnBtnOK();
+            game.Until(() => Game.IsOpen<HugeHabitatInteractUI>(), what: "the dino shown");
+            Assert.True(HugeHabitatDinosaurMgr.Instance.ShowDinosaur);
+            Assert.Empty(Debug.Errors);
+            // Back to the habitat view, then to the village.
+            Game.Find<HugeHabitatInteractUI>().OnBtnGoBack();
+            game.Until(() => Game.IsOpen<HugeHabitatUI>(), what: "HugeHabitatUI again");
+            Game.Find<HugeHabitatUI>().OnBtnGoBack();
             game.Until(() => Game.IsOpen<MainUI>() && Farmland.IslandDataMgr.Instance.CurrentIsland.id == 1, what: "back in the village");
             Assert.Equal("1", game.Server.Received.Last(r => r.Path == "/island/entry").Form["islandTID"]);
         }
@@ -760,12 +823,13 @@ public class DinosaurTests
     [Fact]
     public void DreamingRaptorsDreamRunEndsInItsStableWithTheStoryAndCompleteDream()
     {
-        using (var game = Start())
+        using (var game = new Game())
         {
+            // Dino 3 in stable 7 dreams: the stable shows its dreaming bubble; the tap, before the dinos' first mood
+            // check (5 s after the start), starts the dream run (the check's answer renews the dreamer's record).
+            game.Until(() => { System.Threading.Thread.Sleep(5); return Game.IsOpen<DreamingUI>(); }, what: "DreamingUI");
+            Assert.Equal(0, game.Requests("/dinosaur/boring"));
             var dream = DinosaurDataMgr.Instance.GetDinoDreamConfigData(1);
-            // Dino 3 in stable 7 dreams: the stable shows its dreaming bubble; the tap starts the dream run. (The dinos'
-            // first mood check renews their records, the dreamer's too: the tap comes after it, as OpenStable waits.)
-            game.Until(() => Game.IsOpen<DreamingUI>() && DinosaurDataMgr.Instance.GetDinoByID(3).m_rtData.m_mood == DinoMood.Boring, what: "DreamingUI and the mood check");
             var dino = DinosaurDataMgr.Instance.GetDinoByID(3);
             int exp = dino.m_rtData.m_curExp;
             Game.Find<DreamingUI>().OnClick();
