@@ -415,7 +415,7 @@ public class BuildingTests
             Assert.Equal("1:30", game.Server.Received.Single(r => r.Path == "/item/buy").Form["items"]);
             Assert.Equal(1, game.Requests("/building/buy"));
             Assert.Equal(10, PlayerMgr.Instance.GetCurrencyValue(Currency.Coin));
-            Assert.Equal(700, PlayerMgr.Instance.GetCurrencyValue(Currency.Diamond)); // 10 diamonds a coin
+            Assert.Equal(997, PlayerMgr.Instance.GetCurrencyValue(Currency.Diamond)); // 10 coins a diamond
 
             // the stump's 50 coins are bought the same way; the bought coins are spent on it, not taken again
             TapAway(game); // puts the hidden building list away
@@ -426,7 +426,7 @@ public class BuildingTests
             game.Until(() => game.Requests("/building/delete") == 1, what: "building_delete");
             Assert.Equal("1:50", game.Server.Received.Last(r => r.Path == "/item/buy").Form["items"]);
             Assert.Equal(10, PlayerMgr.Instance.GetCurrencyValue(Currency.Coin));
-            Assert.Equal(200, PlayerMgr.Instance.GetCurrencyValue(Currency.Diamond));
+            Assert.Equal(992, PlayerMgr.Instance.GetCurrencyValue(Currency.Diamond));
             Assert.True(Building(19) == null);
         }
     }
