@@ -12,48 +12,12 @@ using Xunit;
 
 public class ExploreTests
 {
-    internal static Transform Prefab(string path) { return ((GameObject)ResourceCacheMgr.Instance.Load(path)).transform; }
-
-    internal static GameObject Child(Transform parent, string name, params System.Type[] comps)
-    {
-        var go = new GameObject(name, comps);
-        go.transform.SetParent(parent, false);
-        return go;
-    }
-
-    /// <summary>Logged in on the island with its buildings; the explore screens' authored slots laid on their prefabs.</summary>
+    /// <summary>Logged in on the island with its buildings.</summary>
     internal static Game Start(System.Action<GameServer.Server> configure = null)
     {
         var game = new Game(configure);
         game.Until(() => Game.IsOpen<MainUI>() && BuildingMgr.Instance.isLoaded, what: "MainUI and the buildings");
-        var entry = Prefab("UI/ExploreEntryUI").GetComponent<ExploreEntryUI>();
-        var panel = entry.m_selectWorld.AddComponent<SelectWorldPanel>();
-        panel.m_levelDino.transform.Find("dino");
-        for (int i = 0; i < 3; i++) panel.transform.Find("tags/tag" + i);
-        Transform islands = panel.transform.Find("island_group");
-        for (int i = 0; i < 2; i++)
-        {
-            var island = Child(islands, "island_" + i, typeof(Image), typeof(Button)).transform;
-            Child(island, "dot");
-            var stars = Child(island, "allstar").transform;
-            for (int j = 0; j < 3; j++) Child(stars, j.ToString(), typeof(Image));
-        }
-        for (int i = 0; i < 3; i++) Prefab("UI/PreBattleUI").Find("DinoSelect/dino/tags/t" + i);
-        for (int i = 0; i < 4; i++) Prefab("UI/DinoListUI").Find("DinoInfoUI/dinoInfoRoot/details/property/p" + i);
-        var bagDino = Prefab("UI/ExploreBagUI").GetComponent<ExploreBagUI>().dinoInfoUI.transform;
-        for (int i = 0; i < 4; i++) bagDino.Find("dinoInfoRoot/details/property/p" + i);
-        var avatar = DinosaurDataMgr.Instance.GetDinoAvatar(DinosaurDataMgr.Instance.GetDinoByID(1).m_upgradeData.avatar);
-        Prefab(avatar.prefab_out).gameObject.tag = "Player";
         return game;
-    }
-
-    /// <summary>The spawnable prefabs carry their collider (Spawner.Update reads it to place them; Collider itself is
-    /// abstract, so no placeholder gives one): a trigger sphere on pickups and chests, a capsule on animals.</summary>
-    static void Spawnables()
-    {
-        foreach (var path in new[] { "Bubble/GPO_Bubble", "Coin/GPO_Coin", "SpeedLeaf/GPO_PowerUp", "Chest/Treasure", "Berries/GPO_Stone" })
-            Prefab("Explore/Spawnable/" + path).gameObject.AddComponent<SphereCollider>().isTrigger = true;
-        Prefab("Explore/Enemy/Raptor/SpawnableAnimal").gameObject.AddComponent<CapsuleCollider>();
     }
 
     static Dock TheDock { get { return (Dock)BuildingMgr.Instance.GetBuilding(1015, 1); } }
@@ -181,9 +145,6 @@ public class ExploreTests
     /// <summary>The dock's second mode, Survival, until its world view shows.</summary>
     static void OpenSurvival(Game game)
     {
-        // The survival title's tag icons with their separators, as the prefab has them.
-        var desc = Prefab("UI/ExploreEntryUI").GetComponent<ExploreEntryUI>().m_selectWorld.transform.Find("title/descsurvival");
-        foreach (var n in new[] { "tag1", "line1", "tag2", "line2", "tag3" }) desc.Find(n);
         var boat = TapDock(game);
         Charts(boat).GetComponentsInChildren<Button>(true).Where(b => b.name == "m_chartPre(Clone)").ElementAt(1).onClick.Invoke();
         game.Until(() => Game.IsOpen<ExploreEntryUI>() && !Game.Find<SelectWorldPanel>().transform.Find("mask").gameObject.activeSelf, what: "the survival world view");
@@ -342,7 +303,6 @@ public class ExploreTests
     {
         using (var game = Start())
         {
-            Spawnables();
             EnterMap(game);
             // Loot thrown out beside the dinosaur, as a dug chest or a broken crate throws it (GOISys.DynamicAddSpawner):
             // loot 901 is two bubbles, loot 905 a speed leaf (power-up 1: 8 s).
@@ -386,7 +346,6 @@ public class ExploreTests
     {
         using (var game = Start())
         {
-            Spawnables();
             EnterMap(game);
             var raptor = Raptor(game);
             Assert.IsType<AnimalSpawner>(raptor.m_spawner);
@@ -401,11 +360,6 @@ public class ExploreTests
     /// <summary>Enters the map with a buried chest (dig time 1 s) beside the dinosaur and walks onto it until the dig begins.</summary>
     static Treasure DigAChest(Game game)
     {
-        Spawnables();
-        // The chest prefab's dig time and the loot its projector spawner throws, as the prefab has them.
-        var chestPrefab = Prefab("Explore/Spawnable/Chest/Treasure");
-        chestPrefab.GetComponent<Treasure>().m_digTime = 1;
-        chestPrefab.gameObject.AddComponent<ProjectorSpawner>().m_loot = 903;
         EnterMap(game);
         // A buried chest beside the dinosaur, as the map's treasure spawner (loot 906) places one.
         GOISys.Instance.DynamicAddSpawner(DinoPos, 906);
@@ -446,36 +400,10 @@ public class ExploreTests
         }
     }
 
-    /// <summary>The combat parts of the dinosaur's and the animals' prefabs, as the prefabs have them: the animals'
-    /// capsule, a trigger body that the other side's damage zone hits (tag PhantomBody, on the layer the zone aims at)
-    /// and a trigger damage zone in front of the mouth.</summary>
-    internal static void Combatants()
-    {
-        var avatar = DinosaurDataMgr.Instance.GetDinoAvatar(DinosaurDataMgr.Instance.GetDinoByID(1).m_upgradeData.avatar);
-        foreach (var path in new[] { avatar.prefab_out, "Explore/Enemy/Raptor/SpawnableAnimal", "Explore/Enemy/Spitter/SpawnableAnimal", "Explore/Enemy/Dodo/SpawnableAnimal" })
-        {
-            Transform prefab = Prefab(path);
-            bool animal = path != avatar.prefab_out;
-            if (animal && prefab.GetComponent<Collider>() == null) prefab.gameObject.AddComponent<CapsuleCollider>();
-            if (!animal) { var trunk = prefab.gameObject.AddComponent<CapsuleCollider>(); trunk.height = 3; trunk.center = new Vector3(0, 1.5f, 0); } // the dinosaur's body, head high
-            var body = Child(prefab, "PhantomBody", typeof(PhantomBody), typeof(SphereCollider));
-            body.tag = "PhantomBody";
-            body.layer = LayerMask.NameToLayer(animal ? "Animal" : "Player");
-            body.GetComponent<SphereCollider>().isTrigger = true;
-            var zone = Child(prefab, "DamagingZone", typeof(DamagingZone), typeof(SphereCollider)).GetComponent<SphereCollider>();
-            zone.isTrigger = true;
-            zone.radius = path.Contains("Spitter") ? 5f : 1.5f; // the spitter's zone is its shot's reach
-            zone.center = new Vector3(0, 0, 1);
-        }
-    }
-
     internal static DinosaurControl.DinosaurCtrl.State DinoState()
     {
         return (DinosaurControl.DinosaurCtrl.State)typeof(DinosaurControl.DinosaurCtrl).GetField("m_curState", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(ExploreMgr.Instance.DinoCtrller);
     }
-
-    /// <summary>The animation clip's "attack" event on a model (the repository has no clips): its AnimEvent receives it.</summary>
-    static void AttackEvent(GameObject model) { model.GetComponentInChildren<AnimEvent>().SendMessage("RaiseEvent", "attack"); }
 
     /// <summary>Places on Map_Fern_01 (8 x 8 cells of 2 m, walls all round, Respawn at 2,-2, the exit portal at 12,-12) where
     /// a spawner (radius 3) stays inside the walls: its middle, and inward of Respawn, away from the portal.</summary>
@@ -497,14 +425,11 @@ public class ExploreTests
     {
         using (var game = Start())
         {
-            Spawnables();
-            Combatants();
             EnterMap(game);
             var dodo = Bring(game, 908, 8, BesideRespawn);
             for (int i = 0; i < 200 && AiState(dodo) != AIState.die; i++)
             {
-                if (DinoState() == DinosaurControl.DinosaurCtrl.State.attack) { AttackEvent(ExploreMgr.Instance.CurrentDinosaurGO); game.Frames(1); }
-                else if (Vector3.Distance(dodo.transform.position, DinoPos) > 1.5f) Step(game, dodo.transform.position);
+                if (Vector3.Distance(dodo.transform.position, DinoPos) > 1.5f) Step(game, dodo.transform.position);
                 else game.Frames(1);
             }
             Assert.Equal(AIState.die, AiState(dodo));
@@ -521,8 +446,6 @@ public class ExploreTests
     {
         using (var game = Start())
         {
-            Spawnables();
-            Combatants();
             // A dinosaur without the QTE (qteCD -1), so the raptor's bite lands as a plain hit (the QTE battle has its own tests).
             DinosaurDataMgr.Instance.GetDinoByID(1).m_upgradeData.qteCD = -1;
             EnterMap(game);
@@ -531,10 +454,9 @@ public class ExploreTests
 
             var spitter = Bring(game, 907, 7);
             game.Until(() => AiState(spitter) == AIState.attack, maxFrames: 1500, what: "the spitter attacking");
-            float stamina = dino.CurStamina;
-            AttackEvent(spitter.gameObject); // the spit clip's hit point
-            game.Frames(1);
+            game.Until(() => Object.FindObjectsOfType<Projectile>().Any(), maxFrames: 30, what: "the shot at the spit clip's hit point");
             Assert.Single(Object.FindObjectsOfType<Projectile>());
+            float stamina = dino.CurStamina;
             game.Until(() => !Object.FindObjectsOfType<Projectile>().Any(), maxFrames: 60, what: "the shot landing");
             Assert.InRange(dino.CurStamina, stamina - 6, stamina - 5);
             Assert.Equal(1, ExploreMgr.Instance.HurtedCnt);
@@ -546,8 +468,7 @@ public class ExploreTests
             Assert.Equal(AIState.attack, AiState(raptor));
             Assert.False(dino.DinoDmgZone.HasTarget(), "an attacking raptor is no target for the dinosaur's bite");
             stamina = dino.CurStamina;
-            AttackEvent(raptor.gameObject); // the bite clip's hit point
-            game.Frames(2);
+            game.Until(() => ExploreMgr.Instance.HurtedCnt == 2, maxFrames: 30, what: "the bite at its clip's hit point");
             Assert.InRange(dino.CurStamina, stamina - 6, stamina - 5);
             Assert.Equal(2, ExploreMgr.Instance.HurtedCnt);
         }
@@ -558,17 +479,6 @@ public class ExploreTests
     {
         using (var game = Start())
         {
-            Spawnables();
-            Combatants();
-            // The trap prefab as authored: its trigger, a dig time, and the hidden puddle with its damaging zone.
-            var trapPrefab = Prefab("Explore/Spawnable/Puddle/Trap");
-            trapPrefab.gameObject.AddComponent<SphereCollider>().isTrigger = true;
-            var trap = trapPrefab.GetComponent<Trap>();
-            trap.m_digTime = 1;
-            trap.m_puddle.SetActive(false);
-            var puddle = Child(trap.m_puddle.transform, "zone", typeof(DamagingZone), typeof(SphereCollider)).GetComponent<SphereCollider>();
-            puddle.isTrigger = true;
-            puddle.radius = 4;
             EnterMap(game);
             GOISys.Instance.DynamicAddSpawner(BesideRespawn, 909);
             Trap laid = null;
@@ -588,13 +498,6 @@ public class ExploreTests
     {
         using (var game = StartAtDockLevel2())
         {
-            // The battle preview's survival requirement: a frame and an icon per tag, then its label and select button; the map's tag icons.
-            var require = Prefab("UI/PreBattleUI").Find("DinoSelect/need/require");
-            for (int i = 0; i < 3; i++) { Child(require, "frame" + i); Child(require, "icon" + i, typeof(Image)); }
-            Child(require, "label", typeof(Text));
-            Child(require, "select", typeof(Image), typeof(Button));
-            var tags = Prefab("UI/PreBattleUI").Find("Map/survivalRequest/tags");
-            for (int i = 0; i < 3; i++) Child(tags, "tag" + i, typeof(Image));
             OpenSurvival(game);
             Game.Find<SelectWorldPanel>().transform.Find("island_go").GetComponent<Button>().onClick.Invoke();
             game.Frames(2);
@@ -621,7 +524,6 @@ public class ExploreTests
     {
         using (var game = Start())
         {
-            Spawnables();
             EnterMap(game);
             // Map_Fern_01 (mapList 1) plans an item spawn (goiType 2) every 5-10 s on the ring of cells 2 across / 4 along
             // from the dinosaur; mapSpawner 1 is the one item spawner, throwing loot 900 (bubbles and coins, tag 1, levels 1-10).

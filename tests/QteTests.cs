@@ -15,15 +15,6 @@ using static ExploreTests;
 
 public class QteTests
 {
-    /// <summary>Logged in on the island with the explore screens' authored slots (ExploreTests.Start) and the combat
-    /// parts of the dinosaur's and the animals' prefabs laid on them, as the prefabs have them (ExploreTests.Combatants).</summary>
-    static Game Start()
-    {
-        var game = ExploreTests.Start();
-        Combatants();
-        return game;
-    }
-
     /// <summary>A raptor thrown out beside the dinosaur, as a map's animal spawner places one (loot 910: the raptor).</summary>
     static SpawnableAnimal Raptor(Game game)
     {
@@ -51,7 +42,6 @@ public class QteTests
             else game.Frames(1);
         }
         Assert.Equal(AIState.attack, AiState(raptor));
-        raptor.GetComponentInChildren<AnimEvent>().SendMessage("RaiseEvent", "attack");
     }
 
     static bool QteLoaded { get { return SceneManager.GetSceneByName("QTE").isLoaded; } }
@@ -119,9 +109,7 @@ public class QteTests
             Assert.Equal(30 - ExploreMgr.Instance.CurrentDinosaurData.CommonAtk, Private<int>(raptor, "m_hp"));
             Assert.Equal(requests, game.Server.Received.Count);
 
-            ExploreMgr.Instance.DinoCtrller.AnimHandler.animator.Play("idle"); // the dash clip ends in idle
-            game.Frames(2);
-            Assert.Equal(DinosaurControl.DinosaurCtrl.State.normal, DinoState());
+            game.Until(() => DinoState() == DinosaurControl.DinosaurCtrl.State.normal, maxFrames: 30, what: "the dash clip ending in idle");
         }
     }
 

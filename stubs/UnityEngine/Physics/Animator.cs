@@ -4,8 +4,10 @@
 // the state last asked for by Play/CrossFade (an empty state, 1 second long, as Unity times a state without motion).
 // Where a job waits for a clip's event or a state's end, the object's manifest gives the Animator its "states" (name,
 // length, "entry" for the default state entered on enable, the clip's "events" with time, function and argument,
-// the StateMachineBehaviours, "next"): playing one, or setting a trigger or bool of its name, runs it; its events
-// reach the object's components by SendMessage at their times, as a clip's do, and "next" follows at its end.
+// the StateMachineBehaviours, "next", the "layer" it plays on, and "when": the int parameter value that the
+// controller's transition into it waits for): playing one, setting a trigger or bool of its name, or setting its
+// "when" parameter to its value, runs it; its events reach the object's components by SendMessage at their times,
+// as a clip's do, and "next" follows at its end. "parameters" names the controller's parameters in their order.
 using System;
 using System.Collections.Generic;
 
@@ -62,18 +64,23 @@ namespace UnityEngine
             public ClipEvent[] events = new ClipEvent[0];
             public StateMachineBehaviour[] behaviours = new StateMachineBehaviour[0];
             public string next;
+            public int layer;
+            public Condition when;
         }
+        internal sealed class Condition { public string parameter; public int equals; }
         internal sealed class ClipEvent { public float time; public string function; public string argument; }
 
         internal List<State> states = new List<State>();
+        internal List<string> parameters = new List<string>();
         int m_run;
+        readonly Dictionary<int, int> m_layerRun = new Dictionary<int, int>();
 
         readonly Dictionary<int, object> m_values = new Dictionary<int, object>();
         readonly Dictionary<int, AnimatorControllerParameter> m_byIndex = new Dictionary<int, AnimatorControllerParameter>();
         readonly HashSet<int> m_triggers = new HashSet<int>();
         RuntimeAnimatorController m_controller;
-        string m_state;
-        float m_stateStart;
+        readonly Dictionary<int, string> m_state = new Dictionary<int, string>();
+        readonly Dictionary<int, float> m_stateStart = new Dictionary<int, float>();
 
         public float speed { get; set; } = 1f;
         public AnimatorUpdateMode updateMode { get; set; }
@@ -109,8 +116,13 @@ namespace UnityEngine
         public void SetBool(string name, bool value) { m_values[Param(name)] = value; if (value) Enter(name); }
         public bool GetBool(string name) { return Get<bool>(Param(name)); }
         public void SetFloat(string name, float value) { m_values[Param(name)] = value; }
-        public void SetInteger(string name, int value) { m_values[Param(name)] = value; }
-        public void SetInteger(int id, int value) { m_values[id] = value; }
+        public void SetInteger(string name, int value) { SetInteger(Param(name), value); }
+        public void SetInteger(int id, int value)
+        {
+            m_values[id] = value;
+            State s = states.Find(x => x.when != null && Param(x.when.parameter) == id && x.when.equals == value);
+            if (s != null) Play(s.name);
+        }
         public int GetInteger(string name) { return Get<int>(Param(name)); }
         public int GetInteger(int id) { return Get<int>(id); }
         /// <summary>A trigger stays set until reset (no state machine consumes it).</summary>
@@ -121,22 +133,28 @@ namespace UnityEngine
         public AnimatorControllerParameter GetParameter(int index)
         {
             if (!m_byIndex.TryGetValue(index, out AnimatorControllerParameter p))
-                m_byIndex[index] = p = new AnimatorControllerParameter { nameHash = StringToHash("Parameter " + index) };
+                m_byIndex[index] = p = new AnimatorControllerParameter { nameHash = StringToHash(index < parameters.Count ? parameters[index] : "Parameter " + index) };
             return p;
         }
 
         // ---- states ----
-        public void Play(string stateName) { m_state = stateName; m_stateStart = Now; Run(Find(stateName)); }
+        public void Play(string stateName)
+        {
+            State s = Find(stateName);
+            int layer = s != null ? s.layer : 0;
+            m_state[layer] = stateName; m_stateStart[layer] = Now;
+            Run(s, layer);
+        }
         public void CrossFade(string stateName, float normalizedTransitionDuration) { Play(stateName); }
         public bool IsInTransition(int layerIndex) { return false; }
 
-        /// <summary>The state last played (on layer 0); other layers have none.</summary>
+        /// <summary>The state last played on the layer (a state not in the manifest plays on layer 0).</summary>
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
-            if (layerIndex != 0 || m_state == null) return default(AnimatorStateInfo);
-            State s = Find(m_state);
+            if (!m_state.TryGetValue(layerIndex, out string name)) return default(AnimatorStateInfo);
+            State s = Find(name);
             float length = s != null && s.length > 0f ? s.length : 1f;
-            return new AnimatorStateInfo { m_Name = m_state, m_NormalizedTime = (Now - m_stateStart) * speed / length };
+            return new AnimatorStateInfo { m_Name = name, m_NormalizedTime = (Now - m_stateStart[layerIndex]) * speed / length };
         }
 
         State Find(string name) { return states.Find(s => s.name == name); }
@@ -151,36 +169,38 @@ namespace UnityEngine
         internal override void CallDisable() { base.CallDisable(); m_run++; }
 
         /// <summary>Runs a manifest state: its behaviours' enter, its clip's events at their times, then the next state.</summary>
-        void Run(State s)
+        void Run(State s, int layer)
         {
-            int run = ++m_run;
+            m_layerRun.TryGetValue(layer, out int lr);
+            m_layerRun[layer] = ++lr;
+            int run = m_run;
             if (s == null) return;
             var info = new AnimatorStateInfo { m_Name = s.name };
             foreach (StateMachineBehaviour b in s.behaviours) b.OnStateEnter(this, info, 0);
             foreach (ClipEvent e in s.events)
-                After(e.time, run, () => { if (e.argument == null) gameObject.SendMessage(e.function, SendMessageOptions.DontRequireReceiver); else gameObject.SendMessage(e.function, e.argument, SendMessageOptions.DontRequireReceiver); });
-            After(s.length, run, () =>
+                After(e.time, run, layer, lr, () => { if (e.argument == null) gameObject.SendMessage(e.function, SendMessageOptions.DontRequireReceiver); else gameObject.SendMessage(e.function, e.argument, SendMessageOptions.DontRequireReceiver); });
+            After(s.length, run, layer, lr, () =>
             {
                 foreach (StateMachineBehaviour b in s.behaviours) b.OnStateExit(this, info, 0);
                 if (!string.IsNullOrEmpty(s.next)) Play(s.next);
             });
         }
 
-        void After(float seconds, int run, Action a)
+        void After(float seconds, int run, int layer, int layerRun, Action a)
         {
             float at = Now + seconds / (speed > 0f ? speed : 1f);
             bool unscaled = updateMode == AnimatorUpdateMode.UnscaledTime;
             Action check = null;
             check = () =>
             {
-                if (run != m_run || m_destroyed || !isActiveAndEnabled) return;
+                if (run != m_run || layerRun != m_layerRun[layer] || m_destroyed || !isActiveAndEnabled) return;
                 if ((unscaled ? Time.unscaledTime : Time.time) < at) { Engine.QueueDelayed(0f, check); return; }
                 a();
             };
             Engine.QueueDelayed(0f, check);
         }
 
-        void ICloneHook.OnCloned(Component copy) { ((Animator)copy).states = states; }
+        void ICloneHook.OnCloned(Component copy) { ((Animator)copy).states = states; ((Animator)copy).parameters = parameters; }
 
         /// <summary>No clips play: empty.</summary>
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) { return new AnimatorClipInfo[0]; }
