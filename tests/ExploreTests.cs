@@ -334,7 +334,7 @@ public class ExploreTests
         return ai.GetCurrentState();
     }
 
-    static SpawnableAnimal Raptor(Game game)
+    internal static SpawnableAnimal Raptor(Game game)
     {
         SpawnableAnimal raptor = null;
         game.Until(() => (raptor = Object.FindObjectOfType<SpawnableAnimal>()) != null && !raptor.m_isSpawning, what: "a raptor from the map's spawner");

@@ -1,8 +1,7 @@
 // Exploration's QTE battle: a raptor's bite while the QTE is ready opens the QTE scene, taps push the bar against
 // the raptor, and the end is a special dash (win) or a bite (lose) - from the start as the player reaches it.
-// The repository has no animation clips or controllers: the raptor's "attack" animation event and the QTE camera
-// state's OnQteBattleReadyToFight (an SMB_OnEnterEvent) are delivered by the test to the game's own receivers, as
-// the clip and the state would deliver them; the dinosaur's dash clip ending in "idle" is played on its animator.
+// The raptor is the one the map's animal spawner brings out; its bite, the QTE camera's ready message and the
+// special dash's return to idle come from the Animator states of the shipped manifests.
 using System.Linq;
 using Farmland;
 using Farmland.Data;
@@ -15,33 +14,24 @@ using static ExploreTests;
 
 public class QteTests
 {
-    /// <summary>A raptor thrown out beside the dinosaur, as a map's animal spawner places one (loot 910: the raptor).</summary>
-    static SpawnableAnimal Raptor(Game game)
-    {
-        var before = Object.FindObjectsOfType<SpawnableAnimal>();
-        Vector3 at = DinoPos + new Vector3(3, 0, 0);
-        GOISys.Instance.DynamicAddSpawner(at, 910);
-        SpawnableAnimal raptor = null;
-        game.Until(() => (raptor = Object.FindObjectsOfType<SpawnableAnimal>().Where(a => !before.Contains(a)).OrderBy(a => Vector3.Distance(a.transform.position, at)).FirstOrDefault()) != null && !raptor.m_isSpawning, what: "the raptor");
-        return raptor;
-    }
-
     static T Private<T>(object o, string field)
     {
         return (T)o.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(o);
     }
 
-    /// <summary>Walks the dinosaur into the raptor's reach until the raptor attacks, then its clip's "attack" event.</summary>
+    /// <summary>Walks the dinosaur into the raptor's reach until its bite (its attack clip's "attack" event) lands:
+    /// the QTE scene loads or the dinosaur is hurt.</summary>
     static void Bitten(Game game, SpawnableAnimal raptor)
     {
         Vector3 portal = GameObject.FindGameObjectWithTag("PortalBoard").transform.position; // kept away from: it ends the map
-        for (int i = 0; i < 400 && AiState(raptor) != AIState.attack; i++) // a dozing raptor wakes within its sleep time
+        int hurt = ExploreMgr.Instance.HurtedCnt;
+        for (int i = 0; i < 600 && !QteLoaded && ExploreMgr.Instance.HurtedCnt == hurt; i++) // a dozing raptor wakes within its sleep time
         {
             if (Vector3.Distance(raptor.transform.position, portal) < 6f) Step(game, GameObject.FindGameObjectWithTag("Respawn").transform.position);
             else if (Vector3.Distance(raptor.transform.position, DinoPos) > 1f) Step(game, raptor.transform.position);
             else game.Frames(1);
         }
-        Assert.Equal(AIState.attack, AiState(raptor));
+        Assert.True(QteLoaded || ExploreMgr.Instance.HurtedCnt > hurt, "bitten");
     }
 
     static bool QteLoaded { get { return SceneManager.GetSceneByName("QTE").isLoaded; } }
@@ -105,8 +95,9 @@ public class QteTests
             Game.Find<ExploreMainUI>().transform.Find("bottom/boost_button (1)/boost_button (2)").GetComponent<Button>().onClick.Invoke();
             Assert.Equal(AIState.dizzy_special_dash, AiState(raptor));
             Assert.True(Effect("qte_success"), "the special dash hit effect");
-            game.Until(() => AiState(raptor) == AIState.attack_idle, what: "the stunned raptor hurt");
+            game.Until(() => Private<int>(raptor, "m_hp") < 30, what: "the stunned raptor hurt");
             Assert.Equal(30 - ExploreMgr.Instance.CurrentDinosaurData.CommonAtk, Private<int>(raptor, "m_hp"));
+            Assert.Equal(AIState.attack_idle, AiState(raptor));
             Assert.Equal(requests, game.Server.Received.Count);
 
             game.Until(() => DinoState() == DinosaurControl.DinosaurCtrl.State.normal, maxFrames: 30, what: "the dash clip ending in idle");
@@ -136,7 +127,6 @@ public class QteTests
 
             stamina = ExploreMgr.Instance.DinoCtrller.CurStamina;
             Bitten(game, raptor);
-            game.Frames(10);
             Assert.False(QteLoaded, "no QTE within its cooldown");
             Assert.Equal(2, ExploreMgr.Instance.HurtedCnt);
             Assert.True(ExploreMgr.Instance.DinoCtrller.CurStamina <= stamina - 5, "the plain bite costs its attack in stamina");
