@@ -261,6 +261,7 @@ public class ExploreTests
             game.Until(() => Game.IsOpen<ExploreFailUI>(), what: "ExploreFailUI");
             var fail = Game.Find<ExploreFailUI>();
             Assert.True(fail.m_outOfStamina.activeSelf, "the revive offer shows");
+            Assert.Equal("x5", fail.transform.Find("failed_panel/panel/revive/text").GetComponent<Text>().text);
 
             int diamonds = PlayerMgr.Instance.playerInfo.m_diamond;
             Press(fail, "failed_panel/panel/revive");
