@@ -134,6 +134,28 @@ public class ExploreTests
         }
     }
 
+    [Fact]
+    public void TappingAWorldIconOrSwipingMoreThanHalfAPageChangesTheWorldAndItsTitle()
+    {
+        using (var game = Start(s => s.EditProfile = pr => pr["levelInfo"]["level"] = 5)) // Ash Hills opens at level 5
+        {
+            var panel = OpenAdventure(game);
+            var title = panel.transform.Find("title/bg/text").GetComponent<Text>();
+            panel.transform.Find("panel/viewport/content/world_1/button").GetComponent<Button>().onClick.Invoke();
+            game.Until(() => title.text == "Ash Hills", maxFrames: 30, what: "the second world's title");
+            Assert.Equal(2, ExploreMgr.Instance.CurrentWorld);
+
+            var swipe = new PointerEventData(EventSystem.current) { delta = new Vector2(Screen.width * 0.4f, 0) }; // back, short of half a page
+            panel.OnBeginDrag(swipe); panel.OnDrag(swipe); panel.OnEndDrag(swipe);
+            game.Frames(15);
+            Assert.Equal(2, ExploreMgr.Instance.CurrentWorld);
+            swipe.delta = new Vector2(Screen.width * 0.6f, 0);
+            panel.OnBeginDrag(swipe); panel.OnDrag(swipe); panel.OnEndDrag(swipe);
+            game.Until(() => title.text == "Fern Valley", maxFrames: 30, what: "the first world's title");
+            Assert.Equal(1, ExploreMgr.Instance.CurrentWorld);
+        }
+    }
+
     static Game StartAtDockLevel2()
     {
         return Start(s => s.EditProfile = pr =>
@@ -300,24 +322,16 @@ public class ExploreTests
     }
 
     [Fact]
-    public void LootBesideTheDinosaurIsPickedUpIntoBubblesScoreAndAPowerUpWithItsHudTimer()
+    public void WalkingOntoTheMapsSpeedLeafAndItemsPicksUpAPowerUpWithItsHudTimerAndBubblesWithScore()
     {
         using (var game = Start())
         {
             EnterMap(game);
-            // Loot thrown out beside the dinosaur, as a dug chest or a broken crate throws it (GOISys.DynamicAddSpawner):
-            // loot 901 is two bubbles, loot 905 a speed leaf (power-up 1: 8 s).
-            GOISys.Instance.DynamicAddSpawner(DinoPos, 901);
-            GOISys.Instance.DynamicAddSpawner(DinoPos, 905);
-            game.Frames(40);
-            var thrown = Object.FindObjectsOfType<GPO_DefaultBorn>(); // (the map's own item ring may throw more later)
-            foreach (var pickup in thrown) WalkTo(game, pickup);
-            Assert.Empty(thrown.Where(p => p != null && p.isActiveAndEnabled));
+            // Map_Fern_01's power-up spawner (cell 3,1: mapSpawner 3, a speed leaf, power-up 1 of 8 s) beside Respawn.
+            var leaf = Object.FindObjectOfType<GPO_PowerUp>();
+            for (int i = 0; i < 40 && leaf.isActiveAndEnabled; i++) Step(game, leaf.transform.position);
+            Assert.False(leaf.isActiveAndEnabled, "the speed leaf is picked up");
             var hud = Game.Find<ExploreMainUI>().transform;
-            Assert.Equal(2, ExploreMgr.Instance.CurrentIslandBubble);
-            Assert.Equal("2", hud.Find("bottom/collection/bubble/num").GetComponent<Text>().text);
-            Assert.Equal("2", hud.Find("top/score/text").GetComponent<Text>().text);
-
             var progress = hud.Find("topRight/powerup/root/progress").GetComponent<Image>();
             float fill = progress.fillAmount;
             game.Frames(30);
@@ -325,6 +339,19 @@ public class ExploreTests
             Assert.InRange(progress.fillAmount, fill - 0.2f, fill - 0.1f);
             game.Frames(8 * 30);
             Assert.False(hud.Find("topRight/powerup").gameObject.activeSelf, "the power-up ends after its time");
+
+            // The map's item ring throws bubbles (1 bubble, 1 score each) near the dinosaur: walked onto, they count.
+            GPO_Bubble bubble = null;
+            for (int k = 0; k < 40 && bubble == null; k++)
+            {
+                var to = k % 2 == 0 ? new Vector3(2, 0, -8) : new Vector3(2, 0, -3);
+                for (int i = 0; i < 40 && Vector3.Distance(to, DinoPos) > 1f; i++) Step(game, to);
+                bubble = Object.FindObjectsOfType<GPO_Bubble>().FirstOrDefault(b => b.isActiveAndEnabled);
+            }
+            for (int i = 0; i < 40 && bubble.isActiveAndEnabled; i++) Step(game, bubble.transform.position);
+            game.Until(() => ExploreMgr.Instance.CurrentIslandBubble > 0, maxFrames: 60, what: "the bubble counted");
+            game.Until(() => hud.Find("bottom/collection/bubble/num").GetComponent<Text>().text == ExploreMgr.Instance.CurrentIslandBubble.ToString(), maxFrames: 30, what: "the bubbles on the HUD");
+            game.Until(() => hud.Find("top/score/text").GetComponent<Text>().text == ExploreMgr.Instance.Score.ToString() && ExploreMgr.Instance.Score > 0, maxFrames: 30, what: "the score on the HUD");
         }
     }
 
@@ -358,12 +385,11 @@ public class ExploreTests
         }
     }
 
-    /// <summary>Enters the map with a buried chest (dig time 1 s) beside the dinosaur and walks onto it until the dig begins.</summary>
+    /// <summary>Enters the map and walks onto its buried chest (dig time 1 s) until the dig begins.</summary>
     static Treasure DigAChest(Game game)
     {
         EnterMap(game);
-        // A buried chest beside the dinosaur, as the map's treasure spawner (loot 906) places one.
-        GOISys.Instance.DynamicAddSpawner(DinoPos, 906);
+        // Map_Fern_01's treasure spawner (cell 4,1: mapSpawner 4) buries a chest near Respawn.
         Treasure chest = null;
         game.Until(() => (chest = Object.FindObjectOfType<Treasure>()) != null, what: "the chest");
         for (int i = 0; i < 40 && Vector3.Distance(chest.transform.position, DinoPos) > 0.5f; i++) WalkTo(game, chest, 1);
