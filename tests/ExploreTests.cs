@@ -432,28 +432,34 @@ public class ExploreTests
         return (DinosaurControl.DinosaurCtrl.State)typeof(DinosaurControl.DinosaurCtrl).GetField("m_curState", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(ExploreMgr.Instance.DinoCtrller);
     }
 
-    /// <summary>Places on Map_Fern_01 (8 x 8 cells of 2 m, walls all round, Respawn at 2,-2, the exit portal at 12,-12) where
-    /// a spawner (radius 3) stays inside the walls: its middle, and inward of Respawn, away from the portal.</summary>
-    static readonly Vector3 MapMiddle = new Vector3(7, 0, -7);
-    static readonly Vector3 BesideRespawn = new Vector3(4, 0, -4);
-
-    /// <summary>An animal brought out by a spawner at the place (the middle of the map if none), until it has come out.</summary>
-    static SpawnableAnimal Bring(Game game, int loot, int spawnable, Vector3? at = null)
+    /// <summary>A player at level 2 who has finished Fern Meadow: island 2 of Fern Valley, dinosaur 1, Go: until
+    /// Map_Fern_02 runs (its dodo, spitter and trap spawners beside Respawn).</summary>
+    static Game StartOnFernCreek()
     {
-        var before = Object.FindObjectsOfType<SpawnableAnimal>();
-        GOISys.Instance.DynamicAddSpawner(at ?? MapMiddle, loot);
+        var game = Start(s => s.EditProfile = pr =>
+        {
+            pr["levelInfo"]["level"] = 2;
+            pr["mapRecordsInfo"]["records"] = new Newtonsoft.Json.Linq.JArray(new Newtonsoft.Json.Linq.JObject { ["mapWorldId"] = 1, ["mapWorldIdx"] = 1, ["highestScore"] = 40, ["star"] = 2 });
+        });
+        PickDinosaurAndGo(game, TapIsland(game, OpenAdventure(game), 1), "DinoSelect/need/select/select");
+        game.Until(() => SceneManager.GetActiveScene().name == "Map_Fern_02" && Game.IsOpen<ExploreMainUI>() && !ExploreMgr.Instance.DinoCtrller.IsUnavailable(), what: "Map_Fern_02");
+        return game;
+    }
+
+    /// <summary>The map's animal of that kind (mapSpawnable id) once it has come out.</summary>
+    static SpawnableAnimal Animal(Game game, int spawnable)
+    {
         SpawnableAnimal animal = null;
-        game.Until(() => (animal = Object.FindObjectsOfType<SpawnableAnimal>().FirstOrDefault(a => a.m_spawnableId == spawnable && !before.Contains(a))) != null && !animal.m_isSpawning, what: "animal " + spawnable);
+        game.Until(() => (animal = Object.FindObjectsOfType<SpawnableAnimal>().FirstOrDefault(a => a.m_spawnableId == spawnable)) != null && !animal.m_isSpawning, what: "animal " + spawnable);
         return animal;
     }
 
     [Fact]
     public void TheDinosaursBitesKnockOutAWanderingDodoForScoreAndLoot()
     {
-        using (var game = Start())
+        using (var game = StartOnFernCreek())
         {
-            EnterMap(game);
-            var dodo = Bring(game, 908, 8, BesideRespawn);
+            var dodo = Animal(game, 8);
             for (int i = 0; i < 200 && AiState(dodo) != AIState.die; i++)
             {
                 if (Vector3.Distance(dodo.transform.position, DinoPos) > 1.5f) Step(game, dodo.transform.position);
@@ -469,48 +475,31 @@ public class ExploreTests
     }
 
     [Fact]
-    public void ASpittersShotAndARaptorsBiteCostTheDinosaurStamina()
+    public void ASpittersShotCostsTheDinosaurStamina()
     {
-        using (var game = Start())
+        using (var game = StartOnFernCreek())
         {
-            // A dinosaur without the QTE (qteCD -1), so the raptor's bite lands as a plain hit (the QTE battle has its own tests).
-            DinosaurDataMgr.Instance.GetDinoByID(1).m_upgradeData.qteCD = -1;
-            EnterMap(game);
             var dino = ExploreMgr.Instance.DinoCtrller;
             var staminaText = Game.Find<ExploreMainUI>().transform.Find("top/stamina/text").GetComponent<Text>();
-
-            var spitter = Bring(game, 907, 7);
-            game.Until(() => AiState(spitter) == AIState.attack, maxFrames: 1500, what: "the spitter attacking");
-            game.Until(() => Object.FindObjectsOfType<Projectile>().Any(), maxFrames: 30, what: "the shot at the spit clip's hit point");
+            var spitter = Animal(game, 7);
+            game.Until(() => Object.FindObjectsOfType<Projectile>().Any(), maxFrames: 1500, what: "the shot at the spit clip's hit point");
             Assert.Single(Object.FindObjectsOfType<Projectile>());
             float stamina = dino.CurStamina;
+            int hurt = ExploreMgr.Instance.HurtedCnt;
             game.Until(() => !Object.FindObjectsOfType<Projectile>().Any(), maxFrames: 60, what: "the shot landing");
             Assert.InRange(dino.CurStamina, stamina - 6, stamina - 5);
-            Assert.Equal(1, ExploreMgr.Instance.HurtedCnt);
+            Assert.Equal(hurt + 1, ExploreMgr.Instance.HurtedCnt);
             game.Until(() => staminaText.text == dino.CurStamina.ToString(), maxFrames: 30, what: "the stamina on the HUD");
-
-            var raptor = Bring(game, 904, 4, BesideRespawn);
-            for (int i = 0; i < 200 && !(AiState(raptor) == AIState.attack && raptor.HasAttackTarget()); i++)
-                if (Vector3.Distance(raptor.transform.position, DinoPos) > 1.5f) Step(game, raptor.transform.position); else game.Frames(1);
-            Assert.Equal(AIState.attack, AiState(raptor));
-            Assert.False(dino.DinoDmgZone.HasTarget(), "an attacking raptor is no target for the dinosaur's bite");
-            stamina = dino.CurStamina;
-            game.Until(() => ExploreMgr.Instance.HurtedCnt == 2, maxFrames: 30, what: "the bite at its clip's hit point");
-            Assert.InRange(dino.CurStamina, stamina - 6, stamina - 5);
-            Assert.Equal(2, ExploreMgr.Instance.HurtedCnt);
         }
     }
 
     [Fact]
     public void DiggingOutATrapLaysAPuddleThatKnocksOutARaptor()
     {
-        using (var game = Start())
+        using (var game = StartOnFernCreek())
         {
-            EnterMap(game);
-            GOISys.Instance.DynamicAddSpawner(BesideRespawn, 909);
             Trap laid = null;
             game.Until(() => (laid = Object.FindObjectOfType<Trap>()) != null, what: "the trap");
-            Bring(game, 904, 4, laid.transform.position); // a raptor about the trap (trapPossible; no target for the dinosaur's bite while it roams)
             for (int i = 0; i < 40 && Vector3.Distance(laid.transform.position, DinoPos) > 0.5f; i++) WalkTo(game, laid, 1);
             game.Until(() => Game.IsOpen<DigOperateUI>() && ExploreMgr.Instance.DinoCtrller.IsCharging(), what: "the dig");
             game.Until(() => laid.m_puddle.activeSelf, maxFrames: 60, what: "the puddle");

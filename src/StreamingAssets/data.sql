@@ -1214,6 +1214,9 @@ INSERT INTO `mapSpawner` VALUES (1, 2, 10, 2, 4, 3.0, 5.0, 900);
 INSERT INTO `mapSpawner` VALUES (2, 6, 10, 1, 2, 4.0, 8.0, 904);
 INSERT INTO `mapSpawner` VALUES (3, 3, 5, 1, 1, 2.0, 15.0, 905);
 INSERT INTO `mapSpawner` VALUES (4, 4, 5, 1, 1, 2.0, 30.0, 906);
+INSERT INTO `mapSpawner` VALUES (5, 101, 0, 1, 1, 1.0, 30.0, 909);
+INSERT INTO `mapSpawner` VALUES (6, 100, 0, 1, 1, 2.0, 30.0, 908);
+INSERT INTO `mapSpawner` VALUES (7, 100, 0, 1, 1, 2.0, 30.0, 907);
 
 -- mapSpawnerProb: MapSpawnerProbData (Assets/UXF/Scripts/Configs/MapSpawnerProb.cs)
 DROP TABLE IF EXISTS `mapSpawnerProb`;
