@@ -156,11 +156,12 @@ public class ExploreTests
         }
     }
 
-    static Game StartAtDockLevel2()
+    static Game StartAtDockLevel2(System.Action<GameServer.Server> more = null)
     {
-        return Start(s => s.EditProfile = pr =>
+        return Start(s =>
         {
-            foreach (var b in pr["islandInfo"]["buildings"]) if ((int)b["tid"] == 1015) b["level"] = 2;
+            s.EditProfile = pr => { foreach (var b in pr["islandInfo"]["buildings"]) if ((int)b["tid"] == 1015) b["level"] = 2; };
+            more?.Invoke(s);
         });
     }
 
@@ -195,18 +196,18 @@ public class ExploreTests
     {
         using (var game = Start())
         {
-            var panel = OpenAdventure(game);
-            TapIsland(game, panel, 1);
+            TapIsland(game, OpenAdventure(game), 1);
             Assert.Contains(string.Format(LocalizationMgr.Instance.GetString("UI_Text_0020"), 2), Tips());
-
-            var dinos = DinosaurDataMgr.Instance.GetAllDinos().Values.ToList();
-            foreach (var d in dinos) d.m_rtData.m_animalStatus = AnimalStatus.Explore;
-            TapIsland(game, panel, 0);
+        }
+        // Every dinosaur out on a delivery (the server's convoy time): no idle adult.
+        using (var game = Start(s => s.EditProfile = pr => { foreach (var d in pr["dinosaursInfo"]["dinosaurs"]) d["convoyRemainTime"] = 600; }))
+        {
+            TapIsland(game, OpenAdventure(game), 0);
             Assert.Contains(string.Format(LocalizationMgr.Instance.GetString("UI_Text_0001"), UtilityDataMgr.Instance.ConfigData.Animal_Adult_Level), Tips());
-            foreach (var d in dinos) d.m_rtData.m_animalStatus = AnimalStatus.Free;
-
-            DockEnergyMgr.Instance.dockEnergyData.m_rtData.m_curEnergy = 1;
-            var pre = TapIsland(game, panel, 0);
+        }
+        using (var game = Start(s => s.EditProfile = pr => { pr["dockEnergyInfo"]["curEnergy"] = 1; pr["dockEnergyInfo"]["nextTime"] = 300; }))
+        {
+            var pre = TapIsland(game, OpenAdventure(game), 0);
             Assert.Contains(LocalizationMgr.Instance.GetString("UI_Text_0058"), Tips());
             Assert.False(pre != null && pre.isActiveAndEnabled, "no PreBattleUI");
         }
@@ -273,14 +274,16 @@ public class ExploreTests
         }
     }
 
+    /// <summary>The server's starting dinosaur 1 with just over the stamina a run needs (20): its run drains it in seconds.</summary>
+    static void Tired(GameServer.Server s) { s.EditProfile += pr => pr["dinosaursInfo"]["dinosaurs"][0]["stamina"] = 22; }
+
     [Fact]
     public void OutOfStaminaOffersAPaidReviveAndGivingUpEndsTheRun()
     {
-        using (var game = Start())
+        using (var game = Start(Tired))
         {
             EnterMap(game);
-            ExploreMgr.Instance.OnHit_Player(100000);
-            game.Until(() => Game.IsOpen<ExploreFailUI>(), what: "ExploreFailUI");
+            game.Until(() => Game.IsOpen<ExploreFailUI>(), maxFrames: 30 * 40, what: "ExploreFailUI");
             var fail = Game.Find<ExploreFailUI>();
             Assert.True(fail.m_outOfStamina.activeSelf, "the revive offer shows");
             Assert.Equal("x5", fail.transform.Find("failed_panel/panel/revive/text").GetComponent<Text>().text);
@@ -292,9 +295,7 @@ public class ExploreTests
             Assert.InRange(ExploreMgr.Instance.DinoCtrller.CurStamina, ExploreMgr.Instance.CurrentDinosaurData.reviveStamina - 2, ExploreMgr.Instance.CurrentDinosaurData.reviveStamina);
             game.Until(() => !ExploreMgr.Instance.DinoCtrller.IsUnavailable(), maxFrames: 60, what: "the dinosaur running again");
 
-            game.Frames(2);
-            ExploreMgr.Instance.OnHit_Player(100000);
-            game.Until(() => Game.IsOpen<ExploreFailUI>(), what: "ExploreFailUI again");
+            game.Until(() => Game.IsOpen<ExploreFailUI>(), maxFrames: 30 * 70, what: "ExploreFailUI again");
             fail = Game.Find<ExploreFailUI>();
             Press(fail, "failed_panel/close");
             game.Frames(2);
@@ -512,7 +513,7 @@ public class ExploreTests
     [Fact]
     public void ASurvivalRunEndsWhenStaminaRunsOutWithItsResultAndExploreComplete()
     {
-        using (var game = StartAtDockLevel2())
+        using (var game = StartAtDockLevel2(Tired))
         {
             OpenSurvival(game);
             Game.Find<SelectWorldPanel>().transform.Find("island_go").GetComponent<Button>().onClick.Invoke();
@@ -524,8 +525,8 @@ public class ExploreTests
             Assert.Equal(Chart.Survival, ExploreMgr.Instance.CurChart);
             Assert.Equal("4001", game.Server.Received.Single(r => r.Path == "/map/entry").Form["mapGroupID"]);
 
-            ExploreMgr.Instance.OnHit_Player(100000); // stamina to 0: a survival run has no revive, it ends with its result
-            game.Until(() => game.Requests("/map/complete") == 1, what: "explore_complete");
+            // Its stamina runs out: a survival run has no revive, it ends with its result.
+            game.Until(() => game.Requests("/map/complete") == 1, maxFrames: 30 * 40, what: "explore_complete");
             var done = game.Server.Received.Single(r => r.Path == "/map/complete").Form;
             Assert.Equal("1", done["end"]);
             Assert.Equal("0", done["stamina"]);
