@@ -156,6 +156,22 @@ public class ExploreTests
         }
     }
 
+    [Fact]
+    public void AnIslandBeforeItsPredecessorIsRefusedByATipThatLeavesTheWorldMapInPlace()
+    {
+        using (var game = Start(s => s.EditProfile = pr => pr["levelInfo"]["level"] = 2))
+        {
+            var panel = OpenAdventure(game);
+            Assert.Null(TapIsland(game, panel, 1));
+            Assert.Contains(LocalizationMgr.Instance.GetString("UI_Text_0243"), Tips());
+            var pre = TapIsland(game, panel, 0);
+            pre.transform.Find("BtnClose").GetComponent<Button>().onClick.Invoke();
+            game.Frames(2);
+            Assert.True(panel.gameObject.activeInHierarchy, "the world panel shows again under the closed preview");
+            Assert.True(Game.IsOpen<ExploreEntryUI>());
+        }
+    }
+
     static Game StartAtDockLevel2(System.Action<GameServer.Server> more = null)
     {
         return Start(s =>
@@ -574,6 +590,7 @@ public class ExploreTests
             game.Until(() => Game.IsOpen<ExploreMainUI>() && Core.Instance.gameLocation == GameLocation.Explore, what: "the map loaded again for the run, with its HUD");
             Assert.Equal("Map_Ash_01", SceneManager.GetActiveScene().name);
             Assert.Equal(1001, ExploreMgr.Instance.CurrentDinosaurData.m_cfgData.id);
+            Assert.Equal(3, ExploreMgr.Instance.CurrentDinosaurData.m_rtData.m_level);
             Assert.Equal(3, ExploreMgr.Instance.CurLevel.id); // mapList 3, found by the scene's name
             Assert.Equal(GameObject.FindGameObjectWithTag("Respawn").transform.position, DinoPos);
             Assert.Equal(99, (int)ExploreMgr.Instance.DinoCtrller.CurStamina);

@@ -1357,6 +1357,7 @@ public class ExploreMgr : MonoBehaviour {
 
         CurrentDinosaurData.m_rtData = new DinosaurRuntimeData();
         CurrentDinosaurData.m_rtData.m_stamina = 99;
+        CurrentDinosaurData.m_rtData.m_level = CurrentDinosaurData.m_upgradeData.level;
         CreateExploreAnimal();
         InitExploreRecord();
         OnStartExploreEvent();
