@@ -35,7 +35,7 @@ public class ExploreTests
 
     static Transform Charts(ExploreBoatUI boat) { return boat.m_chartPre.transform.parent; }
 
-    static SelectWorldPanel OpenAdventure(Game game)
+    internal static SelectWorldPanel OpenAdventure(Game game)
     {
         var boat = TapDock(game);
         Charts(boat).GetComponentsInChildren<Button>(true).First(b => b.name == "m_chartPre(Clone)").onClick.Invoke();
@@ -43,7 +43,7 @@ public class ExploreTests
         return Game.Find<SelectWorldPanel>();
     }
 
-    static PreBattle.PreBattleUI TapIsland(Game game, SelectWorldPanel panel, int i)
+    internal static PreBattle.PreBattleUI TapIsland(Game game, SelectWorldPanel panel, int i)
     {
         panel.transform.Find("island_group/island_" + i).GetComponent<Button>().onClick.Invoke();
         game.Frames(2);
@@ -51,7 +51,7 @@ public class ExploreTests
     }
 
     /// <summary>The texts of the tips on screen (a tip fades out by itself; several can show at once).</summary>
-    static string[] Tips() { return Object.FindObjectsOfType<SimpleTipUI>().Where(t => t.isActiveAndEnabled).Select(t => t.m_txtTip.text).ToArray(); }
+    internal static string[] Tips() { return Object.FindObjectsOfType<SimpleTipUI>().Where(t => t.isActiveAndEnabled).Select(t => t.m_txtTip.text).ToArray(); }
 
     /// <summary>Island 1 of Fern Valley, dinosaur 1 picked in the list, Go: until the map scene runs with its HUD.</summary>
     internal static void EnterMap(Game game)
@@ -63,12 +63,12 @@ public class ExploreTests
     }
 
     /// <summary>The preview's select button → DinoListUI: dinosaur 1, OK → Go.</summary>
-    static void PickDinosaurAndGo(Game game, PreBattle.PreBattleUI pre, string select)
+    static void PickDinosaurAndGo(Game game, PreBattle.PreBattleUI pre, string select, int dinosaur = 1)
     {
         pre.transform.Find(select).GetComponent<Button>().onClick.Invoke();
         game.Frames(2);
         var list = Game.Find<DinoListUI>();
-        list.GetComponentsInChildren<DinoItemBase>().First(i => i.DinoData.m_rtData.m_id == 1).OnPointerClick(null);
+        list.GetComponentsInChildren<DinoItemBase>().First(i => i.DinoData.m_rtData.m_id == dinosaur).OnPointerClick(null);
         list.OnBtnOK();
         game.Frames(2);
         pre.transform.Find("BtnGo").GetComponent<Button>().onClick.Invoke();
@@ -245,6 +245,21 @@ public class ExploreTests
             var hud = Game.Find<ExploreMainUI>().transform;
             Assert.Equal(ExploreMgr.Instance.DinoCtrller.CurStamina.ToString(), hud.Find("top/stamina/text").GetComponent<Text>().text);
             Assert.Equal("0", hud.Find("top/score/text").GetComponent<Text>().text);
+        }
+    }
+
+    [Fact]
+    public void ADinosaurWithATalentStoneShowsItOnTheHud()
+    {
+        using (var game = Start())
+        {
+            // The server's dinosaur 3 (Velociraptor) holds stone-3 (Miller Stone) in its one slot.
+            PickDinosaurAndGo(game, TapIsland(game, OpenAdventure(game), 0), "DinoSelect/need/select/select", 3);
+            game.Until(() => Game.IsOpen<ExploreMainUI>() && ExploreMgr.Instance.DinoCtrller != null && !ExploreMgr.Instance.DinoCtrller.IsUnavailable(), what: "the map");
+            Assert.Equal("3", game.Server.Received.Single(r => r.Path == "/map/entry").Form["dinosaurID"]);
+            var talent = Game.Find<ExploreMainUI>().transform.Find("Talent");
+            Assert.Equal(new[] { true, false, false }, talent.Cast<Transform>().Select(t => t.gameObject.activeSelf));
+            Assert.StartsWith("Miller Stone\n", talent.Find("t0/Image/Text").GetComponent<Text>().text);
         }
     }
 
