@@ -63,7 +63,7 @@ public class ExploreTests
     }
 
     /// <summary>The preview's select button → DinoListUI: dinosaur 1, OK → Go.</summary>
-    static void PickDinosaurAndGo(Game game, PreBattle.PreBattleUI pre, string select, int dinosaur = 1)
+    internal static void PickDinosaurAndGo(Game game, PreBattle.PreBattleUI pre, string select, int dinosaur = 1)
     {
         pre.transform.Find(select).GetComponent<Button>().onClick.Invoke();
         game.Frames(2);
@@ -74,7 +74,7 @@ public class ExploreTests
         pre.transform.Find("BtnGo").GetComponent<Button>().onClick.Invoke();
     }
 
-    static void Drag(Game game, Vector2 dir, int frames)
+    internal static void Drag(Game game, Vector2 dir, int frames)
     {
         var pad = UITouchPad.Instance;
         var from = new Vector2(300, 300);
@@ -281,7 +281,7 @@ public class ExploreTests
         }
     }
 
-    static void Press(Component ui, string path) { ui.transform.Find(path).GetComponent<Button>().onClick.Invoke(); }
+    internal static void Press(Component ui, string path) { ui.transform.Find(path).GetComponent<Button>().onClick.Invoke(); }
 
     [Fact]
     public void PauseOpensTheBagAndOutQuitsTheRunHome()
@@ -338,12 +338,27 @@ public class ExploreTests
     }
 
     [Fact]
+    public void ADashTowardsTheBorderStopsAtItsWall()
+    {
+        using (var game = Start())
+        {
+            EnterMap(game);
+            Drag(game, new Vector2(0, 100), 2); // turned north: Map_Fern_01's border row (z 0, a wall to z -1) is a metre ahead
+            Press(Game.Find<ExploreMainUI>(), "bottom/boost_button");
+            game.Frames(15);
+            Assert.Equal(DinosaurControl.DinosaurCtrl.State.normal, DinoState());
+            Assert.InRange(DinoPos.z, -1.5f, -0.9f);
+        }
+    }
+
+    [Fact]
     public void BoostButtonDashesForwardAndSpendsBoost()
     {
         using (var game = Start())
         {
             EnterMap(game);
             var dino = ExploreMgr.Instance.DinoCtrller;
+            Drag(game, new Vector2(0, -100), 20); // walked south from Respawn, room ahead of its snout (north) up to the border
             Vector3 from = DinoPos;
             float boost = dino.CurBoost;
             Press(Game.Find<ExploreMainUI>(), "bottom/boost_button");

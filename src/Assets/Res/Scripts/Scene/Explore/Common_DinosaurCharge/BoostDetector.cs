@@ -46,7 +46,7 @@ public class BoostDetector : MonoBehaviour
 		{
 			if (col.gameObject.layer == layer_wall)
 			{
-				ExploreMgr.Instance.DinoCtrller.RequestStateChange(DinosaurControl.DinosaurCtrl.State.normal);
+				ExploreMgr.Instance.DinoCtrller.RequestStateChange(DinosaurControl.DinosaurCtrl.State.normal, true);
 			}
 			else if (col.gameObject.layer == layer_destructible || col.gameObject.layer == layer_destructible_ex)
 			{
