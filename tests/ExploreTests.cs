@@ -481,20 +481,20 @@ public class ExploreTests
 
     /// <summary>A player at level 2 who has finished Fern Meadow: island 2 of Fern Valley, dinosaur 1, Go: until
     /// Map_Fern_02 runs (its dodo, spitter and trap spawners beside Respawn).</summary>
-    static Game StartOnFernCreek()
+    internal static Game StartOnFernCreek(int dinosaur = 1)
     {
         var game = Start(s => s.EditProfile = pr =>
         {
             pr["levelInfo"]["level"] = 2;
             pr["mapRecordsInfo"]["records"] = new Newtonsoft.Json.Linq.JArray(new Newtonsoft.Json.Linq.JObject { ["mapWorldId"] = 1, ["mapWorldIdx"] = 1, ["highestScore"] = 40, ["star"] = 2 });
         });
-        PickDinosaurAndGo(game, TapIsland(game, OpenAdventure(game), 1), "DinoSelect/need/select/select");
+        PickDinosaurAndGo(game, TapIsland(game, OpenAdventure(game), 1), "DinoSelect/need/select/select", dinosaur);
         game.Until(() => SceneManager.GetActiveScene().name == "Map_Fern_02" && Game.IsOpen<ExploreMainUI>() && !ExploreMgr.Instance.DinoCtrller.IsUnavailable(), what: "Map_Fern_02");
         return game;
     }
 
     /// <summary>The map's animal of that kind (mapSpawnable id) once it has come out.</summary>
-    static SpawnableAnimal Animal(Game game, int spawnable)
+    internal static SpawnableAnimal Animal(Game game, int spawnable)
     {
         SpawnableAnimal animal = null;
         game.Until(() => (animal = Object.FindObjectsOfType<SpawnableAnimal>().FirstOrDefault(a => a.m_spawnableId == spawnable)) != null && !animal.m_isSpawning, what: "animal " + spawnable);
