@@ -358,13 +358,13 @@ public class ExploreTests
         {
             EnterMap(game);
             var dino = ExploreMgr.Instance.DinoCtrller;
-            Drag(game, new Vector2(0, -100), 20); // walked south from Respawn, room ahead of its snout (north) up to the border
+            Drag(game, new Vector2(100, 0), 10); // turned east, along the open row
             Vector3 from = DinoPos;
             float boost = dino.CurBoost;
             Press(Game.Find<ExploreMainUI>(), "bottom/boost_button");
             Assert.Equal(boost - 10, dino.CurBoost, 1);
             game.Frames(10);
-            Assert.True(Vector3.Distance(from, DinoPos) > 3f, "the dash carries the dinosaur forward: " + from + " -> " + DinoPos);
+            Assert.True(DinoPos.x - from.x > 3f, "the dash carries the dinosaur the way it faces: " + from + " -> " + DinoPos);
         }
     }
 
