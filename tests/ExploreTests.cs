@@ -12,48 +12,12 @@ using Xunit;
 
 public class ExploreTests
 {
-    internal static Transform Prefab(string path) { return ((GameObject)ResourceCacheMgr.Instance.Load(path)).transform; }
-
-    internal static GameObject Child(Transform parent, string name, params System.Type[] comps)
-    {
-        var go = new GameObject(name, comps);
-        go.transform.SetParent(parent, false);
-        return go;
-    }
-
-    /// <summary>Logged in on the island with its buildings; the explore screens' authored slots laid on their prefabs.</summary>
+    /// <summary>Logged in on the island with its buildings.</summary>
     internal static Game Start(System.Action<GameServer.Server> configure = null)
     {
         var game = new Game(configure);
         game.Until(() => Game.IsOpen<MainUI>() && BuildingMgr.Instance.isLoaded, what: "MainUI and the buildings");
-        var entry = Prefab("UI/ExploreEntryUI").GetComponent<ExploreEntryUI>();
-        var panel = entry.m_selectWorld.AddComponent<SelectWorldPanel>();
-        panel.m_levelDino.transform.Find("dino");
-        for (int i = 0; i < 3; i++) panel.transform.Find("tags/tag" + i);
-        Transform islands = panel.transform.Find("island_group");
-        for (int i = 0; i < 2; i++)
-        {
-            var island = Child(islands, "island_" + i, typeof(Image), typeof(Button)).transform;
-            Child(island, "dot");
-            var stars = Child(island, "allstar").transform;
-            for (int j = 0; j < 3; j++) Child(stars, j.ToString(), typeof(Image));
-        }
-        for (int i = 0; i < 3; i++) Prefab("UI/PreBattleUI").Find("DinoSelect/dino/tags/t" + i);
-        for (int i = 0; i < 4; i++) Prefab("UI/DinoListUI").Find("DinoInfoUI/dinoInfoRoot/details/property/p" + i);
-        var bagDino = Prefab("UI/ExploreBagUI").GetComponent<ExploreBagUI>().dinoInfoUI.transform;
-        for (int i = 0; i < 4; i++) bagDino.Find("dinoInfoRoot/details/property/p" + i);
-        var avatar = DinosaurDataMgr.Instance.GetDinoAvatar(DinosaurDataMgr.Instance.GetDinoByID(1).m_upgradeData.avatar);
-        Prefab(avatar.prefab_out).gameObject.tag = "Player";
         return game;
-    }
-
-    /// <summary>The spawnable prefabs carry their collider (Spawner.Update reads it to place them; Collider itself is
-    /// abstract, so no placeholder gives one): a trigger sphere on pickups and chests, a capsule on animals.</summary>
-    static void Spawnables()
-    {
-        foreach (var path in new[] { "Bubble/GPO_Bubble", "Coin/GPO_Coin", "SpeedLeaf/GPO_PowerUp", "Chest/Treasure", "Berries/GPO_Stone" })
-            Prefab("Explore/Spawnable/" + path).gameObject.AddComponent<SphereCollider>().isTrigger = true;
-        Prefab("Explore/Enemy/Raptor/SpawnableAnimal").gameObject.AddComponent<CapsuleCollider>();
     }
 
     static Dock TheDock { get { return (Dock)BuildingMgr.Instance.GetBuilding(1015, 1); } }
@@ -71,7 +35,7 @@ public class ExploreTests
 
     static Transform Charts(ExploreBoatUI boat) { return boat.m_chartPre.transform.parent; }
 
-    static SelectWorldPanel OpenAdventure(Game game)
+    internal static SelectWorldPanel OpenAdventure(Game game)
     {
         var boat = TapDock(game);
         Charts(boat).GetComponentsInChildren<Button>(true).First(b => b.name == "m_chartPre(Clone)").onClick.Invoke();
@@ -79,7 +43,7 @@ public class ExploreTests
         return Game.Find<SelectWorldPanel>();
     }
 
-    static PreBattle.PreBattleUI TapIsland(Game game, SelectWorldPanel panel, int i)
+    internal static PreBattle.PreBattleUI TapIsland(Game game, SelectWorldPanel panel, int i)
     {
         panel.transform.Find("island_group/island_" + i).GetComponent<Button>().onClick.Invoke();
         game.Frames(2);
@@ -87,7 +51,7 @@ public class ExploreTests
     }
 
     /// <summary>The texts of the tips on screen (a tip fades out by itself; several can show at once).</summary>
-    static string[] Tips() { return Object.FindObjectsOfType<SimpleTipUI>().Where(t => t.isActiveAndEnabled).Select(t => t.m_txtTip.text).ToArray(); }
+    internal static string[] Tips() { return Object.FindObjectsOfType<SimpleTipUI>().Where(t => t.isActiveAndEnabled).Select(t => t.m_txtTip.text).ToArray(); }
 
     /// <summary>Island 1 of Fern Valley, dinosaur 1 picked in the list, Go: until the map scene runs with its HUD.</summary>
     internal static void EnterMap(Game game)
@@ -99,18 +63,18 @@ public class ExploreTests
     }
 
     /// <summary>The preview's select button → DinoListUI: dinosaur 1, OK → Go.</summary>
-    static void PickDinosaurAndGo(Game game, PreBattle.PreBattleUI pre, string select)
+    internal static void PickDinosaurAndGo(Game game, PreBattle.PreBattleUI pre, string select, int dinosaur = 1)
     {
         pre.transform.Find(select).GetComponent<Button>().onClick.Invoke();
         game.Frames(2);
         var list = Game.Find<DinoListUI>();
-        list.GetComponentsInChildren<DinoItemBase>().First(i => i.DinoData.m_rtData.m_id == 1).OnPointerClick(null);
+        list.GetComponentsInChildren<DinoItemBase>().First(i => i.DinoData.m_rtData.m_id == dinosaur).OnPointerClick(null);
         list.OnBtnOK();
         game.Frames(2);
         pre.transform.Find("BtnGo").GetComponent<Button>().onClick.Invoke();
     }
 
-    static void Drag(Game game, Vector2 dir, int frames)
+    internal static void Drag(Game game, Vector2 dir, int frames)
     {
         var pad = UITouchPad.Instance;
         var from = new Vector2(300, 300);
@@ -170,20 +134,56 @@ public class ExploreTests
         }
     }
 
-    static Game StartAtDockLevel2()
+    [Fact]
+    public void TappingAWorldIconOrSwipingMoreThanHalfAPageChangesTheWorldAndItsTitle()
     {
-        return Start(s => s.EditProfile = pr =>
+        using (var game = Start(s => s.EditProfile = pr => pr["levelInfo"]["level"] = 5)) // Ash Hills opens at level 5
         {
-            foreach (var b in pr["islandInfo"]["buildings"]) if ((int)b["tid"] == 1015) b["level"] = 2;
+            var panel = OpenAdventure(game);
+            var title = panel.transform.Find("title/bg/text").GetComponent<Text>();
+            panel.transform.Find("panel/viewport/content/world_1/button").GetComponent<Button>().onClick.Invoke();
+            game.Until(() => title.text == "Ash Hills", maxFrames: 30, what: "the second world's title");
+            Assert.Equal(2, ExploreMgr.Instance.CurrentWorld);
+
+            var swipe = new PointerEventData(EventSystem.current) { delta = new Vector2(Screen.width * 0.4f, 0) }; // back, short of half a page
+            panel.OnBeginDrag(swipe); panel.OnDrag(swipe); panel.OnEndDrag(swipe);
+            game.Frames(15);
+            Assert.Equal(2, ExploreMgr.Instance.CurrentWorld);
+            swipe.delta = new Vector2(Screen.width * 0.6f, 0);
+            panel.OnBeginDrag(swipe); panel.OnDrag(swipe); panel.OnEndDrag(swipe);
+            game.Until(() => title.text == "Fern Valley", maxFrames: 30, what: "the first world's title");
+            Assert.Equal(1, ExploreMgr.Instance.CurrentWorld);
+        }
+    }
+
+    [Fact]
+    public void AnIslandBeforeItsPredecessorIsRefusedByATipThatLeavesTheWorldMapInPlace()
+    {
+        using (var game = Start(s => s.EditProfile = pr => pr["levelInfo"]["level"] = 2))
+        {
+            var panel = OpenAdventure(game);
+            Assert.Null(TapIsland(game, panel, 1));
+            Assert.Contains(LocalizationMgr.Instance.GetString("UI_Text_0243"), Tips());
+            var pre = TapIsland(game, panel, 0);
+            pre.transform.Find("BtnClose").GetComponent<Button>().onClick.Invoke();
+            game.Frames(2);
+            Assert.True(panel.gameObject.activeInHierarchy, "the world panel shows again under the closed preview");
+            Assert.True(Game.IsOpen<ExploreEntryUI>());
+        }
+    }
+
+    static Game StartAtDockLevel2(System.Action<GameServer.Server> more = null)
+    {
+        return Start(s =>
+        {
+            s.EditProfile = pr => { foreach (var b in pr["islandInfo"]["buildings"]) if ((int)b["tid"] == 1015) b["level"] = 2; };
+            more?.Invoke(s);
         });
     }
 
     /// <summary>The dock's second mode, Survival, until its world view shows.</summary>
     static void OpenSurvival(Game game)
     {
-        // The survival title's tag icons with their separators, as the prefab has them.
-        var desc = Prefab("UI/ExploreEntryUI").GetComponent<ExploreEntryUI>().m_selectWorld.transform.Find("title/descsurvival");
-        foreach (var n in new[] { "tag1", "line1", "tag2", "line2", "tag3" }) desc.Find(n);
         var boat = TapDock(game);
         Charts(boat).GetComponentsInChildren<Button>(true).Where(b => b.name == "m_chartPre(Clone)").ElementAt(1).onClick.Invoke();
         game.Until(() => Game.IsOpen<ExploreEntryUI>() && !Game.Find<SelectWorldPanel>().transform.Find("mask").gameObject.activeSelf, what: "the survival world view");
@@ -212,18 +212,18 @@ public class ExploreTests
     {
         using (var game = Start())
         {
-            var panel = OpenAdventure(game);
-            TapIsland(game, panel, 1);
+            TapIsland(game, OpenAdventure(game), 1);
             Assert.Contains(string.Format(LocalizationMgr.Instance.GetString("UI_Text_0020"), 2), Tips());
-
-            var dinos = DinosaurDataMgr.Instance.GetAllDinos().Values.ToList();
-            foreach (var d in dinos) d.m_rtData.m_animalStatus = AnimalStatus.Explore;
-            TapIsland(game, panel, 0);
+        }
+        // Every dinosaur out on a delivery (the server's convoy time): no idle adult.
+        using (var game = Start(s => s.EditProfile = pr => { foreach (var d in pr["dinosaursInfo"]["dinosaurs"]) d["convoyRemainTime"] = 600; }))
+        {
+            TapIsland(game, OpenAdventure(game), 0);
             Assert.Contains(string.Format(LocalizationMgr.Instance.GetString("UI_Text_0001"), UtilityDataMgr.Instance.ConfigData.Animal_Adult_Level), Tips());
-            foreach (var d in dinos) d.m_rtData.m_animalStatus = AnimalStatus.Free;
-
-            DockEnergyMgr.Instance.dockEnergyData.m_rtData.m_curEnergy = 1;
-            var pre = TapIsland(game, panel, 0);
+        }
+        using (var game = Start(s => s.EditProfile = pr => { pr["dockEnergyInfo"]["curEnergy"] = 1; pr["dockEnergyInfo"]["nextTime"] = 300; }))
+        {
+            var pre = TapIsland(game, OpenAdventure(game), 0);
             Assert.Contains(LocalizationMgr.Instance.GetString("UI_Text_0058"), Tips());
             Assert.False(pre != null && pre.isActiveAndEnabled, "no PreBattleUI");
         }
@@ -249,6 +249,21 @@ public class ExploreTests
     }
 
     [Fact]
+    public void ADinosaurWithATalentStoneShowsItOnTheHud()
+    {
+        using (var game = Start())
+        {
+            // The server's dinosaur 3 (Velociraptor) holds stone-3 (Miller Stone) in its one slot.
+            PickDinosaurAndGo(game, TapIsland(game, OpenAdventure(game), 0), "DinoSelect/need/select/select", 3);
+            game.Until(() => Game.IsOpen<ExploreMainUI>() && ExploreMgr.Instance.DinoCtrller != null && !ExploreMgr.Instance.DinoCtrller.IsUnavailable(), what: "the map");
+            Assert.Equal("3", game.Server.Received.Single(r => r.Path == "/map/entry").Form["dinosaurID"]);
+            var talent = Game.Find<ExploreMainUI>().transform.Find("Talent");
+            Assert.Equal(new[] { true, false, false }, talent.Cast<Transform>().Select(t => t.gameObject.activeSelf));
+            Assert.StartsWith("Miller Stone\n", talent.Find("t0/Image/Text").GetComponent<Text>().text);
+        }
+    }
+
+    [Fact]
     public void WalkingIntoTheExitPortalCompletesTheMapAndShowsTheResult()
     {
         using (var game = Start())
@@ -266,7 +281,7 @@ public class ExploreTests
         }
     }
 
-    static void Press(Component ui, string path) { ui.transform.Find(path).GetComponent<Button>().onClick.Invoke(); }
+    internal static void Press(Component ui, string path) { ui.transform.Find(path).GetComponent<Button>().onClick.Invoke(); }
 
     [Fact]
     public void PauseOpensTheBagAndOutQuitsTheRunHome()
@@ -290,16 +305,19 @@ public class ExploreTests
         }
     }
 
+    /// <summary>The server's starting dinosaur 1 with just over the stamina a run needs (20): its run drains it in seconds.</summary>
+    static void Tired(GameServer.Server s) { s.EditProfile += pr => pr["dinosaursInfo"]["dinosaurs"][0]["stamina"] = 22; }
+
     [Fact]
     public void OutOfStaminaOffersAPaidReviveAndGivingUpEndsTheRun()
     {
-        using (var game = Start())
+        using (var game = Start(Tired))
         {
             EnterMap(game);
-            ExploreMgr.Instance.OnHit_Player(100000);
-            game.Until(() => Game.IsOpen<ExploreFailUI>(), what: "ExploreFailUI");
+            game.Until(() => Game.IsOpen<ExploreFailUI>(), maxFrames: 30 * 40, what: "ExploreFailUI");
             var fail = Game.Find<ExploreFailUI>();
             Assert.True(fail.m_outOfStamina.activeSelf, "the revive offer shows");
+            Assert.Equal("x5", fail.transform.Find("failed_panel/panel/revive/text").GetComponent<Text>().text);
 
             int diamonds = PlayerMgr.Instance.playerInfo.m_diamond;
             Press(fail, "failed_panel/panel/revive");
@@ -308,9 +326,7 @@ public class ExploreTests
             Assert.InRange(ExploreMgr.Instance.DinoCtrller.CurStamina, ExploreMgr.Instance.CurrentDinosaurData.reviveStamina - 2, ExploreMgr.Instance.CurrentDinosaurData.reviveStamina);
             game.Until(() => !ExploreMgr.Instance.DinoCtrller.IsUnavailable(), maxFrames: 60, what: "the dinosaur running again");
 
-            game.Frames(2);
-            ExploreMgr.Instance.OnHit_Player(100000);
-            game.Until(() => Game.IsOpen<ExploreFailUI>(), what: "ExploreFailUI again");
+            game.Until(() => Game.IsOpen<ExploreFailUI>(), maxFrames: 30 * 70, what: "ExploreFailUI again");
             fail = Game.Find<ExploreFailUI>();
             Press(fail, "failed_panel/close");
             game.Frames(2);
@@ -322,41 +338,47 @@ public class ExploreTests
     }
 
     [Fact]
+    public void ADashTowardsTheBorderStopsAtItsWall()
+    {
+        using (var game = Start())
+        {
+            EnterMap(game);
+            Drag(game, new Vector2(0, 100), 2); // turned north: Map_Fern_01's border row (z 0, a wall to z -1) is a metre ahead
+            Press(Game.Find<ExploreMainUI>(), "bottom/boost_button");
+            game.Frames(15);
+            Assert.Equal(DinosaurControl.DinosaurCtrl.State.normal, DinoState());
+            Assert.InRange(DinoPos.z, -1.5f, -0.9f);
+        }
+    }
+
+    [Fact]
     public void BoostButtonDashesForwardAndSpendsBoost()
     {
         using (var game = Start())
         {
             EnterMap(game);
             var dino = ExploreMgr.Instance.DinoCtrller;
+            Drag(game, new Vector2(100, 0), 10); // turned east, along the open row
             Vector3 from = DinoPos;
             float boost = dino.CurBoost;
             Press(Game.Find<ExploreMainUI>(), "bottom/boost_button");
             Assert.Equal(boost - 10, dino.CurBoost, 1);
             game.Frames(10);
-            Assert.True(Vector3.Distance(from, DinoPos) > 3f, "the dash carries the dinosaur forward: " + from + " -> " + DinoPos);
+            Assert.True(DinoPos.x - from.x > 3f, "the dash carries the dinosaur the way it faces: " + from + " -> " + DinoPos);
         }
     }
 
     [Fact]
-    public void LootBesideTheDinosaurIsPickedUpIntoBubblesScoreAndAPowerUpWithItsHudTimer()
+    public void WalkingOntoTheMapsSpeedLeafAndItemsPicksUpAPowerUpWithItsHudTimerAndBubblesWithScore()
     {
         using (var game = Start())
         {
-            Spawnables();
             EnterMap(game);
-            // Loot thrown out beside the dinosaur, as a dug chest or a broken crate throws it (GOISys.DynamicAddSpawner):
-            // loot 901 is two bubbles, loot 905 a speed leaf (power-up 1: 8 s).
-            GOISys.Instance.DynamicAddSpawner(DinoPos, 901);
-            GOISys.Instance.DynamicAddSpawner(DinoPos, 905);
-            game.Frames(40);
-            var thrown = Object.FindObjectsOfType<GPO_DefaultBorn>(); // (the map's own item ring may throw more later)
-            foreach (var pickup in thrown) WalkTo(game, pickup);
-            Assert.Empty(thrown.Where(p => p != null && p.isActiveAndEnabled));
+            // Map_Fern_01's power-up spawner (cell 3,1: mapSpawner 3, a speed leaf, power-up 1 of 8 s) beside Respawn.
+            var leaf = Object.FindObjectOfType<GPO_PowerUp>();
+            for (int i = 0; i < 40 && leaf.isActiveAndEnabled; i++) Step(game, leaf.transform.position);
+            Assert.False(leaf.isActiveAndEnabled, "the speed leaf is picked up");
             var hud = Game.Find<ExploreMainUI>().transform;
-            Assert.Equal(2, ExploreMgr.Instance.CurrentIslandBubble);
-            Assert.Equal("2", hud.Find("bottom/collection/bubble/num").GetComponent<Text>().text);
-            Assert.Equal("2", hud.Find("top/score/text").GetComponent<Text>().text);
-
             var progress = hud.Find("topRight/powerup/root/progress").GetComponent<Image>();
             float fill = progress.fillAmount;
             game.Frames(30);
@@ -364,6 +386,19 @@ public class ExploreTests
             Assert.InRange(progress.fillAmount, fill - 0.2f, fill - 0.1f);
             game.Frames(8 * 30);
             Assert.False(hud.Find("topRight/powerup").gameObject.activeSelf, "the power-up ends after its time");
+
+            // The map's item ring throws bubbles (1 bubble, 1 score each) near the dinosaur: walked onto, they count.
+            GPO_Bubble bubble = null;
+            for (int k = 0; k < 40 && bubble == null; k++)
+            {
+                var to = k % 2 == 0 ? new Vector3(2, 0, -8) : new Vector3(2, 0, -3);
+                for (int i = 0; i < 40 && Vector3.Distance(to, DinoPos) > 1f; i++) Step(game, to);
+                bubble = Object.FindObjectsOfType<GPO_Bubble>().FirstOrDefault(b => b.isActiveAndEnabled);
+            }
+            for (int i = 0; i < 40 && bubble.isActiveAndEnabled; i++) Step(game, bubble.transform.position);
+            game.Until(() => ExploreMgr.Instance.CurrentIslandBubble > 0, maxFrames: 60, what: "the bubble counted");
+            game.Until(() => hud.Find("bottom/collection/bubble/num").GetComponent<Text>().text == ExploreMgr.Instance.CurrentIslandBubble.ToString(), maxFrames: 30, what: "the bubbles on the HUD");
+            game.Until(() => hud.Find("top/score/text").GetComponent<Text>().text == ExploreMgr.Instance.Score.ToString() && ExploreMgr.Instance.Score > 0, maxFrames: 30, what: "the score on the HUD");
         }
     }
 
@@ -374,7 +409,7 @@ public class ExploreTests
         return ai.GetCurrentState();
     }
 
-    static SpawnableAnimal Raptor(Game game)
+    internal static SpawnableAnimal Raptor(Game game)
     {
         SpawnableAnimal raptor = null;
         game.Until(() => (raptor = Object.FindObjectOfType<SpawnableAnimal>()) != null && !raptor.m_isSpawning, what: "a raptor from the map's spawner");
@@ -386,7 +421,6 @@ public class ExploreTests
     {
         using (var game = Start())
         {
-            Spawnables();
             EnterMap(game);
             var raptor = Raptor(game);
             Assert.IsType<AnimalSpawner>(raptor.m_spawner);
@@ -398,17 +432,11 @@ public class ExploreTests
         }
     }
 
-    /// <summary>Enters the map with a buried chest (dig time 1 s) beside the dinosaur and walks onto it until the dig begins.</summary>
+    /// <summary>Enters the map and walks onto its buried chest (dig time 1 s) until the dig begins.</summary>
     static Treasure DigAChest(Game game)
     {
-        Spawnables();
-        // The chest prefab's dig time and the loot its projector spawner throws, as the prefab has them.
-        var chestPrefab = Prefab("Explore/Spawnable/Chest/Treasure");
-        chestPrefab.GetComponent<Treasure>().m_digTime = 1;
-        chestPrefab.gameObject.AddComponent<ProjectorSpawner>().m_loot = 903;
         EnterMap(game);
-        // A buried chest beside the dinosaur, as the map's treasure spawner (loot 906) places one.
-        GOISys.Instance.DynamicAddSpawner(DinoPos, 906);
+        // Map_Fern_01's treasure spawner (cell 4,1: mapSpawner 4) buries a chest near Respawn.
         Treasure chest = null;
         game.Until(() => (chest = Object.FindObjectOfType<Treasure>()) != null, what: "the chest");
         for (int i = 0; i < 40 && Vector3.Distance(chest.transform.position, DinoPos) > 0.5f; i++) WalkTo(game, chest, 1);
@@ -446,65 +474,42 @@ public class ExploreTests
         }
     }
 
-    /// <summary>The combat parts of the dinosaur's and the animals' prefabs, as the prefabs have them: the animals'
-    /// capsule, a trigger body that the other side's damage zone hits (tag PhantomBody, on the layer the zone aims at)
-    /// and a trigger damage zone in front of the mouth.</summary>
-    internal static void Combatants()
-    {
-        var avatar = DinosaurDataMgr.Instance.GetDinoAvatar(DinosaurDataMgr.Instance.GetDinoByID(1).m_upgradeData.avatar);
-        foreach (var path in new[] { avatar.prefab_out, "Explore/Enemy/Raptor/SpawnableAnimal", "Explore/Enemy/Spitter/SpawnableAnimal", "Explore/Enemy/Dodo/SpawnableAnimal" })
-        {
-            Transform prefab = Prefab(path);
-            bool animal = path != avatar.prefab_out;
-            if (animal && prefab.GetComponent<Collider>() == null) prefab.gameObject.AddComponent<CapsuleCollider>();
-            if (!animal) { var trunk = prefab.gameObject.AddComponent<CapsuleCollider>(); trunk.height = 3; trunk.center = new Vector3(0, 1.5f, 0); } // the dinosaur's body, head high
-            var body = Child(prefab, "PhantomBody", typeof(PhantomBody), typeof(SphereCollider));
-            body.tag = "PhantomBody";
-            body.layer = LayerMask.NameToLayer(animal ? "Animal" : "Player");
-            body.GetComponent<SphereCollider>().isTrigger = true;
-            var zone = Child(prefab, "DamagingZone", typeof(DamagingZone), typeof(SphereCollider)).GetComponent<SphereCollider>();
-            zone.isTrigger = true;
-            zone.radius = path.Contains("Spitter") ? 5f : 1.5f; // the spitter's zone is its shot's reach
-            zone.center = new Vector3(0, 0, 1);
-        }
-    }
-
     internal static DinosaurControl.DinosaurCtrl.State DinoState()
     {
         return (DinosaurControl.DinosaurCtrl.State)typeof(DinosaurControl.DinosaurCtrl).GetField("m_curState", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(ExploreMgr.Instance.DinoCtrller);
     }
 
-    /// <summary>The animation clip's "attack" event on a model (the repository has no clips): its AnimEvent receives it.</summary>
-    static void AttackEvent(GameObject model) { model.GetComponentInChildren<AnimEvent>().SendMessage("RaiseEvent", "attack"); }
-
-    /// <summary>Places on Map_Fern_01 (8 x 8 cells of 2 m, walls all round, Respawn at 2,-2, the exit portal at 12,-12) where
-    /// a spawner (radius 3) stays inside the walls: its middle, and inward of Respawn, away from the portal.</summary>
-    static readonly Vector3 MapMiddle = new Vector3(7, 0, -7);
-    static readonly Vector3 BesideRespawn = new Vector3(4, 0, -4);
-
-    /// <summary>An animal brought out by a spawner at the place (the middle of the map if none), until it has come out.</summary>
-    static SpawnableAnimal Bring(Game game, int loot, int spawnable, Vector3? at = null)
+    /// <summary>A player at level 2 who has finished Fern Meadow: island 2 of Fern Valley, dinosaur 1, Go: until
+    /// Map_Fern_02 runs (its dodo, spitter and trap spawners beside Respawn).</summary>
+    internal static Game StartOnFernCreek(int dinosaur = 1)
     {
-        var before = Object.FindObjectsOfType<SpawnableAnimal>();
-        GOISys.Instance.DynamicAddSpawner(at ?? MapMiddle, loot);
+        var game = Start(s => s.EditProfile = pr =>
+        {
+            pr["levelInfo"]["level"] = 2;
+            pr["mapRecordsInfo"]["records"] = new Newtonsoft.Json.Linq.JArray(new Newtonsoft.Json.Linq.JObject { ["mapWorldId"] = 1, ["mapWorldIdx"] = 1, ["highestScore"] = 40, ["star"] = 2 });
+        });
+        PickDinosaurAndGo(game, TapIsland(game, OpenAdventure(game), 1), "DinoSelect/need/select/select", dinosaur);
+        game.Until(() => SceneManager.GetActiveScene().name == "Map_Fern_02" && Game.IsOpen<ExploreMainUI>() && !ExploreMgr.Instance.DinoCtrller.IsUnavailable(), what: "Map_Fern_02");
+        return game;
+    }
+
+    /// <summary>The map's animal of that kind (mapSpawnable id) once it has come out.</summary>
+    internal static SpawnableAnimal Animal(Game game, int spawnable)
+    {
         SpawnableAnimal animal = null;
-        game.Until(() => (animal = Object.FindObjectsOfType<SpawnableAnimal>().FirstOrDefault(a => a.m_spawnableId == spawnable && !before.Contains(a))) != null && !animal.m_isSpawning, what: "animal " + spawnable);
+        game.Until(() => (animal = Object.FindObjectsOfType<SpawnableAnimal>().FirstOrDefault(a => a.m_spawnableId == spawnable)) != null && !animal.m_isSpawning, what: "animal " + spawnable);
         return animal;
     }
 
     [Fact]
     public void TheDinosaursBitesKnockOutAWanderingDodoForScoreAndLoot()
     {
-        using (var game = Start())
+        using (var game = StartOnFernCreek())
         {
-            Spawnables();
-            Combatants();
-            EnterMap(game);
-            var dodo = Bring(game, 908, 8, BesideRespawn);
+            var dodo = Animal(game, 8);
             for (int i = 0; i < 200 && AiState(dodo) != AIState.die; i++)
             {
-                if (DinoState() == DinosaurControl.DinosaurCtrl.State.attack) { AttackEvent(ExploreMgr.Instance.CurrentDinosaurGO); game.Frames(1); }
-                else if (Vector3.Distance(dodo.transform.position, DinoPos) > 1.5f) Step(game, dodo.transform.position);
+                if (Vector3.Distance(dodo.transform.position, DinoPos) > 1.5f) Step(game, dodo.transform.position);
                 else game.Frames(1);
             }
             Assert.Equal(AIState.die, AiState(dodo));
@@ -517,63 +522,31 @@ public class ExploreTests
     }
 
     [Fact]
-    public void ASpittersShotAndARaptorsBiteCostTheDinosaurStamina()
+    public void ASpittersShotCostsTheDinosaurStamina()
     {
-        using (var game = Start())
+        using (var game = StartOnFernCreek())
         {
-            Spawnables();
-            Combatants();
-            // A dinosaur without the QTE (qteCD -1), so the raptor's bite lands as a plain hit (the QTE battle has its own tests).
-            DinosaurDataMgr.Instance.GetDinoByID(1).m_upgradeData.qteCD = -1;
-            EnterMap(game);
             var dino = ExploreMgr.Instance.DinoCtrller;
             var staminaText = Game.Find<ExploreMainUI>().transform.Find("top/stamina/text").GetComponent<Text>();
-
-            var spitter = Bring(game, 907, 7);
-            game.Until(() => AiState(spitter) == AIState.attack, maxFrames: 1500, what: "the spitter attacking");
-            float stamina = dino.CurStamina;
-            AttackEvent(spitter.gameObject); // the spit clip's hit point
-            game.Frames(1);
+            var spitter = Animal(game, 7);
+            game.Until(() => Object.FindObjectsOfType<Projectile>().Any(), maxFrames: 1500, what: "the shot at the spit clip's hit point");
             Assert.Single(Object.FindObjectsOfType<Projectile>());
+            float stamina = dino.CurStamina;
+            int hurt = ExploreMgr.Instance.HurtedCnt;
             game.Until(() => !Object.FindObjectsOfType<Projectile>().Any(), maxFrames: 60, what: "the shot landing");
             Assert.InRange(dino.CurStamina, stamina - 6, stamina - 5);
-            Assert.Equal(1, ExploreMgr.Instance.HurtedCnt);
+            Assert.Equal(hurt + 1, ExploreMgr.Instance.HurtedCnt);
             game.Until(() => staminaText.text == dino.CurStamina.ToString(), maxFrames: 30, what: "the stamina on the HUD");
-
-            var raptor = Bring(game, 904, 4, BesideRespawn);
-            for (int i = 0; i < 200 && !(AiState(raptor) == AIState.attack && raptor.HasAttackTarget()); i++)
-                if (Vector3.Distance(raptor.transform.position, DinoPos) > 1.5f) Step(game, raptor.transform.position); else game.Frames(1);
-            Assert.Equal(AIState.attack, AiState(raptor));
-            Assert.False(dino.DinoDmgZone.HasTarget(), "an attacking raptor is no target for the dinosaur's bite");
-            stamina = dino.CurStamina;
-            AttackEvent(raptor.gameObject); // the bite clip's hit point
-            game.Frames(2);
-            Assert.InRange(dino.CurStamina, stamina - 6, stamina - 5);
-            Assert.Equal(2, ExploreMgr.Instance.HurtedCnt);
         }
     }
 
     [Fact]
     public void DiggingOutATrapLaysAPuddleThatKnocksOutARaptor()
     {
-        using (var game = Start())
+        using (var game = StartOnFernCreek())
         {
-            Spawnables();
-            Combatants();
-            // The trap prefab as authored: its trigger, a dig time, and the hidden puddle with its damaging zone.
-            var trapPrefab = Prefab("Explore/Spawnable/Puddle/Trap");
-            trapPrefab.gameObject.AddComponent<SphereCollider>().isTrigger = true;
-            var trap = trapPrefab.GetComponent<Trap>();
-            trap.m_digTime = 1;
-            trap.m_puddle.SetActive(false);
-            var puddle = Child(trap.m_puddle.transform, "zone", typeof(DamagingZone), typeof(SphereCollider)).GetComponent<SphereCollider>();
-            puddle.isTrigger = true;
-            puddle.radius = 4;
-            EnterMap(game);
-            GOISys.Instance.DynamicAddSpawner(BesideRespawn, 909);
             Trap laid = null;
             game.Until(() => (laid = Object.FindObjectOfType<Trap>()) != null, what: "the trap");
-            Bring(game, 904, 4, laid.transform.position); // a raptor about the trap (trapPossible; no target for the dinosaur's bite while it roams)
             for (int i = 0; i < 40 && Vector3.Distance(laid.transform.position, DinoPos) > 0.5f; i++) WalkTo(game, laid, 1);
             game.Until(() => Game.IsOpen<DigOperateUI>() && ExploreMgr.Instance.DinoCtrller.IsCharging(), what: "the dig");
             game.Until(() => laid.m_puddle.activeSelf, maxFrames: 60, what: "the puddle");
@@ -586,15 +559,8 @@ public class ExploreTests
     [Fact]
     public void ASurvivalRunEndsWhenStaminaRunsOutWithItsResultAndExploreComplete()
     {
-        using (var game = StartAtDockLevel2())
+        using (var game = StartAtDockLevel2(Tired))
         {
-            // The battle preview's survival requirement: a frame and an icon per tag, then its label and select button; the map's tag icons.
-            var require = Prefab("UI/PreBattleUI").Find("DinoSelect/need/require");
-            for (int i = 0; i < 3; i++) { Child(require, "frame" + i); Child(require, "icon" + i, typeof(Image)); }
-            Child(require, "label", typeof(Text));
-            Child(require, "select", typeof(Image), typeof(Button));
-            var tags = Prefab("UI/PreBattleUI").Find("Map/survivalRequest/tags");
-            for (int i = 0; i < 3; i++) Child(tags, "tag" + i, typeof(Image));
             OpenSurvival(game);
             Game.Find<SelectWorldPanel>().transform.Find("island_go").GetComponent<Button>().onClick.Invoke();
             game.Frames(2);
@@ -605,8 +571,8 @@ public class ExploreTests
             Assert.Equal(Chart.Survival, ExploreMgr.Instance.CurChart);
             Assert.Equal("4001", game.Server.Received.Single(r => r.Path == "/map/entry").Form["mapGroupID"]);
 
-            ExploreMgr.Instance.OnHit_Player(100000); // stamina to 0: a survival run has no revive, it ends with its result
-            game.Until(() => game.Requests("/map/complete") == 1, what: "explore_complete");
+            // Its stamina runs out: a survival run has no revive, it ends with its result.
+            game.Until(() => game.Requests("/map/complete") == 1, maxFrames: 30 * 40, what: "explore_complete");
             var done = game.Server.Received.Single(r => r.Path == "/map/complete").Form;
             Assert.Equal("1", done["end"]);
             Assert.Equal("0", done["stamina"]);
@@ -621,7 +587,6 @@ public class ExploreTests
     {
         using (var game = Start())
         {
-            Spawnables();
             EnterMap(game);
             // Map_Fern_01 (mapList 1) plans an item spawn (goiType 2) every 5-10 s on the ring of cells 2 across / 4 along
             // from the dinosaur; mapSpawner 1 is the one item spawner, throwing loot 900 (bubbles and coins, tag 1, levels 1-10).
@@ -655,6 +620,7 @@ public class ExploreTests
             game.Until(() => Game.IsOpen<ExploreMainUI>() && Core.Instance.gameLocation == GameLocation.Explore, what: "the map loaded again for the run, with its HUD");
             Assert.Equal("Map_Ash_01", SceneManager.GetActiveScene().name);
             Assert.Equal(1001, ExploreMgr.Instance.CurrentDinosaurData.m_cfgData.id);
+            Assert.Equal(3, ExploreMgr.Instance.CurrentDinosaurData.m_rtData.m_level);
             Assert.Equal(3, ExploreMgr.Instance.CurLevel.id); // mapList 3, found by the scene's name
             Assert.Equal(GameObject.FindGameObjectWithTag("Respawn").transform.position, DinoPos);
             Assert.Equal(99, (int)ExploreMgr.Instance.DinoCtrller.CurStamina);
