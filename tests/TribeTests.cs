@@ -1,8 +1,9 @@
-// Tribe jobs: the tribe window, recommended tribes, search, join, create, my tribe, edit, kick/hand over, leave,
-// join requests, chat over RTM and its history, asking for items, helping, claiming help, team exploration (create on
-// the team map, invite, the invites, accept/reject, join, choose a dinosaur, kick, leave, dismiss). The other member
-// is a second player driven by plain HTTP requests to the server stand-in (as that player's client would send them)
-// and RTM hub calls.
+// Tribe jobs: the tribe window, recommended tribes, search, join (an open tribe, a closed one its captain accepts),
+// create, my tribe, edit and rename, kick/hand over, leave, chat over RTM and its history, asking for items, helping,
+// claiming help, team exploration (create on the team map, invite, the invites, accept/reject, join, choose a
+// dinosaur, kick, leave, dismiss). The windows' content ships as prefab manifests (src/Resources/UI/Tribe*.json); the
+// tests act as the player. The other members are players driven by plain HTTP requests to the server stand-in (as
+// their clients would send them) and RTM hub calls.
 using System;
 using System.Collections.Generic;
 using System.Linq;
