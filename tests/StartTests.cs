@@ -97,11 +97,14 @@ public class StartTests
     {
         using (var game = Start())
         {
-            game.Until(() => Game.IsOpen<MainUI>(), what: "MainUI");
+            game.Until(() => Game.IsOpen<MainUI>() && Game.IsOpen<DailyRewardCurrentUI>(), what: "MainUI and the sign-in");
             string uid = Farmland.Data.PlayerMgr.Instance.Uid;
             var island = Core.Instance.CurrentIsland;
-            NetworkingInterface.Instance.SendGainLoginReward(null);
-            NetworkingInterface.Instance.SendGainLoginReward(null); // already drawn today: refused with a code the client does not handle
+            // a double tap on the sign-in's claim before its answer: the second is refused (already drawn today) with
+            // a code the client does not handle
+            var tap = Game.Find<DailyRewardCurrentUI>().transform.Find("tap").GetComponent<UnityEngine.UI.Button>();
+            tap.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
+            tap.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
             game.Until(() => Core.Instance.CurrentIsland != island && Core.Instance.CurrentIsland != null && Game.IsOpen<MainUI>(), what: "logged in again");
             Assert.Equal(2, game.Requests("/player/draw"));
             Assert.Equal(2, game.Requests("/account/entry"));
