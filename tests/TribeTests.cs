@@ -366,14 +366,13 @@ public class TribeTests
             edit.OnBtnChangeName();
             game.Until(() => Title(ui) == "Ceratops", what: "the new name in the title");
             edit.OnBtnSave();
-            game.Until(() => game.Requests("/tribe/edit") == 1, what: "edit sent");
+            game.Until(() => game.Requests("/tribe/edit") == 1 && !Game.IsOpen<TribeEditUI>(), what: "edit sent, the window closed");
 
             var sent = game.Server.Received.Last(r => r.Path == "/tribe/edit").Form;
             Assert.Equal(("We hunt at night", "1", "2", "2"), (sent["desc"], sent["accessType"], sent["requireLevel"], sent["badge"]));
             Assert.Equal("Ceratops", game.Server.Received.Single(r => r.Path == "/tribe/changeName").Form["name"]);
             var shown = Post(game, "/tribe/query", Me, "tribeID", PlayerMgr.Instance.playerInfo.m_tribeId.ToString())["data"]["tribe"];
             Assert.Equal(("Ceratops", "We hunt at night", 1, 2), ((string)shown["name"], (string)shown["desc"], (int)shown["accessType"], (int)shown["requireLevel"]));
-            Assert.False(Game.IsOpen<TribeEditUI>());
         }
     }
 
