@@ -1,6 +1,6 @@
 // Exploration jobs: the dock, world and map selection, a run in a map scene and its end - each from the start as
-// the player reaches it. Prefab content the placeholders don't give (the entry's world panel, island buttons, list
-// slots, the dinosaur model's "Player" tag) is laid on the prefab before the screen opens, as the prefab has it.
+// the player reaches it. The screens, models and maps are the shipped manifests (src/Resources, src/Scenes); the
+// tests lay nothing and act as a player.
 using System.Linq;
 using Farmland;
 using Farmland.Data;
