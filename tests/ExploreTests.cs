@@ -464,7 +464,7 @@ public class ExploreTests
         using (var game = Start())
         {
             var chest = DigAChest(game);
-            Drag(game, new Vector2(0, 100), 20);
+            Drag(game, new Vector2(0, -100), 20); // south, into the map (the chest lies by its north border)
             Assert.False(ExploreMgr.Instance.DinoCtrller.IsCharging(), "the drag ends the dig");
             Assert.False(Game.IsOpen<DigOperateUI>(), "the dig screen goes");
             game.Frames(60);
