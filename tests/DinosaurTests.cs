@@ -426,11 +426,7 @@ public class DinosaurTests
             var ui = OpenStable(game, 5);
             // The Triceratops is 5 experience short of level 4; its feed gives 10.
             ui.OnBtnActivity();
-            game.Until(() => ui.m_feedUI.isActiveAndEnabled, what: "ActivityFeedUI");
-            game.Frames(1);
-            var food = ui.m_feedUI.m_imgFood.GetComponent<FeedItem>();
-            var drag = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { position = new Vector2(100, 100) };
-            food.OnBeginDrag(drag); food.OnDrag(drag); food.OnEndDrag(drag);
+            FeedOnce(game, ui);
             game.Until(() => Game.IsOpen<AnimalLevelupUI>(), what: "AnimalLevelupUI");
             Assert.Equal(1, game.Requests("/dinosaur/completeActivity"));
             var dino = DinosaurDataMgr.Instance.GetDinoByID(1);
@@ -818,6 +814,16 @@ public class DinosaurTests
         pad.TouchEnd(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { pointerId = 0, position = from + dir });
     }
 
+    /// <summary>Drags the feed panel's food onto the dinosaur once, when the panel shows.</summary>
+    static void FeedOnce(Game game, StableUI ui)
+    {
+        game.Until(() => ui.m_feedUI.isActiveAndEnabled, what: "ActivityFeedUI");
+        game.Frames(1);
+        var food = ui.m_feedUI.m_imgFood.GetComponent<FeedItem>();
+        var drag = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { position = new Vector2(100, 100) };
+        food.OnBeginDrag(drag); food.OnDrag(drag); food.OnEndDrag(drag);
+    }
+
     static void Press(Component ui, string path) { ui.transform.Find(path).GetComponent<Button>().onClick.Invoke(); }
 
     [Fact]
@@ -872,11 +878,7 @@ public class DinosaurTests
             var baby = stable.dinoAnimCtrl;
             Assert.Contains("baby", baby.name);
             ui.OnBtnActivity();
-            game.Until(() => ui.m_feedUI.isActiveAndEnabled, what: "ActivityFeedUI");
-            game.Frames(1);
-            var food = ui.m_feedUI.m_imgFood.GetComponent<FeedItem>();
-            var drag = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { position = new Vector2(100, 100) };
-            food.OnBeginDrag(drag); food.OnDrag(drag); food.OnEndDrag(drag);
+            FeedOnce(game, ui);
 
             // The transition: the grow-up camera takes over from the stable's camera.
             var growCam = GameObject.Find("GrowUpCamera").GetComponent<Camera>();
