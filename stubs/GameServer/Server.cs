@@ -163,8 +163,6 @@ namespace GameServer
             Dictionary<string, string> form;
             using (var r = new StreamReader(ctx.Request.InputStream, Encoding.UTF8)) form = ParseForm(await r.ReadToEndAsync());
             foreach (var kv in ParseForm(ctx.Request.Url.Query.TrimStart('?'))) form[kv.Key] = kv.Value;
-            lock (m_received) m_received.Add(new ReceivedRequest { Path = path, Form = form });
-
             int status = 200;
             string body;
             Func<Req, JObject> route;
@@ -189,6 +187,8 @@ namespace GameServer
                     body = "{\"errcode\":" + code + ",\n\"msg\":" + JsonConvert.ToString(e.Message) + "}";
                 }
             }
+            // Kept once handled, so that what a test reads of the server's state after seeing the request includes it.
+            lock (m_received) m_received.Add(new ReceivedRequest { Path = path, Form = form });
             if (Log != null) lock (Log) Log.WriteLine("{0} {1} {2} -> {3}", DateTime.Now.ToString("HH:mm:ss"), path,
                 string.Join("&", form.Select(kv => kv.Key + "=" + kv.Value)), body.Length > 300 ? body.Substring(0, 300) + "..." : body);
             try
