@@ -269,6 +269,8 @@ public class ChapterMgr : Singleton<ChapterMgr>
         {
             mapGroup = TribeTeamExploreMgr.Instance.GetMapByWorldId(wid);
         }
+        if (mapGroup == null)
+            return string.Empty;
         if (mapGroup.unlockLevel > PlayerMgr.Instance.playerInfo.m_level)
         {
             return "You need to upgrade to " + mapGroup.unlockLevel + ", and get more than " + mapGroup.unlockStarNum + " stars to unlock this map.";
