@@ -189,6 +189,7 @@ public class DownloadOperation : CustomCoroutineOperation
     public DownloadOperation(string url)
     {
         w = UnityWebRequest.Get(url);
+        w.SendWebRequest();
     }
 
     protected override bool IsDone()
