@@ -556,6 +556,13 @@ public class DataMgr : Singleton<DataMgr> {
                 data.tex_decal_a = reader.GetString(index++);
                 data.col_decal_b = reader.GetString(index++);
                 data.tex_decal_b = reader.IsDBNull(index++) ? "" : reader.GetString(index - 1);
+                data.eff_col = reader.IsDBNull(index++) ? "" : reader.GetString(index - 1);
+                data.eff_tex = reader.IsDBNull(index++) ? "" : reader.GetString(index - 1);
+                data.eff_mask = reader.IsDBNull(index++) ? "" : reader.GetString(index - 1);
+                data.eff_wave_coe = reader.IsDBNull(index++) ? 0f : reader.GetFloat(index - 1);
+                data.eff_wave_spd = reader.IsDBNull(index++) ? 0f : reader.GetFloat(index - 1);
+                data.eff_tiling = reader.IsDBNull(index++) ? "" : reader.GetString(index - 1);
+                data.eff_flow = reader.IsDBNull(index++) ? "" : reader.GetString(index - 1);
 
                 for (int i = 0; i < 16; i++)
                 {
