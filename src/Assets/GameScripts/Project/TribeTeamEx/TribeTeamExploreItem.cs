@@ -75,6 +75,7 @@ public class TribeTeamExploreItem : MonoBehaviour
 
             for (; x < team.dinos[team.leader].tag.Count; x++)
             {
+                m_tags_player1[x].gameObject.SetActive(true);
                 m_tags_player1[x].sprite = SingletonMonoBehaviour<ResourceCacheMgr>.Instance.LoadSprite("Icons/AnimalTag/" + ((DinoTag)team.dinos[team.leader].tag[x]).ToString());
             }
             for (; x < m_tags_player1.Count; x++)
@@ -125,6 +126,7 @@ public class TribeTeamExploreItem : MonoBehaviour
 
                 for (; x < team.dinos[item.Key].tag.Count; x++)
                 {
+                    tags[x].gameObject.SetActive(true);
                     tags[x].sprite = SingletonMonoBehaviour<ResourceCacheMgr>.Instance.LoadSprite("Icons/AnimalTag/" + ((DinoTag)team.dinos[item.Key].tag[x]).ToString());
                 }    
                 for (; x < tags.Count; x++)
@@ -281,7 +283,17 @@ public class TribeTeamExploreItem : MonoBehaviour
 
     private  bool CheckTags()
     {
+        RebuildTags();
         return TribeTeamExploreMgr.Instance.CheckTags(m_team.mapGroupId, m_tags);
+    }
+
+    private void RebuildTags()
+    {
+        m_tags.Clear();
+        foreach (var d in m_team.dinos.Values)
+        {
+            m_tags.AddRange(d.tag);
+        }
     }
 
     private bool CheckTeamRequire(int energy)
@@ -416,6 +428,7 @@ public class TribeTeamExploreItem : MonoBehaviour
 
                 for (; x < m_myDino.m_cfgData.tag.Count; x++)
                 {
+                    tags[x].gameObject.SetActive(true);
                     tags[x].sprite = SingletonMonoBehaviour<ResourceCacheMgr>.Instance.LoadSprite("Icons/AnimalTag/" + ((DinoTag)m_myDino.m_cfgData.tag[x]).ToString());
                 }
                 for (; x < tags.Count; x++)
@@ -434,6 +447,7 @@ public class TribeTeamExploreItem : MonoBehaviour
 
     public void UpdateTages()
     {
+        RebuildTags();
         //恐龙变化今日标签(玩家更新)
         if (m_team.leader != PlayerMgr.Instance.playerInfo.m_id && TribeTeamExploreMgr.Instance.CheckInChat(this))
         {
@@ -612,7 +626,10 @@ public class TribeTeamExploreItem : MonoBehaviour
         }
         MapGroup map = TribeTeamExploreMgr.Instance.GetMapByGroupId(m_team.mapGroupId);
         ChangeTeamStatus(map);
-        DockEnergyMgr.Instance.ConsumeDockEnergy(map.energy);
+        if (id == PlayerMgr.Instance.playerInfo.m_id)
+        {
+            DockEnergyMgr.Instance.ConsumeDockEnergy(map.energy);
+        }
     }
 
     private void QuitTeam()
@@ -657,7 +674,7 @@ public class TribeTeamExploreItem : MonoBehaviour
                     m_team.dinos.Add(mid, dino);
                 }
                 m_members[i].sprite = SingletonMonoBehaviour<ResourceCacheMgr>.Instance.LoadSprite(dino.iconAdult);
-                m_tags.AddRange(dino.tag);
+                RebuildTags();
                 int x = 0;
                 List<Image> tags = m_tags_player1;
                 if (i == 1)
@@ -672,6 +689,7 @@ public class TribeTeamExploreItem : MonoBehaviour
 
                 for (; x < dino.tag.Count; x++)
                 {
+                    tags[x].gameObject.SetActive(true);
                     tags[x].sprite = SingletonMonoBehaviour<ResourceCacheMgr>.Instance.LoadSprite("Icons/AnimalTag/" + ((DinoTag)dino.tag[x]).ToString());
                 }
                 for (; x < tags.Count; x++)
