@@ -32,6 +32,7 @@ public class TribeTeamRewardsUI : TribeChatItem
         {
             m_tip.SetActive(true);
             m_reward.SetActive(false);
+            m_rewardItems = data.m_items;
             return;
         }
         m_tip.SetActive(false);
