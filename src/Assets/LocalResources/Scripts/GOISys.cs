@@ -615,8 +615,10 @@ public class GOISys : MonoBehaviour
                         }
                     }
 
-                    if (scanBlocked < 1 && scanPassed >= m_config.bubbleScanerRequireNum[order])
+                    if (scanBlocked < 1 && scanPassed >= m_config.bubbleScanerRequireNum[order]
+                        && bubbleCount + m_config.bubbleScanerRequireNum[order] <= m_config.bubbleNum)
                     {
+                        bubbleCount += m_config.bubbleScanerRequireNum[order];
                         for(int i = 0; i < bubbleW; ++i)
                         {
                             for (int j = 0; j < bubbleH; ++j)
@@ -845,7 +847,8 @@ public class GOISys : MonoBehaviour
             return false;
 
         MapCellInfo ci = m_mapCellGrid[x, z];
-        if (ci.spawner_id > 0 && ci.GetComponent<Spawner>().m_spawnerType == type)
+        Spawner sp = (ci.spawner_id > 0) ? ci.GetComponent<Spawner>() : null;
+        if (sp != null && sp.m_spawnerType == type)
         {
             return true;
         }
@@ -879,7 +882,7 @@ public class GOISys : MonoBehaviour
         if (ci.spawner_id > 0)
         {
             var s = ci.GetComponent<Spawner>();
-            if (s.m_spawnerType == type)
+            if (s != null && s.m_spawnerType == type)
             {
                 s.Freeze();
                 m_spawnerList.Remove(s);
