@@ -32,7 +32,11 @@ public class BGKeeper : Singleton<BGKeeper>
 		}
 		bgTex.DiscardContents();
 
-		backup = Camera.main;
+		Camera mainCam = Camera.main;
+		if (mainCam != null)
+		{
+			backup = mainCam;
+		}
 		CaptureFrameToRT ctrl = backup.GetComponent<CaptureFrameToRT>();
 		if (ctrl == null)
 		{
