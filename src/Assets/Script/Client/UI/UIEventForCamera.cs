@@ -40,7 +40,9 @@ public class UIEventForCamera : MonoBehaviour , IDragHandler ,IBeginDragHandler 
             return SingletonMonoBehaviour<GameLoader>.Instance.IsLoading();
         });
 
-        GameObject.Find("HugeHabitatCineCameraRoot_Tween").SetActive(false);
+        GameObject cameraRoot = GameObject.Find("HugeHabitatCineCameraRoot_Tween");
+        if (cameraRoot != null)
+            cameraRoot.SetActive(false);
         yield return new WaitForSeconds(1);
 
         SingletonMonoBehaviour<GameLoader>.Instance.FinishLoading();
