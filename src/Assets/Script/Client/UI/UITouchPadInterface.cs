@@ -93,6 +93,7 @@ public class UITouchPadInterface : MonoBehaviour {
         //找不到食指
         if (p == null)
         {
+            if (m_isDrag) OnAdvancedEvent_UnDrag(m_touchingPos);
             m_isDrag = false;
             m_isLongTap = false;
             m_applySingleTapTimer = -1;
@@ -116,6 +117,7 @@ public class UITouchPadInterface : MonoBehaviour {
                     }
                     else
                     {
+                        OnAdvancedEvent_SingleTap(m_singleTapPosition);
                         m_applySingleTapTimer = m_doubleTapInterval;
                         m_singleTapPosition = p.position;
                     }
