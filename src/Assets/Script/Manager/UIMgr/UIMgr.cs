@@ -127,7 +127,7 @@ public class UIMgr : Singleton<UIMgr>
         {
             //这部分直接处理 不放到栈里面管理
             //它是临时界面 不是常驻场景的UI 现在显示下一个界面会关闭当前界面 ,具体哪个界面弹出界面时需要暂停当前界面交互需要在OnEnter使用SetInteractive函数进行处理
-            callbackUi.OnEnter(param);
+            callbackUi.OnEnter(ok, cancel, param);
             return callbackUi;
 
         }
@@ -287,6 +287,28 @@ public class UIMgr : Singleton<UIMgr>
             {
                 m_dicAllUI.Remove(ui.m_rscData.Name);
             }
+
+            if (ui.m_uiShowType != UIShowType.Fixed && m_stack.Contains(ui))
+            {
+                RemoveFromStack(ui);
+                if (ui == m_currentUI)
+                {
+                    m_currentUI = m_stack.Count > 0 ? m_stack.Peek() : null;
+                    if (m_currentUI != null)
+                        m_currentUI.OnResume();
+                }
+            }
+        }
+    }
+
+    private void RemoveFromStack(BaseUI ui)
+    {
+        BaseUI[] items = m_stack.ToArray();
+        m_stack.Clear();
+        for (int i = items.Length - 1; i >= 0; i--)
+        {
+            if (items[i] != ui)
+                m_stack.Push(items[i]);
         }
     }
 
