@@ -129,6 +129,8 @@ namespace UnityEngine
         public void SetTrigger(string name) { m_triggers.Add(Param(name)); Enter(name); }
         public void ResetTrigger(string name) { m_triggers.Remove(Param(name)); }
 
+        public int parameterCount { get { return parameters.Count; } }
+
         /// <summary>Without a controller's list, the index-th parameter is made on first ask (named "Parameter index").</summary>
         public AnimatorControllerParameter GetParameter(int index)
         {

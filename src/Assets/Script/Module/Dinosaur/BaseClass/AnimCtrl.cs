@@ -84,7 +84,7 @@ public class AnimCtrl : MonoBehaviour
         if (m_animator == null) return;
         if (!m_animator.gameObject.activeSelf) return;
 
-        if (m_animator.GetParameter(1) != null && useAnimFlowCtrl)
+        if (useAnimFlowCtrl && m_animator.parameterCount > 1 && m_animator.GetParameter(1) != null)
         {
             var fromstate = (State)m_animator.GetInteger(m_animator.GetParameter(1).nameHash);
 
