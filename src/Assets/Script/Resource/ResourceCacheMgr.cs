@@ -101,7 +101,7 @@ public class ResourceCacheMgr : SingletonMonoBehaviour<ResourceCacheMgr>
     private void CacheAndCallback<T>(string path, T obj, Action<T> callback)
         where T : UnityEngine.Object
     {
-        if (CacheModeSetting != ResourceCacheMgr.CacheMode.None)
+        if (CacheModeSetting != ResourceCacheMgr.CacheMode.None && obj != null)
         {
             if (_cachedObjects.ContainsKey(path) == false)
                 _cachedObjects.Add(path, obj);
@@ -122,7 +122,7 @@ public class ResourceCacheMgr : SingletonMonoBehaviour<ResourceCacheMgr>
         }
 
         UnityEngine.Object cache;
-        if (_cachedObjects.TryGetValue(path, out cache))
+        if (_cachedObjects.TryGetValue(path, out cache) && cache is T)
         {
             this.OnResourceLoadingEventHandler.InvokeSafe(path, ResourceCacheMgr.ResourceLoadingEvent.Request);
 
@@ -204,7 +204,7 @@ public class ResourceCacheMgr : SingletonMonoBehaviour<ResourceCacheMgr>
             return null;
 
         UnityEngine.Object cached;
-        if (_cachedObjects.TryGetValue(path, out cached))
+        if (_cachedObjects.TryGetValue(path, out cached) && cached is T)
             return cached as T;
 
         UnityEngine.Object value = null;
@@ -231,8 +231,8 @@ public class ResourceCacheMgr : SingletonMonoBehaviour<ResourceCacheMgr>
                 throw new ArgumentOutOfRangeException();
         }
 
-        if (CacheModeSetting != ResourceCacheMgr.CacheMode.None)
-            _cachedObjects.Add(path, value);
+        if (CacheModeSetting != ResourceCacheMgr.CacheMode.None && value != null && cached == null)
+            _cachedObjects[path] = value;
 
         return value as T;
     }
