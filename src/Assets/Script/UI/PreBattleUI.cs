@@ -178,6 +178,7 @@ namespace PreBattle
                 int i;
                 for (i = 0; i < ExploreMgr.Instance.CurrentDinosaurData.m_cfgData.tag.Count; i++)
                 {
+                    tag.GetChild(i).gameObject.SetActive(true);
                     tag.GetChild(i).GetComponent<Image>().sprite = ResourceCacheMgr.Instance.LoadSprite("Icons/AnimalTag/" + (DinoTag)ExploreMgr.Instance.CurrentDinosaurData.m_cfgData.tag[i]);
                 }
                 for (; i < tag.childCount; i++)
@@ -190,7 +191,7 @@ namespace PreBattle
                 }
                 else
                 {
-                    Utility.SetGray(imgBtnGo, true);
+                    Utility.SetGray(imgBtnGo, false);
                 }
 
             }
