@@ -251,6 +251,7 @@ public class BuildOceanSkirt
             else
             {
                 Utility.Log("not this path");
+                curX = firstX; curZ = firstZ;
             }
 
             if (curX == firstX && curZ == firstZ)
