@@ -179,7 +179,7 @@ namespace Farmland
             List<Build> builds = null;
             var stables = BuildingDataMgr.Instance.GetIslandCanUnlockStable(IslandDataMgr.Instance.CurrentIsland.id);
 
-            stables.Sort((X, Y) =>
+            if (stables != null) stables.Sort((X, Y) =>
             {
                 int i = X.m_upgradeData.unlockLevel.CompareTo(Y.m_upgradeData.unlockLevel);
                 return i;
@@ -318,7 +318,7 @@ namespace Farmland
 
             data.m_upgradeData = Singleton<BuildingDataMgr>.Instance.GetBuildingUpgradeData(type, data.m_rtData.m_index, 1);
 
-            Vector3 pos = transform.position;
+            Vector3 pos = bld.transform.position;
             pos.y = build.GetHeight();
             bld.transform.position = pos;
 
