@@ -365,13 +365,17 @@ public class TribeRequestMgr : Singleton<TribeRequestMgr> {
         if (myRequests.ContainsKey (request.request.requestId)) {
             for (int i = 0; i < myTribeRequests.Count; i++) {
                 if (myTribeRequests[i].request.requestId == request.request.requestId) {
-                    myTribeRequests[i] = request;
-                    for (int j = 0; j < request.supporters.Count; j++) {
-                        if (!myTribeRequests[i].supporters.Contains (request.supporters[j])) {
+                    for (int j = 0; j < request.request.supporters.Count; j++) {
+                        int sid = request.request.supporters[j];
+                        if (!myTribeRequests[i].request.supporters.Contains (sid)) {
                             ChatData c = new ChatData ();
                             c.m_chatType = ChatItemType.AskForReward;
+                            c.m_request = new TribeMemberRequest ();
+                            c.m_request.request.requestId = request.request.requestId;
                             c.m_request.request.itemId = myTribeRequests[i].request.itemId;
-                            c.m_request.request.memberName = request.supporters[j].name;
+                            c.m_request.request.memberId = sid;
+                            TribeMember m = TribeMgr.Instance.MyTribe != null ? TribeMgr.Instance.MyTribe.members.Find (x => x.uid == sid) : null;
+                            c.m_request.request.memberName = m != null ? m.name : string.Empty;
                             AddNewMyRequest (c);
                         }
                     }
