@@ -762,6 +762,7 @@ public class CameraCtrl : MonoBehaviour
         if(m_isFocusMove)
         {
             targetPos = m_targetPos;
+            targetPinch = m_pinchRoot.localPosition;
 
             m_panRoot.position = Vector3.Lerp(m_panRoot.position,targetPos,Time.deltaTime * m_focusDamping);
 
