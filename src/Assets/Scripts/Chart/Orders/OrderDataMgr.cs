@@ -96,6 +96,11 @@ namespace Farmland.Data
                     dinoData.SetAnimalStatus(AnimalStatus.InOrder);
                 }
             }
+            else
+            {
+                m_orderData = null;
+                MsgMgr.Instance.BroadCast(MsgType.UpdateMainUI);
+            }
         }
 
         public bool FinishOrderItem(OrderItemData item)
