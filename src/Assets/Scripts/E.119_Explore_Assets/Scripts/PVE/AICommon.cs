@@ -992,6 +992,11 @@ public class AICommon
 			{
 				ChangeState(AIState.wander);
 			}
+			// 停顿结束后逃跑
+			else if (Time.realtimeSinceStartup > m_idleTimer)
+			{
+				ChangeState(AIState.evade);
+			}
 		}
 	}
 
