@@ -30,7 +30,9 @@ public class RegulateEggUI : MonoBehaviour
         m_listDinos = HatchEggMgr.Instance.GetPossibleDino(m_hatchCave.hatchEggData);
         for (int i = 0; i < m_children.Count; i++)
         {
-            m_children[i].InitUI(m_listDinos[i]);
+            m_children[i].gameObject.SetActive(i < m_listDinos.Count);
+            if (i < m_listDinos.Count)
+                m_children[i].InitUI(m_listDinos[i]);
         }
         for (int i = 0; i < m_txtDinoParams.Count; i++)
         {
@@ -55,7 +57,9 @@ public class RegulateEggUI : MonoBehaviour
         m_listDinos = listBaseData;
         for (int i = 0; i < m_children.Count; i++)
         {
-            m_children[i].InitUI(listBaseData[i]);
+            m_children[i].gameObject.SetActive(i < listBaseData.Count);
+            if (i < listBaseData.Count)
+                m_children[i].InitUI(listBaseData[i]);
         }
         for (int i = 0; i < m_listRegulateItems.Count; i++)
         {
@@ -88,7 +92,9 @@ public class RegulateEggUI : MonoBehaviour
             m_listDinos = listBaseData;
             for (int i = 0; i < m_children.Count; i++)
             {
-                m_children[i].InitUI(listBaseData[i]);
+                m_children[i].gameObject.SetActive(i < listBaseData.Count);
+                if (i < listBaseData.Count)
+                    m_children[i].InitUI(listBaseData[i]);
             }
         }
         //确定按钮

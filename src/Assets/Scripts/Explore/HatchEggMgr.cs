@@ -83,12 +83,12 @@ public class HatchEggMgr : Singleton<HatchEggMgr>
 		}
 
 		//其他记录
-		JArray showHatchRecords = islandInfo["hatchRecords"] as JArray;
+		JObject showHatchRecords = islandInfo["hatchRecords"] as JObject;
 		if(showHatchRecords == null)
 			return;
-		foreach(var item in showHatchRecords)
+		foreach(var item in showHatchRecords.Properties())
 		{
-			JProperty obj = (JProperty)item;
+			JProperty obj = item;
 			int hatchID = int.Parse(obj.Name);
 			int bFirstTime = int.Parse(obj.Value.ToString());
 			m_dicHatchRecords.Add(hatchID, bFirstTime);
@@ -318,7 +318,7 @@ public class HatchEggMgr : Singleton<HatchEggMgr>
 		});
 		//三位数平方最少的3个恐龙
 		List<DinosaurBaseConfigData> havePosibleDino = new List<DinosaurBaseConfigData>();
-		for(int j =0;j<3;j++)
+		for(int j =0;j<Math.Min(3, posibleHatch.Count);j++)
 		{
 			havePosibleDino.Add(Singleton<DinosaurDataMgr>.Instance.GetDinoBaseCfgData(posibleHatch[j].dinoID));
 		}
