@@ -802,7 +802,7 @@ public class Stable : Build
                     InternalDecoCfgData decoCfgData = InternalDecoDataMgr.Instance.GetInternalDecoCfgData(decoItemData.itemID);
                     if (decoCfgData != null)
                     {
-                        Utility.CreateGameObject(decoCfgData.prefab, modelRoot.GetChild(0));
+                        Utility.CreateGameObject(decoCfgData.prefab, bluePrint.transform);
                         yield return new WaitForSeconds(0.2f);
                     }
                 }
