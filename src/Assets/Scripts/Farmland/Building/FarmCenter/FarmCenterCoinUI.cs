@@ -27,7 +27,7 @@ public class FarmCenterCoinUI : MonoBehaviour
         ItemConfigData produceData = StorageMgr.Instance.GetItemConfigData(m_farmCenter.produceItemID);
         m_imgCoin.sprite = ResourceCacheMgr.Instance.LoadSprite(produceData.icon);
 
-        SetShow(true);
+        SetShow(m_farmCenter.CanCollect);
     }
 
     public void SetShow(bool show)
