@@ -184,7 +184,7 @@ namespace Farmland.Data
                         }
                     }
                     TalentEffectConfigData temp = m_rtData.guardingDinoData.m_rtData.talentGroupEffectData;
-                    if (temp != null && temp.effectType == 1 && temp.effectPara[0] == m_cfgData.id)
+                    if (temp != null && temp.effectType == 3 && temp.effectPara[0] == m_cfgData.id)
                     {
                         TimeSpan span = DateTime.Now - m_rtData.guardingDinoData.m_rtData.m_groupLastTick;
                         int time = (int)(span.TotalSeconds / temp.effectPara[1]);
