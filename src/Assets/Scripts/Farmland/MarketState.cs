@@ -189,6 +189,7 @@ namespace Farmland
             bool onSale = item.SalePercent > 0 && item.OriginalPrice != null;
             Transform original = attr.Find("Original");
             original.gameObject.SetActive(onSale);
+            attr.Find("Sale").gameObject.SetActive(onSale);
             if (onSale)
             {
                 List<ResViewItem> originalPrices = new List<ResViewItem>();
