@@ -208,6 +208,7 @@ namespace Farmland
         private readonly int _priceId;
         private readonly int _originalPrice;
         private readonly bool _checkEnough;
+        private static readonly Dictionary<Text, Color> _defaultColors = new Dictionary<Text, Color>();
 
         public ResViewItem(int priceId, int originalPrice, bool checkEnough)
         {
@@ -225,6 +226,13 @@ namespace Farmland
             ItemConfigData itemData = StorageMgr.Instance.GetItemConfigData(_priceId);
             icon.sprite = ResourceCacheMgr.Instance.LoadSprite(itemData.icon);
             value.text = _originalPrice.ToString();
+            Color defaultColor;
+            if (!_defaultColors.TryGetValue(value, out defaultColor))
+            {
+                defaultColor = value.color;
+                _defaultColors[value] = defaultColor;
+            }
+            value.color = defaultColor;
             if (_checkEnough)
             {
                 int count = Farmland.Data.PlayerMgr.Instance.GetItemCount(_priceId);
