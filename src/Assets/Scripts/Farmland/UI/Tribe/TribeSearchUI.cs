@@ -61,6 +61,7 @@ public class TribeSearchUI : MonoBehaviour
             if (m_teamItemPre.transform.parent.GetChild(i).gameObject.activeInHierarchy)
             {
                 Destroy(m_teamItemPre.transform.parent.GetChild(i).gameObject);
+                m_teamItemPre.transform.parent.gameObject.SendMessage("RemoveLength", m_teamItemPre.gameObject.GetComponent<RectTransform>().rect.height);
             }
         }
     }
