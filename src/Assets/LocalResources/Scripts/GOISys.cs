@@ -193,7 +193,7 @@ public class GOISys : MonoBehaviour
         }
         if (m_spawnRequestList.Count > 0)
         {
-            m_spawnRequestList.Sort((A, B) => { return (A.time >= B.time) ? 1 : -1; });
+            m_spawnRequestList.Sort((A, B) => { return A.time.CompareTo(B.time); });
         }
     }
 

@@ -109,7 +109,7 @@ namespace PathFinding
                 {
                     open.Sort((A, B) =>
                     {
-                        return A.F >= B.F ? 1 : -1;
+                        return A.F.CompareTo(B.F);
                     });
                     needSort = false;
                 }

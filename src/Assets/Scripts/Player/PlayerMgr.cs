@@ -553,7 +553,7 @@ namespace Farmland.Data
             List<MapWorldData> list = ChapterMgr.Instance.WorldList;
             list.Sort((X, Y) =>
             {
-                return (X.id >= Y.id) ? 1 : -1;
+                return X.id.CompareTo(Y.id);
             });
             for (int i = 0; i < list.Count; i++)
             {

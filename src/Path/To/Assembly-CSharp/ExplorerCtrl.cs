@@ -196,7 +196,7 @@ public class ExplorerCtrl : MonoBehaviour
     public int SortByDist(Transform a, Transform b)
     {
         var pos = m_animalTrans.position;
-        return Vector3.Distance(pos, a.position) < Vector3.Distance(pos, b.position) ? -1 : 1;
+        return Vector3.Distance(pos, a.position).CompareTo(Vector3.Distance(pos, b.position));
     }
 
     private bool _GetDashTarget(ref Transform trans)

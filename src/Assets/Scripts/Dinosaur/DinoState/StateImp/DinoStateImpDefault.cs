@@ -296,7 +296,7 @@ namespace DinosaurControl
             }
             cachedTargets.Sort((A, B) =>
             {
-                return Vector3.SqrMagnitude(m_ctrl.Trans.position - A.position) >= Vector3.SqrMagnitude(m_ctrl.Trans.position - B.position) ? 1 : -1;
+                return Vector3.SqrMagnitude(m_ctrl.Trans.position - A.position).CompareTo(Vector3.SqrMagnitude(m_ctrl.Trans.position - B.position));
             });
 
             for (int i=0; i<cachedTargets.Count; ++i)
