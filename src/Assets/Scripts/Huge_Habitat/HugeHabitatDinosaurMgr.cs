@@ -65,15 +65,18 @@ public class HugeHabitatDinosaurMgr : Singleton<HugeHabitatDinosaurMgr> {
             int totalIds = GetIdNum(dinos);
             if(totalIds>=UtilityDataMgr.Instance.ConfigData.HugeHabitatMaxShowNum)
             {
+                List<DinosaurData> skipped = new List<DinosaurData>();
                 for(int i=0;i<spawns.Count;i++)
                 {
                     //Random.Range切分（0至完）
                     DinosaurData dino=dinos[UnityEngine.Random.Range(0,dinos.Count)];
                     while (idList.Contains(dino.m_cfgData.id))
                     {
+                        skipped.Add(dino);
                         dinos.Remove(dino);
                         if(dinos.Count==0)
                         {
+                            skipped.Remove(dino);
                             break;
                         }
                         dino= dinos[UnityEngine.Random.Range(0, dinos.Count)];
@@ -82,10 +85,12 @@ public class HugeHabitatDinosaurMgr : Singleton<HugeHabitatDinosaurMgr> {
                     dinos.Remove(dino);
                     AddDinosaurToHugeHabitatGround(dino, spawns[i]);
                 }
+                dinos.AddRange(skipped);
             }
             else
             {
                 List<DinosaurData> dinosleft= SplitDino(dinos);
+                List<DinosaurData> skipped = new List<DinosaurData>();
 
                 for (int i = 0; i < spawns.Count; i++)
                 {
@@ -100,9 +105,11 @@ public class HugeHabitatDinosaurMgr : Singleton<HugeHabitatDinosaurMgr> {
                         DinosaurData dino= dinosleft[UnityEngine.Random.Range(0, dinosleft.Count)];
                         while (idList.Contains(dino.m_cfgData.id))
                         {
+                            skipped.Add(dino);
                             dinosleft.Remove(dino);
                             if(dinosleft.Count==0)
                             {
+                                skipped.Remove(dino);
                                 break;
                             }
                             dino=dinosleft[UnityEngine.Random.Range(0, dinosleft.Count)];
@@ -115,6 +122,7 @@ public class HugeHabitatDinosaurMgr : Singleton<HugeHabitatDinosaurMgr> {
                     }
                     
                 }
+                dinos.AddRange(skipped);
             }
         }
         //加载剩余的恐龙
