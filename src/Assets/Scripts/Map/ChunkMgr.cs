@@ -138,7 +138,7 @@ public class ChunkMgr : MonoBehaviour
 			totalX += all[i].GetLength(0);
 		}
 			
-		for(int i = 0; i < X + Z; i += X)
+		for(int i = 0; i < X * Z; i += X)
 		{
 			totalZ += all[i].GetLength(1);
 		}
@@ -165,7 +165,7 @@ public class ChunkMgr : MonoBehaviour
 				SetArrayValue(result,all[i],0,endX + 1,startZ,all[i].GetLength(1)   
 					,totalX - startX - all[X - 1].GetLength(0),-startZ);
 			}
-			else if( i == X - 1)
+			else if( i == Z - 1)
 			{
 				SetArrayValue(result,all[i],startX,all[i].GetLength(0),0,endZ + 1   
 					,-startX,totalZ - startZ - all[all.Count - 1].GetLength(1));
@@ -174,6 +174,12 @@ public class ChunkMgr : MonoBehaviour
 			{
 				SetArrayValue(result,all[i],0,endX + 1,0,endZ + 1   
 					,totalX - startX - all[X - 1].GetLength(0),totalZ - startZ - all[all.Count - 1].GetLength(1));
+			}
+			else
+			{
+				int cx = i / Z, cz = i % Z;
+				SetArrayValue(result,all[i],cx == 0 ? startX : 0,cx == X - 1 ? endX + 1 : all[i].GetLength(0),cz == 0 ? startZ : 0,cz == Z - 1 ? endZ + 1 : all[i].GetLength(1)
+					,cx * all[i].GetLength(0) - startX,cz * all[i].GetLength(1) - startZ);
 			}
 		}
 
