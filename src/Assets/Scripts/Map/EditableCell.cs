@@ -10,8 +10,8 @@ public class EditableCell : MonoBehaviour
 	private int					m_toX;
 	private int					m_toZ;
 	private int					m_height;
-	private int					m_heightMax;
-	private int					m_heightMin;
+	private int					m_heightMax = -1;
+	private int					m_heightMin = -1;
 	private int					m_lockVal;
 	private	List<Vector3>		vertices = new List<Vector3>();
 	private List<int>			indexes = new List<int>();
@@ -243,10 +243,9 @@ public class EditableCell : MonoBehaviour
 				int height = (cell & 0x0000ff00) >> 8;
 				int cellType = cell & 0x000000ff;
 
-				cell = (m_lockVal << 16) + (height << 8) + cellType;
-				chunk.SetCellInfoSimple(x1,z1,cell);
+				int lockCell = (m_lockVal << 16) + (height << 8) + cellType;
 
-				_Quad(vertices, indexes, uvs, colors,false,cell, cellSize, i, j,overlap);
+				_Quad(vertices, indexes, uvs, colors,false,lockCell, cellSize, i, j,overlap);
 			}
 		}
 
