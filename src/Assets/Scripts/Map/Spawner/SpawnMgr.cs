@@ -39,6 +39,7 @@ public class SpawnMgr : MonoBehaviour
     void Awake()
 	{
 		m_instance = this;
+		m_spawnerRoot = gameObject;
 
         m_gpoSpawnCheckLayer = 1 << LayerMask.NameToLayer("Wall"); // enemy and plant
     }
