@@ -417,6 +417,7 @@ public class Spawner : MonoBehaviour
                     for (var idx = 0; idx < lootData.num; ++idx)
                     {
                         GameObject obj = GameObject.Instantiate(goPrefab,Vector3.zero,Quaternion.identity) as GameObject;
+                        if (spawnable) m_currentAliveCount++; // only a Spawnable is unspawned (and counted down) later
                         AddToSpawnList(obj, sd);
                     }
                 }
