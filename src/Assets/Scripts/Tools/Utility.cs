@@ -358,10 +358,10 @@ public class Utility
 
 	public static DateTime TimestampToDateTime (int time)
 	{
-		System.DateTime z = new DateTime (1970, 1, 1); 
+		System.DateTime z = new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc); 
 		
-		DateTime dtStart = TimeZone.CurrentTimeZone.ToLocalTime (z);
-		return dtStart.AddSeconds ((double)time);
+		DateTime dtStart = TimeZone.CurrentTimeZone.ToLocalTime (z.AddSeconds ((double)time));
+		return dtStart;
 	}
 
 	public static string ConvertItemToNetItem(int itemId, int cnt){
