@@ -123,7 +123,7 @@ public class TribeRequestUI : CallbackUI
             //折叠收回
             StartCoroutine(Fold(m_preIconArray, id, tran, icon));
         }
-        else
+        else if (requestItemId != id)
         {
             //直接展开
             StartCoroutine(UnFold(id, tran, icon));
@@ -241,7 +241,7 @@ public class TribeRequestUI : CallbackUI
         //重置内容长度
         Cdl.ResetLength();
         //创建列表
-        for (int i = 0; i < num; i += m_iconItemPre.transform.childCount)
+        for (int i = 0; i < num; i += m_iconItemPre.transform.childCount - 1)
         {
             GameObject item = GameObject.Instantiate(m_iconItemPre, m_iconItemPre.transform.parent);
             //增加长度
