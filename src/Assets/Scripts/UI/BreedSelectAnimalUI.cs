@@ -89,14 +89,14 @@ public class BreedSelectAnimalUI : BaseUI
 
         if (data.Count > 0)
         {
-            for (int i = 0; i < data.Count; i++)
+            for (int i = 0; i < Math.Min(data.Count, m_listItem.Count); i++)
             {
                 m_listItem[i].InitUI(data[i], data[i].m_cfgData.gender == (int)gender);
             }
 
             if (m_bestSelect != null)
             {
-                for (int i = 0; i < data.Count; i++)
+                for (int i = 0; i < Math.Min(data.Count, m_listItem.Count); i++)
                 {
                     if (m_listItem[i].DinoData.m_cfgData.id == m_bestSelect.m_cfgData.id)
                     {
