@@ -136,7 +136,7 @@ public class ExploreCompassUI : MonoBehaviour
     {
         bool needIndicator = false;
         Vector3 screenPoint = Camera.main.WorldToViewportPoint(refObj.position);
-        if (screenPoint.z == 0 || screenPoint.x < 0 || screenPoint.x > 1 || screenPoint.y < 0 || screenPoint.y > 1)
+        if (screenPoint.z <= 0 || screenPoint.x < 0 || screenPoint.x > 1 || screenPoint.y < 0 || screenPoint.y > 1)
         {
             needIndicator = true;
         }
@@ -229,7 +229,7 @@ public class ExploreCompassUI : MonoBehaviour
             for (int i = 0; i < m_targetList.Count; i++)
             {
                 CompassTarget target = m_targetList[i];
-                if (target.target == null)
+                if (target.indicator == null)
                 {
                     continue;
                 }
