@@ -35,7 +35,7 @@ public class QuestDetailUI : MonoBehaviour
         this.m_questData = qData;
         m_txtTitle.text = m_questData.m_cfgData.title;
         m_txtDesp.text = m_questData.m_cfgData.description;
-        for (int i = 0; i < m_imgRewards.Count; ++i)
+        for (int i = 0; i < m_imgRewards.Count && i < m_questData.m_cfgData.reward.Count; ++i)
         {
             ItemConfigData cfgData = Singleton<StorageMgr>.Instance.GetItemConfigData(m_questData.m_cfgData.reward[i].Key);
             m_imgRewards[i].sprite = SingletonMonoBehaviour<ResourceCacheMgr>.Instance.LoadSprite(cfgData.icon);
