@@ -73,7 +73,12 @@ public class ScrollPage : MonoBehaviour,IBeginDragHandler,IEndDragHandler{
         }
         if (curPageIdx >= pages.Count)
         {
-            return;
+            if (pages.Count == 0)
+            {
+                return;
+            }
+            m_currentPageIndex = pages.Count - 1;
+            idx = curPageIdx;
         }
 
 
