@@ -408,7 +408,7 @@ public class NetworkingService : MonoBehaviour {
         dict.Add("timestamp", GetCurrentUnixTimestampSeconds().ToString());
         var sign = CalcSign(m_strToken, dict);
         dict.Add("sign", sign);
-        string url = GetRoute(r) + ConvertDictionaryToKeyValueStr(dict, '&', '=');
+        string url = GetRoute(r) + "?" + ConvertDictionaryToKeyValueStr(dict, '&', '=');
 
         AddQueuedWebRequest(url, null, cb, block);
     }
