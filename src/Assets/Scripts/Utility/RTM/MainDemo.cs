@@ -120,6 +120,18 @@ public class MainDemo : MonoBehaviour
         logs += "◆ " + s + "\n";
     }
 
+    private static int ParseOr(string s, int current)
+    {
+        int v;
+        return int.TryParse(s, out v) ? v : current;
+    }
+
+    private static long ParseOr(string s, long current)
+    {
+        long v;
+        return long.TryParse(s, out v) ? v : current;
+    }
+
     public Rect StdRect(int row, int col, int size)
     {
         float left, top, width, height;
@@ -149,30 +161,30 @@ public class MainDemo : MonoBehaviour
         GUI.Label(StdRect(2,1,3), "Dispatcher");
         dispatcher = GUI.TextField(StdRect(2, 4, 6), dispatcher);
         GUI.Label(StdRect(2, 10, 1), ":");
-        disport = int.Parse(GUI.TextField(StdRect(2, 11, 2), disport.ToString()));
+        disport = ParseOr(GUI.TextField(StdRect(2, 11, 2), disport.ToString()), disport);
 
         GUI.Label(StdRect(3, 1, 3), "Project ID");
-        pid = int.Parse(GUI.TextField(StdRect(3, 4, 9), pid.ToString()));
+        pid = ParseOr(GUI.TextField(StdRect(3, 4, 9), pid.ToString()), pid);
 
         GUI.Label(StdRect(4, 1, 3), "User ID");
-        uid = int.Parse(GUI.TextField(StdRect(4, 4, 9), uid.ToString()));
+        uid = ParseOr(GUI.TextField(StdRect(4, 4, 9), uid.ToString()), uid);
 
         GUI.Label(StdRect(5, 1, 3), "Token");
         token = GUI.TextField(StdRect(5, 4, 9), token);
 
         GUI.Label(StdRect(6, 1, 3), "Target");
-        toid = long.Parse(GUI.TextField(StdRect(6, 4, 2), toid.ToString()));
-        totype = int.Parse(GUI.TextField(StdRect(6, 6, 2), totype.ToString()));
+        toid = ParseOr(GUI.TextField(StdRect(6, 4, 2), toid.ToString()), toid);
+        totype = ParseOr(GUI.TextField(StdRect(6, 6, 2), totype.ToString()), totype);
         tomsg = GUI.TextField(StdRect(6, 8, 5), tomsg);
 
-        if (cli.Connected) {
+        if (cli == null || cli.Connected) {
             GUI.enabled = false;
         }
         if (GUI.Button(StdRect(7, 1, 3), "Connect"))
         {
             Connect();
         }
-        if (cli.Connected)
+        if (cli != null && cli.Connected)
         {
             GUI.enabled = true;
         }
