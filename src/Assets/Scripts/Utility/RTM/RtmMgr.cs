@@ -80,6 +80,11 @@ public class RtmMgr : Singleton<RtmMgr>
 
     public void Connect()
     {
+        if (cli == null)
+        {
+            Output("Gate client not prepared, connect aborted.");
+            return;
+        }
         cli.AsyncConnect(connectCb);
         Output("Connecting...");
     }
