@@ -41,7 +41,7 @@ public class Sequnce
 
     public void Run(float delay = 0)
     {
-        _rely.StartCoroutine("_run", delay);
+        _rely.StartCoroutine(_run(delay));
     }
 
     private IEnumerator _run(float delay)
