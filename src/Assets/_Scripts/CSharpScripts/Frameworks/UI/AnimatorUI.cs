@@ -10,6 +10,7 @@ public abstract class AnimatorUI : BaseUI
 
     public override void OnEnter(params object[] param)
     {
+        base.OnEnter(param);
         OnEnterAnimStart(param);
         
         m_animator = GetComponent<Animator>();
@@ -33,10 +34,15 @@ public abstract class AnimatorUI : BaseUI
         {
             m_animator.SetTrigger("OnExit");
         }
+        else
+        {
+            base.OnExit();
+        }
     }
 
     public virtual void OnExitAnimEnd()
     {
+        base.OnExit();
     }
 
     public override void OnPause()
