@@ -524,7 +524,7 @@ public class TribeUI : BaseUI
         {
             if (requestShow && curRequestIndex < requests.Count && chats[ i ].m_time > requests[ curRequestIndex ].request.time)
             {
-                if (!exploreShow || (curExploreTeamIndex < teams.Count && teams[ curExploreTeamIndex ].createtime >= requests[ curRequestIndex ].request.time))
+                if (!exploreShow || curExploreTeamIndex >= teams.Count || teams[ curExploreTeamIndex ].createtime >= requests[ curRequestIndex ].request.time)
                 {
                     ChatData chat = new ChatData();
                     chat.m_chatType = ChatItemType.AskFor;
@@ -537,7 +537,7 @@ public class TribeUI : BaseUI
 
             if (exploreShow && curExploreTeamIndex < teams.Count && chats[ i ].m_time > teams[ curExploreTeamIndex ].createtime)
             {
-                if (!requestShow || (curRequestIndex < requests.Count && requests[ curRequestIndex ].request.time >= teams[ curExploreTeamIndex ].createtime))
+                if (!requestShow || curRequestIndex >= requests.Count || requests[ curRequestIndex ].request.time >= teams[ curExploreTeamIndex ].createtime)
                 {
                     ChatData chat = new ChatData();
                     chat.m_chatType = ChatItemType.TeamExplore;
