@@ -410,7 +410,7 @@ public class BuildingListUI : MonoBehaviour
                 var rt = m_grid as RectTransform;
                 var grid = m_grid.GetComponent<GridLayoutGroup>();
                 var curPos = rt.anchoredPosition;
-                curPos.x = target.GetSiblingIndex() * grid.cellSize.x * -0.5f;
+                curPos.x = m_listItems.IndexOf(target.GetComponent<BuildingItem>()) * grid.cellSize.x * -0.5f;
                 rt.anchoredPosition = curPos;
             }
         }
