@@ -401,17 +401,24 @@ public class HarvestEffectUI : BaseUI
 
         //根据不同的货币类型 找到不同的终点
         Vector3 destPos = Vector3.zero;
-        switch (currency)
+        if (topUI != null)
         {
-        case Currency.Bubble:
-            destPos = topUI.m_imgBubble.transform.position;
-            break;
-        case Currency.Coin:
-            destPos = topUI.m_imgCoin.transform.position;
-            break;
-        case Currency.Diamond:
-            destPos = topUI.m_imgDiamond.transform.position;
-            break;
+            switch (currency)
+            {
+            case Currency.Bubble:
+                destPos = topUI.m_imgBubble.transform.position;
+                break;
+            case Currency.Coin:
+                destPos = topUI.m_imgCoin.transform.position;
+                break;
+            case Currency.Diamond:
+                destPos = topUI.m_imgDiamond.transform.position;
+                break;
+            }
+        }
+        else
+        {
+            destPos = SingletonMonoBehaviour<Core>.Instance.UICam.ViewportToWorldPoint(new Vector3(0.5f, 1f, 0f));
         }
 
         PlayFlyAnim (m_imgCurrency.transform, destPos, "CurrencyFlyEnd");
