@@ -32,6 +32,8 @@ public class CurrencyConfirmUI : CallbackUI
             InitTime();
             if(bUpdateTime)
                 InvokeRepeating("UpdateTime", 0, 1);
+            else
+                UpdateTime();
         }
 
         InitUI(strTitle, strContent);
