@@ -130,6 +130,10 @@ public class DinoInfoUIBase : MonoBehaviour
         if (dinoData.m_rtData.m_talentSlot == null || dinoData.m_rtData.m_talentSlot.Count == 0)
         {
             m_talentRoot.enabled = false;
+            for (int i = 0; i < m_talentRoot.transform.childCount; i++)
+            {
+                m_talentRoot.transform.GetChild(i).gameObject.SetActive(false);
+            }
         }
         else
         {
