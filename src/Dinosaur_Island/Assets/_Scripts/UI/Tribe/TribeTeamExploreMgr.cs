@@ -771,7 +771,7 @@ public class TribeTeamExploreMgr : Singleton<TribeTeamExploreMgr>
             for (int i = 0; i < jTeams.Count; i++)
             {
                 TribeExploreTeamInvite invite = new TribeExploreTeamInvite();
-                invite.time = ConfigDataMgr.Instance.exploreTeamDuration - (int)(System.DateTime.Now.ToFileTimeUtc() - long.Parse(jTeams[i]["createAt"].ToString()));
+                invite.time = ConfigDataMgr.Instance.exploreTeamDuration - (int)(UnixNowSeconds() - long.Parse(jTeams[i]["createAt"].ToString()));
                 JToken jInvite = jTeams[i]["inviter"];
                 invite.leader = int.Parse(jInvite["uid"].ToString());
                 invite.name = jInvite["name"].ToString();
@@ -796,6 +796,7 @@ public class TribeTeamExploreMgr : Singleton<TribeTeamExploreMgr>
     {
         Singleton<NetworkingInterface>.Instance.SendDismissTeam(tid);
         m_exploreTeam.Remove(tid);
+        m_allExploreTeam.Remove(tid);
         if (m_tribeUIShow)
         {
             m_teamsInChat[tid].Dismiss();
@@ -811,12 +812,17 @@ public class TribeTeamExploreMgr : Singleton<TribeTeamExploreMgr>
         Singleton<NetworkingInterface>.Instance.SendSelectTeamDino(tid, did);
     }
 
+    private static long UnixNowSeconds()
+    {
+        return (long)(DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds;
+    }
+
     private TribeExploreTeam GetTeam(JToken data)
     {
         TribeExploreTeam ret = new TribeExploreTeam();
 
         ret.isOpen = int.Parse(data["accessType"].ToString()) == 0 ? true : false;
-        ret.time = ConfigDataMgr.Instance.exploreTeamDuration - ((DateTime.Now.ToUniversalTime().Hour * 60 * 60) + (DateTime.Now.ToUniversalTime().Minute * 60) + DateTime.Now.ToUniversalTime().Second - int.Parse(data["createAt"].ToString()) % 86400);
+        ret.time = ConfigDataMgr.Instance.exploreTeamDuration - (int)(UnixNowSeconds() - long.Parse(data["createAt"].ToString()));
         ret.createtime = int.Parse(data["createAt"].ToString());
         ret.starttime = int.Parse(data["beginAt"].ToString());
 
@@ -882,7 +888,7 @@ public class TribeTeamExploreMgr : Singleton<TribeTeamExploreMgr>
             return;
         }
 
-        if (m_tribeUIShow)
+        if (m_tribeUIShow && m_teamsInChat.ContainsKey(s_tid))
         {
             m_teamsInChat[s_tid].Dismiss();
             m_teamsInChat.Remove(s_tid);
@@ -904,6 +910,7 @@ public class TribeTeamExploreMgr : Singleton<TribeTeamExploreMgr>
         }
 
         m_exploreTeam.Remove(s_tid);
+        m_allExploreTeam.Remove(s_tid);
     }
 
     public void ChangeTeam(JObject data)
@@ -977,8 +984,11 @@ public class TribeTeamExploreMgr : Singleton<TribeTeamExploreMgr>
         {
             m_exploreTeam[tid].membersName.Remove(uid);
 
-            MapGroup map = TribeTeamExploreMgr.Instance.GetMapByGroupId(m_exploreTeam[tid].mapGroupId);
-            DockEnergyMgr.Instance.AddDockEnergy(map.energy);
+            if (uid == PlayerMgr.Instance.playerInfo.m_id && m_exploreTeam[tid].dinos.ContainsKey(uid))
+            {
+                MapGroup map = TribeTeamExploreMgr.Instance.GetMapByGroupId(m_exploreTeam[tid].mapGroupId);
+                DockEnergyMgr.Instance.AddDockEnergy(map.energy);
+            }
             if (m_exploreTeam[tid].dinos.ContainsKey(uid))
             {
                 m_exploreTeam[tid].dinos.Remove(uid);
@@ -1016,7 +1026,7 @@ public class TribeTeamExploreMgr : Singleton<TribeTeamExploreMgr>
             else
             {
                 DinosaurBaseConfigData dino = DinosaurDataMgr.Instance.GetDinoBaseCfgData(dinoId);
-                m_exploreTeam[s_tid].dinos.Add(uid, dino);
+                m_exploreTeam[s_tid].dinos[uid] = dino;
                 if (AddDinoAction != null)
                 {
                     if (m_teamsInChat.ContainsKey(s_tid))
