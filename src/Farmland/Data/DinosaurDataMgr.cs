@@ -527,7 +527,7 @@ public class DinosaurDataMgr : Singleton<DinosaurDataMgr>
             }
         }
         dino.m_rtData.m_curExp = xp;
-        if (lev >= curLevCfg.xpToUpgrade)
+        if (lev >= dino.m_cfgData.maxLevel)
         {
             dino.m_rtData.m_curExp = 0;
         }
