@@ -207,7 +207,7 @@ namespace Farmland.Data
 
             JObject resp = JsonConvert.DeserializeObject(strResp) as JObject;
             JToken dino = resp["dinosaurInfo"];
-            if (!string.IsNullOrEmpty(dino.ToString()))
+            if (dino != null && !string.IsNullOrEmpty(dino.ToString()))
             {
                 Singleton<DinosaurDataMgr>.Instance.ParseDinoData(dino);
                 ParseActivityData(dino);
@@ -228,7 +228,7 @@ namespace Farmland.Data
         {
             JObject resp = JsonConvert.DeserializeObject(strResp) as JObject;
             JToken dino = resp["dinosaurInfo"];
-            if (!string.IsNullOrEmpty(dino.ToString()))
+            if (dino != null && !string.IsNullOrEmpty(dino.ToString()))
             {
                 Singleton<DinosaurDataMgr>.Instance.ParseDinoData(dino);
                 ParseActivityData(dino);
