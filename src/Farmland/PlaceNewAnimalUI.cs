@@ -91,6 +91,11 @@ public class PlaceNewAnimalUI : CallbackUI
             
         UpdateDragRootPos(eventData);
 
+        if (RectTransformUtility.RectangleContainsScreenPoint(m_bg, eventData.position, eventData.pressEventCamera))
+        {
+            return;
+        }
+
         if (CheckHugeHabitai())
         {
             PlaceToHugeHabitat();
@@ -101,9 +106,12 @@ public class PlaceNewAnimalUI : CallbackUI
             PlaceInStable(m_listStable[m_curIndex]);
         }
 
-        m_bg.gameObject.SetActive(false);
-        m_btnPre.interactable = false;
-        m_btnNext.interactable = false;
+        if (m_btnOK.activeSelf)
+        {
+            m_bg.gameObject.SetActive(false);
+            m_btnPre.interactable = false;
+            m_btnNext.interactable = false;
+        }
         OnEndDragSpade(null);
     }
 

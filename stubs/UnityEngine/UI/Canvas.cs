@@ -53,6 +53,11 @@ namespace UnityEngine
             localPoint = new Vector2(lp.x, lp.y);
             return true;
         }
+
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
+        {
+            return ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out Vector2 localPoint) && rect.rect.Contains(localPoint);
+        }
     }
 }
 

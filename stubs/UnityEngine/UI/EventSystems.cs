@@ -42,6 +42,7 @@ namespace UnityEngine.EventSystems
         public int pointerId { get; set; }
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
+        public Camera pressEventCamera { get; set; }
     }
 
     public struct RaycastResult
