@@ -85,12 +85,12 @@ public class FinishLevelUpTipUI : MonoBehaviour
                 {
                     GameObject go = m_rayCastResults[i].gameObject;
                     //如果点击了完成按钮，那么就会走完成接口，不会关闭本ui
-					if (go != m_btnFinish.gameObject)
+					if (go == m_btnFinish.gameObject)
                     {
-                        m_building.m_levelUpProgressUI.InitUI(m_building);
-                        break;
+                        return;
                     }
                 }
+                m_building.m_levelUpProgressUI.InitUI(m_building);
             }
             else{
 				m_building.m_levelUpProgressUI.InitUI(m_building);
