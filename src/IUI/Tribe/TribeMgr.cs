@@ -134,10 +134,9 @@ public class TribeMgr : Singleton<TribeMgr>
                 inviteData.m_memberName = name;
                 inviteData.m_team = new TribeExploreTeam();
                 inviteData.m_team.mapGroupId = int.Parse(invite["mapGroupID"].ToString());
-                if (AddNewMessageAction != null)
-                {
-                    AddNewMessageAction.Invoke(inviteData);
-                }
+                Loom.QueueOnMainThread(() => {
+                    if (AddNewMessageAction != null) { AddNewMessageAction.Invoke(inviteData); }
+                });
                 break;
             default:
                 break;
@@ -715,7 +714,7 @@ public class TribeMgr : Singleton<TribeMgr>
         {
             if (result.Msgs[i].Mtype != 99)
             {
-                break;
+                continue;
             }
             ChatData chat = new ChatData();
             chat.m_chatType = ChatItemType.Dialogue;
