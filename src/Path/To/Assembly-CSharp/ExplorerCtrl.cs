@@ -78,6 +78,7 @@ public class ExplorerCtrl : MonoBehaviour
         m_animCtrl.OnAttackTriggered_Freeze -= OnAnimEvent_Attack_Freeze;
 
         ExploreMgr.OnGatheringChange -= OnGatheringChange;
+        UnRegisterCallBack();
     }
 
     private void RegisterCallBack()
