@@ -97,6 +97,10 @@ public class ActivityTalkingDinoUI : ActivityBaseUI {
             return;
         }
         GetTalkingData();
+        if (m_talkingDinoData == null)
+        {
+            return;
+        }
 
         string bubbleText = m_talkingDinoData.text;
         while (bubbleText.IndexOf("\"") != -1)
@@ -132,6 +136,11 @@ public class ActivityTalkingDinoUI : ActivityBaseUI {
       
             // weight random
             int num = availableTalkDatas.Count;//记录list中元素个数便于遍历
+            if (num == 0)
+            {
+                m_talkingDinoData = null;
+                return;
+            }
             int[] weights = new int[num];
             for (int i = 0; i < num; i++)//取出所有权重系数
             {
