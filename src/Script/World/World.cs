@@ -34,7 +34,7 @@ namespace Farmland
         public static World Instance {
             get {
                 if (_instance == null)
-                    _instance = new World();
+                    _instance = FindObjectOfType<World>();
                 return _instance;
             }
         }

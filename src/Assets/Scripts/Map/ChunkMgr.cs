@@ -19,7 +19,7 @@ public class ChunkMgr : MonoBehaviour
 		{
 			if(null == _instance)
 			{
-				_instance = new ChunkMgr();
+				_instance = FindObjectOfType<ChunkMgr>();
 			}
 
 			return _instance;
