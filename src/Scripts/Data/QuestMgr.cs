@@ -183,7 +183,6 @@ namespace Farmland.Data
                     {
                         Singleton<MsgMgr>.Instance.BroadCast(MsgType.UpdateMainUI);
                     }
-                    break;
                 }
             }
         }

@@ -128,7 +128,6 @@ public class DailyMissionDataMgr : Singleton<DailyMissionDataMgr>
                 {
                     Singleton<MsgMgr>.Instance.BroadCast(MsgType.UpdateMainUI);
                 }
-                break;
             }
         }
     }
