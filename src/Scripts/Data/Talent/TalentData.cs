@@ -543,7 +543,7 @@ public class TalentEffectData
     /// <returns></returns>
     public List<TalentEffectItemData> GetSpecialEffectItemDatas(TalentEffectType effType, Predicate<TalentEffectItemData> match)
     {
-        return m_listSpecialEffects.FindAll(match);
+        return m_listSpecialEffects.FindAll(e => e.talentEffCfgData.effectType == (int)effType && match(e));
     }
 }
 
