@@ -10,7 +10,8 @@ public class SMB_Lifetime_Effect : StateMachineBehaviour
 	{
 		if (null != prefab) {
 			if (!string.IsNullOrEmpty (clipName)) {
-				if (clipName != animator.GetCurrentAnimatorClipInfo (layerIndex) [0].clip.name) {
+				AnimatorClipInfo[] clips = animator.IsInTransition (layerIndex) ? animator.GetNextAnimatorClipInfo (layerIndex) : animator.GetCurrentAnimatorClipInfo (layerIndex);
+				if (clips.Length == 0 || clipName != clips [0].clip.name) {
 					return;
 				}
 			}

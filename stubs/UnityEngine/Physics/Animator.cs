@@ -206,6 +206,7 @@ namespace UnityEngine
 
         /// <summary>No clips play: empty.</summary>
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) { return new AnimatorClipInfo[0]; }
+        public AnimatorClipInfo[] GetNextAnimatorClipInfo(int layerIndex) { return new AnimatorClipInfo[0]; }
     }
 
     // ---- legacy Animation ----
