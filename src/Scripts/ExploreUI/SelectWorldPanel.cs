@@ -394,8 +394,7 @@ public class SelectWorldPanel : MonoBehaviour, IDragHandler, IBeginDragHandler, 
             index++;
         }
 
-        index--;
-        for (; index<m_tags.Count; index++)
+        for (; index<=m_tags.Count; index++)
         {
             m_tags[index].Key.SetActive(false);
         }
