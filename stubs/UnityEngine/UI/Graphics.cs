@@ -99,7 +99,8 @@ namespace UnityEngine.UI
         public void AddTriangle(int idx0, int idx1, int idx2) { m_Indices.Add(idx0); m_Indices.Add(idx1); m_Indices.Add(idx2); }
         /// <summary>Nothing is drawn, so the mesh is left as it is.</summary>
         public void FillMesh(Mesh mesh) { }
-        public void Dispose() { m_Positions.Clear(); m_Colors.Clear(); m_Uv0S.Clear(); m_Indices.Clear(); }
+        public void Clear() { m_Positions.Clear(); m_Colors.Clear(); m_Uv0S.Clear(); m_Indices.Clear(); }
+        public void Dispose() { Clear(); }
     }
 
     public abstract class BaseMeshEffect : UIBehaviour { }

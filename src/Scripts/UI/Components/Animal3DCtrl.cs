@@ -27,6 +27,7 @@ public class RadarChart : Graphic, IMeshModifier
 
     public void ModifyMesh(VertexHelper vh)
     {
+        vh.Clear();
         Build(vh);
     }
 

@@ -215,6 +215,7 @@ public class UITouchBubble : Graphic, IMeshModifier
     #region IMeshModifier
     public void ModifyMesh(VertexHelper vh)
     {
+        vh.Clear();
         BuildMeshEX(vh);
     }
 
