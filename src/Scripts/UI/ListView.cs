@@ -76,7 +76,7 @@ namespace Farmland
 
         public void Clean()
         {
-            for (int i = 0; i < _container.childCount; i++)
+            for (int i = _container.childCount - 1; i >= 0; i--)
             {
                 Transform child = _container.GetChild(i);
                 if (child == _template)
