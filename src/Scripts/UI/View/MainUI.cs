@@ -189,7 +189,7 @@ public class MainUI : BaseUI
 				Singleton<UIMgr>.Instance.OpenUI(UIResource.SimpleTipUI, Singleton<LocalizationMgr>.Instance.GetString("UI_Text_0002"));
 				Core.Instance.CurrentIsland.m_playModeCamera.FocusMove(dock1.gameObject);
 			}
-			else
+			else if (bd != null)
 			{
 				IslandSwitcher.Instance.CameraFocusBuildingID = bd.m_rtData.m_id;
 				Singleton<UIMgr>.Instance.OpenUI(UIResource.MessageBoxUI, Core.Instance.SwitchIsland, null, Singleton<LocalizationMgr>.Instance.GetString("UI_Text_0024"), Singleton<LocalizationMgr>.Instance.GetString("UI_Text_0054"), false);
@@ -276,6 +276,12 @@ public class MainUI : BaseUI
 			return;
 		}
 		var building = BuildingMgr.Instance.GetBuildingByID(buildingData.m_rtData.m_id);
+		if (building == null)
+		{
+			IslandSwitcher.Instance.CameraFocusBuildingID = buildingData.m_rtData.m_id;
+			Singleton<UIMgr>.Instance.OpenUI(UIResource.MessageBoxUI, Core.Instance.SwitchIsland, null, Singleton<LocalizationMgr>.Instance.GetString("UI_Text_0024"), Singleton<LocalizationMgr>.Instance.GetString("UI_Text_0052"), false);
+			return;
+		}
 		building.On_SimpleTap();
 	}
 
@@ -368,7 +374,7 @@ public class MainUI : BaseUI
 		}
 		Farmland.Build build = BuildingMgr.Instance.GetBuilding((int)BuildingType.Eleme, 1);
 
-		if (buildingData.m_rtData.m_level > 0 && buildingData.m_rtData.m_upgradeStage == BuildingUpgradeStage.Free)
+		if (build != null && buildingData.m_rtData.m_level > 0 && buildingData.m_rtData.m_upgradeStage == BuildingUpgradeStage.Free)
 		{
 			Core.Instance.CurrentIsland.m_playModeCamera.FocusMove(build.gameObject);
 			Singleton<UIMgr>.Instance.OpenUI(UIResource.ElemeUI);
@@ -399,7 +405,7 @@ public class MainUI : BaseUI
 		}
 		Farmland.Build build = BuildingMgr.Instance.GetBuilding((int)BuildingType.Tribe, 1);
 
-		if (buildingData.m_rtData.m_level > 0 && buildingData.m_rtData.m_upgradeStage == BuildingUpgradeStage.Free)
+		if (build != null && buildingData.m_rtData.m_level > 0 && buildingData.m_rtData.m_upgradeStage == BuildingUpgradeStage.Free)
 		{
 			Core.Instance.CurrentIsland.m_playModeCamera.FocusMove(build.gameObject);
 
