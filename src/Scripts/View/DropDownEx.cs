@@ -127,6 +127,7 @@ public class DropDownEx : MonoBehaviour
         }
         m_listData.Clear();
         m_listOpts.Clear();
+        m_value = 0;
     }
     protected virtual void CreateOptions()
     {
