@@ -170,7 +170,7 @@ public class ArcLayOutGroup : MonoBehaviour,IBeginDragHandler,IDragHandler,IEndD
         }
         if ( minIndex != m_selectIndex )
         {
-            SelectIndex = minIndex;
+            m_selectIndex = minIndex;
             if ( m_arcValueChange != null )
             {
                 m_arcValueChange( m_selectIndex );
