@@ -44,6 +44,10 @@ public class PoolsMgr : MonoBehaviour {
 
         if (string.IsNullOrEmpty(poolName)) {
             poolName = prefab.name;
+            GameObjectPool existing = null;
+            if (m_poolDict.TryGetValue(poolName, out existing)) {
+                return existing;
+            }
         }
 
         GameObject go = new GameObject(poolName + "_pool");
