@@ -138,22 +138,22 @@ public class MyTribeMemberItem : MonoBehaviour
             }
             m_ctrPanel.SetActive(true);
             if (PlayerMgr.Instance.playerInfo.m_id == TribeMgr.Instance.MyTribe.tribe.createrId && 
-                m_member.relate >= TribeMgr.Instance.ProposeValue)
+                m_member.relate >= TribeMgr.Instance.ProposeValue && m_member.partnerId != PlayerMgr.Instance.playerInfo.m_id)
             {
                 m_ctrPanel.GetComponent<TribeOperateMember>().Init(OperateType.L_Propose,0);
             }
             else if (PlayerMgr.Instance.playerInfo.m_id == TribeMgr.Instance.MyTribe.tribe.createrId &&
-                m_member.relate < TribeMgr.Instance.ProposeValue)
+                m_member.relate < TribeMgr.Instance.ProposeValue && m_member.partnerId != PlayerMgr.Instance.playerInfo.m_id)
             {
                 m_ctrPanel.GetComponent<TribeOperateMember>().Init(OperateType.L_Relate,m_member.relate);
             }
             else if (PlayerMgr.Instance.playerInfo.m_id != TribeMgr.Instance.MyTribe.tribe.createrId &&
-                m_member.relate >= TribeMgr.Instance.ProposeValue)
+                m_member.relate >= TribeMgr.Instance.ProposeValue && m_member.partnerId != PlayerMgr.Instance.playerInfo.m_id)
             {
                 m_ctrPanel.GetComponent<TribeOperateMember>().Init(OperateType.M_Propose,0);
             }
             else if (PlayerMgr.Instance.playerInfo.m_id != TribeMgr.Instance.MyTribe.tribe.createrId &&
-                m_member.relate < TribeMgr.Instance.ProposeValue)
+                m_member.relate < TribeMgr.Instance.ProposeValue && m_member.partnerId != PlayerMgr.Instance.playerInfo.m_id)
             {
                 m_ctrPanel.GetComponent<TribeOperateMember>().Init(OperateType.M_Relate,m_member.relate);
             }
