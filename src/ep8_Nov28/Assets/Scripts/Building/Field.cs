@@ -201,7 +201,12 @@ public class Field : GuardBuilding
         if (m_crop != null && m_crop.growStage == Crop.CropGrowStage.Ripen)
         {
             AnalyticsMgr.OnEvent(AnalyticsMgr.AnalyticsEvent.planting_harvest, AnalyticsMgr.GetParam("id", m_listTasks[0].m_resourceId));
+            bool storageFull = Singleton<StorageMgr>.Instance.IsFull;
             CollectProduction(m_listTasks[0]);
+            if (storageFull)
+            {
+                return;
+            }
             Singleton<MsgMgr>.Instance.BroadCast(MsgType.HideHarvestCropUI);
 
             m_crop.HarvestCrop();
