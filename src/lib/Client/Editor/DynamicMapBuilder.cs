@@ -341,7 +341,12 @@ public class DynamicMapBuilder : MonoBehaviour {
 	private void _CheckAndRemoveNode( string node ) {
 		Transform partNode = m_mapRoot.Find(node);
 		if( partNode != null ) {
-			GameObject.Destroy( partNode.gameObject );
+			partNode.parent = null;
+			if( Application.isPlaying ) {
+				GameObject.Destroy( partNode.gameObject );
+			} else {
+				GameObject.DestroyImmediate( partNode.gameObject );
+			}
 		}
 	}
     
