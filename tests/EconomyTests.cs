@@ -217,6 +217,19 @@ public class EconomyTests
     }
 
     [Fact]
+    public void OnTheOtherIslandTheConvoyButtonOffersToGoToTheConvoysIsland()
+    {
+        using (var game = Start())
+        {
+            Game.Find<MainUI>().OnBtnChangeIsland();
+            game.Until(() => Farmland.IslandDataMgr.Instance.CurrentIsland.id == 2 && SceneManager.GetActiveScene().name == "Island2" && Game.IsOpen<MainUI>(), what: "Island2");
+            Game.Find<MainUI>().OnBtnEleme();
+            game.Until(() => Game.IsOpen<MessageBoxUI>(), 100, "the offer to go to the convoy's island");
+            Assert.False(Game.IsOpen<ElemeUI>());
+        }
+    }
+
+    [Fact]
     public void MarketSellsADinosaurThatWaitsInTheNestUntilCollected()
     {
         using (var game = Start())
