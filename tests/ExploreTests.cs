@@ -135,6 +135,25 @@ public class ExploreTests
     }
 
     [Fact]
+    public void PickingADinosaurInThePreviewShowsItsGoButtonReady()
+    {
+        using (var game = Start())
+        {
+            var pre = TapIsland(game, OpenAdventure(game), 0);
+            var go = pre.transform.Find("BtnGo").GetComponent<Image>();
+            Assert.Equal(PreHoldEffectMgr.instance.m_matGray, go.material); // no dinosaur yet
+            pre.transform.Find("DinoSelect/need/select/select").GetComponent<Button>().onClick.Invoke();
+            game.Frames(2);
+            var list = Game.Find<DinoListUI>();
+            list.GetComponentsInChildren<DinoItemBase>().First(i => i.DinoData.m_rtData.m_id == 1).OnPointerClick(null);
+            list.OnBtnOK();
+            game.Frames(2);
+            Assert.True(pre.transform.Find("DinoSelect/dino").gameObject.activeSelf, "the picked dinosaur shows");
+            Assert.NotEqual(PreHoldEffectMgr.instance.m_matGray, go.material);
+        }
+    }
+
+    [Fact]
     public void TappingAWorldIconOrSwipingMoreThanHalfAPageChangesTheWorldAndItsTitle()
     {
         using (var game = Start(s => s.EditProfile = pr => pr["levelInfo"]["level"] = 5)) // Ash Hills opens at level 5
