@@ -412,6 +412,12 @@ public class BuildingAreaTests
                 Assert.Equal((int)Farmland.CellType.unavailable, CellTypeAt(30, 44));
                 Assert.Equal((int)Farmland.CellType.unavailable, CellTypeAt(31, 45));
                 Assert.Equal((int)Farmland.CellType.free, CellTypeAt(32, 46));
+                // a lock set on a selection and then cancelled leaves the cells unlocked
+                ui.OnBtnUnlock();
+                DragOver(game, new Vector3(30, 0, 44), new Vector3(31, 0, 45));
+                WorldEditor.Instance.SetCellLock(1);
+                ui.OnBtnCancel();
+                Assert.False(CellLocked(30, 44) || CellLocked(31, 45), "the cancelled lock");
                 ui.OnBtnSave();
             }
             using (var game = InEditor(assets))
