@@ -283,6 +283,22 @@ public class EconomyTests
         }
     }
 
+    [Fact]
+    public void TheNextFullPricedDinosaurShowsNoDiscount()
+    {
+        using (var game = Start())
+        {
+            Game.Find<Farmland.Market>().On_SimpleTap();
+            game.Until(() => Game.IsOpen<Farmland.MarketUI>() && Game.Find<Farmland.MarketUI>().transform.Find("Attr").gameObject.activeSelf, what: "MarketUI's goods");
+            var ui = Game.Find<Farmland.MarketUI>().transform;
+            ui.FindInChilds("BtnSummon*Normal").GetComponent<Button>().onClick.Invoke();
+            Assert.True(ui.Find("Attr/Sale").gameObject.activeSelf, "the Velociraptor's -20%");
+            Click(ui, "BtnRight/Normal");
+            Assert.Equal("A gentle Brontosaurus.", ui.Find("Attr/Desc").GetComponent<Text>().text);
+            Assert.False(ui.Find("Attr/Sale").gameObject.activeSelf, "no discount on the full-priced Brontosaurus");
+        }
+    }
+
     static Transform Row(Component ui, string name) { return ui.GetComponentsInChildren<Text>().First(t => t.name == "Name" && t.text == name).transform.parent; }
 
     [Fact]
