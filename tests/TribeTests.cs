@@ -949,4 +949,19 @@ public class TribeTests
             Assert.Null(Core.Instance.CurrentIsland);
         }
     }
+
+    [Fact]
+    public void AnotherMemberJoiningThePlayersTeamSpendsNoneOfThePlayersDockEnergy()
+    {
+        using (var game = Start())
+        {
+            var card = ListedTeam(game, byOther: false);
+            string id = TribeTeamExploreMgr.Instance.m_exploreTeam.Keys.Single();
+            int energy = DockEnergyMgr.Instance.dockEnergyData.m_rtData.m_curEnergy, other = OtherPlayer(game, "other");
+            Post(game, "/team/join", other, "teamID", id);
+            game.Until(() => TribeTeamExploreMgr.Instance.m_exploreTeam[id].membersName.ContainsKey(other), what: "the member's join pushed");
+            game.Frames(5);
+            Assert.Equal(energy, DockEnergyMgr.Instance.dockEnergyData.m_rtData.m_curEnergy);
+        }
+    }
 }
