@@ -964,4 +964,27 @@ public class TribeTests
             Assert.Equal(energy, DockEnergyMgr.Instance.dockEnergyData.m_rtData.m_curEnergy);
         }
     }
+
+    [Fact]
+    public void HelpArrivingWhileMyRequestsIsOpenShowsItsClaimCard()
+    {
+        using (var game = Start())
+        {
+            var ui = CreateTribeInWindow(game, "Raptors");
+            int gid = PlayerMgr.Instance.playerInfo.m_tribeId, other = OtherPlayer(game, "other");
+            Post(game, "/tribe/join", other, "tribeID", gid.ToString());
+            AskInChat(game, ui.m_memberTribeItems[0].GetComponentInChildren<TribeChatUI>());
+            game.Until(() => TribeRequestMgr.Instance.myTribeRequests.Count == 1, what: "ask sent");
+            string id = TribeRequestMgr.Instance.myTribeRequests[0].request.requestId;
+            ui.OnBtnMyRequestClick();
+            game.Until(() => TribeRequestMgr.Instance.myRequests.ContainsKey(id), what: "my ask in My Requests");
+
+            Post(game, "/tribe/supportAskFor", other, "askForID", id);
+            var mine = ui.m_memberTribeItems[2].GetComponentInChildren<TribeChatUI>();
+            game.Until(() => mine.GetComponentsInChildren<TribeRequestItem>().Any(c => c.name == "askForReward(Clone)"), what: "the help's claim card");
+            mine.GetComponentsInChildren<TribeRequestItem>().Single(c => c.name == "askForReward(Clone)").help.onClick.Invoke();
+            game.Until(() => game.Requests("/tribe/gainAskFor") == 1, what: "claim sent");
+            Assert.Equal((id, other.ToString()), (game.Server.Received.Last(r => r.Path == "/tribe/gainAskFor").Form["askForID"], game.Server.Received.Last(r => r.Path == "/tribe/gainAskFor").Form["targetUID"]));
+        }
+    }
 }
