@@ -1,4 +1,4 @@
-// Building area jobs 9-17 of issue 6: upgrade rewards, locked areas, crops, feed mill, farm center, storage,
+// Building area jobs: upgrade rewards, locked areas, crops, feed mill, farm center, storage,
 // stable interiors, taps on buildings, the map editor. Each test starts as the player does and taps the building
 // with the pointer (GestureMgr picks it by its model's collider and calls its On_SimpleTap).
 using System.IO;

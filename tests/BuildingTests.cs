@@ -1,4 +1,4 @@
-// Building jobs 1-8 of issue 6, from the player's start: buy and place from the building list, move, rotate,
+// Building jobs, from the player's start: buy and place from the building list, move, rotate,
 // pack to the bag, unpack from the bag, destroy a decoration, unlock a pre-placed building, upgrade and speed it up;
 // and the rules they rest on (a taken or locked spot, short of coins).
 using System.Collections.Generic;
@@ -123,7 +123,7 @@ public class BuildingTests
 
     static string CoinText() { return Game.Find<PlayerInfoTopUI>().m_txtCoin.GetComponent<Text>().text; }
 
-    // ---- job 1: buy and place
+    // ---- buy and place
 
     [Fact]
     public void BuyingAStableFromTheListPlacesItWithTheServersIdAndStartsItsFirstLevelUp_CancelRemovesIt()
@@ -167,7 +167,7 @@ public class BuildingTests
         }
     }
 
-    // ---- job 2: move
+    // ---- move
 
     [Fact]
     public void LongTapAndDragMovesABuildingToTheNewCellsOnConfirm_CancelPutsItBack()
@@ -201,7 +201,7 @@ public class BuildingTests
         }
     }
 
-    // ---- job 3: rotate
+    // ---- rotate
 
     [Fact]
     public void RotatingWhilePlacingOrMovingTurnsTheModelAndSendsTheAngle()
@@ -234,7 +234,7 @@ public class BuildingTests
         }
     }
 
-    // ---- job 4: pack to bag
+    // ---- pack to bag
 
     [Fact]
     public void PackingADecorationSendsItToTheBagAndOffTheIsland()
@@ -258,7 +258,7 @@ public class BuildingTests
         }
     }
 
-    // ---- job 5: unpack from bag
+    // ---- unpack from bag
 
     [Fact]
     public void UnpackingFromTheBagTabPlacesTheBuildingWithoutBuyingIt()
@@ -284,7 +284,7 @@ public class BuildingTests
         }
     }
 
-    // ---- job 6: destroy a decoration
+    // ---- destroy a decoration
 
     [Fact]
     public void DraggingTheSpadeOntoATappedStumpDestroysItPaysTheCostAndGrantsTheReward()
@@ -311,7 +311,7 @@ public class BuildingTests
         }
     }
 
-    // ---- job 7: unlock a pre-placed building
+    // ---- unlock a pre-placed building
 
     [Fact]
     public void TappingALevelZeroBuildingAndConfirmingThePriceUnlocksIt()
@@ -355,7 +355,7 @@ public class BuildingTests
         }
     }
 
-    // ---- job 8: upgrade and speed up
+    // ---- upgrade and speed up
 
     [Fact]
     public void UpgradingTheStorageFromItsScreenStartsTheLevelUpAndDiamondsFinishItNow()
