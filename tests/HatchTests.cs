@@ -1,4 +1,4 @@
-// Hatching an egg in the hatch cave (dinosaurs issue, job 12): the warm-up's target and regulation, the shells
+// Hatching an egg in the hatch cave: the warm-up's target and regulation, the shells
 // broken when warming is done, and the new dinosaur placed or sold - each from the start as the player reaches it.
 using System;
 using System.Linq;
