@@ -86,9 +86,8 @@ public class HatchEggMgr : Singleton<HatchEggMgr>
 		JObject showHatchRecords = islandInfo["hatchRecords"] as JObject;
 		if(showHatchRecords == null)
 			return;
-		foreach(var item in showHatchRecords.Properties())
+		foreach(JProperty obj in showHatchRecords.Properties())
 		{
-			JProperty obj = item;
 			int hatchID = int.Parse(obj.Name);
 			int bFirstTime = int.Parse(obj.Value.ToString());
 			m_dicHatchRecords.Add(hatchID, bFirstTime);
