@@ -360,8 +360,7 @@ public class Utility
 	{
 		System.DateTime z = new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc); 
 		
-		DateTime dtStart = TimeZone.CurrentTimeZone.ToLocalTime (z.AddSeconds ((double)time));
-		return dtStart;
+		return TimeZone.CurrentTimeZone.ToLocalTime (z.AddSeconds ((double)time));
 	}
 
 	public static string ConvertItemToNetItem(int itemId, int cnt){

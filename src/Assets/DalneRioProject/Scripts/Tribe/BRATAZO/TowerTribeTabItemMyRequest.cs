@@ -116,7 +116,7 @@ public class TribeTabItemMyRequest : TribeTabItem
 			c4.m_team.mapGroupId = r3.mapGroupId;
 			chats.Add(c4);
 		}
-		chats.Sort((ChatData A, ChatData B) => (A.m_time > B.m_time) ? -1 : ((A.m_time < B.m_time) ? 1 : 0));
+		chats.Sort((ChatData A, ChatData B) => B.m_time.CompareTo(A.m_time));
 		this.m_requestUI.GetComponent<TribeChatUI>().ShowHistory(chats, false);
 		yield break;
 	}

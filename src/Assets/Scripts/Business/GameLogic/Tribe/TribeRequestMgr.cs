@@ -25,7 +25,7 @@ public class TribeRequestMgr : Singleton<TribeRequestMgr> {
     public bool CheckResourceRequestCD () {
         for (int i = 0; i < myTribeRequests.Count; i++) {
             if (myTribeRequests[i].request.memberId == PlayerMgr.Instance.playerInfo.m_id && myTribeRequests[i].request.rType == RequestType.Resource) {
-                int nowTime = (int) (DateTime.UtcNow - new DateTime (1970, 1, 1)).TotalSeconds;
+                int nowTime = (int) NetworkingService.GetCurrentUnixTimestampSeconds ();
                 int data = ConfigDataMgr.Instance.tribeAskForResourceCD - (nowTime - myTribeRequests[i].request.time);
                 if (data > 0) {
                     return false;
@@ -38,7 +38,7 @@ public class TribeRequestMgr : Singleton<TribeRequestMgr> {
     public bool CheckWallPaperRequestCD () {
         for (int i = 0; i < myTribeRequests.Count; i++) {
             if (myTribeRequests[i].request.memberId == PlayerMgr.Instance.playerInfo.m_id && myTribeRequests[i].request.rType == RequestType.WallPaper) {
-                int nowTime = (int) (DateTime.UtcNow - new DateTime (1970, 1, 1)).TotalSeconds;
+                int nowTime = (int) NetworkingService.GetCurrentUnixTimestampSeconds ();
                 int data = ConfigDataMgr.Instance.tribeAskForBlueprintPieceCD - (nowTime - myTribeRequests[i].request.time);
                 if (data > 0) {
                     return false;

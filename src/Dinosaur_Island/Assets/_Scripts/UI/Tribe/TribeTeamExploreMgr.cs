@@ -771,7 +771,7 @@ public class TribeTeamExploreMgr : Singleton<TribeTeamExploreMgr>
             for (int i = 0; i < jTeams.Count; i++)
             {
                 TribeExploreTeamInvite invite = new TribeExploreTeamInvite();
-                invite.time = ConfigDataMgr.Instance.exploreTeamDuration - (int)(UnixNowSeconds() - long.Parse(jTeams[i]["createAt"].ToString()));
+                invite.time = ConfigDataMgr.Instance.exploreTeamDuration - (int)(NetworkingService.GetCurrentUnixTimestampSeconds() - long.Parse(jTeams[i]["createAt"].ToString()));
                 JToken jInvite = jTeams[i]["inviter"];
                 invite.leader = int.Parse(jInvite["uid"].ToString());
                 invite.name = jInvite["name"].ToString();
@@ -812,17 +812,12 @@ public class TribeTeamExploreMgr : Singleton<TribeTeamExploreMgr>
         Singleton<NetworkingInterface>.Instance.SendSelectTeamDino(tid, did);
     }
 
-    private static long UnixNowSeconds()
-    {
-        return (long)(DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds;
-    }
-
     private TribeExploreTeam GetTeam(JToken data)
     {
         TribeExploreTeam ret = new TribeExploreTeam();
 
         ret.isOpen = int.Parse(data["accessType"].ToString()) == 0 ? true : false;
-        ret.time = ConfigDataMgr.Instance.exploreTeamDuration - (int)(UnixNowSeconds() - long.Parse(data["createAt"].ToString()));
+        ret.time = ConfigDataMgr.Instance.exploreTeamDuration - (int)(NetworkingService.GetCurrentUnixTimestampSeconds() - long.Parse(data["createAt"].ToString()));
         ret.createtime = int.Parse(data["createAt"].ToString());
         ret.starttime = int.Parse(data["beginAt"].ToString());
 
