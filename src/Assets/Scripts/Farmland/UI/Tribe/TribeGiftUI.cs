@@ -73,16 +73,19 @@ public class TribeGiftUI : BaseUI
 
     public void OnGift1Click()
     {
+        m_gift = 1;
         GiftClick(m_select1, m_icon1.gameObject);
     }
 
     public void OnGift2Click()
     {
+        m_gift = 2;
         GiftClick(m_select2, m_icon2.gameObject);
     }
 
     public void OnGift3Click()
     {
+        m_gift = 3;
         GiftClick(m_select3, m_icon3.gameObject);
     }
 
