@@ -25,7 +25,7 @@ public class TribeChatUI : MonoBehaviour
     public void AddMsg(ChatData chat, bool enforce = false, bool isInChat = true)
     {// 根据聊天的类型 生成不同类型的UI
         InitTime(chat.m_time);
-        chat.m_time = (chat.m_time % m_oneDayTime + TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).Hours * 60 * 60) % m_oneDayTime;
+        chat.m_time = (chat.m_time % m_oneDayTime + TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).Hours * 60 * 60 + m_oneDayTime) % m_oneDayTime;
         if (chat.m_chatType == ChatItemType.AskFor)
         {
             if (chat.m_request.request.supporters.Count == chat.m_request.request.itemCount)
@@ -140,7 +140,7 @@ public class TribeChatUI : MonoBehaviour
         chatData.m_memberId = PlayerMgr.Instance.playerInfo.m_id;
         chatData.m_memberName = PlayerMgr.Instance.playerInfo.m_strName;
         chatData.m_sentence = str;
-        chatData.m_time = DateTime.Now.Hour * 60 * 60 + DateTime.Now.Minute * 60 + DateTime.Now.Second - TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).Hours * 60 * 60;
+        chatData.m_time = (DateTime.Now.Hour * 60 * 60 + DateTime.Now.Minute * 60 + DateTime.Now.Second - TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).Hours * 60 * 60) % m_oneDayTime;
         AddMsg(chatData);
         m_input.text = string.Empty;
     }
@@ -174,14 +174,14 @@ public class TribeChatUI : MonoBehaviour
                     return;
                 m_timeTag = now.ToString("yyyy - MM - dd");
             }
-            else if (passDays > 2)
+            else if (passDays > 1)
             {
                 tag = now.DayOfWeek.ToString();
                 if (m_timeTag != null && m_timeTag == tag)
                     return;
                 m_timeTag = now.DayOfWeek.ToString();
             }
-            else if (passDays > 1)
+            else if (passDays > 0)
             {
                 tag = "yesterday";
                 if (m_timeTag != null && m_timeTag == tag)
