@@ -72,9 +72,9 @@ public class OrderBoard : Farmland.Build {
             }
             if ((UnityEngine.Object)m_fireRoot == (UnityEngine.Object)null) {
                 m_fireRoot = modelRoot.Find("FireRoot");
-                if ((UnityEngine.Object)m_fireRoot != (UnityEngine.Object)null && ((UnityEngine.Component)m_fireRoot).gameObject.activeSelf != Singleton<Farmland.Data.OrderDataMgr>.Instance.orderData.m_bActive) {
-                    ((UnityEngine.Component)m_fireRoot).gameObject.SetActive(Singleton<Farmland.Data.OrderDataMgr>.Instance.orderData.m_bActive);
-                }
+            }
+            if ((UnityEngine.Object)m_fireRoot != (UnityEngine.Object)null && ((UnityEngine.Component)m_fireRoot).gameObject.activeSelf != Singleton<Farmland.Data.OrderDataMgr>.Instance.orderData.m_bActive) {
+                ((UnityEngine.Component)m_fireRoot).gameObject.SetActive(Singleton<Farmland.Data.OrderDataMgr>.Instance.orderData.m_bActive);
             }
         }
     }
